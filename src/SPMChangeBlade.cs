@@ -1,0 +1,55 @@
+/// <summary>
+/// Toggles the actor's attack type between 1 and 2. At level 3 it costs no MP.
+/// </summary>
+public class SPMChangeBlade : SPM {
+    private SPMChangeBlade(SystemRegistry reg, int id) : base(reg) {
+        this.id = id;
+        targetType = 2;
+        aiUsage = false;
+        rangeType = 0;
+        aoeType = 1;
+        mp = 0;
+        name = "New Blade";
+        description = "Switches between physical and magical damage";
+        description2 = "+1, +2, +3: Required MP decreased";
+    }
+
+    private static SPMChangeBlade singleton = null;
+
+    public static SPMChangeBlade Create(SystemRegistry reg, int id) {
+        if (singleton == null) {
+            singleton = new SPMChangeBlade(reg, id);
+        }
+        return singleton;
+    }
+
+    public override int GetMP(Char chr) {
+        switch (GetSkillLevel(chr)) {
+            case 3:
+                mp = 0;
+                break;
+            case 2:
+                mp = 14;
+                break;
+            case 1:
+                mp = 24;
+                break;
+            default:
+                mp = 30;
+                break;
+        }
+        return mp;
+    }
+
+    protected override void ExecuteSPM(Char chrActor, Coord target, bool flagPlaySound) {
+        try {
+            // Type 1 becomes 2, and any other type becomes 1. This is not a pure swap, because a
+            // third type also ends up as 1.
+            int atk = (chrActor.GetAtkType() == 1) ? 2 : 1;
+
+            chrActor.SetAtkType(atk);
+            mReg.mgrSound.PlaySound(34);
+        }
+        catch {} 
+    }
+}
