@@ -1,5 +1,9 @@
 public class Buff
 {
+    // AI-only pseudo attribute: EngineAI marks a pinned unit with it; Apply knows no such
+    // attribute, so it changes no stat (kept clear of the Attributes ids 0..24)
+    public const byte BUFFTYPE_AI_OFFSET = 100;
+
     public string name;
     public int factionSrc;
     public byte attrib;

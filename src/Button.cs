@@ -139,10 +139,10 @@ using UnityEngine;
 	{
 		SetFrameSequence(STATE_DISABLED);
 		// This assumes SetText was called first, since font1 is not created here.
-		font1.SetColorMaterial(GameRegistry.IDX_MAT_BAGE_GREY);
+		font1.SetColorMaterial(GameConfiguration.COLOR_GREY);
 		if (font2 != null)
 		{
-			font2.SetColorMaterial(GameRegistry.IDX_MAT_BAGE_GREY);
+			font2.SetColorMaterial(GameConfiguration.COLOR_GREY);
 		}
 	}
 
@@ -155,10 +155,10 @@ using UnityEngine;
 			font1 = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, FONT_SIZE);
 			font1.transform.parent = myTransform;
 		}
-		font1.SetColorMaterial(GameRegistry.IDX_MAT_BAGE_BLACK);
+		font1.SetColorMaterial(GameConfiguration.COLOR_BLACK);
 		if (font2 != null)
 		{
-			font2.SetColorMaterial(GameRegistry.IDX_MAT_BAGE_BLACK);
+			font2.SetColorMaterial(GameConfiguration.COLOR_BLACK);
 		}
 
 	}
@@ -172,10 +172,10 @@ using UnityEngine;
 			font1 = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, FONT_SIZE);
 			font1.transform.parent = myTransform;
 		}
-		font1.SetColorMaterial(GameRegistry.IDX_MAT_BAGE_BLACK);
+		font1.SetColorMaterial(GameConfiguration.COLOR_BLACK);
 		if (font2 != null)
 		{
-			font2.SetColorMaterial(GameRegistry.IDX_MAT_BAGE_BLACK);
+			font2.SetColorMaterial(GameConfiguration.COLOR_BLACK);
 		}
 	}
 

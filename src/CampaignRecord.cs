@@ -8,6 +8,12 @@ public class CampaignRecord	{
 	
 	private const int SCENARIO_TYPE_SPECIAL = 2;
 	private const int SCENARIO_TYPE_SWITCH = 3;
+
+	// id of the tutorial campaign, as the other callers compare it ("Tut")
+	public const string TUTORIAL_ID = "Tut";
+	// victories at which the item forge unlocks; GameService.CheckOccupiedTreasures gives bonus
+	// loot in the scenario before
+	public const int ITEMFORGE_UNLOCK = 8;
 	
 	public string name;
 	public string id;

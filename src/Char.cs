@@ -33,6 +33,26 @@ public class Char : Attributes
 
     public const int TOP_ELITE_LVL = 101; // showing an overlay indicating a character is ELITE and has a final level equal or higher than this value.
 
+	// attribute label of EffectFactory.BAS_ATTRIBUTE_CHANGE (param1 is read as string), as the heal skills write it
+	public const string PARAM_HP = "HP";
+
+	// spawn modes EngineAI.AddCharToBattlefield hands to CharFactory.Create as the elite level
+	public const byte CHARMODE_NORMAL    = 0;
+	public const byte CHARMODE_BERSERK   = 1;
+	public const byte CHARMODE_POSSESSED = 2;
+
+	// sort algorithms of CharPool.ApplyCurrenSortAlgorithm (GameOptions.currentSortAlgorithm)
+	public const int SORT_BY_CLASS            = 1;
+	public const int SORT_BY_LEVEL            = 2;
+	public const int SORT_BY_HP               = 3;
+	public const int SORT_BY_DAMAGE           = 4;
+	public const int SORT_BY_MOV              = 5;
+	public const int SORT_BY_UNOPTIMIZED      = 6;	// unused skill points
+	public const int SORT_BY_UNOPTIMIZEDSTATS = 7;
+
+	// silver of a new campaign
+	public const int STARTING_BALANCE = 0;
+
 	protected SystemRegistry mReg;
 	protected byte classId;
     public byte templateId;
@@ -143,10 +163,10 @@ public class Char : Attributes
 		// All four slots are always filled, so code that indexes equipment by slot never sees
 		// null.
 		equipment 								= new MiniItem[4];
-		equipment[Game.SLOT_HANDS]				= new MiniItem();
-		equipment[Game.SLOT_BODY] 				= new MiniItem();
-		equipment[Game.SLOT_AMULET] 			= new MiniItem();
-		equipment[Game.SLOT_BOOTS]				= new MiniItem();
+		equipment[ItemInventory.SLOT_WEAPON]				= new MiniItem();
+		equipment[ItemInventory.SLOT_ARMOR] 				= new MiniItem();
+		equipment[ItemInventory.SLOT_AMULET] 			= new MiniItem();
+		equipment[ItemInventory.SLOT_BOOTS]				= new MiniItem();
 		
 		// Requires a non-null firstName. An empty name draws a unique one for the gender, so
 		// gender must already be assigned above.
@@ -270,7 +290,7 @@ public class Char : Attributes
     public void AddCondition(byte ailment)
     {
 		// NORMAL is not a real condition and is ignored.
-		if (BaseCharCondition.NORMAL == ailment)
+		if (CharCondition.STATUS_NORMAL == ailment)
 			return;
 		
 		condition.AddCondition(ailment);
@@ -293,27 +313,27 @@ public class Char : Attributes
 
 
 	public bool IsPoisoned()   
-    { return condition.HasCondition(BaseCharCondition.POISONED); }
+    { return condition.HasCondition(CharCondition.STATUS_POISONED); }
 
 
 	public bool IsBewitched()  
-    { return condition.HasCondition(BaseCharCondition.BEWITCHED); }
+    { return condition.HasCondition(CharCondition.STATUS_BEWITCHED); }
 
 
 	public bool IsConfused()   
-    { return condition.HasCondition(BaseCharCondition.CONFUSED); }
+    { return condition.HasCondition(CharCondition.STATUS_CONFUSED); }
 
 
 	public bool IsSilenced()   
-    { return condition.HasCondition(BaseCharCondition.SILENCED); }
+    { return condition.HasCondition(CharCondition.STATUS_SILENCED); }
 
 
 	public bool IsProtected()  
-    { return condition.HasCondition(BaseCharCondition.PROTECTED); }
+    { return condition.HasCondition(CharCondition.STATUS_PROTECTED); }
 
 
 	public bool IsBerserked() 
-    { return condition.HasCondition(BaseCharCondition.BERSERKED); }
+    { return condition.HasCondition(CharCondition.STATUS_BERSERKER); }
 
 
     public void RemoveCondition(byte ailment)
@@ -354,10 +374,10 @@ public class Char : Attributes
 			return;
 			
 		// PROTECTED and BERSERKED are kept.
-		condition.RemoveCondition(BaseCharCondition.POISONED);
-		condition.RemoveCondition(BaseCharCondition.CONFUSED);
-		condition.RemoveCondition(BaseCharCondition.BEWITCHED);
-		condition.RemoveCondition(BaseCharCondition.SILENCED);
+		condition.RemoveCondition(CharCondition.STATUS_POISONED);
+		condition.RemoveCondition(CharCondition.STATUS_CONFUSED);
+		condition.RemoveCondition(CharCondition.STATUS_BEWITCHED);
+		condition.RemoveCondition(CharCondition.STATUS_SILENCED);
         
         if (null == goCondition)
         	CreateConditionObject();
@@ -377,9 +397,9 @@ public class Char : Attributes
 			return;
 			
 		// POISONED, PROTECTED and BERSERKED are kept.
-		condition.RemoveCondition(BaseCharCondition.CONFUSED);
-		condition.RemoveCondition(BaseCharCondition.BEWITCHED);
-		condition.RemoveCondition(BaseCharCondition.SILENCED);
+		condition.RemoveCondition(CharCondition.STATUS_CONFUSED);
+		condition.RemoveCondition(CharCondition.STATUS_BEWITCHED);
+		condition.RemoveCondition(CharCondition.STATUS_SILENCED);
         
         if (null == goCondition)
         	CreateConditionObject();
@@ -613,7 +633,7 @@ public class Char : Attributes
 				fontHP.SetColorMaterial(2);
 				fontHP.SetText(GetHP() + string.Empty);
 				if (HasClassAbility(5))
-					AddCondition(BaseCharCondition.BERSERKED);
+					AddCondition(CharCondition.STATUS_BERSERKER);
 			}
 			else
 			if (GetHPPercent() < HP_WOUNDED_PER_CENT)
@@ -621,14 +641,14 @@ public class Char : Attributes
 				fontHP.SetColorMaterial(3);
 				fontHP.SetText(GetHP() + string.Empty);
 				if (HasClassAbility(5))
-					RemoveCondition(BaseCharCondition.BERSERKED);
+					RemoveCondition(CharCondition.STATUS_BERSERKER);
 			}
 			else
 			{
 				fontHP.SetColorMaterial(0);
 				fontHP.SetText(GetHP() + string.Empty);
 				if (HasClassAbility(5))
-					RemoveCondition(BaseCharCondition.BERSERKED);
+					RemoveCondition(CharCondition.STATUS_BERSERKER);
 			}
 			
 			// Repositioned after the text changes, because centring depends on the rendered text
@@ -812,7 +832,7 @@ public class Char : Attributes
 			// If the target is unwalkable or no path exists, this returns without moving.
 			// CallbackMoved is then never raised, so a caller waiting for it must handle that
 			// case.
-			CoordList path = walkableTiles.GetWalkingPath(GetXY(), moveToPos);
+			CoordList path = walkableTiles.GetWalkingPath(GetXY(), moveToPos, CoordList.NO_STEP_LIMIT);
 			if (null == path)
 				return;
 	
@@ -1354,7 +1374,7 @@ public class Char : Attributes
     /// </summary>
     public byte GetWpnTypeEquipped()
     {
-    	return equipment[Game.SLOT_HANDS].type;
+    	return equipment[ItemInventory.SLOT_WEAPON].type;
     }
 
 
@@ -1363,7 +1383,7 @@ public class Char : Attributes
     /// </summary>
     public byte GetArmorTypeEquipped()
     {
-    	return equipment[Game.SLOT_BODY].type;
+    	return equipment[ItemInventory.SLOT_ARMOR].type;
     }
 	
 
@@ -1746,10 +1766,10 @@ public class Char : Attributes
 		// The cache key is only the type and level of the four equipped items. A change that
 		// affects IsOptimizedBestStats but leaves equipment alone (level up, class change) must
 		// call ResetIsOptimizedCache, or a stale answer is returned.
-		if (cacheType0 == equipment[Game.SLOT_HANDS].type && cacheLvl0 == equipment[Game.SLOT_HANDS].lvl &&
-			cacheType1 == equipment[Game.SLOT_BODY].type  && cacheLvl1 == equipment[Game.SLOT_BODY].lvl &&
-			cacheType2 == equipment[Game.SLOT_AMULET].type && cacheLvl2 == equipment[Game.SLOT_AMULET].lvl &&
-			cacheType3 == equipment[Game.SLOT_BOOTS].type && cacheLvl3 == equipment[Game.SLOT_BOOTS].lvl)
+		if (cacheType0 == equipment[ItemInventory.SLOT_WEAPON].type && cacheLvl0 == equipment[ItemInventory.SLOT_WEAPON].lvl &&
+			cacheType1 == equipment[ItemInventory.SLOT_ARMOR].type  && cacheLvl1 == equipment[ItemInventory.SLOT_ARMOR].lvl &&
+			cacheType2 == equipment[ItemInventory.SLOT_AMULET].type && cacheLvl2 == equipment[ItemInventory.SLOT_AMULET].lvl &&
+			cacheType3 == equipment[ItemInventory.SLOT_BOOTS].type && cacheLvl3 == equipment[ItemInventory.SLOT_BOOTS].lvl)
 		{
 			return flagIsOptimizedCache;
 		}
@@ -1759,10 +1779,10 @@ public class Char : Attributes
 		// Inverted flag: 0 means the current equipment is already optimal and 1 means it is not.
 		// Callers must not read it as a bool.
 		flagIsOptimizedCache = (flagOptimized ? 0 : 1);
-		cacheType0 = equipment[Game.SLOT_HANDS].type;  cacheLvl0 = equipment[Game.SLOT_HANDS].lvl;
-		cacheType1 = equipment[Game.SLOT_BODY].type; cacheLvl1 = equipment[Game.SLOT_BODY].lvl;
-		cacheType2 = equipment[Game.SLOT_AMULET].type; cacheLvl2 = equipment[Game.SLOT_AMULET].lvl;
-		cacheType3 = equipment[Game.SLOT_BOOTS].type; cacheLvl3 = equipment[Game.SLOT_BOOTS].lvl;
+		cacheType0 = equipment[ItemInventory.SLOT_WEAPON].type;  cacheLvl0 = equipment[ItemInventory.SLOT_WEAPON].lvl;
+		cacheType1 = equipment[ItemInventory.SLOT_ARMOR].type; cacheLvl1 = equipment[ItemInventory.SLOT_ARMOR].lvl;
+		cacheType2 = equipment[ItemInventory.SLOT_AMULET].type; cacheLvl2 = equipment[ItemInventory.SLOT_AMULET].lvl;
+		cacheType3 = equipment[ItemInventory.SLOT_BOOTS].type; cacheLvl3 = equipment[ItemInventory.SLOT_BOOTS].lvl;
 		
 		return flagIsOptimizedCache;
 	}
@@ -1802,13 +1822,13 @@ public class Char : Attributes
 		int missingEquip = 0;
 		// Weapon and body armour weigh 2, amulet and boots 1, so the result ranges from 0 to 6. A
 		// catalog id of 0 means the slot is not counted.
-		if (wpnCatalogId != 0 && equipment[Game.SLOT_HANDS].type == 0)
+		if (wpnCatalogId != 0 && equipment[ItemInventory.SLOT_WEAPON].type == 0)
 			missingEquip += 2;
-		if (armorCatalogId != 0 && equipment[Game.SLOT_BODY].type == 0)
+		if (armorCatalogId != 0 && equipment[ItemInventory.SLOT_ARMOR].type == 0)
 			missingEquip += 2;
-		if (CanWearAmulet() && equipment[Game.SLOT_AMULET].type == 0)
+		if (CanWearAmulet() && equipment[ItemInventory.SLOT_AMULET].type == 0)
 			missingEquip += 1;
-		if (CanWearBoots() && equipment[Game.SLOT_BOOTS].type == 0)
+		if (CanWearBoots() && equipment[ItemInventory.SLOT_BOOTS].type == 0)
 			missingEquip += 1;
 
 		return missingEquip;

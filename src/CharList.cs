@@ -136,7 +136,7 @@ public class CharList
   /// </summary>
   public void SetIteratorAlly(Char chr)
   {
-    CharVector v = GetFactionVector(Char.ALLY, 0);
+    CharVector v = GetFactionVector(Faction.ALLY, 0);
     v.SortDistTo0Asc();
     enumerAlly = v.GetEnumerator();
 
@@ -156,7 +156,7 @@ public class CharList
     }
 
     // chr not found in the vector: go for the 1st char in the vector
-    v = GetFactionVector(Char.ALLY, 0);
+    v = GetFactionVector(Faction.ALLY, 0);
     v.SortDistTo0Asc();
     enumerAlly = v.GetEnumerator();
   }
@@ -206,7 +206,7 @@ public class CharList
       if (c.GetFaction() == faction)
       {
         c.SetHidden(false);
-        c.RemoveCondition(Status.Tangling);
+        c.RemoveCondition(CharCondition.STATUS_PROTECTED);
         // Aggro decays to 80 percent each turn with integer division, e.g. 7 becomes 5.
         c.SetAgg(c.GetAgg() * 80 / 100);
         c.statTurnsSurvived++;
@@ -240,7 +240,7 @@ public class CharList
 
             mReg.cmdQueue.AddEffectPrioHigh(
               c, //character
-              Cell.EFFECT_HP, //sfx_index
+              EffectFactory.BAS_ATTRIBUTE_CHANGE, //sfx_index
               true, //visible to all
               c.GetX(), c.GetY(), //char pos
               Char.PARAM_HP, //attrib
@@ -296,8 +296,8 @@ public class CharList
     {
       Obj obj = (Obj)enumerOutposts.Current;
 
-      if ((obj.GetType() != Obj.ENEMY_OUTPOST) &&
-        (obj.GetType() != Obj.ALLY_OUTPOST) && (obj.GetType() != Obj.NEUTRAL_OUTPOST))
+      if ((obj.GetType() != ObjType.OUTPOST_ENEMY) &&
+        (obj.GetType() != ObjType.OUTPOST_ALLY) && (obj.GetType() != ObjType.OUTPOST_NEUTRAL))
       {
         continue;
       }
@@ -308,9 +308,9 @@ public class CharList
       {
         switch(chr.GetFaction())
         {
-          case Char.ALLY:
-            if ((obj.GetType() == Obj.ENEMY_OUTPOST) ||
-              (obj.GetType() == Obj.NEUTRAL_OUTPOST))
+          case Faction.ALLY:
+            if ((obj.GetType() == ObjType.OUTPOST_ENEMY) ||
+              (obj.GetType() == ObjType.OUTPOST_NEUTRAL))
             {
               if (faction == Faction.ALLY)
                 //Ally gets to capture the object
@@ -320,50 +320,50 @@ public class CharList
                 mReg.objList.SwitchFaction(obj.GetX(), obj.GetY(), Faction.ALLY);
 
                 mReg.cmdQueue.CheckEvent(new GameEvent(
-                  GameEvent.OBJ_FACTION,
+                  GameEvent.EVT_POOL_CONQUERED,
                   Faction.ALLY,
                   string.Empty,
                   -1,
                   GameEvent.IGNORE_COORD, GameEvent.IGNORE_COORD, null));
               }
             }
-            if ((obj.GetType() == Obj.ALLY_OUTPOST) && (faction == Faction.ALLY))
+            if ((obj.GetType() == ObjType.OUTPOST_ALLY) && (faction == Faction.ALLY))
             {//ally is healed by ally outposts
               RegenerateHP(chr, (chr.GetHPMax()
                 * HEAL_RATE_OUTPOST_PILLAR)/100, false);
             }
             break;
-          case Char.ENEMY:
-            if ((obj.GetType() == Obj.ALLY_OUTPOST) ||
-              (obj.GetType() == Obj.NEUTRAL_OUTPOST))
+          case Faction.ENEMY:
+            if ((obj.GetType() == ObjType.OUTPOST_ALLY) ||
+              (obj.GetType() == ObjType.OUTPOST_NEUTRAL))
             {
               if (faction == Faction.ENEMY)
                 //Enemy gets to capture the object
               {
                 chr.statOutpostsConquered++;
-                if (obj.GetType() == Obj.ALLY_OUTPOST)
+                if (obj.GetType() == ObjType.OUTPOST_ALLY)
                 {
                   mReg.sm.GetCurrentScenarioStats().statOutpostsLost++;
                 }
                 mReg.objList.SwitchFaction(obj.GetX(), obj.GetY(), Faction.ENEMY);
 
                 mReg.cmdQueue.CheckEvent(new GameEvent(
-                  GameEvent.OBJ_FACTION,
+                  GameEvent.EVT_POOL_CONQUERED,
                   Faction.ALLY,
                   string.Empty,
                   -1,
                   GameEvent.IGNORE_COORD, GameEvent.IGNORE_COORD, null));
               }
             }
-            if ((obj.GetType() == Obj.ENEMY_OUTPOST) && (faction == Faction.ENEMY))
+            if ((obj.GetType() == ObjType.OUTPOST_ENEMY) && (faction == Faction.ENEMY))
             {  //Enemy is healed by enemy outposts
               RegenerateHP(chr, (chr.GetHPMax()
                 * HEAL_RATE_OUTPOST_PILLAR)/100, false);
             }
             break;
-          case Char.NEUTRAL:
+          case Faction.NEUTRAL:
             //while others pass through neutral outposts, they can be healed
-            if ((obj.GetType() == Obj.NEUTRAL_OUTPOST) && (faction == Char.NEUTRAL))
+            if ((obj.GetType() == ObjType.OUTPOST_NEUTRAL) && (faction == Faction.NEUTRAL))
             {  //Neutral is healed by neutral outposts
               RegenerateHP(chr, (chr.GetHPMax()
                 * HEAL_RATE_OUTPOST_PILLAR)/100, false);
@@ -387,8 +387,8 @@ public class CharList
     {
       Obj obj = (Obj)enumerPillars.Current;
 
-      if ((obj.GetType() != Obj.ENEMY_PILLAR) &&
-        (obj.GetType() != Obj.ALLY_PILLAR) && (obj.GetType() != Obj.NEUTRAL_PILLAR))
+      if ((obj.GetType() != ObjType.PILLAR_ENEMY) &&
+        (obj.GetType() != ObjType.PILLAR_ALLY) && (obj.GetType() != ObjType.PILLAR_NEUTRAL))
       {
         continue;
       }
@@ -399,8 +399,8 @@ public class CharList
       {
         switch(chr.GetFaction())
         {
-          case Char.ALLY:
-            if ((obj.GetType() != Obj.ALLY_PILLAR) &&
+          case Faction.ALLY:
+            if ((obj.GetType() != ObjType.PILLAR_ALLY) &&
               (faction == Faction.ALLY))
             {
               chr.statPillarsConquered++;
@@ -409,7 +409,7 @@ public class CharList
                 mReg.allyPool.GetMaxActiveFactionMembers() + 1);
 
               // if an enemy pillar as well - reduce the corresponding value
-              if (obj.GetType() == Obj.ENEMY_PILLAR)
+              if (obj.GetType() == ObjType.PILLAR_ENEMY)
               {
                 mReg.enemyPool.SetMaxActiveFactionMembers(
                   mReg.enemyPool.GetMaxActiveFactionMembers() - 1);
@@ -419,25 +419,25 @@ public class CharList
 
               //Ally gets to capture the object
             }
-            if ((obj.GetType() == Obj.ALLY_PILLAR) && (faction == Faction.ALLY))
+            if ((obj.GetType() == ObjType.PILLAR_ALLY) && (faction == Faction.ALLY))
             {//ally is healed by ally pillars
               RegenerateHP(chr, (chr.GetHPMax()
                 * HEAL_RATE_OUTPOST_PILLAR)/100, false);
             }
             break;
-          case Char.ENEMY:
-            if ((obj.GetType() != Obj.ENEMY_PILLAR) &&
+          case Faction.ENEMY:
+            if ((obj.GetType() != ObjType.PILLAR_ENEMY) &&
               (faction == Faction.ENEMY))
             {
               chr.statPillarsConquered++;
-              if (obj.GetType() == Obj.ALLY_PILLAR)
+              if (obj.GetType() == ObjType.PILLAR_ALLY)
                 //subtract from ally's statistics
               {
                 mReg.sm.GetCurrentScenarioStats().statPillarsLost++;
               }
 
               // Extra characters for enemy: add 1
-              if (obj.GetType() == Obj.ALLY_PILLAR)
+              if (obj.GetType() == ObjType.PILLAR_ALLY)
               {
                 mReg.allyPool.SetMaxActiveFactionMembers(
                   mReg.allyPool.GetMaxActiveFactionMembers() - 1);
@@ -449,15 +449,15 @@ public class CharList
 
               //Enemy gets to capture the object
             }
-            if ((obj.GetType() == Obj.ENEMY_PILLAR) && (faction == Faction.ENEMY))
+            if ((obj.GetType() == ObjType.PILLAR_ENEMY) && (faction == Faction.ENEMY))
             {  //Enemy is healed by enemy pillars
               RegenerateHP(chr, (chr.GetHPMax()
                 * HEAL_RATE_OUTPOST_PILLAR)/100, false);
             }
             break;
-          case Char.NEUTRAL:
+          case Faction.NEUTRAL:
             //while others pass through neutral pillars, they can be healed
-            if ((obj.GetType() == Obj.NEUTRAL_PILLAR) && (faction == Char.NEUTRAL))
+            if ((obj.GetType() == ObjType.PILLAR_NEUTRAL) && (faction == Faction.NEUTRAL))
             {  //Neutral is healed by neutral pillars
               RegenerateHP(chr, (chr.GetHPMax()
                 * HEAL_RATE_OUTPOST_PILLAR)/100, false);
@@ -488,16 +488,16 @@ public class CharList
       Obj obj = mReg.objList.Get(chr.GetX(), chr.GetY());
       if (obj != null)
       {
-        if ((obj.GetType() == Obj.ALLY_OUTPOST)
-          || (obj.GetType() == Obj.ALLY_PILLAR))
+        if ((obj.GetType() == ObjType.OUTPOST_ALLY)
+          || (obj.GetType() == ObjType.PILLAR_ALLY))
         {
           if (chr.IsAlly())
           {
             return;
           }
         }
-        if ((obj.GetType() == Obj.ENEMY_OUTPOST)
-          || (obj.GetType() == Obj.ENEMY_PILLAR))
+        if ((obj.GetType() == ObjType.OUTPOST_ENEMY)
+          || (obj.GetType() == ObjType.PILLAR_ENEMY))
         {
           if (chr.IsEnemy())
           {
@@ -522,7 +522,7 @@ public class CharList
     {
       mReg.cmdQueue.AddEffect(
         chr, //character
-        Cell.EFFECT_HP, //sfx_index
+        EffectFactory.BAS_ATTRIBUTE_CHANGE, //sfx_index
         true, //visible to all
         chr.GetX(), chr.GetY(), //char pos
         Char.PARAM_HP, //attrib
@@ -554,7 +554,7 @@ public class CharList
   {
     if (flagAllyRecalcRequired)
     {
-      noOfAllies = GetNoOfFactionMembers(Char.ALLY);
+      noOfAllies = GetNoOfFactionMembers(Faction.ALLY);
       flagAllyRecalcRequired = false;
     }
 
@@ -565,7 +565,7 @@ public class CharList
   {
     if (flagEnemyRecalcRequired)
     {
-      noOfEnemies = GetNoOfFactionMembers(Char.ENEMY);
+      noOfEnemies = GetNoOfFactionMembers(Faction.ENEMY);
       flagEnemyRecalcRequired = false;
     }
 
@@ -577,17 +577,17 @@ public class CharList
   /// </summary>
   public int GetNoOfAllyOpponents()
   {
-    if (Faction.IsWarBetween(Char.ALLY, Char.NEUTRAL))
+    if (Faction.IsWarBetween(Faction.ALLY, Faction.NEUTRAL))
     {
-      return GetNoOfFactionMembers(Char.ENEMY) + GetNoOfFactionMembers(Char.NEUTRAL);
+      return GetNoOfFactionMembers(Faction.ENEMY) + GetNoOfFactionMembers(Faction.NEUTRAL);
     }
 
-    return GetNoOfFactionMembers(Char.ENEMY);
+    return GetNoOfFactionMembers(Faction.ENEMY);
   }
 
   public int GetNoOfNeutrals()
   {
-    return GetNoOfFactionMembers(Char.NEUTRAL);
+    return GetNoOfFactionMembers(Faction.NEUTRAL);
   }
 
   public int GetNoOfFactionMembers(int faction)
@@ -616,16 +616,16 @@ public class CharList
     {
       Char chr = (Char) charList[i];
 
-      if (chr.GetFaction() == Char.NEUTRAL)
+      if (chr.GetFaction() == Faction.NEUTRAL)
       {
-        chr.SetFaction(Char.NEUTRAL);
+        chr.SetFaction(Faction.NEUTRAL);
       }
     }
   }
 
   public int GetNoOfChests()
   {
-    return mReg.objList.GetCoords(Obj.CHEST).GetSize();
+    return mReg.objList.GetCoords(ObjType.TREASURE).GetSize();
   }
 
   public Char getFirst()

@@ -13,6 +13,7 @@ using UnityEngine;
 	public const float 	START_X = 0.097f;
 	public const float 	START_Y = 0.105f;
 	public const float 	COL_WIDTH = 0.2745f;
+	public const float 	ENTRY_PORTRAIT_WIDTH = 0.2555f;	// COL_WIDTH less the 0.019 gap
 	public const float 	ROW_HEIGHT = 0.192f;
 
 	
@@ -66,7 +67,7 @@ using UnityEngine;
 
 		fontNumber 				= mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera, 0.78f);
 		fontNumber.transform.parent = parent.transform;
-		fontNumber.SetColorMaterial(GameRegistry.IDX_MAT_YELLOW);
+		fontNumber.SetColorMaterial(GameConfiguration.COLOR_TEXT);
 
 		if (chr == null)
 		{
@@ -195,7 +196,7 @@ using UnityEngine;
 		spriteCharacter.ChangeMaterial(mat);
 		// Frame 0 greys the portrait when the character is knocked out, has finished its turn, or
 		// the ally cap is reached outside camps; prisoners are exempt from the cap.
-		if (chr.GetTurnsStillKnockedOut() > 0 || chr.HasFinishedTurn() == true || (callType != CharTable.CALL_TYPE_PRISONER && mReg.charList.GetNoOfFactionMembers(CharTable.ALLY) >= mReg.allyPool.GetMaxActiveFactionMembers() && mReg.cmps.IsCampScenario(mReg.sm.GetScenId()) == false))
+		if (chr.GetTurnsStillKnockedOut() > 0 || chr.HasFinishedTurn() == true || (callType != PanelCharPool.CALL_TYPE_REPLACE && mReg.charList.GetNoOfFactionMembers(Faction.ALLY) >= mReg.allyPool.GetMaxActiveFactionMembers() && mReg.cmps.IsCampScenario(mReg.sm.GetScenId()) == false))
 		{
 			spriteCharacter.SetFrameSequence(FRAME_SEQUENCE_0);
 			spriteElite.SetFrameSequence(FRAME_SEQUENCE_0);
@@ -219,7 +220,7 @@ using UnityEngine;
 		
 		if (chr.GetTurnsStillKnockedOut() > 0)
 		{
-			fontName.SetColorMaterial(GameRegistry.IDX_MAT_BAGE_GREY);
+			fontName.SetColorMaterial(GameConfiguration.COLOR_GREY);
 			fontHP.SetText(string.Empty);
 			string	status;
 			// Values above 100 are a marker for unavailable rather than a real turn count.
@@ -236,18 +237,18 @@ using UnityEngine;
 				status = "K.O. for " + chr.GetTurnsStillKnockedOut() + " turns";
 			}
 			fontHP.SetText(status);
-			fontHP.SetColorMaterial(GameRegistry.IDX_MAT_RED);
+			fontHP.SetColorMaterial(GameConfiguration.COLOR_RED);
 			fontAtk.SetText(string.Empty);
 			fontLvl.SetText(string.Empty);
 			fontMov.SetText(string.Empty);
 		}
 		else if (chr.HasFinishedTurn() == true || chr.IsBewitched() == true)
 		{
-			fontName.SetColorMaterial(GameRegistry.IDX_MAT_BAGE_GREY);
+			fontName.SetColorMaterial(GameConfiguration.COLOR_GREY);
 			fontHP.SetText(string.Empty);
 			string	status = "Finished Turn";
 			fontHP.SetText(status);
-			fontHP.SetColorMaterial(GameRegistry.IDX_MAT_RED);
+			fontHP.SetColorMaterial(GameConfiguration.COLOR_RED);
 			fontAtk.SetText(string.Empty);
 			fontLvl.SetText(string.Empty);
 			fontMov.SetText(string.Empty);
@@ -255,9 +256,9 @@ using UnityEngine;
 		else
 		{
 			fontHP.SetText("HP " + chr.GetHP());
-			fontHP.SetColorMaterial(GameRegistry.IDX_MAT_BAGE_BLACK);
+			fontHP.SetColorMaterial(GameConfiguration.COLOR_BLACK);
 
-			if (chr.GetDamageAttrib() == ClassTable.DAMAGE_STRENGTH)
+			if (chr.GetDamageAttrib() == Attributes.POW)
 			{
 				fontAtk.SetText("Pow " + chr.GetPow());
 			}
@@ -267,62 +268,62 @@ using UnityEngine;
 			}
 			fontLvl.SetText("Lvl " + chr.GetLvl());
 			fontMov.SetText("Mov " + chr.GetMovRange());
-			if (mReg.charList.GetNoOfFactionMembers(CharList.ALLY) >= mReg.allyPool.GetMaxActiveFactionMembers() && callType != CharTable.CALL_TYPE_PRISONER && mReg.cmps.IsCampScenario(mReg.sm.GetScenId()) == false)
+			if (mReg.charList.GetNoOfFactionMembers(Faction.ALLY) >= mReg.allyPool.GetMaxActiveFactionMembers() && callType != PanelCharPool.CALL_TYPE_REPLACE && mReg.cmps.IsCampScenario(mReg.sm.GetScenId()) == false)
 			{
-				fontName.SetColorMaterial(GameRegistry.IDX_MAT_BAGE_GREY);
-				fontHP.SetColorMaterial(GameRegistry.IDX_MAT_BAGE_GREY);
-				fontAtk.SetColorMaterial(GameRegistry.IDX_MAT_BAGE_GREY);
-				fontLvl.SetColorMaterial(GameRegistry.IDX_MAT_BAGE_GREY);
-				fontMov.SetColorMaterial(GameRegistry.IDX_MAT_BAGE_GREY);
+				fontName.SetColorMaterial(GameConfiguration.COLOR_GREY);
+				fontHP.SetColorMaterial(GameConfiguration.COLOR_GREY);
+				fontAtk.SetColorMaterial(GameConfiguration.COLOR_GREY);
+				fontLvl.SetColorMaterial(GameConfiguration.COLOR_GREY);
+				fontMov.SetColorMaterial(GameConfiguration.COLOR_GREY);
 			}
 			else
 			{
-				fontName.SetColorMaterial(GameRegistry.IDX_MAT_YELLOW);
-				fontLvl.SetColorMaterial(GameRegistry.IDX_MAT_YELLOW);
-				if (GameOptions.currentSortAlgorithm == GameOptions.SORT_BY_HP)
+				fontName.SetColorMaterial(GameConfiguration.COLOR_TEXT);
+				fontLvl.SetColorMaterial(GameConfiguration.COLOR_TEXT);
+				if (GameOptions.currentSortAlgorithm == Char.SORT_BY_HP)
 				{
-					fontHP.SetColorMaterial(GameRegistry.IDX_MAT_YELLOW);
+					fontHP.SetColorMaterial(GameConfiguration.COLOR_TEXT);
 				}
 				else
 				{
-					fontHP.SetColorMaterial(GameRegistry.IDX_MAT_BAGE_BLACK);
+					fontHP.SetColorMaterial(GameConfiguration.COLOR_BLACK);
 				}
 				// Sort value 6 also highlights the name, alongside alphabetical sorting.
-				if (GameOptions.currentSortAlgorithm == GameOptions.SORT_BY_ABECEDARY || GameOptions.currentSortAlgorithm == 6)
+				if (GameOptions.currentSortAlgorithm == Char.SORT_BY_CLASS || GameOptions.currentSortAlgorithm == 6)
 				{
-					fontName.SetColorMaterial(GameRegistry.IDX_MAT_YELLOW);
+					fontName.SetColorMaterial(GameConfiguration.COLOR_TEXT);
 				}
 				else
 				{
-					fontName.SetColorMaterial(GameRegistry.IDX_MAT_BAGE_BLACK);
+					fontName.SetColorMaterial(GameConfiguration.COLOR_BLACK);
 				}
-				if (GameOptions.currentSortAlgorithm == GameOptions.SORT_BY_ATK)
+				if (GameOptions.currentSortAlgorithm == Char.SORT_BY_DAMAGE)
 				{
-					fontAtk.SetColorMaterial(GameRegistry.IDX_MAT_YELLOW);
+					fontAtk.SetColorMaterial(GameConfiguration.COLOR_TEXT);
 				}
-				else if (chr.GetAtkType() == ClassTable.ATK_SOLDIER) 
+				else if (chr.GetAtkType() == Item.ATK_TYPE_PIERCE) 
 				{
-					fontAtk.SetColorMaterial(GameRegistry.IDX_MAT_PURPLE);
-				}
-				else
-				{
-					fontAtk.SetColorMaterial(GameRegistry.IDX_MAT_BAGE_BLACK);
-				}
-				if (GameOptions.currentSortAlgorithm == GameOptions.SORT_BY_LEVEL)
-				{
-					fontLvl.SetColorMaterial(GameRegistry.IDX_MAT_YELLOW);
+					fontAtk.SetColorMaterial(GameConfiguration.COLOR_PURPLE);
 				}
 				else
 				{
-					fontLvl.SetColorMaterial(GameRegistry.IDX_MAT_BAGE_BLACK);
+					fontAtk.SetColorMaterial(GameConfiguration.COLOR_BLACK);
 				}
-				if (GameOptions.currentSortAlgorithm == GameOptions.SORT_BY_MOV_RANGE)
+				if (GameOptions.currentSortAlgorithm == Char.SORT_BY_LEVEL)
 				{
-					fontMov.SetColorMaterial(GameRegistry.IDX_MAT_YELLOW);
+					fontLvl.SetColorMaterial(GameConfiguration.COLOR_TEXT);
 				}
 				else
 				{
-					fontMov.SetColorMaterial(GameRegistry.IDX_MAT_BAGE_BLACK);
+					fontLvl.SetColorMaterial(GameConfiguration.COLOR_BLACK);
+				}
+				if (GameOptions.currentSortAlgorithm == Char.SORT_BY_MOV)
+				{
+					fontMov.SetColorMaterial(GameConfiguration.COLOR_TEXT);
+				}
+				else
+				{
+					fontMov.SetColorMaterial(GameConfiguration.COLOR_BLACK);
 				}
 			}
 		}

@@ -64,6 +64,15 @@ public abstract class EffectFactory {
     public const int SHOW_VICTORY_IMAGE = 300;
     public const int SHOW_DEFEAT_IMAGE = 301;
     public const int SHOW_PLAYER_TURN_IMAGE = 302;
+    // frame columns of the missile sheets (ef_arrow, ef_staff_missile, ef_magic_missile2, ef_fireball, ef_holy_fire)
+    private const int EFFECT_MISSILE_ARROW = 6;
+    private const int EFFECT_MISSILE_STAFF = 6;
+    private const int EFFECT_MISSILE_FIRE = 6;
+    // frame of the staff missile sheet per caster kind
+    private const int EFFECT_MISSILE_STAFF_SUB_MAGE = 0;
+    private const int EFFECT_MISSILE_STAFF_SUB_WARLOCK = 1;
+    private const int EFFECT_MISSILE_STAFF_SUB_WIZARD = 2;
+    private const int EFFECT_MISSILE_STAFF_SUB_CLERIC = 3;
 
     /// <summary>
     /// flagSound gates every sound: when false the sound byte passed on is 0. posX and posY are the
@@ -151,7 +160,7 @@ public abstract class EffectFactory {
             // Looks up whoever stands on the target tile now; an empty tile gives null and falls
             // through to the damage effect.
             chr01 = reg.charList.Get(posX, posY);
-            if (hpLoss == 0 && chr01 != null && chr01.HasClassAbility(Enums.CA_EVADE)) {
+            if (hpLoss == 0 && chr01 != null && chr01.HasClassAbility(ClassAbility.EVADE)) {
                 EffectScrollingText effect = reg.factory.CreateEffectScrollingText(reg, originator, "Evade", 0, flagSound ? (byte)0 : (byte)0);
                 effect.Init(reg); 
                 effect.SetXYAndSpeed(posX, posY, 1F);
@@ -271,7 +280,7 @@ public abstract class EffectFactory {
             string soundId = (string) param2;
             byte soundVolume = (byte) param3;
             float speed = 0.08F;
-            EffectMissile effect = reg.factory.CreateEffectMissile(reg, originator, Enums.EFFECT_MISSILE_ARROW, origin, new Coord(posX, posY), speed, soundId, flagSound ? soundVolume : (byte)0, false);
+            EffectMissile effect = reg.factory.CreateEffectMissile(reg, originator, EFFECT_MISSILE_ARROW, origin, new Coord(posX, posY), speed, soundId, flagSound ? soundVolume : (byte)0, false);
             effect.SetFrameSequence(new int[] {0});
             return effect;
         }
@@ -282,7 +291,7 @@ public abstract class EffectFactory {
             string soundId = (string) param2;
             byte soundVolume = (byte) param3;
             float speed = 0.08F;
-            EffectMissile effect = reg.factory.CreateEffectMissile(reg, originator, Enums.EFFECT_MISSILE_ARROW, origin, new Coord(posX, posY), speed, soundId, flagSound ? soundVolume : (byte)0, false);
+            EffectMissile effect = reg.factory.CreateEffectMissile(reg, originator, EFFECT_MISSILE_ARROW, origin, new Coord(posX, posY), speed, soundId, flagSound ? soundVolume : (byte)0, false);
             effect.SetFrameSequence(new int[] {1});
             return effect;
         } 
@@ -292,13 +301,13 @@ public abstract class EffectFactory {
             string soundId = (string) param2;
             byte soundVolume = (byte) param3;
             float speed = 0.08F;
-            EffectMissile effect = reg.factory.CreateEffectMissile(reg, originator, Enums.EFFECT_MISSILE_ARROW, origin, new Coord(posX, posY), speed, soundId, flagSound ? soundVolume : (byte)0, false);
+            EffectMissile effect = reg.factory.CreateEffectMissile(reg, originator, EFFECT_MISSILE_ARROW, origin, new Coord(posX, posY), speed, soundId, flagSound ? soundVolume : (byte)0, false);
             effect.SetFrameSequence(new int[] {2});
             return effect;
         }
         
         if (effectId == ATK_VAMPIRE) {
-            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_blood_splash.png", 4, 1, flagSound  ? 36 : (byte)0);
+            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_blood_splash.png", 4, 1, flagSound  ? (byte)36 : (byte)0);
             effect.SetXY(posX, posY);
             effect.SetFrameSequence(new int[] {0, 1, 2, 3, 2, 1});
             effect.SetFrameSequenceSpeed(STANDARD_ATTACK_SPPED);
@@ -306,7 +315,7 @@ public abstract class EffectFactory {
         }
         
         if (effectId == ATK_BLUNT_WPN) {
-            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_blood_splash.png", 4, 1, flagSound  ? 20 : (byte)0);
+            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_blood_splash.png", 4, 1, flagSound  ? (byte)20 : (byte)0);
             effect.SetXY(posX, posY);
             effect.SetFrameSequence(new int[] {0, 1, 2, 3, 2, 1});
             effect.SetFrameSequenceSpeed(STANDARD_ATTACK_SPPED);
@@ -320,17 +329,17 @@ public abstract class EffectFactory {
             byte soundVolume = 8;
             Char origChr = reg.charList.Get(origin.GetX(), origin.GetY());
             if (origChr != null) {
-                if (origChr.GetClassId() == Enums.CHAR_CLASS_BEAST || 
-                    origChr.GetClassId() == Enums.CHAR_CLASS_WOLF || 
-                    origChr.GetClassId() == Enums.CHAR_CLASS_WYVERN) {
+                if (origChr.GetClassId() == ClassId.CLASS_GIANT || 
+                    origChr.GetClassId() == ClassId.CLASS_WOLF || 
+                    origChr.GetClassId() == ClassId.CLASS_GORGON) {
                     soundVolume = 26;
-                } else if (origChr.GetClassId() == Enums.CHAR_CLASS_VAMPIRE || origChr.GetClassId() == 112) {
+                } else if (origChr.GetClassId() == ClassId.CLASS_BEAR || origChr.GetClassId() == 112) {
                     soundVolume = 15;
-                } else if (origChr.GetClassId() == Enums.CHAR_CLASS_TIGER) {
+                } else if (origChr.GetClassId() == ClassId.CLASS_BOAR) {
                     soundVolume = 6;
-                } else if (origChr.GetClassId() == Enums.CHAR_CLASS_CERBERUS || origChr.GetClassId() == 113) {
+                } else if (origChr.GetClassId() == ClassId.CLASS_SPIDER || origChr.GetClassId() == 113) {
                     soundVolume = 30;
-                } else if (origChr.GetClassId() == Enums.CHAR_CLASS_DRAGON) {
+                } else if (origChr.GetClassId() == ClassId.CLASS_FIRE_ELEMENTAL) {
                     soundVolume = 38;
                 }
             }
@@ -400,35 +409,34 @@ public abstract class EffectFactory {
             Char origChr = reg.charList.Get(origin);
             if (origChr != null) {
                 switch (origChr.GetClassId()) {
-                case Enums.CHAR_CLASS_ELM_MAGE:
-                case Enums.CHAR_CLASS_MAGE:
-                case Enums.CHAR_CLASS_BISHOP:
-                    wpnSubType = Enums.EFFECT_MISSILE_STAFF_SUB_MAGE;
+                case ClassId.CLASS_MAGE:
+                case ClassId.CLASS_SHADOW_PRIEST:
+                    wpnSubType = EFFECT_MISSILE_STAFF_SUB_MAGE;
                     break;
-                case Enums.CHAR_CLASS_WARLOCK:
-                    wpnSubType = Enums.EFFECT_MISSILE_STAFF_SUB_WARLOCK;
+                case ClassId.CLASS_WITCH:
+                    wpnSubType = EFFECT_MISSILE_STAFF_SUB_WARLOCK;
                     break;
-                case Enums.CHAR_CLASS_WIZARD:
-                case Enums.CHAR_CLASS_WISE_MAGE:
-                    wpnSubType = Enums.EFFECT_MISSILE_STAFF_SUB_WIZARD;
+                case ClassId.CLASS_UNDEAD_MAGE:
+                case ClassId.CLASS_LICH:
+                    wpnSubType = EFFECT_MISSILE_STAFF_SUB_WIZARD;
                     break;
-                case Enums.CHAR_CLASS_SAINT:
-                case Enums.CHAR_CLASS_SHAMAN:
-                    wpnSubType = Enums.EFFECT_MISSILE_STAFF_SUB_CLERIC;
+                case ClassId.CLASS_PRIEST:
+                case ClassId.CLASS_DRUID:
+                    wpnSubType = EFFECT_MISSILE_STAFF_SUB_CLERIC;
                     break;
                 default:
-                    wpnSubType = Enums.EFFECT_MISSILE_STAFF_SUB_MAGE;
+                    wpnSubType = EFFECT_MISSILE_STAFF_SUB_MAGE;
                     break;
                 }
             }
-            EffectMissile effect = reg.factory.CreateEffectMissile(reg, originator, Enums.EFFECT_MISSILE_STAFF, origin, new Coord(posX, posY), speed, soundId, flagSound ? soundVolume : (byte)0, false);
+            EffectMissile effect = reg.factory.CreateEffectMissile(reg, originator, EFFECT_MISSILE_STAFF, origin, new Coord(posX, posY), speed, soundId, flagSound ? soundVolume : (byte)0, false);
             effect.SetFrameSequence(new int[] {wpnSubType});
             effect.SetFrameSequenceSpeed(0.4F);
             return effect;
         }
         
         if (effectId == ATK_EXPLODE) {
-            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_fireball.png", 6, 1, flagSound ? 13 : (byte)0);
+            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_fireball.png", 6, 1, flagSound ? (byte)13 : (byte)0);
             effect.SetXY(posX, posY);
             effect.SetFrameSequence(new int[] {0, 1, 2, 3, 4, 5});
             effect.SetFrameSequenceSpeed(0.08F);
@@ -436,7 +444,7 @@ public abstract class EffectFactory {
         } 
         
         if (effectId == ATK_THUNDER) {
-            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_lightning.png", 6, 1, flagSound ? 3 : (byte)0);
+            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_lightning.png", 6, 1, flagSound ? (byte)3 : (byte)0);
             effect.SetXY(posX, posY);
             effect.SetFrameSequence(new int[] {0, 1, 2, 3, 4, 5, 0, 1, 2, 3, 4, 5, 1, 2});
             effect.SetFrameSequenceSpeed(0.05F);
@@ -444,7 +452,7 @@ public abstract class EffectFactory {
         }
         
         if (effectId == ATK_FIRE) {
-            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_fireball.png", 6, 1, flagSound ? 13 : (byte)0);
+            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_fireball.png", 6, 1, flagSound ? (byte)13 : (byte)0);
             effect.SetXY(posX, posY);
             effect.SetFrameSequence(new int[] {0, 1, 2, 3, 4, 5, 4, 3, 2});
             effect.SetFrameSequenceSpeed(0.07F);
@@ -456,7 +464,7 @@ public abstract class EffectFactory {
             string soundId = (string) param2;
             byte soundVolume = (byte) param3;
             float speed = 0.08F;
-            EffectMissile effect = reg.factory.CreateEffectMissile(reg, originator, Enums.EFFECT_MISSILE_FIRE, origin, new Coord(posX, posY), speed, soundId, flagSound ? soundVolume : (byte)0, false);
+            EffectMissile effect = reg.factory.CreateEffectMissile(reg, originator, EFFECT_MISSILE_FIRE, origin, new Coord(posX, posY), speed, soundId, flagSound ? soundVolume : (byte)0, false);
             effect.SetFrameSequence(new int[] {0});
             effect.SetFrameSequenceSpeed(0.01F);
             return effect;
@@ -471,14 +479,14 @@ public abstract class EffectFactory {
             // Example: 0.4 / 4 = 0.1. Equal origin and target give a distance of 0 and an infinite
             // or NaN speed.
             float speed = 0.4F / origin.GetDistance(dest);
-            EffectMissile effect = reg.factory.CreateEffectMissile(reg, originator, Enums.EFFECT_MISSILE_STAFF, origin, dest, speed, soundId, flagSound ? soundVolume : (byte)0, true);
+            EffectMissile effect = reg.factory.CreateEffectMissile(reg, originator, EFFECT_MISSILE_STAFF, origin, dest, speed, soundId, flagSound ? soundVolume : (byte)0, true);
             effect.SetFrameSequence(new int[] {0,1,2,3});
             effect.SetFrameSequenceSpeed(0.02F);
             return effect;
         } 
         
         if (effectId == ATK_FIRE_HOLY) {
-            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_holy_fire.png", 6, 1, flagSound ? 13 : (byte)0);
+            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_holy_fire.png", 6, 1, flagSound ? (byte)13 : (byte)0);
             effect.SetXY(posX, posY);
             effect.SetFrameSequence(new int[] {0, 1, 2, 3, 4, 5, 4, 3, 2});
             effect.SetFrameSequenceSpeed(0.07F);
@@ -486,7 +494,7 @@ public abstract class EffectFactory {
         }
         
         if (effectId == SPM_SHIELD) {
-            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_shield.png", 6, 1, flagSound ? 24 : (byte)0);
+            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_shield.png", 6, 1, flagSound ? (byte)24 : (byte)0);
             effect.SetXY(posX, posY);
             // The trailing run of frame 5 holds the finished shield on screen after the six-frame
             // build-up.
@@ -496,7 +504,7 @@ public abstract class EffectFactory {
         }
         
         if (effectId == SPM_SPEAR_WALL) {
-            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_spear_wall.png", 6, 1, flagSound ? 24 : (byte)0);
+            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_spear_wall.png", 6, 1, flagSound ? (byte)24 : (byte)0);
             effect.SetXY(posX, posY);
             effect.SetFrameSequence(new int[] {0, 1, 2, 3, 4, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5});
             effect.SetFrameSequenceSpeed(0.027F);
@@ -504,7 +512,7 @@ public abstract class EffectFactory {
         }
         
         if (effectId == SPM_HOLY_SHIELD) {
-            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_holy_shield.png", 6, 1, flagSound ? 40 : (byte)0);
+            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_holy_shield.png", 6, 1, flagSound ? (byte)40 : (byte)0);
             effect.SetXY(posX, posY);
             effect.SetFrameSequence(new int[] {0, 1, 2, 3, 4, 5, 5, 5, 5, 5, 4, 3});
             effect.SetFrameSequenceSpeed(0.115F);
@@ -512,7 +520,7 @@ public abstract class EffectFactory {
         }
         
         if (effectId == SPM_MAGIC_SHIELD) {
-            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_magic_shield.png", 6, 1, flagSound ? 40 : (byte)0);
+            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_magic_shield.png", 6, 1, flagSound ? (byte)40 : (byte)0);
             effect.SetXY(posX, posY);
             effect.SetFrameSequence(new int[] {0, 1, 2, 3, 4, 5, 5, 5, 5, 5, 4, 3});
             effect.SetFrameSequenceSpeed(0.115F);
@@ -520,7 +528,7 @@ public abstract class EffectFactory {
         }
         
         if (effectId == SPM_WEB) {
-            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_web.png", 6, 1, flagSound ? 30 : (byte)0);
+            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_web.png", 6, 1, flagSound ? (byte)30 : (byte)0);
             effect.SetXY(posX, posY);
             effect.SetFrameSequence(new int[] {0, 1, 1, 2, 2, 3, 3, 4, 4, 5, 5, 5, 5, 5, 5, 5, 5, 5, 4, 4, 3, 3, 2, 2, 1});
             effect.SetFrameSequenceSpeed(0.02F);
@@ -529,7 +537,7 @@ public abstract class EffectFactory {
         
         if (effectId == SPM_PRAY) {
             byte soundVolume = 25;
-            if (originator.GetClassId() == Enums.CHAR_CLASS_TIGER) {
+            if (originator.GetClassId() == ClassId.CLASS_BOAR) {
                 soundVolume = 6;
             }
             // This uses a transparent tile, so the effect only plays the sound and holds for
@@ -542,7 +550,7 @@ public abstract class EffectFactory {
         }
         
         if (effectId == SPM_STEALTH) {
-            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_stealth.png", 4, 1, flagSound ? 32 : (byte)0);
+            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_stealth.png", 4, 1, flagSound ? (byte)32 : (byte)0);
             effect.SetXY(posX, posY);
             effect.SetFrameSequence(new int[] {0, 1, 2, 3});
             effect.SetFrameSequenceSpeed(0.07F);
@@ -550,21 +558,21 @@ public abstract class EffectFactory {
         }
         
         if (effectId == SPM_HEAL) {
-            EffectScrollingImage heal = reg.factory.CreateEffectScrollingImage(reg, originator, "ef_heal.png", 6, 1, flagSound ? 5 : (byte)0);
+            EffectScrollingImage heal = reg.factory.CreateEffectScrollingImage(reg, originator, "ef_heal.png", 6, 1, flagSound ? (byte)5 : (byte)0);
             heal.SetFrameSequence(new int[] {5});
             heal.SetXYAndSpeed(posX, posY, 1.2F);
             return heal;
         }
         
         if (effectId == SPM_POISON) {
-            EffectScrollingImage heal = reg.factory.CreateEffectScrollingImage(reg, originator, "ef_poison.png", 1, 1, flagSound ? 33 : (byte)0);
+            EffectScrollingImage heal = reg.factory.CreateEffectScrollingImage(reg, originator, "ef_poison.png", 1, 1, flagSound ? (byte)33 : (byte)0);
             heal.SetFrameSequence(new int[] {0});
             heal.SetXYAndSpeed(posX, posY, 1.2F);
             return heal;
         } 
         
         if (effectId == SPM_SILENCE) {
-            EffectScrollingImage heal = reg.factory.CreateEffectScrollingImage(reg, originator, "cursors.png", 4, 6, flagSound ? 7 : (byte)0);
+            EffectScrollingImage heal = reg.factory.CreateEffectScrollingImage(reg, originator, "cursors.png", 4, 6, flagSound ? (byte)7 : (byte)0);
             heal.SetFrameSequence(new int[] {20});
             heal.SetXYAndSpeed(posX, posY, 1.2F);
             return heal;
@@ -572,7 +580,7 @@ public abstract class EffectFactory {
         
         
         if (effectId == SPM_HEAL_GREEN) {
-            EffectFrameSequence anim = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_heal.png", 6, 1, flagSound ? 0 : (byte)0);
+            EffectFrameSequence anim = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_heal.png", 6, 1, flagSound ? (byte)0 : (byte)0);
             anim.SetXY(posX, posY);
             anim.SetFrameSequence(new int[] {4, 4, 0, 0, 1, 1, 2, 2, 3, 3, 2, 1, 0, 4});
             anim.SetFrameSequenceSpeed(0.06F);
@@ -580,7 +588,7 @@ public abstract class EffectFactory {
         } 
         
         if (effectId == SPM_WEAKEN) {
-            EffectFrameSequence anim = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_curse.png", 4, 1, flagSound ? 11 : (byte)0);
+            EffectFrameSequence anim = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_curse.png", 4, 1, flagSound ? (byte)11 : (byte)0);
             anim.SetXY(posX, posY);
             anim.SetFrameSequence(new int[] {0, 1, 2, 3, 2, 1, 0, 1, 2, 3, 2, 1, 0, 1, 2, 3, 2, 1, 0});
             anim.SetFrameSequenceSpeed(0.08F);
@@ -590,13 +598,13 @@ public abstract class EffectFactory {
         if (effectId == SPM_CURE) {
             // This uses the Init overload without a column and row count, and no frame sequence is
             // set.
-            EffectScrollingImage heal = reg.factory.CreateEffectScrollingImage(reg, originator, "ef_heal.png", flagSound ? 5 : (byte)0);
+            EffectScrollingImage heal = reg.factory.CreateEffectScrollingImage(reg, originator, "ef_heal.png", flagSound ? (byte)5 : (byte)0);
             heal.SetXYAndSpeed(posX, posY, 1.1F);
             return heal;
         } 
         
         if (effectId == SPM_TELEPORT) {
-            EffectFrameSequence anim = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_teleport.png", 6, 1, flagSound ? 16 : (byte)0);
+            EffectFrameSequence anim = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_teleport.png", 6, 1, flagSound ? (byte)16 : (byte)0);
             anim.SetXY(posX, posY);
             anim.SetFrameSequence(new int[] {0, 1, 2, 3, 4, 5});
             anim.SetFrameSequenceSpeed(0.05F);
@@ -604,14 +612,14 @@ public abstract class EffectFactory {
         }
         
         if (effectId == SPM_BEWITCH) {
-            EffectScrollingImage bewitch = reg.factory.CreateEffectScrollingImage(reg, originator, "ef_bewitch.png", 6, 1, flagSound ? 11 : (byte)0);
+            EffectScrollingImage bewitch = reg.factory.CreateEffectScrollingImage(reg, originator, "ef_bewitch.png", 6, 1, flagSound ? (byte)11 : (byte)0);
             bewitch.SetFrameSequence(new int[] {5});
             bewitch.SetXYAndSpeed(posX, posY, 1.2F);
             return bewitch;
         } 
         
         if (effectId == SPM_BEWITCH_RED) {
-            EffectFrameSequence anim = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_bewitch.png", 6, 1, flagSound ? 0 : (byte)0);
+            EffectFrameSequence anim = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_bewitch.png", 6, 1, flagSound ? (byte)0 : (byte)0);
             anim.SetXY(posX, posY);
             anim.SetFrameSequence(new int[] {4, 4, 0, 0, 1, 1, 2, 2, 3, 3, 2, 1, 0, 4});
             anim.SetFrameSequenceSpeed(0.06F);
@@ -619,7 +627,7 @@ public abstract class EffectFactory {
         }
         
         if (effectId == SPM_SKULL) {
-            EffectScrollingImage skull = reg.factory.CreateEffectScrollingImage(reg, originator, "ef_drain_life_skull.png", 6, 1, flagSound ? 7 : (byte)0);
+            EffectScrollingImage skull = reg.factory.CreateEffectScrollingImage(reg, originator, "ef_drain_life_skull.png", 6, 1, flagSound ? (byte)7 : (byte)0);
             skull.SetFrameSequence(new int[] {0, 1, 2, 3, 4, 5, 4, 3, 2, 1, 0, 1, 2, 3, 4, 5, 4, 3, 2, 1, 0, 1, 2, 3, 4, 5, 4, 3, 2, 1});
             skull.SetXYAndSpeed(posX, posY, 1.4F);
             skull.SetFrameSequenceSpeed(0.03F);
@@ -627,7 +635,7 @@ public abstract class EffectFactory {
         } 
         
         if (effectId == SPM_DRAIN_LIFE) {
-            EffectFrameSequence anim = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_drain_life.png", 6, 1, flagSound ? 0 : (byte)0);
+            EffectFrameSequence anim = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_drain_life.png", 6, 1, flagSound ? (byte)0 : (byte)0);
             anim.SetXY(posX, posY);
             anim.SetFrameSequence(new int[] {0, 1, 2, 3, 4, 5, 4, 3, 2, 1, 0, 1, 2, 3, 4, 5, 4, 3, 2, 1, 0, 1, 2, 3, 4});
             anim.SetFrameSequenceSpeed(0.03F);
@@ -635,7 +643,7 @@ public abstract class EffectFactory {
         }
    
         if (effectId == SHOW_VICTORY_IMAGE) {
-            EffectSpriteZoom effect = reg.factory.CreateEffectSpriteZoom(reg, originator, "msg_victory_defeat.png", 1, 4, flagSound ? 0 : (byte)0);
+            EffectSpriteZoom effect = reg.factory.CreateEffectSpriteZoom(reg, originator, "msg_victory_defeat.png", 1, 4, flagSound ? (byte)0 : (byte)0);
             effect.SetFrameSequence(new int[] {0});
             // The banner is centred from the effect's own centre values and ignores posX and posY.
             effect.SetPosition(effect.GetCenterX(), effect.GetCenterY(), 0);
@@ -644,7 +652,7 @@ public abstract class EffectFactory {
         }
         
         if (effectId == SHOW_DEFEAT_IMAGE) {
-            EffectSpriteZoom effect = reg.factory.CreateEffectSpriteZoom(reg, originator, "msg_victory_defeat.png", 1, 4, flagSound ? 0 : (byte)0);
+            EffectSpriteZoom effect = reg.factory.CreateEffectSpriteZoom(reg, originator, "msg_victory_defeat.png", 1, 4, flagSound ? (byte)0 : (byte)0);
             effect.SetFrameSequence(new int[] {1});
             effect.SetPosition(effect.GetCenterX(), effect.GetCenterY(), 0);
             effect.SetEffectSettings(140F, -200F, 2.7F);
@@ -652,7 +660,7 @@ public abstract class EffectFactory {
         }
         
         if (effectId == SHOW_PLAYER_TURN_IMAGE) {
-            EffectSpriteZoom effect = reg.factory.CreateEffectSpriteZoom(reg, originator, "msg_victory_defeat.png", 1, 4, flagSound ? 0 : (byte)0);
+            EffectSpriteZoom effect = reg.factory.CreateEffectSpriteZoom(reg, originator, "msg_victory_defeat.png", 1, 4, flagSound ? (byte)0 : (byte)0);
             effect.SetFrameSequence(new int[] {3});
             effect.SetPosition(effect.GetCenterX(), effect.GetCenterY(), 0);
             effect.SetEffectSettings(180F, -200F, 1.4F);
@@ -668,22 +676,21 @@ public abstract class EffectFactory {
     /// and only then the weapon. Unknown weapons fall back to the blunt weapon.
     /// </summary>
     public static int GetWpnRelatedEffectId(Char chrAttacker) {
-        if (chrAttacker.GetRace() == Enums.CHAR_RACE_BEAST) {
+        if (chrAttacker.GetRace() == Race.BEAST) {
             return ATK_ANIMAL;
         }
-        if (chrAttacker.GetClassId() == Enums.CHAR_CLASS_DRAGON) {
+        if (chrAttacker.GetClassId() == ClassId.CLASS_FIRE_ELEMENTAL) {
             return ATK_ANIMAL;
         }
-        if (chrAttacker.GetClassId() == Enums.CHAR_CLASS_THIEF ||
-            chrAttacker.GetClassId() == Enums.CHAR_CLASS_NINJA ||
-            chrAttacker.GetClassId() == Enums.CHAR_CLASS_SPY) {
+        if (chrAttacker.GetClassId() == ClassId.CLASS_BANDIT ||
+            chrAttacker.GetClassId() == ClassId.CLASS_ASSASSIN) {
             return ATK_KNIFE_SLASH;
         }
         switch (chrAttacker.GetWpnCatalogId()) {
-        case Enums.WPN_SWORD: return ATK_SLASH;
-        case Enums.WPN_ARROW: return ATK_ARROW;
-        case Enums.WPN_MAGIC: return ATK_STAFF;
-        case Enums.WPN_SPEAR: return ATK_SPEAR;
+        case Item.CATALOG_ID_SWORDS: return ATK_SLASH;
+        case Item.CATALOG_ID_BOWS: return ATK_ARROW;
+        case Item.CATALOG_ID_STAFFS: return ATK_STAFF;
+        case Item.CATALOG_ID_SPEARS: return ATK_SPEAR;
         default: return ATK_BLUNT_WPN;
         }
     }

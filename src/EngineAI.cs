@@ -52,36 +52,36 @@ public class EngineAI : EngineCharacter {
         int no = lstOpponents.Count;
         for (int i=0; i<no; i++) {
             Char chr = (Char)lstOpponents[i];
-            mReg.buffList.RemoveBuffs(chr, Buff.BUFFTYPE_AI_AGGRO);
+            mReg.buffList.RemoveBuffs(chr, Attributes.AGGRO);
 
             if (chr.IsSilenced() && ! mReg.objList.IsPillar(chr.GetX(), chr.GetY()) && ! mReg.objList.IsOutpost(chr.GetX(), chr.GetY())) {
                 // Silenced opponents that stand off objectives get lower aggro (-450), so the AI
                 // does not waste actions on them.
-                mReg.buffList.AddBuff(new Buff(chr, chr.GetFaction(), Buff.BUFFTYPE_AI_AGGRO, -450, 1));
+                mReg.buffList.AddBuff(new Buff(chr, chr.GetFaction(), Attributes.AGGRO, -450, 1));
             }
 
             // Only the highest HP band applies, from else-if order: below HP_ALMOST_DEAD gives
             // 550, below low-alert gives 400, below wounded gives 70.
             if (chr.GetHPPercent() < Char.HP_ALMOST_DEAD) {
-                mReg.buffList.AddBuff(new Buff(chr, chr.GetFaction(), Buff.BUFFTYPE_AI_AGGRO, 550, 1));
+                mReg.buffList.AddBuff(new Buff(chr, chr.GetFaction(), Attributes.AGGRO, 550, 1));
             }
             else
             if (chr.GetHPPercent() < Char.HP_LOW_ALERT_PER_CENT) {
-                mReg.buffList.AddBuff(new Buff(chr, chr.GetFaction(), Buff.BUFFTYPE_AI_AGGRO, 400, 1));
+                mReg.buffList.AddBuff(new Buff(chr, chr.GetFaction(), Attributes.AGGRO, 400, 1));
             }
             else
             if (chr.GetHPPercent() < Char.HP_WOUNDED_PER_CENT) {
-                mReg.buffList.AddBuff(new Buff(chr, chr.GetFaction(), Buff.BUFFTYPE_AI_AGGRO, 70, 1));
+                mReg.buffList.AddBuff(new Buff(chr, chr.GetFaction(), Attributes.AGGRO, 70, 1));
             }
 
             if (chr.GetArmorCatalogId() == 7 || chr.GetClassId() == 1) { //mage female or arcane bomb
-                mReg.buffList.AddBuff(new Buff(chr, chr.GetFaction(), Buff.BUFFTYPE_AI_AGGRO, 80, 1));
+                mReg.buffList.AddBuff(new Buff(chr, chr.GetFaction(), Attributes.AGGRO, 80, 1));
             }
 
             // Every free enemy outpost the ally opponent can reach adds aggro that falls off with
             // distance. Example: weight 300 at distance 4 gives 300-148=152; from distance 9 on it
             // is clamped to 0.
-            CoordList lstEnemyOutposts = mReg.objList.GetCoords(ObjectManager.OUTPOST_ENEMY);
+            CoordList lstEnemyOutposts = mReg.objList.GetCoords(ObjType.OUTPOST_ENEMY);
             foreach (Coord outpostCoord in lstEnemyOutposts) {
                 if (mReg.charList.Get(outpostCoord) == null) {
                     if (chr.IsAlly() && CanMoveTo(chr, outpostCoord)) {
@@ -91,7 +91,7 @@ public class EngineAI : EngineCharacter {
                         if (lstEnemyOutposts.GetSize() == 1) {
                             aggroWeight = 1000;
                         }
-                        mReg.buffList.AddBuff(new Buff(chr, chr.GetFaction(), Buff.BUFFTYPE_AI_AGGRO, Mathf.Max(0, aggroWeight - (37*chr.GetXY().GetDistance(outpostCoord)) ), 1));
+                        mReg.buffList.AddBuff(new Buff(chr, chr.GetFaction(), Attributes.AGGRO, Mathf.Max(0, aggroWeight - (37*chr.GetXY().GetDistance(outpostCoord)) ), 1));
                         // A reachable outpost is counted only once even when several opponents
                         // threaten it, so noOfThreatenedUnoccupiedOutposts stays a count of
                         // distinct outposts.
@@ -107,7 +107,7 @@ public class EngineAI : EngineCharacter {
                 if (lstEnemyOutposts.GetSize() == 1) {
                     aggroWeight = 1000;
                 }
-                mReg.buffList.AddBuff(new Buff(chr, chr.GetFaction(), Buff.BUFFTYPE_AI_AGGRO, aggroWeight, 1));
+                mReg.buffList.AddBuff(new Buff(chr, chr.GetFaction(), Attributes.AGGRO, aggroWeight, 1));
                 // An opponent already standing on an enemy outpost marks it threatened without
                 // raising the unoccupied counter, because the outpost is no longer unoccupied.
                 if (!threatenedOwnOutposts.ContainsContent(chr.GetXY())) {
@@ -115,16 +115,16 @@ public class EngineAI : EngineCharacter {
                 }
             }
             if (mReg.objList.IsOutpostNeutral(chr.GetX(), chr.GetY())) {
-                mReg.buffList.AddBuff(new Buff(chr, chr.GetFaction(), Buff.BUFFTYPE_AI_AGGRO, 300, 1));
+                mReg.buffList.AddBuff(new Buff(chr, chr.GetFaction(), Attributes.AGGRO, 300, 1));
             }
             if (mReg.objList.IsOutpostAlly(chr.GetX(), chr.GetY()) && chr.IsAlly() ) {
-                mReg.buffList.AddBuff(new Buff(chr, chr.GetFaction(), Buff.BUFFTYPE_AI_AGGRO, 50, 1));
+                mReg.buffList.AddBuff(new Buff(chr, chr.GetFaction(), Attributes.AGGRO, 50, 1));
             }
             if (mReg.objList.IsPillarAlly(chr.GetX(), chr.GetY()) || mReg.objList.IsPillarNeutral(chr.GetX(), chr.GetY())) {
-                mReg.buffList.AddBuff(new Buff(chr, chr.GetFaction(), Buff.BUFFTYPE_AI_AGGRO, 10, 1));
+                mReg.buffList.AddBuff(new Buff(chr, chr.GetFaction(), Attributes.AGGRO, 10, 1));
             }
             if (mReg.objList.IsPillarEnemy(chr.GetX(), chr.GetY())) {
-                mReg.buffList.AddBuff(new Buff(chr, chr.GetFaction(), Buff.BUFFTYPE_AI_AGGRO, 70, 1));
+                mReg.buffList.AddBuff(new Buff(chr, chr.GetFaction(), Attributes.AGGRO, 70, 1));
             }
         }
     }
@@ -145,14 +145,14 @@ public class EngineAI : EngineCharacter {
         mReg.cursor.SetCursorHourglass();
 
         // Actors are sorted strongest first, so the strongest selectable unit always plans next.
-        ai_actors = charList.GetFactionVector(faction, CharList.STATE_SELECTABLE);
+        ai_actors = charList.GetFactionVector(faction, CharList.SELECTOR_SKIP_FINISHED_TURN);
         ai_actors.SortStrengthDesc();
         ai_buddies   = charList.GetBuddyVector(faction);
         ai_opponents = charList.GetOpponentVector(faction);
         ai_opponents_including_hidden = charList.GetOpponentVectorIncludingHidden(faction);
 
-        unoccupiedEnemyOutposts = mReg.objList.GetCoordsUnoccupied(ObjectManager.OUTPOST_ENEMY);
-        unoccupiedEnemyPillars  = mReg.objList.GetCoordsUnoccupied(ObjectManager.PILLAR_ENEMY);
+        unoccupiedEnemyOutposts = mReg.objList.GetCoordsUnoccupied(ObjType.OUTPOST_ENEMY);
+        unoccupiedEnemyPillars  = mReg.objList.GetCoordsUnoccupied(ObjType.PILLAR_ENEMY);
         unoccupiedAllyOrNeutralPillars = mReg.objList.GetCoordsUnoccupiedAllyOrNeutralPillars();
 
         // Spawn budget is worked out once per faction turn. Example: probability 50, max 10
@@ -191,10 +191,9 @@ public class EngineAI : EngineCharacter {
         currActor.ResetAI();      
 
         if (currActor.GetAIWalkingPath() == null) {
-             // The shield-position unit flees only if both its armor and its class differ from
-             // BULWARK; every other unit may self-preserve.
-             if (currActor.GetArmorCatalogId() != ArmRepo.BULWARK || currActor.GetClassId() != CharRepo.BULWARK) {  //foe types who don't self preserve //bulwark in shield position dont flee
-                if (faction == ChrRep.ENEMY) {
+             // Only a rider in plate armor never self-preserves; every other unit may.
+             if (currActor.GetArmorCatalogId() != Item.CATALOG_ID_PLATES || currActor.GetClassId() != ClassId.CLASS_RIDER) {  //foe types who don't self preserve //bulwark in shield position dont flee
+                if (faction == Faction.ENEMY) {
                     if (currActor.GetHPPercent() < Char.HP_LOW_ALERT_PER_CENT) {
                         DetermineSelfPreservationWalkingPathOptions(currActor);
                     }
@@ -277,7 +276,7 @@ public class EngineAI : EngineCharacter {
                     // Healers, the titan, units out of reach of a threatened outpost, and any unit
                     // when no outpost is threatened try support first; otherwise attack comes
                     // first.
-                    if (threatenedOwnOutposts.GetSize() == 0 || currActor.GetClassId() == CharRepo.CLERIC || currActor.GetClassId() == CharRepo.PRIEST || currActor.GetClassId() == CharRepo.DEATHADDERPRIEST || currActor.GetClassId() == CharRepo.TITAN || threatenedOwnOutposts.GetMinDistance(currActor.GetXY()) >  (currActor.GetMovRange() + ActRng.GetMaxRange(currActor.GetRangeType()))) {
+                    if (threatenedOwnOutposts.GetSize() == 0 || currActor.GetClassId() == ClassId.CLASS_DRUID || currActor.GetClassId() == ClassId.CLASS_PRIEST || currActor.GetClassId() == ClassId.CLASS_SHADOW_PRIEST || currActor.GetClassId() == ClassId.CLASS_GIANT || threatenedOwnOutposts.GetMinDistance(currActor.GetXY()) >  (currActor.GetMovRange() + ActRng.GetMaxRange(currActor.GetRangeType()))) {
                         teamSelected = DetermineSpecialMoveSupport(currActor, tmpOpponent);
                         if (! teamSelected) {
                             teamSelected = DetermineSpecialMoveAgressive(currActor, tmpOpponent);
@@ -422,11 +421,11 @@ public class EngineAI : EngineCharacter {
             teamSelected = DetermineSPMShield(currActor);
         }
 
-        if (! teamSelected && currActor.CanUseSPMForTargetType(ChrSPM.TARGETTYPE_FIELD)) {
+        if (! teamSelected && currActor.CanUseSPMForTargetType(SPM.TARGET_TYPE_UNOCCUPIED_FIELD)) {
             teamSelected = DetermineUnoccupiedFieldTypeSPM(currActor);
         }
 
-        if (! teamSelected && currActor.CanUseSPMForTargetType(ChrSPM.TARGETTYPE_FRIEND)) { 
+        if (! teamSelected && currActor.CanUseSPMForTargetType(SPM.TARGET_TYPE_FRIEND)) { 
             foreach (Char buddyTmp in ai_buddies) {
                 buddy = buddyTmp;
                 if (currActor.GetAIRole() == ChrAIRol.SUPPORT && currActor.GetAICourierTarget() != null && ! currActor.GetAICourierTarget().Equals(currActor.GetXY())) {
@@ -459,14 +458,14 @@ public class EngineAI : EngineCharacter {
             return true;
         }
         
-        if (! teamSelected && currActor.CanUseSPMForTargetType(ChrSPM.TARGETTYPE_ENEMY)) {
+        if (! teamSelected && currActor.CanUseSPMForTargetType(SPM.TARGET_TYPE_FOE)) {
             if (currActor.GetDistance(currOpponent) <= currActor.GetMovRange() + 4) {                   
                 Damage dmg = CalculateEffectiveDamage(currActor, currOpponent, currActor.GetAtk(), currActor.GetAtkType(), false);
                 // The estimated HP left after one normal hit is used to skip non-lethal SPMs and
                 // to prefer a kill.
                 int victimHPAfterAttack = currOpponent.GetHP() - dmg.amount;
                 if (currActor.GetDistance(currOpponent) <= currActor.GetMovRange() + 4) {                   
-                    teamSelected = DetermineSPMOnOpponent(currActor, currOpponent, ChrSPM.TARGETTYPE_ENEMY, victimHPAfterAttack);
+                    teamSelected = DetermineSPMOnOpponent(currActor, currOpponent, SPM.TARGET_TYPE_FOE, victimHPAfterAttack);
                 }
                 // If one adjacent hit would kill, giving up here lets the plain attack fallback of
                 // the caller take the kill. The exception is an actor near death facing weapon
@@ -500,7 +499,7 @@ public class EngineAI : EngineCharacter {
 
         bool isVictimOnPool = IsFactionPool(  opponent.GetX(),  opponent.GetY());
         bool isVictimOnObjectiveCoord = mReg.objList.IsPillarEnemyOrNeutral(  opponent.GetX(),  opponent.GetY());
-        int freeEnemyPoolCount = mReg.objList.GetCoords(ObjectManager.OUTPOST_ENEMY).GetSize();
+        int freeEnemyPoolCount = mReg.objList.GetCoords(ObjType.OUTPOST_ENEMY).GetSize();
 
         currActor.GetSPMMiniList().SortSPDesc(currActor);
         foreach(SPMMini spmMini in currActor.GetSPMMiniList()) {
@@ -552,30 +551,30 @@ public class EngineAI : EngineCharacter {
 
             // Against bulwark armor with physical defense over 10, SPM 12 is the only allowed
             // choice when the actor has it; 12 is never used at defense 10 or less.
-            if (currActor.CanUseSPM(12) && opponent.GetArmorCatalogId() == ArmRepo.BULWARK && opponent.GetDefPhy() > 10 && spm.GetId() != 12) {
+            if (currActor.CanUseSPM(12) && opponent.GetArmorCatalogId() == Item.CATALOG_ID_PLATES && opponent.GetDefPhy() > 10 && spm.GetId() != 12) {
                 continue;
             }
             if (spm.GetId() == 12 && opponent.GetDefPhy() <= 10) {
                 continue;
             }
 
-            if (currActor.CanUseSPM(80) && opponent.GetArmorCatalogId() == ArmRepo.ROBE && opponent.GetHPPercent() >= 70 && spm.GetId() != 80 && ! opponent.IsSilenced()) {
+            if (currActor.CanUseSPM(80) && opponent.GetArmorCatalogId() == Item.CATALOG_ID_ROBES && opponent.GetHPPercent() >= 70 && spm.GetId() != 80 && ! opponent.IsSilenced()) {
                 continue;
             }
 
-            if (spm.GetId() == 34 && opponent.HasClassAbility(ClsAblRepo.UNDEAD)) {
+            if (spm.GetId() == 34 && opponent.HasClassAbility(ClassAbility.IMMUNITY_CRITICAL)) {
                 continue;
             } 
 
-            if ((spm.GetId() == 78 || spm.GetId() == 79) && opponent.HasClassAbility(ClsAblRepo.RESIST)) {
+            if ((spm.GetId() == 78 || spm.GetId() == 79) && opponent.HasClassAbility(ClassAbility.POISON_IMMUNITY)) {
                 continue;
             } 
 
-            if (spm.GetId() == 80 && opponent.HasClassAbility(ClsAblRepo.ARMORED)) {
+            if (spm.GetId() == 80 && opponent.HasClassAbility(ClassAbility.SILENCE_IMMUNITY)) {
                 continue;
             }
 
-            if (spm.GetId() == 26 && opponent.GetArmorCatalogId() != ArmRepo.ROBE) {
+            if (spm.GetId() == 26 && opponent.GetArmorCatalogId() != Item.CATALOG_ID_ROBES) {
                 continue;
             }
 
@@ -620,7 +619,7 @@ public class EngineAI : EngineCharacter {
             }
 
             if (spm.GetId() == 1 || spm.GetId() == 60) {
-                if (opponent.HasClassAbility(ClsAblRepo.PUSHIMMUN)) {
+                if (opponent.HasClassAbility(ClassAbility.LOYALTY)) {
                     continue;
                 }
                 if (opponent.GetHPPercent() < Char.HP_LOW_ALERT_PER_CENT)  {
@@ -640,15 +639,15 @@ public class EngineAI : EngineCharacter {
                 continue;
             }
 
-            if (spm.GetId() == 47 && opponent.GetClassId() != CharRepo.BULWARK && opponent.GetClassId() != CharRepo.COMMANDER) {
+            if (spm.GetId() == 47 && opponent.GetClassId() != ClassId.CLASS_RIDER && opponent.GetClassId() != ClassId.CLASS_RIDER_UNDEAD) {
                 continue;
             }
 
-            if (spm.GetId() == 14 && opponent.GetArmorCatalogId() != ArmRepo.BULWARK) {
+            if (spm.GetId() == 14 && opponent.GetArmorCatalogId() != Item.CATALOG_ID_PLATES) {
                 continue;
             }
 
-            if (spm.GetId() == 22 && opponent.GetArmorCatalogId() != ArmRepo.KNIGHT) {
+            if (spm.GetId() == 22 && opponent.GetArmorCatalogId() != Item.CATALOG_ID_LEATHERS) {
                 continue;
             }
 
@@ -661,7 +660,7 @@ public class EngineAI : EngineCharacter {
             }
 
             //generate attack records
-            AIAprVector records = GetSPMAffectedCharRecords(currActor, opponent.GetXY(), spm, (targetType == ChrSPM.TARGETTYPE_ENEMY ? FOCUS_COUNT_OPPONENTS : FOCUS_COUNT_BUDDIES)); //no fragile buddies allowed (besides jump), only opponents (even fragile ones, HTH technically not possible due to range)
+            AIAprVector records = GetSPMAffectedCharRecords(currActor, opponent.GetXY(), spm, (targetType == SPM.TARGET_TYPE_FOE ? FOCUS_COUNT_OPPONENTS : FOCUS_COUNT_BUDDIES)); //no fragile buddies allowed (besides jump), only opponents (even fragile ones, HTH technically not possible due to range)
             records.SortOpponentNoDesc();
 
             //check if at least one attack record is suitable
@@ -707,7 +706,7 @@ public class EngineAI : EngineCharacter {
         }
 
         if (charList.GetNoOfFactionMembers(currAIFaction) < mReg.enemyPool.GetMaxActiveFactionMembers()) {
-            if (currActor.CanUseSPM(62) && mReg.objList.GetCoords(ObjectManager.OUTPOST_ENEMY).GetSize() > 0) {
+            if (currActor.CanUseSPM(62) && mReg.objList.GetCoords(ObjType.OUTPOST_ENEMY).GetSize() > 0) {
                 return DetermineSummonAction(currActor, 62);  //summon always very first, otherwise do more important stuff
             }
             if (currActor.CanUseSPM(23)) {
@@ -1060,7 +1059,7 @@ public class EngineAI : EngineCharacter {
                         }
 
                         // Friend SPMs count opponents only when friendly fire mode is 2.
-                        if (GameOptions.flagFriendlyFire != 2 && spm.GetTargetType() == ChrSPM.TARGETTYPE_FRIEND) {
+                        if (GameOptions.flagFriendlyFire != 2 && spm.GetTargetType() == SPM.TARGET_TYPE_FRIEND) {
                             continue;
                         }
                         record.noOfAffectedOpponents++;
@@ -1068,7 +1067,7 @@ public class EngineAI : EngineCharacter {
                     else {
                         // Friendly fire mode 0 stops enemy SPMs from counting buddies at all, so
                         // such records pass the no-buddy check.
-                        if (GameOptions.flagFriendlyFire == 0 && spm.GetTargetType() == ChrSPM.TARGETTYPE_ENEMY )
+                        if (GameOptions.flagFriendlyFire == 0 && spm.GetTargetType() == SPM.TARGET_TYPE_FOE )
                         {  //skip ally-net if this option is chosen: for enemies wont fire at all (even fragile mages), for friendly fire there wont be any reports regarding friends with limited skilllvs
                             continue;
                         }                        
@@ -1169,7 +1168,7 @@ public class EngineAI : EngineCharacter {
         bool cowardicOutpostDefense = true;
         // Pillars are skipped when the last enemy outpost is threatened within this unit's
         // move+attack reach.
-        if (threatenedOwnOutposts.GetSize() > 0 && mReg.objList.GetCoords(ObjectManager.OUTPOST_ENEMY).GetSize() <= 1) {
+        if (threatenedOwnOutposts.GetSize() > 0 && mReg.objList.GetCoords(ObjType.OUTPOST_ENEMY).GetSize() <= 1) {
             foreach(Coord threatenedCoord in threatenedOwnOutposts) {
                 if (currActor.GetXY().GetDistance(threatenedCoord) <= currActor.GetMovRange() + ActRng.GetMaxRange(currActor.GetRangeType())) {
                     cowardicOutpostDefense = false;
@@ -1507,9 +1506,9 @@ public class EngineAI : EngineCharacter {
         Coord closestUnoccupiedOpponentPillar = null;
         Coord closestUnoccupiedEnemyPillar = null;
 
-        if (currActor.GetFaction() == ChrRep.ENEMY) { 
+        if (currActor.GetFaction() == Faction.ENEMY) { 
             closestUnoccupiedOpponentPool = GetClosestUnoccupiedOpponentPool(currActor.GetXY());
-            if (mReg.objList.GetCoords(ObjectManager.OUTPOST_ENEMY).GetSize() == 0 && closestUnoccupiedOpponentPool != null) {
+            if (mReg.objList.GetCoords(ObjType.OUTPOST_ENEMY).GetSize() == 0 && closestUnoccupiedOpponentPool != null) {
                 return closestUnoccupiedOpponentPool;
             }
             closestUnoccupiedOpponentPillar = GetClosestUnoccupiedOpponentPillarAndNoBuddyCloser(currActor.GetXY());
@@ -1521,7 +1520,7 @@ public class EngineAI : EngineCharacter {
             vic = closestOpponent.GetXY();
         }
 
-        if (currActor.GetFaction() != ChrRep.ENEMY) { 
+        if (currActor.GetFaction() != Faction.ENEMY) { 
             return vic;
         }
 
@@ -1633,7 +1632,7 @@ public class EngineAI : EngineCharacter {
                 bool canAttackFromInitialPosition = true;
                 // Staying on the last free enemy outpost to shoot is refused while spawns still
                 // cover it and the unit can move.
-                if (mReg.objList.IsOutpostEnemy(actor.GetX(), actor.GetY()) && GetNoOfRemainingSpawns() >= GetNoOfThreatenedOutpostsSpecial(actor) && mReg.objList.GetCoordsUnoccupied(ObjectManager.OUTPOST_ENEMY).GetSize() <= 1 && CanCharMove(actor) && actor.GetMovRange() > 0) {  //out of stock spawns: dont stay on enemy pool from where actor can atatck another opponent (unfair) unless the enemy can't move (defender role) and unless no spawns are left which can bothers on the position (important AI rule)
+                if (mReg.objList.IsOutpostEnemy(actor.GetX(), actor.GetY()) && GetNoOfRemainingSpawns() >= GetNoOfThreatenedOutpostsSpecial(actor) && mReg.objList.GetCoordsUnoccupied(ObjType.OUTPOST_ENEMY).GetSize() <= 1 && CanCharMove(actor) && actor.GetMovRange() > 0) {  //out of stock spawns: dont stay on enemy pool from where actor can atatck another opponent (unfair) unless the enemy can't move (defender role) and unless no spawns are left which can bothers on the position (important AI rule)
                     canAttackFromInitialPosition = false;
                 }
                 if (spmId == 19 || spmId == 65 || spmId == 26 || spmId == 90) { //critical skill + ranged attack on penalty tiles at the same time would make it too stupid or too unfair
@@ -1682,7 +1681,7 @@ public class EngineAI : EngineCharacter {
                 continue;
             }
 
-            if (mReg.objList.IsOutpostEnemy(pos.GetX(), pos.GetY()) && GetNoOfRemainingSpawns() >= GetNoOfThreatenedOutpostsSpecial(actor) && mReg.objList.GetCoordsUnoccupied(ObjectManager.OUTPOST_ENEMY).GetSize() <= 1 && CanCharMove(actor) && actor.GetMovRange() > 0) {  //out of stock spawns // dont stay on enemy pool from where actor can atatck another opponent (unfair) unless the enemy can't move (defender role) and unless no spawns are left which can bothers on the position (important AI rule)
+            if (mReg.objList.IsOutpostEnemy(pos.GetX(), pos.GetY()) && GetNoOfRemainingSpawns() >= GetNoOfThreatenedOutpostsSpecial(actor) && mReg.objList.GetCoordsUnoccupied(ObjType.OUTPOST_ENEMY).GetSize() <= 1 && CanCharMove(actor) && actor.GetMovRange() > 0) {  //out of stock spawns // dont stay on enemy pool from where actor can atatck another opponent (unfair) unless the enemy can't move (defender role) and unless no spawns are left which can bothers on the position (important AI rule)
                 continue;
             }
 
@@ -1750,7 +1749,7 @@ public class EngineAI : EngineCharacter {
         int spmTargetType = spm.GetTargetType();
 
         switch(spmTargetType) {
-            case ChrSPM.TARGETTYPE_FRIEND:
+            case SPM.TARGET_TYPE_FRIEND:
                 // A wounded actor casting mass heal tries to stand inside the heal area.
                 if (spm.GetId() == 21 && actor.GetHPPercent() < 70 ) {  //skip mass heal if actor itself is wounded +protect own position
                     bool actorPosFound = SetSPMAffectedZonePosition(actor, actorPositions, SPMFactory.Create(mReg, 21));
@@ -1827,11 +1826,11 @@ public class EngineAI : EngineCharacter {
                 bestRecord = actRecord;
                 break;
             }
-            if (actor.GetFaction() == ChrRep.ENEMY && GetNoOfRemainingSpawns() == 0 && mReg.objList.IsOutpostEnemy(actRecord.posActor.GetX(), actRecord.posActor.GetY())) {  //if theres no more stock for an outpost, even less valuable pillar in absolute terms (gold value)  is preferable outside the outpost before opponents are all dead
+            if (actor.GetFaction() == Faction.ENEMY && GetNoOfRemainingSpawns() == 0 && mReg.objList.IsOutpostEnemy(actRecord.posActor.GetX(), actRecord.posActor.GetY())) {  //if theres no more stock for an outpost, even less valuable pillar in absolute terms (gold value)  is preferable outside the outpost before opponents are all dead
                 bestRecord = actRecord;
                 break;
             }
-            if (actor.GetFaction() == ChrRep.ENEMY && IsOpponentPillar(actRecord.posActor.GetX(), actRecord.posActor.GetY())) { //gold is everything
+            if (actor.GetFaction() == Faction.ENEMY && IsOpponentPillar(actRecord.posActor.GetX(), actRecord.posActor.GetY())) { //gold is everything
                 bestRecord = actRecord;
                 bestRecord.pillarPos = true;
                 break;
@@ -1841,7 +1840,7 @@ public class EngineAI : EngineCharacter {
             if (bestRecord.pillarPos) {
                 continue;
             }
-            if (actor.GetFaction() == ChrRep.ENEMY && mReg.objList.IsPillar(actRecord.posActor.GetX(), actRecord.posActor.GetY())) { //gold is everything
+            if (actor.GetFaction() == Faction.ENEMY && mReg.objList.IsPillar(actRecord.posActor.GetX(), actRecord.posActor.GetY())) { //gold is everything
                 bestRecord = actRecord;
                 bestRecord.pillarPos = true;
                 continue;       //cant break because stand on pillar could be followed by two alternatives with other cords; one of them could be an outpost or opponent
@@ -2029,7 +2028,7 @@ public class EngineAI : EngineCharacter {
 
     protected Coord GetClosestUnoccupiedEnemyPool(Coord pos) {
         Coord targetCoord = null;
-        foreach(Coord coordTmp in mReg.objList.GetCoords(ObjectManager.OUTPOST_ENEMY)) {
+        foreach(Coord coordTmp in mReg.objList.GetCoords(ObjType.OUTPOST_ENEMY)) {
             bool istoward = ! IsMoveToThreatened(pos);
             if (targetCoord == null) {
                 if (charList.Get(coordTmp) == null) {
@@ -2084,7 +2083,7 @@ public class EngineAI : EngineCharacter {
 
     protected Coord GetClosestUnoccupiedEnemyPillar(Coord pos) {  //no check if anyone is closer cuz might be on other side of a cliff etc..if buddy is closer theres no way it can be done
         Coord targetCoord = null;
-        foreach(Coord coordTmp in mReg.objList.GetCoordsUnoccupied(ObjectManager.PILLAR_ENEMY)) {
+        foreach(Coord coordTmp in mReg.objList.GetCoordsUnoccupied(ObjType.PILLAR_ENEMY)) {
             if (targetCoord == null) {
                 targetCoord = coordTmp;
             }
@@ -2096,7 +2095,7 @@ public class EngineAI : EngineCharacter {
     }
 
     protected bool IsOpponentOutpost(int x, int y) {
-        if (currAIFaction != ChrRep.ENEMY) {
+        if (currAIFaction != Faction.ENEMY) {
             return false;
         }
         if (mReg.objList.IsOutpostAlly(x, y) || mReg.objList.IsOutpostNeutral(x, y)) {
@@ -2106,7 +2105,7 @@ public class EngineAI : EngineCharacter {
     }
 
     protected bool IsOpponentPillar(int x, int y) {
-        if (currAIFaction != ChrRep.ENEMY) {
+        if (currAIFaction != Faction.ENEMY) {
             return false;
         }
         if (mReg.objList.IsPillarAlly(x, y) || mReg.objList.IsPillarNeutral(x, y)) {
@@ -2115,7 +2114,7 @@ public class EngineAI : EngineCharacter {
         return false;
     }
     protected bool IsFactionPool(int x, int y) {
-        if (currAIFaction != ChrRep.ENEMY) {
+        if (currAIFaction != Faction.ENEMY) {
             return false;
         }
         if (mReg.objList.IsOutpostEnemy(x, y)) {
@@ -2287,7 +2286,7 @@ public class EngineAI : EngineCharacter {
     }
 
     private void DetermineCourierTarget(Char newChar) {
-        if (newChar.GetFaction() != ChrRep.ENEMY) {
+        if (newChar.GetFaction() != Faction.ENEMY) {
             return;
         }
         if (!newChar.GetAICourierTarget().Equals(0, 0)) {
@@ -2400,7 +2399,7 @@ public class EngineAI : EngineCharacter {
                         if (chrTmp.GetHPPercent() < Char.HP_ALMOST_DEAD) {
                             continue;
                         }
-                        if (chrTmp.GetHPPercent() < Char.HP_LOW_ALERT_PER_CENT && chrTmp.GetArmorCatalogId() != ArmRepo.BULWARK) {
+                        if (chrTmp.GetHPPercent() < Char.HP_LOW_ALERT_PER_CENT && chrTmp.GetArmorCatalogId() != Item.CATALOG_ID_PLATES) {
                             continue;
                         }
                     }
@@ -2436,7 +2435,7 @@ public class EngineAI : EngineCharacter {
         }
 
         // Only human actors shout the alarm line.
-        if (chrActor.GetRace() != ChrRac.HUMAN) {
+        if (chrActor.GetRace() != Race.HUMAN) {
             return;
         }
         string[,] scriptExtract = new string[1, 2];
@@ -2464,7 +2463,7 @@ public class EngineAI : EngineCharacter {
         commandQueue.DelayNextCommand(350);
 
         if (actor.GetAIWalkingPath() != null) {   //true if char is actually walking
-            commandQueue.SetFSMState(actor, Char.STATE_MOVED);
+            commandQueue.SetFSMState(actor, ManagerAction.ST_MOVED);
             commandQueue.VisualizeMovedMode(actor);
             commandQueue.MoveCursorTo(actor, actor.GetAIWalkingPath());
             commandQueue.MoveTo(actor, actor.GetAIWalkingPath());
@@ -2474,7 +2473,7 @@ public class EngineAI : EngineCharacter {
         if (actor.GetAIPosTarget() != null) { //true if ai has an action (attack or spm, which condition implies a target)
 
             if (actor.GetAIActionType() == Char.AI_ACTION_ATTACK) {
-                commandQueue.SetFSMState(actor, Char.STATE_ATTACKED);
+                commandQueue.SetFSMState(actor, ManagerAction.ST_ATK_CHOSEN_AFTER_MOVE);
                 commandQueue.VisualizeAttackMode(actor);
                 commandQueue.MoveCursorTo(actor, actor.GetAIPosTarget());
                 Char victim = charList.Get(actor.GetAIPosTarget());
@@ -2483,7 +2482,7 @@ public class EngineAI : EngineCharacter {
             }
 
             if (actor.GetAIActionType() == Char.AI_ACTION_SPM) {
-                commandQueue.SetFSMState(actor, Char.STATE_SPECIAL_MOVED);
+                commandQueue.SetFSMState(actor, ManagerAction.ST_SPM_CHOSEN_AFTER_MOVE);
                 commandQueue.VisualizeSpecialMoveMode(actor);
                 commandQueue.MoveCursorTo(actor, actor.GetAIPosTarget());
                 commandQueue.ExecuteSPM(actor.GetSPMUsed(), actor, actor.GetAIPosTarget());
@@ -2491,7 +2490,7 @@ public class EngineAI : EngineCharacter {
         }
 
         commandQueue.SetFinishedTurnChar(actor, true);
-        commandQueue.SetFSMState(actor, Char.STATE_NORMAL);
+        commandQueue.SetFSMState(actor, ManagerAction.ST_START);
         commandQueue.VisualizeNormalMode(actor);
 
         // Lists are cleared and set to null; the next planning call rebuilds them.

@@ -499,7 +499,7 @@ public class EngineCharacter : IEngineCharacter
 		{
 			flagCounterPossible = false;
 		}
-		if ((chrDefender.GetAIRole() == (int)GameConstants.AIRole.Guardian) && (!chrDefender.IsAlly()))
+		if ((chrDefender.GetAIRole() == ChrAIRol.GUARDIAN) && (!chrDefender.IsAlly()))
 		{
 			flagCounterPossible = false;
 		}
@@ -540,10 +540,10 @@ public class EngineCharacter : IEngineCharacter
 		{
 			// RULE: melee counters only when melee, ranged counter when ranged
 			// (uses real distance, not attack range)
-			if ((chrDefender.GetWpnCatalogId() != (int)GameConstants.WpnType.Staff) && (chrDefender.GetDistance(chrAttacker) <= 1))
+			if ((chrDefender.GetWpnCatalogId() != Item.CATALOG_ID_BOWS) && (chrDefender.GetDistance(chrAttacker) <= 1))
 			{
-				// Any non-staff weapon counters an adjacent attacker regardless of its attack
-				// range. Staff wielders and distant attackers fall through to the range check.
+				// Any non-bow weapon counters an adjacent attacker regardless of its attack
+				// range. Bow wielders and distant attackers fall through to the range check.
 				flagDoCounter = true;
 			}
 			else if (chrDefender.IsInAttackRange(chrAttacker))
@@ -577,7 +577,7 @@ public class EngineCharacter : IEngineCharacter
 
 			// RULE : Assasins have a chance to evade counters
 
-			if (chrAttacker.HasClassAbility((int)GameConstants.ClassAbility.Assasin) && (Randomizer.getInt(1, 100) <= 80))
+			if (chrAttacker.HasClassAbility(ClassAbility.EVADE) && (Randomizer.getInt(1, 100) <= 80))
 			{
 				// Rolls of 80 or less evade. The counter is still queued with 0 damage, so its
 				// animation and statistics still run.
@@ -604,8 +604,8 @@ public class EngineCharacter : IEngineCharacter
 
 	public Damage CalculateEffectiveDamage(Char chrAttacker, Char chrDefender, int baseDamage, int attackType, bool flagCriticalPossible)
 	{
-		// CritImmune overrides the caller's flag.
-		if (chrDefender.HasClassAbility((int)GameConstants.ClassAbility.CritImmune))
+		// IMMUNITY_CRITICAL overrides the caller's flag.
+		if (chrDefender.HasClassAbility(ClassAbility.IMMUNITY_CRITICAL))
 		{
 			flagCriticalPossible = false;
 		}
@@ -624,7 +624,7 @@ public class EngineCharacter : IEngineCharacter
 			int hitRoll = Randomizer.getInt(1, 100);
 			int critChance = chrAttacker.GetCritChance();
 
-            if (chrAttacker.HasClassAbility((int)GameConstants.ClassAbility.SadSongOfDaoko))
+            if (chrAttacker.HasClassAbility(ClassAbility.WOUNDED_PRIDE))
             {
                 // The low-HP threshold is tested first, so only one of the two bonuses applies.
                 if (chrAttacker.GetHPPercent() < Char.HP_LOW_ALERT_PER_CENT)
@@ -640,7 +640,7 @@ public class EngineCharacter : IEngineCharacter
 			// 90 at 180%; 25% defence then leaves 53 or 68.
 			if (hitRoll <= critChance)
 			{
-				if (chrAttacker.HasClassAbility((int)GameConstants.ClassAbility.SongOfDavidHasselhoff))
+				if (chrAttacker.HasClassAbility(ClassAbility.MASSIVE_CRITICALS))
 				{
 					damage.amount = damage.amount * 180 / 100;
 				}
@@ -940,14 +940,14 @@ public class EngineCharacter : IEngineCharacter
 			// RULE: repeated defeats => more rounds to bleed out, harder difficulty adds rounds
 			int draggleTurns = Mathf.Max(5 + chr.GetNoOfTimesDefeated(), 5 + chr.GetNoOfTimesDefeated() + GameOptions.difficulty);
 
-			// fewer rounds for swift
-			if (chr.HasClassAbility((int)GameConstants.ClassAbility.Swift))
+			// fewer rounds for fast recovery
+			if (chr.HasClassAbility(ClassAbility.FAST_RECOVERY))
 			{
 				draggleTurns -= 2;
 			}
 
 			// Negative difficulty is dropped by the Max, so easy modes never shorten this. A
-			// second defeat on difficulty 1 gives 8 turns, or 6 with Swift.
+			// second defeat on difficulty 1 gives 8 turns, or 6 with FAST_RECOVERY.
 			chr.SetTurnsStillKnockedOut(draggleTurns);
 
 			this.commandQueue.CheckEvent (new GameEvent(2, 0/*none*/, chr.GetFirstName(), chr.GetFaction(), GameEvent.IGNORE_COORD, GameEvent.IGNORE_COORD, null));
@@ -988,21 +988,21 @@ public class EngineCharacter : IEngineCharacter
 			// Hard, Epic and any unlisted value leave it unchanged.
 			switch (GameOptions.difficulty)
 			{
-				case (int)GameConstants.GameDifficulty.Baby:
+				case GameOptions.DIFFICULTY_1:
 					// - 40%
 					extraDamagePerCent -= 40;
 					break;
 
-				case (int)GameConstants.GameDifficulty.Normal:
+				case GameOptions.DIFFICULTY_2:
 					// - 20%
 					extraDamagePerCent -= 20;
 					break;
 
-				case (int)GameConstants.GameDifficulty.Hard:
+				case GameOptions.DIFFICULTY_4:
 					// - 0%
 					;
 					break;
-				case (int)GameConstants.GameDifficulty.Epic:
+				case GameOptions.DIFFICULTY_5:
 					// - 0%
 					;
 					break;
@@ -1011,41 +1011,41 @@ public class EngineCharacter : IEngineCharacter
 
 		// caracterclass special:
 
-		if (chrAttacker.HasClassAbility((int)GameConstants.ClassAbility.Musou))
+		if (chrAttacker.HasClassAbility(ClassAbility.TEAM_SPIRIT))
 		{
 			// Only the four orthogonal neighbours count, so this adds at most +32%.
 			extraDamagePerCent += 8 * GetNumberOfAdjacentBuddies(chrAttacker);
 		}
 
-		if (chrAttacker.HasClassAbility((int)GameConstants.ClassAbility.Dodo))
+		if (chrAttacker.HasClassAbility(ClassAbility.MAN_HUNTER))
 		{
-			if (chrDefender.GetRace() == (int)GameConstants.Race.Light)
+			if (chrDefender.GetRace() == Race.HUMAN)
 			{
 				extraDamagePerCent += 25;
 			}
-			if ((chrDefender.GetRace() == (int)GameConstants.Race.Chaos) || (chrDefender.GetRace() == (int)GameConstants.Race.Enemy))
+			if ((chrDefender.GetRace() == Race.BEAST) || (chrDefender.GetRace() == Race.BOSS))
 			{
 				extraDamagePerCent -= 10;
 			}
 		}
-		if (chrAttacker.HasClassAbility((int)GameConstants.ClassAbility.Darwin))
+		if (chrAttacker.HasClassAbility(ClassAbility.BEAST_HUNTER))
 		{
-			if ((chrDefender.GetRace() == (int)GameConstants.Race.Chaos) || (chrDefender.GetRace() == (int)GameConstants.Race.Enemy))
+			if ((chrDefender.GetRace() == Race.BEAST) || (chrDefender.GetRace() == Race.BOSS))
 			{
 				extraDamagePerCent += 20;
 			}
-			if (chrDefender.GetRace() == (int)GameConstants.Race.Dark)
+			if (chrDefender.GetRace() == Race.UNDEAD)
 			{
 				extraDamagePerCent -= 10;
 			}
 		}
-		if (chrAttacker.HasClassAbility((int)GameConstants.ClassAbility.Dorfl))
+		if (chrAttacker.HasClassAbility(ClassAbility.UNDEAD_HUNTER))
 		{
-			if (chrDefender.GetRace() == (int)GameConstants.Race.Dark)
+			if (chrDefender.GetRace() == Race.UNDEAD)
 			{
 				extraDamagePerCent += 20;
 			}
-			if (chrDefender.GetRace() == (int)GameConstants.Race.Light)
+			if (chrDefender.GetRace() == Race.HUMAN)
 			{
 				extraDamagePerCent -= 10;
 			}
@@ -1057,12 +1057,12 @@ public class EngineCharacter : IEngineCharacter
 			extraDamagePerCent += 60;
 		}
 
-		if (chrAttacker.HasClassAbility((int)GameConstants.ClassAbility.Soldier) && (chrDefender.GetWpnCatalogId() == (int)GameConstants.WpnType.Staff))
+		if (chrAttacker.HasClassAbility(ClassAbility.ARCHER_BANE) && (chrDefender.GetWpnCatalogId() == Item.CATALOG_ID_BOWS))
 		{
 			extraDamagePerCent += 20;
 		}
 
-		if (chrAttacker.HasClassAbility((int)GameConstants.ClassAbility.Froggy))
+		if (chrAttacker.HasClassAbility(ClassAbility.SWIFT))
 		{
 			extraDamagePerCent -= 5;
 		}
@@ -1081,15 +1081,15 @@ public class EngineCharacter : IEngineCharacter
 		this.flagLifeSaverOrigDamage = 0;
 
 		int defensePerCent;
-		if (atkType == (int)GameConstants.AttackType.Physical)
+		if (atkType == Item.ATK_TYPE_PHY)
 		{
 			defensePerCent = Mathf.Min(100, chrDefender.GetDefPhy());
 		}
-		else if (atkType == (int)GameConstants.AttackType.Magic)
+		else if (atkType == Item.ATK_TYPE_MAG)
 		{
 			defensePerCent = Mathf.Min(100, chrDefender.GetDefMag());
 		}
-		else if (atkType == (int)GameConstants.AttackType.Ranged)
+		else if (atkType == Item.ATK_TYPE_BOW)
 		{
 			defensePerCent = Mathf.Min(100, chrDefender.GetDefBow());
 		}
@@ -1097,8 +1097,8 @@ public class EngineCharacter : IEngineCharacter
 		{
 			// mixed atk dice only get effective defence for the ability the defender is lower at
 			defensePerCent = chrDefender.GetDefMin();
-			// SuperRookie uses the arithmetic mean of the defences
-			if (chrDefender.HasClassAbility((int)GameConstants.ClassAbility.SuperRookie))
+			// PIERCE_DAMAGE_RESISTANCE uses the arithmetic mean of the defences
+			if (chrDefender.HasClassAbility(ClassAbility.PIERCE_DAMAGE_RESISTANCE))
 			{
 				defensePerCent = (chrDefender.GetDefPhy() + chrDefender.GetDefMag() + chrDefender.GetDefBow()) / 3;
 			}
@@ -1109,7 +1109,7 @@ public class EngineCharacter : IEngineCharacter
 		int hpLoss = Mathf.Max(0, effectiveDmg - (effectiveDmg * defensePerCent / 100));
 
 		// RULE: lifesaver has only a chance to kick in
-		if (chrDefender.HasClassAbility((int)GameConstants.ClassAbility.LifeSaver))
+		if (chrDefender.HasClassAbility(ClassAbility.LIFE_SAVER))
 		{
 			// The save needs more than 1 HP and a loss that takes HP below zero. It reads GetHP()
 			// without pendingHPLoss.
@@ -1136,15 +1136,15 @@ public class EngineCharacter : IEngineCharacter
 			this.mReg.cmdQueue.AddEffectLowPrio(chrAttacker, 213, true, chrDefender.GetX(), chrDefender.GetY(), null, null, null, true);
 		}
 
-		// Curse and silence strikes each roll 10% per hit, counters included. SpechtLucky blocks
-		// the curse and SpechtSmart the silence.
-		if (!chrDefender.HasClassAbility((int)GameConstants.ClassAbility.SpechtLucky) && chrAttacker.HasClassAbility((int)GameConstants.ClassAbility.CurseStrike) && (Randomizer.getInt(1, 100) <= 10))
+		// Poison and silence strikes each roll 10% per hit, counters included. POISON_IMMUNITY
+		// blocks the poison and SILENCE_IMMUNITY the silence.
+		if (!chrDefender.HasClassAbility(ClassAbility.POISON_IMMUNITY) && chrAttacker.HasClassAbility(ClassAbility.POISONER) && (Randomizer.getInt(1, 100) <= 10))
 		{
 			this.mReg.cmdQueue.AddEffectLowPrio(chrAttacker, 214, true, chrDefender.GetX(), chrDefender.GetY(), null, null, null, false);
 			this.mReg.cmdQueue.AddEffectLowPrio(chrAttacker, 7, true, chrDefender.GetX(), chrDefender.GetY(), (byte)1, null, true, false);
 		}
 
-		if (!chrDefender.HasClassAbility((int)GameConstants.ClassAbility.SpechtSmart) && chrAttacker.HasClassAbility((int)GameConstants.ClassAbility.SilenceStrike) && (Randomizer.getInt(1, 100) <= 10))
+		if (!chrDefender.HasClassAbility(ClassAbility.SILENCE_IMMUNITY) && chrAttacker.HasClassAbility(ClassAbility.SILENCER) && (Randomizer.getInt(1, 100) <= 10))
 		{
 			this.mReg.cmdQueue.AddEffectLowPrio(chrAttacker, 215, true, chrDefender.GetX(), chrDefender.GetY(), null, null, null, false);
 			this.mReg.cmdQueue.AddEffectLowPrio(chrAttacker, 7, true, chrDefender.GetX(), chrDefender.GetY(), (byte)2, null, true, false);
@@ -1430,7 +1430,7 @@ public class EngineCharacter : IEngineCharacter
 
 		// RULE diagonal aoe counts for lightning spell
 
-		if (aoeType == (int)GameConstants.AreaOfEffection.Diagonal)
+		if (aoeType == SPM.AOE_TYPE_3_ASTERICKS)
 		{
 			adjacentChr = this.charList.Get(pos.GetX() - 1, pos.GetY() - 1);
 			if ((adjacentChr != null) && (adjacentChr != chr))
@@ -1529,7 +1529,7 @@ public class EngineCharacter : IEngineCharacter
 
 		// RULE diagonal aoe counts for lightning spell
 
-		if (aoeType == (int)GameConstants.AreaOfEffection.Diagonal)
+		if (aoeType == SPM.AOE_TYPE_3_ASTERICKS)
 		{
 			adjacentChr = this.charList.Get(pos.GetX() - 1, pos.GetY() - 1);
 			if (adjacentChr != null)
@@ -1645,7 +1645,7 @@ public class EngineCharacter : IEngineCharacter
 				int checkY = centrePos.GetY() + colDelta;
 				// Tiles beyond 4 by GetDistance are skipped. A foe at 4 uses weight 1 over 4;
 				// nearer foes use 4 - distance over 2. Hide skill 1 with a foe at distance 2 adds
-				// 3*2*3/2 = 9, or 30 for a Detective. Skill 4 or more adds nothing or lowers the
+				// 3*2*3/2 = 9, or 30 for a STEALTH_HUNTER. Skill 4 or more adds nothing or lowers the
 				// chance.
 				int distance = centrePos.GetDistance(checkX, checkY);
 				if (distance > gridRad)
@@ -1658,7 +1658,7 @@ public class EngineCharacter : IEngineCharacter
 					if (distance == 4)
 					{
 						// RULE : Detective enemies are stronger against hiders
-                        if (nearChr.HasClassAbility((int)GameConstants.ClassAbility.Detective))
+                        if (nearChr.HasClassAbility(ClassAbility.STEALTH_HUNTER))
 						{
 							failureChance += (4 - hideSkillLevel) * (5 - distance) * 10 / 4;
 						}
@@ -1670,7 +1670,7 @@ public class EngineCharacter : IEngineCharacter
 					else
 					{
 						// RULE : Detective enemies are stronger against hiders
-                        if (nearChr.HasClassAbility((int)GameConstants.ClassAbility.Detective))
+                        if (nearChr.HasClassAbility(ClassAbility.STEALTH_HUNTER))
 						{
 							failureChance += (4 - hideSkillLevel) * (4 - distance) * 10 / 2;
 						}
@@ -1705,12 +1705,12 @@ public class EngineCharacter : IEngineCharacter
 		}
 
 		// WIND FLUTE
-		if (chrActor.HasClassAbility((int)GameConstants.ClassAbility.MaestroGuybrush))
+		if (chrActor.HasClassAbility(ClassAbility.STEALTH_MASTER))
 		{
 			failureChance -= 3;
 		}
 
-		// The chance is capped at 100 but not floored, so the MaestroGuybrush reduction can make
+		// The chance is capped at 100 but not floored, so the STEALTH_MASTER reduction can make
 		// it negative.
 		failureChance = Mathf.Min(failureChance, 100);
 
@@ -1802,7 +1802,7 @@ public class EngineCharacter : IEngineCharacter
 		if (cursoredChar != null)
 		{
 			// Physical defence removes at most 55 points. Skill 1 against 20 defence gives 20,
-			// never below 0, and SpechtLucky makes it 0.
+			// never below 0, and POISON_IMMUNITY makes it 0.
 			poisonDefence = Mathf.Min(55, cursoredChar.GetDefPhy());
 		}
 		switch (skillLevel)
@@ -1828,7 +1828,7 @@ public class EngineCharacter : IEngineCharacter
 		{
 			poisonChance = 0;
 		}
-		else if (cursoredChar.HasClassAbility((int)GameConstants.ClassAbility.SpechtLucky))
+		else if (cursoredChar.HasClassAbility(ClassAbility.POISON_IMMUNITY))
 		{
 			poisonChance = 0;
 		}
@@ -1872,7 +1872,7 @@ public class EngineCharacter : IEngineCharacter
 		{
 			silenceChance = 0;
 		}
-		else if (cursoredChar.HasClassAbility((int)GameConstants.ClassAbility.SpechtSmart))
+		else if (cursoredChar.HasClassAbility(ClassAbility.SILENCE_IMMUNITY))
 		{
 			silenceChance = 0;
 		}
@@ -1902,26 +1902,26 @@ public class EngineCharacter : IEngineCharacter
 		}
 
 		// The chance is capped at 100 before the race penalty and at 90 after. Skill 1 with Pow 60
-		// gives 45 + 27 = 72, or 62 against Dark.
+		// gives 45 + 27 = 72, or 62 against undead.
 		chance = Mathf.Min(100, chance);
 
 		if (cursoredChar == null)
 		{
 			chance = 0;
 		}
-		else if (cursoredChar.HasClassAbility((int)GameConstants.ClassAbility.StrongMind))
+		else if (cursoredChar.HasClassAbility(ClassAbility.LOYALTY))
 		{
 			chance = 0;
 		}
-		else if (cursoredChar.GetRace() == (int)GameConstants.Race.Enemy)
+		else if (cursoredChar.GetRace() == Race.BOSS)
 		{
 			chance = Mathf.Max(0, chance - 20);
 		}
-		else if (cursoredChar.GetRace() == (int)GameConstants.Race.Chaos)
+		else if (cursoredChar.GetRace() == Race.BEAST)
 		{
 			chance = Mathf.Max(0, chance - 20);
 		}
-		else if (cursoredChar.GetRace() == (int)GameConstants.Race.Dark)
+		else if (cursoredChar.GetRace() == Race.UNDEAD)
 		{
 			chance = Mathf.Max(0, chance - 10);
 		}
@@ -1932,7 +1932,7 @@ public class EngineCharacter : IEngineCharacter
 	public int GetHeadshotChance(Char chrActor, int skillLevel)
 	{
 		// This starts from crit chance. Only skill 3 adds full Pow; the rest add half.
-		// SadSongOfDaoko adds the same low-HP bonuses as the crit roll.
+		// WOUNDED_PRIDE adds the same low-HP bonuses as the crit roll.
 		int killChance = chrActor.GetCritChance();
 
 		switch (skillLevel)
@@ -1949,7 +1949,7 @@ public class EngineCharacter : IEngineCharacter
 				break;
 		}
 
-        if (chrActor.HasClassAbility((int)GameConstants.ClassAbility.SadSongOfDaoko))
+        if (chrActor.HasClassAbility(ClassAbility.WOUNDED_PRIDE))
         {
             if (chrActor.GetHPPercent() < Char.HP_LOW_ALERT_PER_CENT)
             {

@@ -36,6 +36,10 @@ public class GameOptions
     public const int CLOUD_DROPBOX = 0;
     public const int CLOUD_ICLOUD = 1;
 
+    // flagFriendlyFire values (PanelOptions): 0 no friendly fire, 2 friendly fire and support on opponents
+    public const int TSST_0_DISABLE_FF = 0;
+    public const int TSST_2_ENABLE_FF_AND_SUPPORT = 2;
+
     private static string gameId = "TaM";
     private const string RMS_OPTIONS = "Options";
 

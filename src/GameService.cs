@@ -186,7 +186,7 @@ public class GameService
 		str += " " + "1.9.4";
 		fullVersionTag.SetText(str);
 		fullVersionTag.SetPosition(0.01f, 0.95f, -0.9f);
-		fullVersionTag.SetColorMaterial(FontBasic.COLOR_ID_WALK_DISTANCE);
+		fullVersionTag.SetColorMaterial(GameConfiguration.COLOR_GREY);
 
 		mainMenu.ResetMenuItems();
 		if (mainMenu.IsActive()) // --- visual refresh ---
@@ -252,7 +252,7 @@ public class GameService
 
 	public void DisplayMessage(string message, float seconds)
 	{
-		messageDisplayer.AddToQueue(message, FontBasic.COLOR_ID_WHITE, seconds);
+		messageDisplayer.AddToQueue(message, GameConfiguration.COLOR_BLACK, seconds);
 	}
 
 	/// <summary>
@@ -284,8 +284,8 @@ public class GameService
 	{
 		SetFlagUserTurn(false);
 
-		mReg.charList.SetFinishedTurnFlag(FactionInfo.HUMAN_PLAYER, false);
-		mReg.charList.ResetStatusEffectsForFaction(FactionInfo.HUMAN_PLAYER);
+		mReg.charList.SetFinishedTurnFlag(Faction.ALLY, false);
+		mReg.charList.ResetStatusEffectsForFaction(Faction.ALLY);
 
 		// The HUD button switches to hurry-up while the computer acts. EndAITurnsCleanup switches
 		// it back to next-ally.
@@ -294,7 +294,7 @@ public class GameService
 		// A failing end-of-turn event is swallowed so the AI turns are still queued.
 		try
 		{
-			mReg.sm.CheckEvent(new GameEvent(GameEventType.EndOfTurn, FactionInfo.HUMAN_PLAYER,
+			mReg.sm.CheckEvent(new GameEvent(GameEvent.EVT_TURN_STARTED, Faction.ALLY,
 				string.Empty, mReg.sm.GetTurnNo(),
 				GameEvent.IGNORE_COORD, GameEvent.IGNORE_COORD, null));
 		}
@@ -302,8 +302,8 @@ public class GameService
 		{ }
 
 		// --- triggers computer turns ---
-		mReg.cmdQueue.ExecuteAITurn(FactionInfo.AI_PLAYER_HALIENS);
-		mReg.cmdQueue.ExecuteAITurn(FactionInfo.AI_PLAYER_MAHAR);
+		mReg.cmdQueue.ExecuteAITurn(Faction.ENEMY);
+		mReg.cmdQueue.ExecuteAITurn(Faction.NEUTRAL);
 
 		mReg.cmdQueue.EndAITurnsCleanup(); // --- after computer has finished ---
 	}
@@ -393,7 +393,7 @@ public class GameService
 		ObjList toBeRemoved = new ObjList(mReg);
 		foreach (Obj thisTreasure in mReg.objList)
 		{
-			if (thisTreasure.GetType() != Obj.TYPE_TREASURE)
+			if (thisTreasure.GetType() != ObjType.TREASURE)
 			{
 				continue;
 			}
@@ -410,7 +410,7 @@ public class GameService
 				continue;
 			}
 			string info = string.Empty;
-			int color = FontBasic.COLOR_ID_BLUE;
+			int color = GameConfiguration.COLOR_BLUE;
 			// The chest info string selects the loot. "G<n>" gives a fixed amount of silver. "R"
 			// gives random loot. "I#<lvl>" and "L#<lvl>" give a random armour type at that level.
 			// Any other string is "<type>#<lvl>". A level of 0 means the current spawn level.
@@ -426,7 +426,7 @@ public class GameService
 				{
 					continue;
 				}
-				mReg.sm.collectedChests.Add(Item.COLLECTED_TYPE_ITEM, type, lvl);
+				mReg.sm.collectedChests.Add(Reward.TYPE_ITEM, type, lvl);
 				color = item.GetColor();
 				info = item.name;
 			}
@@ -435,7 +435,7 @@ public class GameService
 				// Everything after the leading G is parsed as the silver amount. For example
 				// "G150" gives 150. A malformed number throws and aborts the whole pass.
 				int silverAmount = int.Parse(thisTreasure.GetInfo().Substring(1));
-				mReg.sm.collectedChests.Add(Item.COLLECTED_TYPE_SILVER, 0, silverAmount);
+				mReg.sm.collectedChests.Add(Reward.TYPE_SILVER, 0, silverAmount);
 				info = silverAmount + " " + "Silver";
 			}
 			else if (thisTreasure.GetInfo().StartsWith("R"))
@@ -446,7 +446,7 @@ public class GameService
 					// 20+30=50 and 20+60=80.
 					int silverAmount = Randomizer.getInt(
 						20 + (mReg.sm.GetSpawnLvl() * 6), 20 + (mReg.sm.GetSpawnLvl() * 12));
-					mReg.sm.collectedChests.Add(Item.COLLECTED_TYPE_SILVER, 0, silverAmount);
+					mReg.sm.collectedChests.Add(Reward.TYPE_SILVER, 0, silverAmount);
 					info = silverAmount + " " + "Silver";
 				}
 				else
@@ -454,7 +454,7 @@ public class GameService
 					// Random items are requested one level above the spawn level, as both the
 					// minimum and the maximum.
 					Item randomItem = mReg.items.GetRandomItem(null, mReg.sm.GetSpawnLvl()+1, mReg.sm.GetSpawnLvl()+1);
-					mReg.sm.collectedChests.Add(Item.COLLECTED_TYPE_ITEM, randomItem.type, randomItem.lvl);
+					mReg.sm.collectedChests.Add(Reward.TYPE_ITEM, randomItem.type, randomItem.lvl);
 					color = randomItem.GetColor();
 					info = randomItem.name;
 				}
@@ -482,7 +482,7 @@ public class GameService
 				{
 					continue;
 				}
-				mReg.sm.collectedChests.Add(Item.COLLECTED_TYPE_ITEM, type, lvl);
+				mReg.sm.collectedChests.Add(Reward.TYPE_ITEM, type, lvl);
 				color = item.GetColor();
 				info = item.name;
 			}
@@ -501,7 +501,7 @@ public class GameService
 				{
 					continue;
 				}
-				mReg.sm.collectedChests.Add(Item.COLLECTED_TYPE_ITEM, type, lvl);
+				mReg.sm.collectedChests.Add(Reward.TYPE_ITEM, type, lvl);
 				color = item.GetColor();
 				info = item.name;
 			}
@@ -526,7 +526,7 @@ public class GameService
 	public void RecalculateWalkingPathForSelectedChar(Char defeatedChar)
 	{
 		// --- do nothing if not user hero active ---
-		if (!IsUserTurn() || mReg.action.GetUIState() == ManagerAction.UI_MODE_SELECT_CHAR)
+		if (!IsUserTurn() || mReg.action.GetUIState() == ManagerAction.UI_STATE_START)
 		{
 			return;
 		}
@@ -551,7 +551,7 @@ public class GameService
 	public void ExecuteAITurn(int factionId)
 	{
 		// --- AI engine is only applied if after end of turn scenario is still running ---
-		if (mReg.sm.GetScenarioState() == ManagerScenario.STATE_RUNNING)
+		if (mReg.sm.GetScenarioState() == ManagerScenario.STATE_ONGOING)
 		{
 			// --- apply start of turn ---
 			mReg.charList.ApplyStartOfTurnActivities(factionId);
@@ -588,7 +588,7 @@ public class GameService
 		}
 
 		// --- apply start of turn ---
-		mReg.charList.ApplyStartOfTurnActivities(FactionInfo.HUMAN_PLAYER); // --- apply immediately ---
+		mReg.charList.ApplyStartOfTurnActivities(Faction.ALLY); // --- apply immediately ---
 
 		// --- reset ---
 		mReg.game.panelHud.SetButtonMode(MODE_NEXT_ALLY);
@@ -600,7 +600,7 @@ public class GameService
 		CheckScenarioLoss();
 
 		// --- triggers a command queue event --- EventEndOfHumanTurn
-		mReg.cmdQueue.CheckEvent(new GameEvent(GameEventType.EventEndOfHumanTurn, FactionInfo.HUMAN_PLAYER,
+		mReg.cmdQueue.CheckEvent(new GameEvent(GameEvent.EVT_TURN_ENDED, Faction.ALLY,
 			string.Empty, mReg.sm.GetTurnNo(), GameEvent.IGNORE_COORD, GameEvent.IGNORE_COORD, null));
 	}
 
@@ -613,7 +613,7 @@ public class GameService
 		// --- forced retreat ---
 		if ((mReg.charList.GetNoOfAllies() == 0) && (!mReg.allyPool.IsAnyCharActivailable()))
 		{
-			mReg.cmdQueue.CheckEvent(new GameEvent(GameEventType.ForcedRetreat, FactionInfo.HUMAN_PLAYER,
+			mReg.cmdQueue.CheckEvent(new GameEvent(GameEvent.EVT_POOL_CONQUERED, Faction.ALLY,
 				string.Empty, -1, GameEvent.IGNORE_COORD, GameEvent.IGNORE_COORD, null));
 		}
 	}
@@ -633,20 +633,20 @@ public class GameService
 			// --- keep this order: walk icon may be combined with spm / attack icon ---
 			switch (mReg.action.GetState())
 			{
-			case ManagerAction.MOVE_CHAR: // walking actions by user
-			case ManagerAction.MOVE_CHAR_AI: // walking actions by AI
+			case ManagerAction.ST_MOVE_CHOSEN: // walking actions by user
+			case ManagerAction.ST_MOVED: // walking actions by AI
 
 				mReg.cursor.SetCursorWalk();
 				break;
 
-			case ManagerAction.ATTACK: // attack actions by user
-			case ManagerAction.ATTACK_AI: // attack actions by AI
+			case ManagerAction.ST_ATK_CHOSEN_NO_MOVE: // attack actions by user
+			case ManagerAction.ST_ATK_CHOSEN_AFTER_MOVE: // attack actions by AI
 
 				mReg.cursor.SetCursorAttack();
 				break;
 
-			case ManagerAction.DO_SPM: // spm actions by user
-			case ManagerAction.DO_SPM_AI: // spm actions by AI
+			case ManagerAction.ST_SPM_CHOSEN_NO_MOVE: // spm actions by user
+			case ManagerAction.ST_SPM_CHOSEN_AFTER_MOVE: // spm actions by AI
 
 				mReg.cursor.SetCursorSPM();
 				break;
@@ -669,7 +669,7 @@ public class GameService
 		}
 		// Hovering the selected character's own tile shows the normal cursor, unless that tile is
 		// inside the SPM/attack range, as it is for self-target skills.
-		if ((mReg.action.GetUIState() != ManagerAction.UI_MODE_SELECT_CHAR)
+		if ((mReg.action.GetUIState() != ManagerAction.UI_STATE_START)
 			&& (selectedChar.Equals(oppo)) && (!mReg.mat.IsRangeTileSPMAttack(selectedChar.GetXY())))
 		{
 			// --- if the selected char himself is ---
@@ -748,7 +748,7 @@ public class GameService
 			mReg.rating = 0;
 			mReg.noOfDefeats = 0;
 			mReg.noOfRetreats = 0;
-			mReg.minDifficultyUsed = Difficulty.LEVEL_DEFAULT;
+			mReg.minDifficultyUsed = GameOptions.DIFFICULTY_3;
 		}
 		mReg.gameTimeSecondsScenario = 0;
 
@@ -784,7 +784,7 @@ public class GameService
 		{
 			mReg.mgrSound.FadeToDialogMusic();
 			// --- triggers a command queue event --- StartScenario
-			mReg.cmdQueue.CheckEvent(new GameEvent(GameEventType.StartScenario, FactionInfo.HUMAN_PLAYER,
+			mReg.cmdQueue.CheckEvent(new GameEvent(GameEvent.EVT_NEW_SCENARIO, Faction.ALLY,
 				string.Empty, -1, GameEvent.IGNORE_COORD, GameEvent.IGNORE_COORD, null));
 			
 			ShowAllyCamp();
@@ -794,7 +794,7 @@ public class GameService
 			mReg.game.panelHud.EnforceUpdate();
 
 			// --- trigger event ---
-			mReg.sm.CheckEvent(new GameEvent(GameEventType.StartScenario, FactionInfo.HUMAN_PLAYER,
+			mReg.sm.CheckEvent(new GameEvent(GameEvent.EVT_NEW_SCENARIO, Faction.ALLY,
 				string.Empty, -1, GameEvent.IGNORE_COORD, GameEvent.IGNORE_COORD, null));
 			
 			// --- refresh references ---
@@ -811,7 +811,7 @@ public class GameService
 	// --- returns nextScenId if interrupted, the following scenId if won, otherwise 0 ---
 	public int FinishScenario()
 	{
-		if (mReg.sm.GetScenarioState() == ManagerScenario.STATE_INTERRUPTED)
+		if (mReg.sm.GetScenarioState() == ManagerScenario.STATE_RETREAT)
 		{
 			mReg.buffList.RemoveAllBuffs();
 			try
@@ -867,10 +867,10 @@ public class GameService
 		{
 			// The start-scenario event is queued only when continuing from the auto save, not when
 			// loading a manual save.
-			if (fileId == GameSaves.AUTO_SAVE) // continue mode from last auto save
+			if (fileId == GameSavesList.FILE_ID_AUTOSAVE) // continue mode from last auto save
 			{
 				// --- trigger event ---
-				mReg.cmdQueue.CheckEvent(new GameEvent(GameEventType.StartScenario, FactionInfo.HUMAN_PLAYER,
+				mReg.cmdQueue.CheckEvent(new GameEvent(GameEvent.EVT_NEW_SCENARIO, Faction.ALLY,
 					string.Empty, -1, GameEvent.IGNORE_COORD, GameEvent.IGNORE_COORD, null));
 			}
 			InitSubEngines(tileGrid);
@@ -945,7 +945,7 @@ public class GameService
 		{
 			try
 			{
-				mReg.mgrSound.PlaySound(SoundInfo.BUTTON_DEFAULT);
+				mReg.mgrSound.PlaySound(GameConfiguration.SOUND_BTN_CLICK);
 			}
 			catch
 			{ }
@@ -977,7 +977,7 @@ public class GameService
 			nextAllyList.Clear();
 
 			// --- add chars ---
-			CharVector charVector = mReg.charList.GetFactionVector(FactionInfo.HUMAN_PLAYER, Char.CHAR_ID_RESTRICTION_ALL);
+			CharVector charVector = mReg.charList.GetFactionVector(Faction.ALLY, CharList.SELECTOR_ALL_MEMBERS);
 			foreach (Char thisChar in charVector)
 			{
 				nextAllyList.Add(thisChar.GetXY());
@@ -985,7 +985,7 @@ public class GameService
 			nextAllyList.SortRowByRow();
 
 			// --- add outposts ---
-			CoordList xyList = mReg.objList.GetCoords(Obj.TYPE_OUTPOST);
+			CoordList xyList = mReg.objList.GetCoords(ObjType.OUTPOST_ALLY);
 			tempOutpostList.Clear();
 			foreach (Coord thisXY in xyList)
 			{
@@ -1096,7 +1096,7 @@ public class GameService
 
 	public void ShowCharPoolFromAllyCamp()
 	{
-		panelCharPool.Show(mReg, CallbackShowCharPoolFromAllyCamp, PanelCharPool.THIS_SCREEN, false);
+		panelCharPool.Show(mReg, CallbackShowCharPoolFromAllyCamp, PanelCharPool.CALL_TYPE_NORMAL, false);
 	}
 
 	public void CallbackShowCharPoolFromAllyCamp(int dummy)
@@ -1143,7 +1143,7 @@ public class GameService
 	{
 		if (mReg.allyPool.GetSize() == 0)
 		{
-			mReg.game.dlgMessage.Show(mReg, "Info", "No character available.", FontBasic.COLOR_ID_WHITE,
+			mReg.game.dlgMessage.Show(mReg, "Info", "No character available.", GameConfiguration.COLOR_BLACK,
 				CallbackNotEligibleForTraining);
 			ShowAllyCamp();
 			return;
@@ -1163,7 +1163,7 @@ public class GameService
 		// --- apply sort ---
 		if (mReg.allyPool.GetSize() == 0)
 		{
-			mReg.game.dlgMessage.Show(mReg, "Info", "No character available.", FontBasic.COLOR_ID_WHITE,
+			mReg.game.dlgMessage.Show(mReg, "Info", "No character available.", GameConfiguration.COLOR_BLACK,
 				CallbackNotEligibleForTraining);
 			return;
 		}
@@ -1250,7 +1250,7 @@ public class GameService
 	{
 		if (mReg.allyPool.IsAnyCharActivailable())
 		{
-			Coord xy = (mReg.objList.GetCoords(Obj.TYPE_OUTPOST)).GetFirst();
+			Coord xy = (mReg.objList.GetCoords(ObjType.OUTPOST_ALLY)).GetFirst();
 			if (xy == null)
 			{
 				ExecuteEndOfUserTurn();
@@ -1298,7 +1298,7 @@ public class GameService
 		{
 			// A retreat uses the interrupted state. FinishScenario then keeps the allies and
 			// auto-saves. SetCanBeFinished lets the scenario end at once.
-			mReg.sm.SetScenarioState(ManagerScenario.STATE_INTERRUPTED);
+			mReg.sm.SetScenarioState(ManagerScenario.STATE_RETREAT);
 			mReg.noOfRetreats++;
 			// -------------------
 			// added to make retreat earlier doable
@@ -1317,7 +1317,7 @@ public class GameService
 	public void MenuActionLoad()
 	{
 		SwitchOffBattlefield();
-		panelLoadSave.Show(mReg, PanelLoadSave.MODE_LOAD, CallbackLoadGame);
+		panelLoadSave.Show(mReg, GameSavesList.MODE_LOAD, CallbackLoadGame);
 	}
 
 	// --- slotNo = -1 if back, or fileId ---
@@ -1356,7 +1356,7 @@ public class GameService
 	public void MenuActionLoadFromMainMenu()
 	{
 		gameLogo.SetActive(false);
-		panelLoadSave.Show(mReg, PanelLoadSave.MODE_LOAD, CallbackLoadGameFromMainMenu);
+		panelLoadSave.Show(mReg, GameSavesList.MODE_LOAD, CallbackLoadGameFromMainMenu);
 	}
 
 	// --- slotNo = -1 if back, or fileId ---
@@ -1379,7 +1379,7 @@ public class GameService
 	public void MenuActionSave() // -> to scenario end
 	{
 		SwitchOffBattlefield();
-		panelLoadSave.Show(mReg, PanelLoadSave.MODE_SAVE, CallbackSaveGame);
+		panelLoadSave.Show(mReg, GameSavesList.MODE_SAVE, CallbackSaveGame);
 	}
 
 	// --- fileId = -1 if back ---
@@ -1390,7 +1390,7 @@ public class GameService
 			// Saves locally first. A cloud save uploads the same file after that.
 			mReg.pm.Save(mReg, modeLocalCloud, fileId, mReg.sm.GetCampaignId(), mReg.sm.GetScenId(),
 				mReg.sm.GetTurnNo(), mReg.tileGrid);
-			if (modeLocalCloud == GameOptions.MODE_CLOUD)
+			if (modeLocalCloud == GameSavesList.MODE_CLOUD)
 			{
 				mReg.myCloud.UploadFile(mReg.gameSavesList.GetFilename(modeLocalCloud, fileId));
 			}
@@ -1455,7 +1455,7 @@ public class GameService
 		switch (choice)
 		{
 			case 0: // continue
-				LoadScenario(GameOptions.MODE_LOCAL, GameSaves.SUSPENDED_SCENARIO);
+				LoadScenario(GameSavesList.MODE_LOCAL, GameSavesList.FILE_ID_SUSPENSION);
 				SwitchOffMainMenu();
 				mReg.fader.FadeIn();
 				break;
@@ -1575,28 +1575,28 @@ public class GameService
 		// --- outpost ---
 		if (mReg.objList.IsOutpostAlly(mReg.cursor.GetX(), mReg.cursor.GetY()))
 		{
-			mReg.objList.SwitchFaction(mReg.cursor.GetX(), mReg.cursor.GetY(), FactionInfo.AI_PLAYER_HALIENS);
+			mReg.objList.SwitchFaction(mReg.cursor.GetX(), mReg.cursor.GetY(), Faction.ENEMY);
 			return;
 		}
 		if (mReg.objList.IsOutpostEnemy(mReg.cursor.GetX(), mReg.cursor.GetY()))
 		{
-			mReg.objList.SwitchFaction(mReg.cursor.GetX(), mReg.cursor.GetY(), FactionInfo.HUMAN_PLAYER);
+			mReg.objList.SwitchFaction(mReg.cursor.GetX(), mReg.cursor.GetY(), Faction.ALLY);
 			return;
 		}
 		// --- pillar ---
 		if (mReg.objList.IsPillarEnemy(mReg.cursor.GetX(), mReg.cursor.GetY()))
 		{
-			mReg.objList.SwitchFaction(mReg.cursor.GetX(), mReg.cursor.GetY(), FactionInfo.HUMAN_PLAYER);
+			mReg.objList.SwitchFaction(mReg.cursor.GetX(), mReg.cursor.GetY(), Faction.ALLY);
 			return;
 		}
 		if (mReg.objList.IsPillarAlly(mReg.cursor.GetX(), mReg.cursor.GetY()))
 		{
-			mReg.objList.SwitchFaction(mReg.cursor.GetX(), mReg.cursor.GetY(), FactionInfo.AI_PLAYER_MAHAR);
+			mReg.objList.SwitchFaction(mReg.cursor.GetX(), mReg.cursor.GetY(), Faction.NEUTRAL);
 			return;
 		}
 		if (mReg.objList.IsPillarNeutral(mReg.cursor.GetX(), mReg.cursor.GetY()))
 		{
-			mReg.objList.SwitchFaction(mReg.cursor.GetX(), mReg.cursor.GetY(), FactionInfo.AI_PLAYER_HALIENS);
+			mReg.objList.SwitchFaction(mReg.cursor.GetX(), mReg.cursor.GetY(), Faction.ENEMY);
 			return;
 		}
 		// --- kill all outposts / pillars ---
@@ -1604,9 +1604,9 @@ public class GameService
 		{
 			if (mReg.objList.IsOutpostEnemy(thisObj.GetX(), thisObj.GetY()))
 			{
-				mReg.objList.SwitchFaction(thisObj.GetX(), thisObj.GetY(), FactionInfo.HUMAN_PLAYER);
+				mReg.objList.SwitchFaction(thisObj.GetX(), thisObj.GetY(), Faction.ALLY);
 				nextAllyListResetRequired = true;
-				mReg.cmdQueue.CheckEvent(new GameEvent(GameEventType.ForcedRetreat, FactionInfo.HUMAN_PLAYER,
+				mReg.cmdQueue.CheckEvent(new GameEvent(GameEvent.EVT_POOL_CONQUERED, Faction.ALLY,
 					string.Empty, -1, GameEvent.IGNORE_COORD, GameEvent.IGNORE_COORD, null));
 			}
 			else if (mReg.objList.IsPillarEnemy(thisObj.GetX(), thisObj.GetY()))
@@ -1615,12 +1615,12 @@ public class GameService
 				// pool. A neutral pillar adds one slot only to the ally pool.
 				mReg.allyPool.SetMaxActiveFactionMembers(mReg.allyPool.GetMaxActiveFactionMembers() + 1);
 				mReg.enemyPool.SetMaxActiveFactionMembers(mReg.enemyPool.GetMaxActiveFactionMembers() - 1);
-				mReg.objList.SwitchFaction(thisObj.GetX(), thisObj.GetY(), FactionInfo.HUMAN_PLAYER);
+				mReg.objList.SwitchFaction(thisObj.GetX(), thisObj.GetY(), Faction.ALLY);
 			}
 			else if (mReg.objList.IsPillarNeutral(thisObj.GetX(), thisObj.GetY()))
 			{
 				mReg.allyPool.SetMaxActiveFactionMembers(mReg.allyPool.GetMaxActiveFactionMembers() + 1);
-				mReg.objList.SwitchFaction(thisObj.GetX(), thisObj.GetY(), FactionInfo.HUMAN_PLAYER);
+				mReg.objList.SwitchFaction(thisObj.GetX(), thisObj.GetY(), Faction.ALLY);
 			}
 		}
 		// --- kill all enemies in the end ---
@@ -1676,7 +1676,7 @@ public class GameService
 		if (mReg.game.Cmp().GetId().Equals(CampaignRecord.TUTORIAL_ID))
 		{
 			// --- ask user if tutorial and all lessons passed ---
-			if ((cmp.accomplishedScenarios == CampaignRecord.CAMPAIGN_UNLOCK)
+			if ((cmp.accomplishedScenarios == GameConfiguration.NO_FREE_TO_PLAY)
 				&& firstNotification)
 			{
 				mReg.game.dlgMessage.Show(mReg, string.Empty, "Start the main story by tapping on the 'Menu' button below and 'New Campaign' afterwards.^^"
@@ -1689,7 +1689,7 @@ public class GameService
 		}
 
 		// --- ask user for full version if all scenarios accomplished ---
-		if (!mReg.iap.IsFullVersion() && (cmp.accomplishedScenarios == CampaignRecord.CAMPAIGN_UNLOCK))
+		if (!mReg.iap.IsFullVersion() && (cmp.accomplishedScenarios == GameConfiguration.NO_FREE_TO_PLAY))
 		{
 			// --- digits are stripped from the texts ---
 			Regex regEx = new Regex(@"[0-9]");
@@ -1701,7 +1701,7 @@ public class GameService
 		}
 
 		// --- ask user to restore the purchase if progress exceeds the free version ---
-		if (!mReg.iap.IsFullVersion() && (cmp.accomplishedScenarios > CampaignRecord.CAMPAIGN_UNLOCK))
+		if (!mReg.iap.IsFullVersion() && (cmp.accomplishedScenarios > GameConfiguration.NO_FREE_TO_PLAY))
 		{
 			// --- digits are stripped from the texts ---
 			Regex regEx = new Regex(@"[0-9]");
@@ -1754,7 +1754,7 @@ public class GameService
 			mReg.lastUsedSeed = Randomizer.getInt(100000, 900000);
 			Randomizer.SetPseudoSeed(mReg.lastUsedSeed);
 
-			mReg.sm.SetScenarioState(ManagerScenario.STATE_INTERRUPTED);
+			mReg.sm.SetScenarioState(ManagerScenario.STATE_CAMP_DECISION);
 			mReg.sm.SetCanBeFinished(true);
 
 			mReg.game.isBusy = false;
@@ -1768,7 +1768,7 @@ public class GameService
 	// --- save full scenario ---
 	public void AutoSave()
 	{
-		mReg.pm.Save(mReg, GameOptions.MODE_LOCAL, GameSaves.AUTO_SAVE, mReg.sm.GetCampaignId(),
+		mReg.pm.Save(mReg, GameSavesList.MODE_LOCAL, GameSavesList.FILE_ID_AUTOSAVE, mReg.sm.GetCampaignId(),
 			mReg.sm.GetScenId(), mReg.sm.GetTurnNo(), mReg.tileGrid);
 	}
 
@@ -1776,13 +1776,13 @@ public class GameService
 	public void SuspendSave()
 	{
 		// --- do not save if cursor resp. char position was changed so far ---
-		if ((mReg.action.GetUIState() != ManagerAction.UI_MODE_SELECT_CHAR)
+		if ((mReg.action.GetUIState() != ManagerAction.UI_STATE_START)
 			&& !mReg.ce.GetActionChar().GetXY().Equals(mReg.ce.GetActionCharOrigCoord()))
 		{
 			return;
 		}
 		int thisScenId = mReg.sm.GetScenId();
-		mReg.pm.Save(mReg, GameOptions.MODE_LOCAL, GameSaves.SUSPENDED_SCENARIO, mReg.sm.GetCampaignId(),
+		mReg.pm.Save(mReg, GameSavesList.MODE_LOCAL, GameSavesList.FILE_ID_SUSPENSION, mReg.sm.GetCampaignId(),
 			thisScenId, mReg.sm.GetTurnNo(), mReg.tileGrid);
 	}
 

@@ -1,5 +1,8 @@
 using UnityEngine;
 
+/// <summary>
+/// Purchase interface for unlocking the full version.
+/// </summary>
 public interface IIAP
 {
     bool IsFullVersion();

@@ -16,6 +16,8 @@ public class Item
 	/// </summary>
 	public const byte TYPE_WPN_NONE       = 255;
 	public const byte TYPE_ARMOR_NONE      = 254;
+	// type of an empty equipment slot (ManagerItems.UnequipItem writes 0, Char reads 0 as empty)
+	public const byte TYPE_NONE            = 0;
 	// for ShopBuySell.TYPE_LIST_ALL
 	public const byte TYPE_ALL             = 200;
 	
@@ -201,6 +203,15 @@ public class Item
 	};
 	
 	#endregion
+
+	#region ATTACK TYPES
+	// attack (damage) types: EngineCharacter.CalculateHPLoss picks D-Phy, D-Mag or D-Bow for 1..3;
+	// any other type meets the lowest of the three defences
+	public const int ATK_TYPE_PHY    = 1;
+	public const int ATK_TYPE_MAG    = 2;
+	public const int ATK_TYPE_BOW    = 3;
+	public const int ATK_TYPE_PIERCE = 4;
+	#endregion
 	#endregion CONSTANTS and CONSTANT Types
 	
 	public byte type;
@@ -230,40 +241,40 @@ public class Item
 	public bool flagEquipped;
 	
 	/// <summary>
-	/// Maps a Char.ATTRIB_ code to the matching stat of this item. Codes without a matching field
+	/// Maps an Attributes code to the matching stat of this item. Codes without a matching field
 	/// give 0 rather than failing.
 	/// </summary>
 	public int GetValueForAttributeType(byte attributeType)
 	{
 		switch (attributeType)
 		{	
-		case Char.ATTRIB_MAX_HP:
+		case Attributes.HP_MAX:
 			return hp;
-		case Char.ATTRIB_HP_REGEN:
+		case Attributes.HP_REGEN:
 			return hpRegen;
-		case Char.ATTRIB_MAX_MP:
+		case Attributes.MP_MAX:
 			return mp;
-		case Char.ATTRIB_MP_REGEN:
+		case Attributes.MP_REGEN:
 			return mpRegen;
-		case Char.ATTRIB_ATK:
+		case Attributes.ATK:
 			return atk;
-		case Char.ATTRIB_POW:
+		case Attributes.POW:
 			return pow;
-		case Char.ATTRIB_CRIT_CHANCE:
+		case Attributes.CRIT:
 			return critChance;
-		case Char.ATTRIB_MOV:
+		case Attributes.MOV_RG:
 			return movRange;
-		case Char.ATTRIB_DEF_PHY:
+		case Attributes.DPHY:
 			return defPhy;
-		case Char.ATTRIB_DEF_MAG:
+		case Attributes.DMAG:
 			return defMag;
-		case Char.ATTRIB_DEF_BOW:
+		case Attributes.DBOW:
 			return defBow;
-		case Char.ATTRIB_RETALIATION:
+		case Attributes.RETALIATE:
 			return retaliate;
-		case Char.ATTRIB_LUCK:
+		case Attributes.LUCK:
 			return luck;
-		case Char.ATTRIB_XP_BONUS:
+		case Attributes.XP_BONUS:
 			return xpBonus;
 		default:
 			return 0;
@@ -285,67 +296,67 @@ public class Item
 		if (hpRegen > primaryAmount)
 		{
 			primaryAmount = hpRegen;
-			primaryType = Char.ATTRIB_HP_REGEN;
+			primaryType = Attributes.HP_REGEN;
 		}
 		if (mp > primaryAmount)
 		{
 			primaryAmount = mp;
-			primaryType = Char.ATTRIB_MAX_MP;
+			primaryType = Attributes.MP_MAX;
 		}
 		if (mpRegen > primaryAmount)
 		{
 			primaryAmount = mpRegen;
-			primaryType = Char.ATTRIB_MP_REGEN;
+			primaryType = Attributes.MP_REGEN;
 		}
 		if (atk > primaryAmount)
 		{
 			primaryAmount = atk;
-			primaryType = Char.ATTRIB_ATK;
+			primaryType = Attributes.ATK;
 		}
 		if (pow > primaryAmount)
 		{
 			primaryAmount = pow;
-			primaryType = Char.ATTRIB_POW;
+			primaryType = Attributes.POW;
 		}
 		if (critChance > primaryAmount)
 		{
 			primaryAmount = critChance;
-			primaryType = Char.ATTRIB_CRIT_CHANCE;
+			primaryType = Attributes.CRIT;
 		}
 		if (movRange > primaryAmount)
 		{
 			primaryAmount = movRange;
-			primaryType = Char.ATTRIB_MOV;
+			primaryType = Attributes.MOV_RG;
 		}
 		if (defPhy > primaryAmount)
 		{
 			primaryAmount = defPhy;
-			primaryType = Char.ATTRIB_DEF_PHY;
+			primaryType = Attributes.DPHY;
 		}
 		if (defMag > primaryAmount)
 		{
 			primaryAmount = defMag;
-			primaryType = Char.ATTRIB_DEF_MAG;
+			primaryType = Attributes.DMAG;
 		}
 		if (defBow > primaryAmount)
 		{
 			primaryAmount = defBow;
-			primaryType = Char.ATTRIB_DEF_BOW;
+			primaryType = Attributes.DBOW;
 		}
 		if (retaliate > primaryAmount)
 		{
 			primaryAmount = retaliate;
-			primaryType = Char.ATTRIB_RETALIATION;
+			primaryType = Attributes.RETALIATE;
 		}
 		if (luck > primaryAmount)
 		{
 			primaryAmount = luck;
-			primaryType = Char.ATTRIB_LUCK;
+			primaryType = Attributes.LUCK;
 		}
 		if (xpBonus > primaryAmount)
 		{
 			primaryAmount = xpBonus;
-			primaryType = Char.ATTRIB_XP_BONUS;
+			primaryType = Attributes.XP_BONUS;
 		}
 		return primaryType;
 	}
@@ -421,13 +432,13 @@ public class Item
 		// between is rare.
 		if (this.type <= STANDARD_ITEMS_MAX_ID)
 		{
-			return FontHP.COLOR_WHITE;
+			return GameConfiguration.COLOR_WHITE;
 		}
 		else if (this.type >= LEGENDARY_ITEMS_MIN_ID)
 		{
-			return FontHP.COLOR_PINK;
+			return GameConfiguration.COLOR_ITEM_PURPLE;
 		}
 		// normal rare ones
-		return FontHP.COLOR_GREEN;
+		return GameConfiguration.COLOR_GREEN;
 	}
 }

@@ -58,7 +58,7 @@ public class ItemAssignEntry {
 
         fontNumber = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera, 0.78f);
         fontNumber.transform.parent = parent.transform;
-        fontNumber.SetColorMaterial(MATERIAL_IDX.FONT_GENERIC_3);
+        fontNumber.SetColorMaterial(GameConfiguration.COLOR_TEXT);
 
         // character sprite
         if (chr == null) {
@@ -160,14 +160,14 @@ public class ItemAssignEntry {
         // An empty or null delta string shows as "No change" in the neutral colour.
         if (string.IsNullOrEmpty(s)) {
             s = "No change";
-            fontDelta.SetColorMaterial(MATERIAL_IDX.FONT_GENERIC_0);
+            fontDelta.SetColorMaterial(GameConfiguration.COLOR_WHITE);
         } else {
             fontDelta.SetColorMaterial(mReg.items.GetAttributeDelatColor(chr, newItem));
         }
         fontDelta.SetText(s, 0.15f, 0f);
 
         // Active state
-        fontName.SetColorMaterial(MATERIAL_IDX.FONT_GENERIC_3);
+        fontName.SetColorMaterial(GameConfiguration.COLOR_TEXT);
 
         // tempMarker
         if (chr.tempMarker) {

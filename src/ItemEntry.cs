@@ -66,7 +66,7 @@ public class ItemEntry {
         // text
         fontName = mReg.factory.CreateScreenFont(mReg, mReg.game.scrollListCamera.camera, localScale);
         fontName.transform.parent = parent.transform;
-        fontName.SetColorMaterial(MATERIAL_IDX.FONT_GENERIC_3);
+        fontName.SetColorMaterial(GameConfiguration.COLOR_TEXT);
 
         // text char name
         fontCharNameBestFit = mReg.factory.CreateScreenFont(mReg, mReg.game.scrollListCamera.camera, localScale -0.22f);
@@ -80,7 +80,7 @@ public class ItemEntry {
         // equip price
         fontPrice = mReg.factory.CreateScreenFont(mReg, mReg.game.scrollListCamera.camera, localScale);
         fontPrice.transform.parent = parent.transform;
-        fontPrice.SetColorMaterial(MATERIAL_IDX.FONT_GENERIC_3);
+        fontPrice.SetColorMaterial(GameConfiguration.COLOR_TEXT);
 
         // position ysPos = entryIndex * yInc
         SetPosition((float)entryIndex * GetHeight(), shopMode, flagSelectUnit);
@@ -98,7 +98,7 @@ public class ItemEntry {
 
         // Only equip mode shows the unit-name line; in select-unit mode the price label moves down
         // to the unit-name row.
-        if (shopMode == CmodeShop.SHOP_MODE_2_EQUIP) {
+        if (shopMode == PanelItemManager.MODE_EQUIP) {
             if (flagSelectUnit) {
                 fontPrice.SetPosition(0.71f, yPos + 0.060f, -2f);
             } else {
@@ -161,22 +161,22 @@ public class ItemEntry {
         }
 
         // equipped flag
-        if (shopMode != CmodeShop.SHOP_MODE_1_BUY_ITEM && item.flagEquipped) {
+        if (shopMode != PanelItemManager.MODE_BUY && item.flagEquipped) {
             spriteEquipped.SetActive(true);
         } else {
             spriteEquipped.SetActive(false);
         }
 
         // Shop mode
-        if (shopMode == CmodeShop.SHOP_MODE_2_EQUIP) {
+        if (shopMode == PanelItemManager.MODE_EQUIP) {
             // price
-            fontPrice.SetColorMaterial(MATERIAL_IDX.FONT_GENERIC_0);
+            fontPrice.SetColorMaterial(GameConfiguration.COLOR_WHITE);
 
             // Color
             fontName.SetColorMaterial(item.GetColor());
 
             // attribs
-            fontAttributes.SetColorMaterial(MATERIAL_IDX.FONT_GENERIC_0);
+            fontAttributes.SetColorMaterial(GameConfiguration.COLOR_WHITE);
 
             // silver coins hidden
             spriteCoins.SetActive(false);
@@ -204,20 +204,20 @@ public class ItemEntry {
             fontCharNameBestFit.SetActive(false);
 
             int itemPrice = item.price;
-            if (shopMode == CmodeShop.SHOP_MODE_3_REPAIR_ITEM) {
+            if (shopMode == PanelItemManager.MODE_SELL) {
                 // Repair costs 20% of price in integer maths: price 47 gives 9.
                 itemPrice = itemPrice * 20 / 100;
             }
             fontPrice.SetText("" + itemPrice);
 
             // Active state
-            if (shopMode == CmodeShop.SHOP_MODE_1_BUY_ITEM && item.price > Char.GetSilver()) {
+            if (shopMode == PanelItemManager.MODE_BUY && item.price > Char.GetSilver()) {
                 fontName.SetColorMaterial(8);
                 fontPrice.SetColorMaterial(8);
                 fontAttributes.SetColorMaterial(8);
             } else {
-                fontPrice.SetColorMaterial(MATERIAL_IDX.FONT_GENERIC_0);
-                fontAttributes.SetColorMaterial(MATERIAL_IDX.FONT_GENERIC_0);
+                fontPrice.SetColorMaterial(GameConfiguration.COLOR_WHITE);
+                fontAttributes.SetColorMaterial(GameConfiguration.COLOR_WHITE);
                 fontName.SetColorMaterial(item.GetColor());
             }
         }

@@ -255,7 +255,7 @@ public class ItemSpec
 			//Bronze Carver(1)-Ultimate Sword(21)
 			
 			//Normal-Level Swords
-			case ItemManager.SWORD_NORMAL_1:
+			case Item.TYPE_WPN_SWORD:
 				
 				SetWpnNormal1Attributes(item);
 				// Price is taken after SetWpnNormal1Attributes, because GetWpnBuyPrice sums atk,
@@ -265,7 +265,7 @@ public class ItemSpec
 				item.name = BLADE_TYPE[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)];
 				break;
 				
-			case ItemManager.SWORD_NORMAL_2:
+			case Item.TYPE_WPN_SWORD_2:
 				
 				SetWpnNormal2Attributes(item);
 				item.price = GetWpnBuyPrice(item);
@@ -273,7 +273,7 @@ public class ItemSpec
 				item.name = "Jagged " + BLADE_TYPE[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)];
 				break;
 				
-			case ItemManager.SWORD_NORMAL_3:
+			case Item.TYPE_WPN_SWORD_3:
 				
 				SetWpnNormal3Attributes(item);
 				item.price = GetWpnBuyPrice(item);
@@ -282,7 +282,7 @@ public class ItemSpec
 				break;				
 				
 			//Rare Swords: Major Damage and Status Change
-			case ItemManager.SWORD_RARE_TIER1:
+			case Item.TYPE_WPN_SWORD_RARE:
 				
 				SetWpnRare1Attributes(item);
 				item.price = GetWpnBuyPrice(item);			
@@ -303,7 +303,7 @@ public class ItemSpec
 				break;
 				
 			//Rare Swords: Major Damage or Ability
-			case ItemManager.SWORD_RARE_TIER2:
+			case Item.TYPE_WPN_SWORD_RARE_2:
 				
 				SetWpnRare2Attributes(item);
 				item.price = GetWpnBuyPrice(item);
@@ -321,9 +321,9 @@ public class ItemSpec
 				break;
 			
 			//Rare Sword: Major Damage or Ability
-			case ItemManager.SWORD_RARE_TIER3:
+			case Item.TYPE_WPN_SWORD_RARE_3:
 				
-				// SWORD_RARE_TIER3 uses the same stats as tier 2; only its abilities and names
+				// TYPE_WPN_SWORD_RARE_3 uses the same stats as tier 2; only its abilities and names
 				// differ.
 				SetWpnRare2Attributes(item);
 				item.price = GetWpnBuyPrice(item);
@@ -340,7 +340,7 @@ public class ItemSpec
 				}
 				break;
 			//Legendary Weapon
-			case ItemManager.LEGENDARY_WPN_1:
+			case Item.TYPE_WPN_SWORD_LEGENDARY:
 				
 				SetWpnEpicAttributes(item);
 				item.classAbility = 5;
@@ -353,27 +353,27 @@ public class ItemSpec
 				break;
 				
 			//Normal-Level Spears
-			case ItemManager.SPEAR_NORMAL_1:
+			case Item.TYPE_WPN_SPEAR:
 				
 				SetWpnNormal1Attributes(item);
 				item.price = GetWpnBuyPrice(item);		
 				item.name = SPEAR_TYPE[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)];				
 				break;
-			case ItemManager.SPEAR_NORMAL_2:
+			case Item.TYPE_WPN_SPEAR_2:
 				
 				SetWpnNormal2Attributes(item);
 				item.price = GetWpnBuyPrice(item);
 								
 				item.name = "Jagged " + SPEAR_TYPE[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)];
 				break;
-			case ItemManager.SPEAR_NORMAL_3:
+			case Item.TYPE_WPN_SPEAR_3:
 				
 				SetWpnNormal3Attributes(item);
 				item.price = GetWpnBuyPrice(item);
 				item.name = "Broad " + SPEAR_TYPE[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)];
 				break;	
 			//Rare Spears: Major Damage and Status Change
-			case ItemManager.SPEAR_RARE_TIER1:
+			case Item.TYPE_WPN_SPEAR_RARE:
 
 				SetWpnRare1Attributes(item);
 				item.price = GetWpnBuyPrice(item);
@@ -390,7 +390,7 @@ public class ItemSpec
 				}
 				break;
 			//Rare Spears: Major Damage or Ability
-			case ItemManager.SPEAR_RARE_TIER2:
+			case Item.TYPE_WPN_SPEAR_RARE_2:
 
 				SetWpnRare2Attributes(item);
 				item.price = GetWpnBuyPrice(item);
@@ -407,7 +407,7 @@ public class ItemSpec
 				}		
 				break;
 			//Rare Spear: Major Damage or Ability
-			case ItemManager.SPEAR_RARE_TIER3:
+			case Item.TYPE_WPN_SPEAR_RARE_3:
 
 				SetWpnRare2Attributes(item);
 				item.price = GetWpnBuyPrice(item);
@@ -424,7 +424,7 @@ public class ItemSpec
 				}
 				break;
 			//Legendary Weapon
-			case ItemManager.LEGENDARY_WPN_2:
+			case Item.TYPE_WPN_SPEAR_LEGENDARY:
 				
 				SetWpnEpicAttributes(item);
 				item.price = GetWpnBuyPrice(item) * 3 / 2;
@@ -432,26 +432,26 @@ public class ItemSpec
 				break;
 				
 			//Normal-Level Bows
-			case ItemManager.BOW_NORMAL_1:
+			case Item.TYPE_WPN_BOW:
 				
 				SetWpnNormal1Attributes(item);
 				item.price = GetWpnBuyPrice(item);
 				item.name = BOW_TYPE[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)];
 				break;
-			case ItemManager.BOW_NORMAL_2:
+			case Item.TYPE_WPN_BOW_2:
 				
 				SetWpnNormal2Attributes(item);
 				item.price = GetWpnBuyPrice(item);
 				item.name = "Curved " + BOW_TYPE[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)];
 				break;
-			case ItemManager.BOW_NORMAL_3:
+			case Item.TYPE_WPN_BOW_3:
 				
 				SetWpnNormal3Attributes(item);
 				item.price = GetWpnBuyPrice(item);
 				item.name = "Fine " + BOW_TYPE[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)];
 				break;				
 			//Rare Bows: Major Damage and Status Change			
-			case ItemManager.BOW_RARE_TIER1:
+			case Item.TYPE_WPN_BOW_RARE:
 
 				SetWpnRare1Attributes(item);
 				item.price = GetWpnBuyPrice(item);
@@ -469,7 +469,7 @@ public class ItemSpec
 				break;
 				
 			//Rare Bows: Major Damage or Ability
-			case ItemManager.BOW_RARE_TIER2:
+			case Item.TYPE_WPN_BOW_RARE_2:
 
 				SetWpnRare2Attributes(item);
 				item.price = GetWpnBuyPrice(item);
@@ -486,7 +486,7 @@ public class ItemSpec
 				}
 				break;
 			//Rare Bow: Major Damage or Ability
-			case ItemManager.BOW_RARE_TIER3:
+			case Item.TYPE_WPN_BOW_RARE_3:
 
 				SetWpnRare2Attributes(item);
 				item.price = GetWpnBuyPrice(item);
@@ -502,7 +502,7 @@ public class ItemSpec
 				}
 				break;
 			//Legendary Weapon
-			case ItemManager.LEGENDARY_WPN_3:
+			case Item.TYPE_WPN_BOW_LEGENDARY:
 				
 				SetWpnEpicAttributes(item);
 				item.price = GetWpnBuyPrice(item) * 3 / 2;
@@ -510,7 +510,7 @@ public class ItemSpec
 				break;
 			
 			//Normal-Level Staves
-			case ItemManager.STAFF_NORMAL_1:
+			case Item.TYPE_WPN_STAFF:
 				
 				// Staves set pow directly in each case rather than using the shared
 				// Set...Attributes helpers, so a change to those helpers does not affect staves.
@@ -520,7 +520,7 @@ public class ItemSpec
 				item.name = STAFF_TYPE[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)];
 				break;
 				
-			case ItemManager.STAFF_NORMAL_2:
+			case Item.TYPE_WPN_STAFF_2:
 				
 				item.pow = 2 + item.lvl * 11 / 8;
 				item.critChance = 1 + item.lvl / 2;
@@ -529,7 +529,7 @@ public class ItemSpec
 				item.name = "Fiery " + STAFF_TYPE[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)];
 				break;
 				
-			case ItemManager.STAFF_NORMAL_3:
+			case Item.TYPE_WPN_STAFF_3:
 				
 				item.pow = 2 + item.lvl * 11 / 8;
 				// 4 / 8 is half a point per level with integer division; level 5 gives 2 + 20 / 8
@@ -541,7 +541,7 @@ public class ItemSpec
 				break;
 							
 			//Rare Staves: Major Damage and Status Change			
-			case ItemManager.STAFF_RARE_TIER1:
+			case Item.TYPE_WPN_STAFF_RARE:
 				
 				item.pow = 4 + item.lvl * 3 / 2;
 				item.critChance = 1 + item.lvl;
@@ -552,7 +552,7 @@ public class ItemSpec
 				break;
 				
 			//Rare Staves: Major Damage or Ability
-			case ItemManager.STAFF_RARE_TIER2:
+			case Item.TYPE_WPN_STAFF_RARE_2:
 				
 				item.pow = 4 + item.lvl * 3 / 2;
 				item.atk = 2 + item.lvl;
@@ -571,7 +571,7 @@ public class ItemSpec
 				break;
 			
 			//Rare Staff: Major Damage or Ability
-			case ItemManager.STAFF_RARE_TIER3:
+			case Item.TYPE_WPN_STAFF_RARE_3:
 				
 				item.pow = 4 + item.lvl * 3 / 2;
 				item.atk = 2 + item.lvl;
@@ -589,7 +589,7 @@ public class ItemSpec
 				}
 				break;
 			//Legendary Weapon
-			case ItemManager.LEGENDARY_WPN_4:
+			case Item.TYPE_WPN_STAFF_LEGENDARY:
 
 				item.pow = 4 + item.lvl * 10 / 8;
 				item.atk = 5 + item.lvl * 3 / 8;
@@ -603,7 +603,7 @@ public class ItemSpec
 //ARMOR
 /////////////////////////////////////////////////////////////////////////
 			//Cloth Armor
-			case ItemManager.ARMOR_ROBE_DEFAULT:
+			case Item.TYPE_ARMOR_ROBE:
 				
 				// Example at level 5: defMag = 2 + 50 / 7 = 9, and the price is (0 + 9 + 0 + 5) *
 				// 8 = 112.
@@ -611,14 +611,14 @@ public class ItemSpec
 				item.price = GetArmorClothBuyPrice(item);
 				item.name = CLOTH_QUALITY[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)] + " Robe";
 				break;
-			case ItemManager.ARMOR_TUNIC_DEFAULT:
+			case Item.TYPE_ARMOR_ROBE_2:
 				
 				item.defMag = 1 + (itemLvl * 6 / ITEM_ARMOR_DIVISOR);
 				item.defPhy = 1 + (itemLvl * 4 / ITEM_ARMOR_DIVISOR);
 				item.price = GetArmorClothBuyPrice(item);
 				item.name = CLOTH_QUALITY[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)] + " Tunic";
 				break;
-			case ItemManager.ARMOR_COAT_DEFAULT:
+			case Item.TYPE_ARMOR_ROBE_3:
 				
 				item.defMag = 1 + (itemLvl * 6 / ITEM_ARMOR_DIVISOR);
 				item.defBow = 1 + (itemLvl * 4 / ITEM_ARMOR_DIVISOR);
@@ -627,7 +627,7 @@ public class ItemSpec
 				break;
 				
 			//Rare Cloth Armor
-			case ItemManager.ARMOR_TUNIC_RARE:
+			case Item.TYPE_ARMOR_ROBE_RARE:
 				
 				item.defMag = 3 + (itemLvl * 6 / ITEM_ARMOR_DIVISOR);
 				item.defPhy = 3 + (itemLvl * 3 / ITEM_ARMOR_DIVISOR);
@@ -636,7 +636,7 @@ public class ItemSpec
 				item.name = "Superb " + CLOTH_QUALITY[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)] + " Tunic";
 				break;
 				
-			case ItemManager.ARMOR_COAT_RARE:
+			case Item.TYPE_ARMOR_ROBE_RARE_2:
 
 				item.defMag = 3 + (itemLvl * 6 / ITEM_ARMOR_DIVISOR);
 				item.defBow = 3 + (itemLvl * 3 / ITEM_ARMOR_DIVISOR);
@@ -655,7 +655,7 @@ public class ItemSpec
 				break;
 			
 			//Legendary Armor
-			case ItemManager.LEGENDARY_ARMOR_1:
+			case Item.TYPE_ARMOR_ROBE_LEGENDARY:
 
 				item.defMag = 3 + (itemLvl * 7 / ITEM_ARMOR_DIVISOR);
 				item.defPhy = 3 + (itemLvl * 7 / ITEM_ARMOR_DIVISOR);
@@ -666,14 +666,14 @@ public class ItemSpec
 				break;
 			
 			//Leather Armor
-			case ItemManager.ARMOR_LEATHER_DEFAULT:
+			case Item.TYPE_ARMOR_LEATHER:
 
 				item.defBow = 2 + (itemLvl * 10 / ITEM_ARMOR_DIVISOR);
 				item.price = GetArmorLeatherBuyPrice(item);
 				item.name = LEATHER_QUALITY[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)] + " Leather";
 				break;
 				
-			case ItemManager.ARMOR_SUEDE_DEFAULT:
+			case Item.TYPE_ARMOR_LEATHER_2:
 
 				item.defBow = 1 + (itemLvl * 6 / ITEM_ARMOR_DIVISOR);
 				item.defMag = 1 + (itemLvl * 4 / ITEM_ARMOR_DIVISOR);
@@ -681,7 +681,7 @@ public class ItemSpec
 				item.name = LEATHER_QUALITY[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)] + " Suede";
 				break;
 					
-			case ItemManager.ARMOR_HIDE_DEFAULT:
+			case Item.TYPE_ARMOR_LEATHER_3:
 
 				item.defBow = 1 + (itemLvl * 6 / ITEM_ARMOR_DIVISOR);
 				item.defPhy = 1 + (itemLvl * 4 / ITEM_ARMOR_DIVISOR);
@@ -690,7 +690,7 @@ public class ItemSpec
 				break;
 					
 			//Rare Leather Armor
-			case ItemManager.ARMOR_SUEDE_RARE:
+			case Item.TYPE_ARMOR_LEATHER_RARE:
 
 				item.defBow = 3 + (itemLvl * 6 / ITEM_ARMOR_DIVISOR);
 				item.defMag = 3 + (itemLvl * 6 / ITEM_ARMOR_DIVISOR);
@@ -708,7 +708,7 @@ public class ItemSpec
 				}
 				break;
 				
-			case ItemManager.ARMOR_HIDE_RARE:
+			case Item.TYPE_ARMOR_LEATHER_RARE_2:
 
 				item.defBow = 3 + (itemLvl * 6 / ITEM_ARMOR_DIVISOR);
 				item.defPhy = 3 + (itemLvl * 6 / ITEM_ARMOR_DIVISOR);
@@ -727,7 +727,7 @@ public class ItemSpec
 				break;
 		
 			//Legendary Leather Armor
-			case ItemManager.LEGENDARY_ARMOR_2:
+			case Item.TYPE_ARMOR_LEATHER_LEGENDARY:
 
 				item.defBow = 3 + (itemLvl * 7 / ITEM_ARMOR_DIVISOR);
 				item.defMag = 3 + (itemLvl * 7 / ITEM_ARMOR_DIVISOR);
@@ -738,14 +738,14 @@ public class ItemSpec
 				break;
 			
 			//Metals
-			case ItemManager.ARMOR_PLATE_DEFAULT:
+			case Item.TYPE_ARMOR_PLATE:
 
 				item.defPhy = 2 + (itemLvl * 10 / ITEM_ARMOR_DIVISOR);
 				item.price = GetArmorMetalBuyPrice(item);
 				item.name = METAL_ARMOR_TYPE[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)] + " Plate Mail";
 				break;
 			
-			case ItemManager.ARMOR_CHAIN_DEFAULT:
+			case Item.TYPE_ARMOR_PLATE_2:
 
 				item.defPhy = 1 + (itemLvl * 6 / ITEM_ARMOR_DIVISOR);
 				item.defBow = 1 + (itemLvl * 4 / ITEM_ARMOR_DIVISOR);
@@ -753,7 +753,7 @@ public class ItemSpec
 				item.name = METAL_ARMOR_TYPE[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)] + " Chain Mail";
 				break;
 					
-			case ItemManager.ARMOR_MITHRIL_DEFAULT:
+			case Item.TYPE_ARMOR_PLATE_3:
 				item.defPhy = 1 + (itemLvl * 6 / ITEM_ARMOR_DIVISOR);
 				item.defMag = 1 + (itemLvl * 4 / ITEM_ARMOR_DIVISOR);
 				item.price = GetArmorMetalBuyPrice(item);
@@ -761,7 +761,7 @@ public class ItemSpec
 				break;
 			
 			//Rare Metals
-			case ItemManager.ARMOR_CHAIN_RARE:
+			case Item.TYPE_ARMOR_PLATE_RARE:
 
 				item.defPhy = 3 + (itemLvl * 6 / ITEM_ARMOR_DIVISOR);
 				item.defBow = 3 + (itemLvl * 6 / ITEM_ARMOR_DIVISOR);
@@ -771,7 +771,7 @@ public class ItemSpec
 				item.name = "Loyal " + METAL_ARMOR_TYPE[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)] + " Plate Mail";
 				break;
 				
-			case ItemManager.ARMOR_MITHRIL_RARE:
+			case Item.TYPE_ARMOR_PLATE_RARE_2:
 				// Here the ability and name are set before the defence values, but this order does
 				// not matter because the price is still computed last, after both defences are
 				// set.
@@ -792,7 +792,7 @@ public class ItemSpec
 				break;
 				
 			//Legendary Metals
-			case ItemManager.LEGENDARY_ARMOR_3:
+			case Item.TYPE_ARMOR_PLATE_LEGENDARY:
 				// Legendary metal armour grows one defence per level with no ITEM_ARMOR_DIVISOR,
 				// and hpRegen is not part of the metal price formula.
 				item.defPhy = 3 + (itemLvl);
@@ -807,7 +807,7 @@ public class ItemSpec
 //ACCESSORIES
 /////////////////////////////////////////////////////////////////////////
 			//Amulets Class A
-			case ItemManager.AMULET_ACLS_HP:
+			case Item.TYPE_AMULET_HEALTH:
 				
 				item.hp = itemLvl * 2;
 				// Amulet prices take a bonus value, not the item, so each case decides how much
@@ -815,7 +815,7 @@ public class ItemSpec
 				item.price = GetAmuletBuyPrice(item.hp, itemLvl);
 				item.name = GEM_QUALITY[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)] + " HP Amulet";
 				break;
-			case ItemManager.AMULET_ACLS_MP:
+			case Item.TYPE_AMULET_SKILLS:
 				
 				item.mp = itemLvl * 5 / 2;
 				item.mpRegen = 1 + itemLvl / 3;
@@ -824,7 +824,7 @@ public class ItemSpec
 				item.price = GetAmuletBuyPrice(item.mp * 2 / 3, itemLvl);
 				item.name = GEM_QUALITY[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)] + " MP Amulet";
 				break;
-			case ItemManager.AMULET_ACLS_BOTH:
+			case Item.TYPE_AMULET_DUAL_HOLY:
 				
 				item.hp = itemLvl * 12 / 8;
 				item.mpRegen = 1 + itemLvl / 4;
@@ -833,7 +833,7 @@ public class ItemSpec
 				break;
 			
 			//Amulets Class B
-			case ItemManager.AMULET_BCLS_STATUS_RESIST:
+			case Item.TYPE_AMULET_RARE:
 				//Lvl 2 - Lvl 30
 				
 				if(itemLvl % 2 == 0)
@@ -856,7 +856,7 @@ public class ItemSpec
 				}
 				break;
 			
-			case ItemManager.AMULET_BCLS_DAMAGE_RESIST:
+			case Item.TYPE_AMULET_RARE_2:
 				//Lvl 2-34
 				
 				if(itemLvl % 2 == 0)
@@ -877,7 +877,7 @@ public class ItemSpec
 					item.name = "Amulet of Life +" + item.hp;
 				}
 				break;
-			case ItemManager.AMULET_BCLS_MP_RESIST_N:
+			case Item.TYPE_AMULET_LEGENDARY:
 				//Lvl 3 - 37
 				
 				if(itemLvl % 2 == 0)
@@ -902,7 +902,7 @@ public class ItemSpec
 /////////////////////////////////////////////////////////////////////////
 //BOOTS
 /////////////////////////////////////////////////////////////////////////
-			case ItemManager.BOOT_ATK_N:
+			case Item.TYPE_BOOT_ATK:
 				item.atk = 1 + (itemLvl * 2 / 3);
 				// critChance is level / 3 plus one extra point when level % 3 == 1; level 4 gives
 				// 1 + 1 = 2, and level 5 gives 0 + 1 = 1.
@@ -912,14 +912,14 @@ public class ItemSpec
 				item.name = LEATHER_QUALITY[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)] + " Fighter Boots";
 				break;
 				
-			case ItemManager.BOOT_MAG_N:
+			case Item.TYPE_BOOT_POW:
 				item.pow = 1 + (itemLvl * 2 / 3);
 				item.critChance = ((itemLvl % 3 == 1) ? 1 : 0) + (itemLvl * 1 / 3);
 				item.price = GetBootsBuyPrice(item.pow + item.critChance, itemLvl);
 				item.name = LEATHER_QUALITY[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)] + " Magic Boots";
 				break;
 			
-			case ItemManager.BOOT_BAL_N:
+			case Item.TYPE_BOOT_LUCK:
 				// Balanced boots split the level: atk rounds up and pow rounds down, so level 5
 				// gives atk 3 and pow 2, and the two always add up to the level.
 				item.atk = (itemLvl + 1) / 2;
@@ -930,7 +930,7 @@ public class ItemSpec
 				break;
 				
 			//A-Level Boots
-			case ItemManager.BOOT_ATK_A:
+			case Item.TYPE_BOOT_RARE:
 				
 				if(itemLvl % 2 == 0)
 				{
@@ -953,7 +953,7 @@ public class ItemSpec
 				}
 				break;
 			
-			case ItemManager.BOOT_BAL_A:
+			case Item.TYPE_BOOT_RARE_2:
 				
 				if(itemLvl % 2 == 0)
 				{
@@ -974,7 +974,7 @@ public class ItemSpec
 				break;
 			
 			//S-Level Boots
-			case ItemManager.BOOT_BAL_S:
+			case Item.TYPE_BOOT_LEGENDARY:
 				item.atk = 3 + (itemLvl + 1) / 2;
 				item.pow = 2 + itemLvl / 2;
 				// Stats and price are the same for both parities; only the ability and the name
@@ -1085,18 +1085,18 @@ public class ItemSpec
 	{
 		switch(itemCatalogId)
 		{
-		case ItemManager.WEAPON_SWORD_CATALOG:
-		case ItemManager.WEAPON_SPEAR_CATALOG:
-		case ItemManager.WEAPON_BOW_CATALOG:
-		case ItemManager.WEAPON_STAFF_CATALOG:
+		case Item.CATALOG_ID_SWORDS:
+		case Item.CATALOG_ID_SPEARS:
+		case Item.CATALOG_ID_BOWS:
+		case Item.CATALOG_ID_STAFFS:
 			return ItemInventory.SLOT_WEAPON;
-		case ItemManager.ARMOR_ROBE_CATALOG:
-		case ItemManager.ARMOR_LEATHER_CATALOG:
-		case ItemManager.ARMOR_METAL_CATALOG:
+		case Item.CATALOG_ID_ROBES:
+		case Item.CATALOG_ID_LEATHERS:
+		case Item.CATALOG_ID_PLATES:
 			return ItemInventory.SLOT_ARMOR;
-		case ItemManager.ACCESSORY_CATALOG:
+		case Item.CATALOG_ID_AMULETS:
 			return ItemInventory.SLOT_AMULET;
-		case ItemManager.BOOT_CATALOG:
+		case Item.CATALOG_ID_BOOTS:
 			return ItemInventory.SLOT_BOOTS;
 		default:
 			return ItemInventory.SLOT_WEAPON;
@@ -1123,75 +1123,75 @@ public class ItemSpec
 	{
 		switch(itemType)
 		{
-			case ItemManager.SWORD_NORMAL_1:
-			case ItemManager.SWORD_NORMAL_2:
-			case ItemManager.SWORD_NORMAL_3:
-			case ItemManager.SPEAR_NORMAL_1:
-			case ItemManager.SPEAR_NORMAL_2:
-			case ItemManager.SPEAR_NORMAL_3:
-			case ItemManager.BOW_NORMAL_1:
-			case ItemManager.BOW_NORMAL_2:
-			case ItemManager.BOW_NORMAL_3:
-			case ItemManager.STAFF_NORMAL_1:
-			case ItemManager.STAFF_NORMAL_2:
-			case ItemManager.STAFF_NORMAL_3:
+			case Item.TYPE_WPN_SWORD:
+			case Item.TYPE_WPN_SWORD_2:
+			case Item.TYPE_WPN_SWORD_3:
+			case Item.TYPE_WPN_SPEAR:
+			case Item.TYPE_WPN_SPEAR_2:
+			case Item.TYPE_WPN_SPEAR_3:
+			case Item.TYPE_WPN_BOW:
+			case Item.TYPE_WPN_BOW_2:
+			case Item.TYPE_WPN_BOW_3:
+			case Item.TYPE_WPN_STAFF:
+			case Item.TYPE_WPN_STAFF_2:
+			case Item.TYPE_WPN_STAFF_3:
 
-			case ItemManager.SWORD_RARE_TIER1:
-			case ItemManager.SWORD_RARE_TIER2:
-			case ItemManager.SPEAR_RARE_TIER1:
-			case ItemManager.SPEAR_RARE_TIER2:
-			case ItemManager.BOW_RARE_TIER1:
-			case ItemManager.BOW_RARE_TIER2:
-			case ItemManager.BOW_RARE_TIER3:
-			case ItemManager.STAFF_RARE_TIER1:
-			case ItemManager.STAFF_RARE_TIER2:
+			case Item.TYPE_WPN_SWORD_RARE:
+			case Item.TYPE_WPN_SWORD_RARE_2:
+			case Item.TYPE_WPN_SPEAR_RARE:
+			case Item.TYPE_WPN_SPEAR_RARE_2:
+			case Item.TYPE_WPN_BOW_RARE:
+			case Item.TYPE_WPN_BOW_RARE_2:
+			case Item.TYPE_WPN_BOW_RARE_3:
+			case Item.TYPE_WPN_STAFF_RARE:
+			case Item.TYPE_WPN_STAFF_RARE_2:
 
-			case ItemManager.SWORD_RARE_TIER3:
-			case ItemManager.SPEAR_RARE_TIER3:
-			case ItemManager.STAFF_RARE_TIER3:
+			case Item.TYPE_WPN_SWORD_RARE_3:
+			case Item.TYPE_WPN_SPEAR_RARE_3:
+			case Item.TYPE_WPN_STAFF_RARE_3:
 			
-			case ItemManager.LEGENDARY_WPN_1:
-			case ItemManager.LEGENDARY_WPN_2:
-			case ItemManager.LEGENDARY_WPN_3:
-			case ItemManager.LEGENDARY_WPN_4:
+			case Item.TYPE_WPN_SWORD_LEGENDARY:
+			case Item.TYPE_WPN_SPEAR_LEGENDARY:
+			case Item.TYPE_WPN_BOW_LEGENDARY:
+			case Item.TYPE_WPN_STAFF_LEGENDARY:
 				return ItemInventory.SLOT_WEAPON;
 				
-			case ItemManager.ARMOR_ROBE_DEFAULT:
-			case ItemManager.ARMOR_TUNIC_DEFAULT:
-			case ItemManager.ARMOR_COAT_DEFAULT:
-			case ItemManager.ARMOR_LEATHER_DEFAULT:
-			case ItemManager.ARMOR_SUEDE_DEFAULT:
-			case ItemManager.ARMOR_HIDE_DEFAULT:
-			case ItemManager.ARMOR_PLATE_DEFAULT:
-			case ItemManager.ARMOR_CHAIN_DEFAULT:
-			case ItemManager.ARMOR_MITHRIL_DEFAULT:
+			case Item.TYPE_ARMOR_ROBE:
+			case Item.TYPE_ARMOR_ROBE_2:
+			case Item.TYPE_ARMOR_ROBE_3:
+			case Item.TYPE_ARMOR_LEATHER:
+			case Item.TYPE_ARMOR_LEATHER_2:
+			case Item.TYPE_ARMOR_LEATHER_3:
+			case Item.TYPE_ARMOR_PLATE:
+			case Item.TYPE_ARMOR_PLATE_2:
+			case Item.TYPE_ARMOR_PLATE_3:
 				
-			case ItemManager.ARMOR_TUNIC_RARE:
-			case ItemManager.ARMOR_COAT_RARE:
-			case ItemManager.ARMOR_SUEDE_RARE:
-			case ItemManager.ARMOR_HIDE_RARE:
-			case ItemManager.ARMOR_CHAIN_RARE:
-			case ItemManager.ARMOR_MITHRIL_RARE:
+			case Item.TYPE_ARMOR_ROBE_RARE:
+			case Item.TYPE_ARMOR_ROBE_RARE_2:
+			case Item.TYPE_ARMOR_LEATHER_RARE:
+			case Item.TYPE_ARMOR_LEATHER_RARE_2:
+			case Item.TYPE_ARMOR_PLATE_RARE:
+			case Item.TYPE_ARMOR_PLATE_RARE_2:
 				
-			case ItemManager.LEGENDARY_ARMOR_1:
-			case ItemManager.LEGENDARY_ARMOR_2:
-			case ItemManager.LEGENDARY_ARMOR_3:
+			case Item.TYPE_ARMOR_ROBE_LEGENDARY:
+			case Item.TYPE_ARMOR_LEATHER_LEGENDARY:
+			case Item.TYPE_ARMOR_PLATE_LEGENDARY:
 				return ItemInventory.SLOT_ARMOR;
 				
-			case ItemManager.AMULET_ACLS_HP:
-			case ItemManager.AMULET_ACLS_MP:
-			case ItemManager.AMULET_ACLS_BOTH:
-			case ItemManager.AMULET_BCLS_STATUS_RESIST:
-			case ItemManager.AMULET_BCLS_DAMAGE_RESIST:
-			case ItemManager.AMULET_BCLS_MP_RESIST_N:
+			case Item.TYPE_AMULET_HEALTH:
+			case Item.TYPE_AMULET_SKILLS:
+			case Item.TYPE_AMULET_DUAL_HOLY:
+			case Item.TYPE_AMULET_RARE:
+			case Item.TYPE_AMULET_RARE_2:
+			case Item.TYPE_AMULET_LEGENDARY:
 				return ItemInventory.SLOT_AMULET;
 				
-			case ItemManager.BOOT_ATK_N:
-			case ItemManager.BOOT_MAG_N:
-			case ItemManager.BOOT_BAL_N:
-			case ItemManager.BOOT_ATK_A:
-			case ItemManager.BOOT_BAL_A:
-			case ItemManager.BOOT_BAL_S:
+			case Item.TYPE_BOOT_ATK:
+			case Item.TYPE_BOOT_POW:
+			case Item.TYPE_BOOT_LUCK:
+			case Item.TYPE_BOOT_RARE:
+			case Item.TYPE_BOOT_RARE_2:
+			case Item.TYPE_BOOT_LEGENDARY:
 				return ItemInventory.SLOT_BOOTS;
 				
 			default:
@@ -1207,39 +1207,39 @@ public class ItemSpec
 	{
 		switch(itemCatalogId)
 		{
-		case ItemManager.WEAPON_SWORD_CATALOG:
+		case Item.CATALOG_ID_SWORDS:
 			{
 				return (int)ItemManager.SWORD_STRIDE;
 			}
-		case ItemManager.WEAPON_SPEAR_CATALOG:
+		case Item.CATALOG_ID_SPEARS:
 			{
 				return (int)ItemManager.SPEAR_STRIDE;
 			}
-		case ItemManager.WEAPON_BOW_CATALOG:
+		case Item.CATALOG_ID_BOWS:
 			{
 				return (int)ItemManager.BOW_STRIDE;
 			}
-		case ItemManager.WEAPON_STAFF_CATALOG:
+		case Item.CATALOG_ID_STAFFS:
 			{
 				return (int)ItemManager.STAFF_STRIDE;
 			}
-		case ItemManager.ARMOR_ROBE_CATALOG:
+		case Item.CATALOG_ID_ROBES:
 			{
 				return (int)ItemManager.ROBE_STRIDE;
 			}
-		case ItemManager.ARMOR_LEATHER_CATALOG:
+		case Item.CATALOG_ID_LEATHERS:
 			{
 				return (int)ItemManager.LEATHER_STRIDE;
 			}
-		case ItemManager.ARMOR_METAL_CATALOG:
+		case Item.CATALOG_ID_PLATES:
 			{
 				return (int)ItemManager.METAL_STRIDE;
 			}
-		case ItemManager.ACCESSORY_CATALOG:
+		case Item.CATALOG_ID_AMULETS:
 			{
 				return (int)ItemManager.AMULET_STRIDE;
 			}
-		case ItemManager.BOOT_CATALOG:
+		case Item.CATALOG_ID_BOOTS:
 			{
 				return (int)ItemManager.BOOT_STRIDE;
 			}
@@ -1256,132 +1256,132 @@ public class ItemSpec
 	{
 		switch(itemType)
 		{
-		case ItemManager.SWORD_NORMAL_1:
+		case Item.TYPE_WPN_SWORD:
 			return (int)ItemManager.SWORD_STRIDE + 1;
-		case ItemManager.SWORD_NORMAL_2:
+		case Item.TYPE_WPN_SWORD_2:
 			return (int)ItemManager.SWORD_STRIDE + 2;
-		case ItemManager.SWORD_NORMAL_3:
+		case Item.TYPE_WPN_SWORD_3:
 			return (int)ItemManager.SWORD_STRIDE + 3;
-		case ItemManager.SWORD_RARE_TIER1:
+		case Item.TYPE_WPN_SWORD_RARE:
 			return (int)ItemManager.SWORD_STRIDE + 4;
-		case ItemManager.SWORD_RARE_TIER2:
-		case ItemManager.SWORD_RARE_TIER3:
+		case Item.TYPE_WPN_SWORD_RARE_2:
+		case Item.TYPE_WPN_SWORD_RARE_3:
 			return (int)ItemManager.SWORD_STRIDE + 5;
-		case ItemManager.LEGENDARY_WPN_1:
+		case Item.TYPE_WPN_SWORD_LEGENDARY:
 			return (int)ItemManager.SWORD_STRIDE + 6;
 		
-		case ItemManager.SPEAR_NORMAL_1:
+		case Item.TYPE_WPN_SPEAR:
 			return (int)ItemManager.SPEAR_STRIDE + 1;
-		case ItemManager.SPEAR_NORMAL_2:
+		case Item.TYPE_WPN_SPEAR_2:
 			return (int)ItemManager.SPEAR_STRIDE + 2;
-		case ItemManager.SPEAR_NORMAL_3:
+		case Item.TYPE_WPN_SPEAR_3:
 			return (int)ItemManager.SPEAR_STRIDE + 3;
-		case ItemManager.SPEAR_RARE_TIER1:
-		case ItemManager.SPEAR_RARE_TIER2:
+		case Item.TYPE_WPN_SPEAR_RARE:
+		case Item.TYPE_WPN_SPEAR_RARE_2:
 			return (int)ItemManager.SPEAR_STRIDE + 4;
-		case ItemManager.SPEAR_RARE_TIER3:
+		case Item.TYPE_WPN_SPEAR_RARE_3:
 			return (int)ItemManager.SPEAR_STRIDE + 5;
-		case ItemManager.LEGENDARY_WPN_2:
+		case Item.TYPE_WPN_SPEAR_LEGENDARY:
 			return (int)ItemManager.SPEAR_STRIDE + 6;
 
 		
-		case ItemManager.BOW_NORMAL_1:
+		case Item.TYPE_WPN_BOW:
 			return (int)ItemManager.BOW_STRIDE + 1;
-		case ItemManager.BOW_NORMAL_2:
+		case Item.TYPE_WPN_BOW_2:
 			return (int)ItemManager.BOW_STRIDE + 2;
-		case ItemManager.BOW_NORMAL_3:
+		case Item.TYPE_WPN_BOW_3:
 			return (int)ItemManager.BOW_STRIDE + 3;
-		case ItemManager.BOW_RARE_TIER1:
+		case Item.TYPE_WPN_BOW_RARE:
 			return (int)ItemManager.BOW_STRIDE + 4;
-		case ItemManager.BOW_RARE_TIER2:
-		case ItemManager.BOW_RARE_TIER3:
+		case Item.TYPE_WPN_BOW_RARE_2:
+		case Item.TYPE_WPN_BOW_RARE_3:
 			return (int)ItemManager.BOW_STRIDE + 5;
-		case ItemManager.LEGENDARY_WPN_3:
+		case Item.TYPE_WPN_BOW_LEGENDARY:
 			return (int)ItemManager.BOW_STRIDE + 6;
 
 		
-		case ItemManager.STAFF_NORMAL_1:
+		case Item.TYPE_WPN_STAFF:
 			return (int)ItemManager.STAFF_STRIDE + 1;
-		case ItemManager.STAFF_NORMAL_2:
+		case Item.TYPE_WPN_STAFF_2:
 			return (int)ItemManager.STAFF_STRIDE + 2;
-		case ItemManager.STAFF_NORMAL_3:
+		case Item.TYPE_WPN_STAFF_3:
 			return (int)ItemManager.STAFF_STRIDE + 3;
-		case ItemManager.STAFF_RARE_TIER1:
+		case Item.TYPE_WPN_STAFF_RARE:
 			return (int)ItemManager.STAFF_STRIDE + 4;
-		case ItemManager.STAFF_RARE_TIER2:
-		case ItemManager.STAFF_RARE_TIER3:
+		case Item.TYPE_WPN_STAFF_RARE_2:
+		case Item.TYPE_WPN_STAFF_RARE_3:
 			return (int)ItemManager.STAFF_STRIDE + 5;
-		case ItemManager.LEGENDARY_WPN_4:
+		case Item.TYPE_WPN_STAFF_LEGENDARY:
 			return (int)ItemManager.STAFF_STRIDE + 6;
 
 		
-		case ItemManager.ARMOR_ROBE_DEFAULT:
+		case Item.TYPE_ARMOR_ROBE:
 			return (int)ItemManager.ROBE_STRIDE + 1;
 		// Index 0 of every name table is empty and the last is index 21, so
 		// Mathf.Min(ITEM_MAX_LEVEL, itemLvl) keeps any level above 21 on the top name; a level of
 		// 0 picks the empty entry and leaves only the prefix or suffix.
-		case ItemManager.ARMOR_TUNIC_DEFAULT:
+		case Item.TYPE_ARMOR_ROBE_2:
 			return (int)ItemManager.ROBE_STRIDE + 2;
-		case ItemManager.ARMOR_COAT_DEFAULT:
+		case Item.TYPE_ARMOR_ROBE_3:
 			return (int)ItemManager.ROBE_STRIDE + 3;
-		case ItemManager.ARMOR_TUNIC_RARE:
+		case Item.TYPE_ARMOR_ROBE_RARE:
 			return (int)ItemManager.ROBE_STRIDE + 4;
-		case ItemManager.ARMOR_COAT_RARE:
+		case Item.TYPE_ARMOR_ROBE_RARE_2:
 			return (int)ItemManager.ROBE_STRIDE + 5;
-		case ItemManager.LEGENDARY_ARMOR_1:
+		case Item.TYPE_ARMOR_ROBE_LEGENDARY:
 			return (int)ItemManager.ROBE_STRIDE + 6;
 
-		case ItemManager.ARMOR_LEATHER_DEFAULT:
+		case Item.TYPE_ARMOR_LEATHER:
 			return (int)ItemManager.LEATHER_STRIDE + 1;
-		case ItemManager.ARMOR_SUEDE_DEFAULT:
+		case Item.TYPE_ARMOR_LEATHER_2:
 			return (int)ItemManager.LEATHER_STRIDE + 2;
-		case ItemManager.ARMOR_HIDE_DEFAULT:
+		case Item.TYPE_ARMOR_LEATHER_3:
 			return (int)ItemManager.LEATHER_STRIDE + 3;
-		case ItemManager.ARMOR_SUEDE_RARE:
+		case Item.TYPE_ARMOR_LEATHER_RARE:
 			return (int)ItemManager.LEATHER_STRIDE + 4;
-		case ItemManager.ARMOR_HIDE_RARE:
+		case Item.TYPE_ARMOR_LEATHER_RARE_2:
 			return (int)ItemManager.LEATHER_STRIDE + 5;
-		case ItemManager.LEGENDARY_ARMOR_2:
+		case Item.TYPE_ARMOR_LEATHER_LEGENDARY:
 			return (int)ItemManager.LEATHER_STRIDE + 6;
 		
 	
-		case ItemManager.ARMOR_PLATE_DEFAULT:
+		case Item.TYPE_ARMOR_PLATE:
 			return (int)ItemManager.METAL_STRIDE + 1;
-		case ItemManager.ARMOR_CHAIN_DEFAULT:
+		case Item.TYPE_ARMOR_PLATE_2:
 			return (int)ItemManager.METAL_STRIDE + 2;
-		case ItemManager.ARMOR_MITHRIL_DEFAULT:
+		case Item.TYPE_ARMOR_PLATE_3:
 			return (int)ItemManager.METAL_STRIDE + 3;
-		case ItemManager.ARMOR_CHAIN_RARE:
+		case Item.TYPE_ARMOR_PLATE_RARE:
 			return (int)ItemManager.METAL_STRIDE + 4;
-		case ItemManager.ARMOR_MITHRIL_RARE:
+		case Item.TYPE_ARMOR_PLATE_RARE_2:
 			return (int)ItemManager.METAL_STRIDE + 5;
-		case ItemManager.LEGENDARY_ARMOR_3:
+		case Item.TYPE_ARMOR_PLATE_LEGENDARY:
 			return (int)ItemManager.METAL_STRIDE + 6;
 		
-		case ItemManager.AMULET_ACLS_HP:
+		case Item.TYPE_AMULET_HEALTH:
 			return (int)ItemManager.AMULET_STRIDE + 1;
-		case ItemManager.AMULET_ACLS_MP:
+		case Item.TYPE_AMULET_SKILLS:
 			return (int)ItemManager.AMULET_STRIDE + 2;
-		case ItemManager.AMULET_ACLS_BOTH:
+		case Item.TYPE_AMULET_DUAL_HOLY:
 			return (int)ItemManager.AMULET_STRIDE + 3;
-		case ItemManager.AMULET_BCLS_DAMAGE_RESIST:
+		case Item.TYPE_AMULET_RARE_2:
 			return (int)ItemManager.AMULET_STRIDE + 5;
-		case ItemManager.AMULET_BCLS_MP_RESIST_N:
+		case Item.TYPE_AMULET_LEGENDARY:
 			return (int)ItemManager.AMULET_STRIDE + 6;
-		case ItemManager.AMULET_BCLS_STATUS_RESIST:
+		case Item.TYPE_AMULET_RARE:
 			return (int)ItemManager.AMULET_STRIDE + 4;
 		
-		case ItemManager.BOOT_ATK_N:
+		case Item.TYPE_BOOT_ATK:
 			return (int)ItemManager.BOOT_STRIDE + 2;
-		case ItemManager.BOOT_MAG_N:
+		case Item.TYPE_BOOT_POW:
 			return (int)ItemManager.BOOT_STRIDE + 3;
-		case ItemManager.BOOT_BAL_N:
+		case Item.TYPE_BOOT_LUCK:
 			return (int)ItemManager.BOOT_STRIDE + 1;
-		case ItemManager.BOOT_ATK_A:
+		case Item.TYPE_BOOT_RARE:
 			return (int)ItemManager.BOOT_STRIDE + 4;
-		case ItemManager.BOOT_BAL_A:
+		case Item.TYPE_BOOT_RARE_2:
 			return (int)ItemManager.BOOT_STRIDE + 5;
-		case ItemManager.BOOT_BAL_S:
+		case Item.TYPE_BOOT_LEGENDARY:
 			return (int)ItemManager.BOOT_STRIDE + 6;
 		
 		default:
@@ -1390,102 +1390,102 @@ public class ItemSpec
 	}
 
 	/// <summary>
-	/// Rare and legendary armour labels do not always match their default type; ARMOR_TUNIC_RARE is
-	/// labelled "Robe" and ARMOR_CHAIN_RARE "Plate".
+	/// Rare and legendary armour labels do not always match their default type; TYPE_ARMOR_ROBE_RARE is
+	/// labelled "Robe" and TYPE_ARMOR_PLATE_RARE "Plate".
 	/// </summary>
 	public static string GetItemTypeLabel(int itemType)
 	{
 		switch(itemType)
 		{
-			case ItemManager.SWORD_NORMAL_1:
-			case ItemManager.SWORD_NORMAL_2:
-			case ItemManager.SWORD_NORMAL_3:			
-			case ItemManager.SWORD_RARE_TIER1:		
-			case ItemManager.SWORD_RARE_TIER2:
-			case ItemManager.SWORD_RARE_TIER3:
-			case ItemManager.LEGENDARY_WPN_1:
+			case Item.TYPE_WPN_SWORD:
+			case Item.TYPE_WPN_SWORD_2:
+			case Item.TYPE_WPN_SWORD_3:			
+			case Item.TYPE_WPN_SWORD_RARE:		
+			case Item.TYPE_WPN_SWORD_RARE_2:
+			case Item.TYPE_WPN_SWORD_RARE_3:
+			case Item.TYPE_WPN_SWORD_LEGENDARY:
 				return "Sword";
 			
-			case ItemManager.SPEAR_NORMAL_1:
-			case ItemManager.SPEAR_NORMAL_2:
-			case ItemManager.SPEAR_NORMAL_3:
-			case ItemManager.SPEAR_RARE_TIER1:
-			case ItemManager.SPEAR_RARE_TIER2:
-			case ItemManager.SPEAR_RARE_TIER3:
-			case ItemManager.LEGENDARY_WPN_2:
+			case Item.TYPE_WPN_SPEAR:
+			case Item.TYPE_WPN_SPEAR_2:
+			case Item.TYPE_WPN_SPEAR_3:
+			case Item.TYPE_WPN_SPEAR_RARE:
+			case Item.TYPE_WPN_SPEAR_RARE_2:
+			case Item.TYPE_WPN_SPEAR_RARE_3:
+			case Item.TYPE_WPN_SPEAR_LEGENDARY:
 				return "Spear";
 				
-			case ItemManager.BOW_NORMAL_1:
-			case ItemManager.BOW_NORMAL_2:
-			case ItemManager.BOW_NORMAL_3:
-			case ItemManager.BOW_RARE_TIER1:
-			case ItemManager.BOW_RARE_TIER2:
-			case ItemManager.BOW_RARE_TIER3:
-			case ItemManager.LEGENDARY_WPN_3:
+			case Item.TYPE_WPN_BOW:
+			case Item.TYPE_WPN_BOW_2:
+			case Item.TYPE_WPN_BOW_3:
+			case Item.TYPE_WPN_BOW_RARE:
+			case Item.TYPE_WPN_BOW_RARE_2:
+			case Item.TYPE_WPN_BOW_RARE_3:
+			case Item.TYPE_WPN_BOW_LEGENDARY:
 				return "Bow";
 				
-			case ItemManager.STAFF_NORMAL_1:
-			case ItemManager.STAFF_NORMAL_2:
-			case ItemManager.STAFF_NORMAL_3:
-			case ItemManager.STAFF_RARE_TIER1:
-			case ItemManager.STAFF_RARE_TIER2:
-			case ItemManager.STAFF_RARE_TIER3:
-			case ItemManager.LEGENDARY_WPN_4:
+			case Item.TYPE_WPN_STAFF:
+			case Item.TYPE_WPN_STAFF_2:
+			case Item.TYPE_WPN_STAFF_3:
+			case Item.TYPE_WPN_STAFF_RARE:
+			case Item.TYPE_WPN_STAFF_RARE_2:
+			case Item.TYPE_WPN_STAFF_RARE_3:
+			case Item.TYPE_WPN_STAFF_LEGENDARY:
 				return "Staff";
 				
-			case ItemManager.ARMOR_ROBE_DEFAULT:
+			case Item.TYPE_ARMOR_ROBE:
 				return "Robe";
-			case ItemManager.ARMOR_TUNIC_DEFAULT:
+			case Item.TYPE_ARMOR_ROBE_2:
 				return "Tunic";
-			case ItemManager.ARMOR_COAT_DEFAULT:
+			case Item.TYPE_ARMOR_ROBE_3:
 				return "Coat";
-			case ItemManager.ARMOR_TUNIC_RARE:
+			case Item.TYPE_ARMOR_ROBE_RARE:
 				return "Robe";
-			case ItemManager.ARMOR_COAT_RARE:
+			case Item.TYPE_ARMOR_ROBE_RARE_2:
 				return "Coat";
-			case ItemManager.LEGENDARY_ARMOR_1:
+			case Item.TYPE_ARMOR_ROBE_LEGENDARY:
 				return "Robe";
 				
-			case ItemManager.ARMOR_LEATHER_DEFAULT:
+			case Item.TYPE_ARMOR_LEATHER:
 				return "Leather";
-			case ItemManager.ARMOR_SUEDE_DEFAULT:
+			case Item.TYPE_ARMOR_LEATHER_2:
 				return "Suede";
-			case ItemManager.ARMOR_HIDE_DEFAULT:
+			case Item.TYPE_ARMOR_LEATHER_3:
 				return "Hide";
-			case ItemManager.ARMOR_SUEDE_RARE:
+			case Item.TYPE_ARMOR_LEATHER_RARE:
 				return "Leather";
-			case ItemManager.ARMOR_HIDE_RARE:
+			case Item.TYPE_ARMOR_LEATHER_RARE_2:
 				return "Hide";
-			case ItemManager.LEGENDARY_ARMOR_2:
+			case Item.TYPE_ARMOR_LEATHER_LEGENDARY:
 				return "Leather";
 				
-			case ItemManager.ARMOR_PLATE_DEFAULT:
+			case Item.TYPE_ARMOR_PLATE:
 				return "Plate";
-			case ItemManager.ARMOR_CHAIN_DEFAULT:
+			case Item.TYPE_ARMOR_PLATE_2:
 				return "Chain";
-			case ItemManager.ARMOR_MITHRIL_DEFAULT:
+			case Item.TYPE_ARMOR_PLATE_3:
 				return "Mithril";
-			case ItemManager.ARMOR_CHAIN_RARE:
+			case Item.TYPE_ARMOR_PLATE_RARE:
 				return "Plate";
-			case ItemManager.ARMOR_MITHRIL_RARE:
+			case Item.TYPE_ARMOR_PLATE_RARE_2:
 				return "Mithril";
-			case ItemManager.LEGENDARY_ARMOR_3:
+			case Item.TYPE_ARMOR_PLATE_LEGENDARY:
 				return "Plate";
 				
-			case ItemManager.AMULET_ACLS_HP:
-			case ItemManager.AMULET_ACLS_MP:
-			case ItemManager.AMULET_ACLS_BOTH:
-			case ItemManager.AMULET_BCLS_DAMAGE_RESIST:
-			case ItemManager.AMULET_BCLS_MP_RESIST_N:
-			case ItemManager.AMULET_BCLS_STATUS_RESIST:
+			case Item.TYPE_AMULET_HEALTH:
+			case Item.TYPE_AMULET_SKILLS:
+			case Item.TYPE_AMULET_DUAL_HOLY:
+			case Item.TYPE_AMULET_RARE_2:
+			case Item.TYPE_AMULET_LEGENDARY:
+			case Item.TYPE_AMULET_RARE:
 				return "Amulet";
 			
-			case ItemManager.BOOT_ATK_N:
-			case ItemManager.BOOT_MAG_N:
-			case ItemManager.BOOT_BAL_N:
-			case ItemManager.BOOT_ATK_A:
-			case ItemManager.BOOT_BAL_A:
-			case ItemManager.BOOT_BAL_S:
+			case Item.TYPE_BOOT_ATK:
+			case Item.TYPE_BOOT_POW:
+			case Item.TYPE_BOOT_LUCK:
+			case Item.TYPE_BOOT_RARE:
+			case Item.TYPE_BOOT_RARE_2:
+			case Item.TYPE_BOOT_LEGENDARY:
 				return "Boots";
 				
 			default:
@@ -1500,28 +1500,28 @@ public class ItemSpec
 	{
 		switch(itemType)
 		{
-			case ItemManager.ARMOR_ROBE_DEFAULT:
-			case ItemManager.ARMOR_TUNIC_DEFAULT:
-			case ItemManager.ARMOR_COAT_DEFAULT:
-			case ItemManager.ARMOR_TUNIC_RARE:
-			case ItemManager.ARMOR_COAT_RARE:
-			case ItemManager.LEGENDARY_ARMOR_1:
+			case Item.TYPE_ARMOR_ROBE:
+			case Item.TYPE_ARMOR_ROBE_2:
+			case Item.TYPE_ARMOR_ROBE_3:
+			case Item.TYPE_ARMOR_ROBE_RARE:
+			case Item.TYPE_ARMOR_ROBE_RARE_2:
+			case Item.TYPE_ARMOR_ROBE_LEGENDARY:
 				return "Robe";
 			
-			case ItemManager.ARMOR_LEATHER_DEFAULT:
-			case ItemManager.ARMOR_SUEDE_DEFAULT:
-			case ItemManager.ARMOR_HIDE_DEFAULT:
-			case ItemManager.ARMOR_SUEDE_RARE:
-			case ItemManager.ARMOR_HIDE_RARE:
-			case ItemManager.LEGENDARY_ARMOR_2:
+			case Item.TYPE_ARMOR_LEATHER:
+			case Item.TYPE_ARMOR_LEATHER_2:
+			case Item.TYPE_ARMOR_LEATHER_3:
+			case Item.TYPE_ARMOR_LEATHER_RARE:
+			case Item.TYPE_ARMOR_LEATHER_RARE_2:
+			case Item.TYPE_ARMOR_LEATHER_LEGENDARY:
 				return "Leather";
 				
-			case ItemManager.ARMOR_PLATE_DEFAULT:
-			case ItemManager.ARMOR_CHAIN_DEFAULT:
-			case ItemManager.ARMOR_MITHRIL_DEFAULT:
-			case ItemManager.ARMOR_CHAIN_RARE:
-			case ItemManager.ARMOR_MITHRIL_RARE:
-			case ItemManager.LEGENDARY_ARMOR_3:
+			case Item.TYPE_ARMOR_PLATE:
+			case Item.TYPE_ARMOR_PLATE_2:
+			case Item.TYPE_ARMOR_PLATE_3:
+			case Item.TYPE_ARMOR_PLATE_RARE:
+			case Item.TYPE_ARMOR_PLATE_RARE_2:
+			case Item.TYPE_ARMOR_PLATE_LEGENDARY:
 				return "Plate";
 
 			default:

@@ -34,7 +34,7 @@ public class LoadSaveEntry {
         // text
         fontSlotInfo = mReg.factory.CreateScreenFont(mReg, mReg.game.scrollListCamera.camera, localScale);
         fontSlotInfo.transform.parent = parent.transform;
-        fontSlotInfo.SetColorMaterial(MATERIAL_IDX.FONT_GENERIC_3);
+        fontSlotInfo.SetColorMaterial(GameConfiguration.COLOR_TEXT);
 
         // attribs
         fontCampaignInfo = mReg.factory.CreateScreenFont(mReg, mReg.game.scrollListCamera.camera, localScale);
@@ -61,16 +61,16 @@ public class LoadSaveEntry {
 
         // Any mode other than save gets a load icon, and any storage mode other than local gets
         // the cloud variant.
-        if (loadSaveMode == CmodeLoadSave.MODE_2_SAVE) {
+        if (loadSaveMode == GameSavesList.MODE_SAVE) {
             // save
-            if (localCloudMode == CmodeLoadSave.LOCAL_CLOUD_1_LOCAL) {
+            if (localCloudMode == GameSavesList.MODE_LOCAL) {
                 icon.ChangeMaterial(mReg.factory.GetMaterial("icon_save.png"));
             } else {
                 icon.ChangeMaterial(mReg.factory.GetMaterial("icon_cloud_save.png"));
             }
         } else {
             // load
-            if (localCloudMode == CmodeLoadSave.LOCAL_CLOUD_1_LOCAL) {
+            if (localCloudMode == GameSavesList.MODE_LOCAL) {
                 icon.ChangeMaterial(mReg.factory.GetMaterial("icon_load.png"));
             } else {
                 icon.ChangeMaterial(mReg.factory.GetMaterial("icon_cloud_load.png"));

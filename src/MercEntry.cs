@@ -68,7 +68,7 @@ public class MercEntry {
 
         fontNumber = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera, 0.78f);
         fontNumber.transform.parent = parent.transform;
-        fontNumber.SetColorMaterial(MATERIAL_IDX.FONT_GENERIC_3);
+        fontNumber.SetColorMaterial(GameConfiguration.COLOR_TEXT);
 
         // character sprite
         if (chr == null) {
@@ -178,7 +178,7 @@ public class MercEntry {
         fontName.SetText(chr.GetDisplayName());
         fontHP.SetText("HP " + chr.GetHP());
         // Power-based units show Pow here instead of Atk.
-        if (chr.GetDamageAttrib() == CharSpec.DMG_ATTRIB_3_POW) {
+        if (chr.GetDamageAttrib() == Attributes.POW) {
             fontAtk.SetText("Pow " + chr.GetPow());
         } else {
             fontAtk.SetText("Atk " + chr.GetAtk());
@@ -201,11 +201,11 @@ public class MercEntry {
             spriteElite.SetFrameSequence(FRAME_SEQUENCE_0);
             spriteCharacter.SetFrameSequence(FRAME_SEQUENCE_0);
         } else {
-            fontPrice.SetColorMaterial(MATERIAL_IDX.FONT_GENERIC_6);
-            fontName.SetColorMaterial(MATERIAL_IDX.FONT_GENERIC_3);
-            fontLvl.SetColorMaterial(MATERIAL_IDX.FONT_GENERIC_0);
-            fontHP.SetColorMaterial(MATERIAL_IDX.FONT_GENERIC_0);
-            fontAtk.SetColorMaterial(MATERIAL_IDX.FONT_GENERIC_0);
+            fontPrice.SetColorMaterial(GameConfiguration.COLOR_GREEN);
+            fontName.SetColorMaterial(GameConfiguration.COLOR_TEXT);
+            fontLvl.SetColorMaterial(GameConfiguration.COLOR_WHITE);
+            fontHP.SetColorMaterial(GameConfiguration.COLOR_WHITE);
+            fontAtk.SetColorMaterial(GameConfiguration.COLOR_WHITE);
             spriteElite.SetFrameSequence(FRAME_SEQUENCE_1);
             spriteCharacter.SetFrameSequence(FRAME_SEQUENCE_5);
         }

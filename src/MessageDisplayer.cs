@@ -40,7 +40,7 @@ public class MessageDisplayer : MonoBehaviour
 		text = reg.factory.CreateScreenFont(reg, reg.cameraMessage, 1.0f);	// when two lines, then font size smaller
 		text.transform.parent = gameObject.transform;
 		// This is only the initial colour. Each message sets its own colour when shown.
-		text.SetColorMaterial(FontBasic.TEXT_COLOR_3);
+		text.SetColorMaterial(GameConfiguration.COLOR_TEXT);
 		text.SetActive(false);
 		
 		flagMessageIsCurrentlyDisplayed = false;
@@ -102,9 +102,9 @@ public class MessageDisplayer : MonoBehaviour
 				text.SetText(currMessage.text);
 				text.SetPosition(text.GetCenterX(), text.GetCenterY() - mReg.camera.camera.rect.y / 2, SystemRegistry.Z_MESSAGE);	// adjusted to grid and should remain as negative
 				
-				// Only TEXT_COLOR_4 uses the plain background. Every other colour gets the chest
+				// Only COLOR_BLACK uses the plain background. Every other colour gets the chest
 				// background.
-				if (currMessage.color == FontBasic.TEXT_COLOR_4)
+				if (currMessage.color == GameConfiguration.COLOR_BLACK)
 				{
 					background.ChangeMaterial(mReg.factory.GetMaterial("dlg_message_bg.png"));
 				}

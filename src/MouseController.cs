@@ -102,12 +102,12 @@ public class MouseController
 				if (Input.GetMouseButton(0))
 				{
 					// is the click a short, long or very long click?
-					if ((Time.time - timestampClickStarted) > SystemRegistry.MOUSE_LONG_CLICK_SECONDS)
+					if ((Time.time - timestampClickStarted) > GameConfiguration.LONG_TAP_TIMER)
 					{
 						flagIsLongClick = true;
 					}
 					// A very long press means holding 0.38 s beyond the long-press threshold.
-					if ((Time.time - timestampClickStarted) > SystemRegistry.MOUSE_LONG_CLICK_SECONDS + 0.38f)
+					if ((Time.time - timestampClickStarted) > GameConfiguration.LONG_TAP_TIMER + 0.38f)
 					{
 						flagIsVeryLongClick = true;
 					}

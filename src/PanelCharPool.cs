@@ -145,22 +145,22 @@ public class PanelCharPool : MonoBehaviour {
 		
 		fontHeaderAppendix = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, 0.9f);
 		fontHeaderAppendix.transform.parent = gameObject.transform;
-		fontHeaderAppendix.SetColorMaterial(AssetSpaceFontColorMaterial.WHITE_BLACK_OUTLINE);
+		fontHeaderAppendix.SetColorMaterial(GameConfiguration.COLOR_WHITE);
 
 		fontPageInfo = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, 0.9f);
 		fontPageInfo.transform.parent = gameObject.transform;
-		fontPageInfo.SetColorMaterial(AssetSpaceFontColorMaterial.WHITE_BLACK_OUTLINE);
+		fontPageInfo.SetColorMaterial(GameConfiguration.COLOR_WHITE);
 		fontPageInfo.SetPosition(0.015f, 0.025f, -1);
 		
 		fontSilver = mReg.factory.CreateScreenFont(
 			mReg, mReg.game.orthoCamera.camera, 0.9f);
 		fontSilver.transform.parent = gameObject.transform;
 		fontSilver.SetColorMaterial(
-			AssetSpaceFontColorMaterial.WHITE_BLACK_OUTLINE);
+			GameConfiguration.COLOR_WHITE);
 
 		fontLongTapMessage = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, 0.8f);
 		fontLongTapMessage.transform.parent = gameObject.transform;
-		fontLongTapMessage.SetColorMaterial(AssetSpaceFontColorMaterial.MAGENTA_BLACK_OUTLINE);
+		fontLongTapMessage.SetColorMaterial(GameConfiguration.COLOR_PURPLE);
 		fontLongTapMessage.SetText("Press a unit until its stats and gear dialog pops up.");
 		fontLongTapMessage.SetPosition(fontLongTapMessage.GetCenterX(), 0.908f, -1f);
 		fontLongTapMessage.SetActive(false);
@@ -344,7 +344,7 @@ public class PanelCharPool : MonoBehaviour {
 				int failureCode = mReg.allyPool.CanBeActivated( selChar );
 				
 				// Failure code 1 is the activation limit, which is ignored for replacements.
-				if ( failureCode == Char.ACTIVATE_ERROR_NONE || 
+				if ( failureCode == CharPool.ACT_OK || 
 				    ( failureCode == 1 && 
 					callType == CALL_TYPE_REPLACE ) )
 					mReg.action.allyCallName = selChar.GetFirstName();
@@ -389,8 +389,8 @@ public class PanelCharPool : MonoBehaviour {
 			}
 
 			// for skirmish/arena call
-			if ( ActivateCharacter( mReg.allyPool.GetChar( currIndexCharPool ) ) == Char.ACTIVATE_ERROR_NONE ) {
-				mReg.game.panelHud.SetButtonMode( GUIHudPanel.ONLY_TURN_END );
+			if ( ActivateCharacter( mReg.allyPool.GetChar( currIndexCharPool ) ) == CharPool.ACT_OK ) {
+				mReg.game.panelHud.SetButtonMode( GameService.MODE_CANCEL );
 				ReturnResult(currIndexCharPool);
 			}
 		}
@@ -570,9 +570,9 @@ public class PanelCharPool : MonoBehaviour {
 	}
 	
 	private void ChangeToNextSortOrder() {
-		// Sort orders cycle from 1 to Char.MAX_SORTBY and then wrap back to 1.
+		// Sort orders cycle from 1 to CharPool.NUMBER_OF_SORT_ALGORITHMS and then wrap back to 1.
 		if ( GameOptions.currentSortAlgorithm == 
-				Char.MAX_SORTBY )
+				CharPool.NUMBER_OF_SORT_ALGORITHMS )
 			GameOptions.currentSortAlgorithm = 1;
 		else
 			GameOptions.currentSortAlgorithm++;
@@ -587,11 +587,11 @@ public class PanelCharPool : MonoBehaviour {
 	private int ActivateCharacter(Char chr) {
 		// With an empty pool nothing is activated, yet success is reported.
 		if ( mReg.allyPool.GetSize() == 0 )
-			return Char.ACTIVATE_ERROR_NONE;
+			return CharPool.ACT_OK;
 		
 		int result = mReg.allyPool.Activate( chr, lastCursorCoord );
 
-		if (result != Char.ACTIVATE_ERROR_NONE) {	
+		if (result != CharPool.ACT_OK) {	
 			DisplayActivationFailure( result, chr );
 		} else {
 			chr.SetActionInvokedFromPool( true );
@@ -609,7 +609,7 @@ public class PanelCharPool : MonoBehaviour {
 			case 1:
 				mReg.game.ShowMessageBox("Info", 
 					"Activation limit reached (" + 
-					mReg.charList.GetNoOfFactionMembers( FactionRegistry.FACTION_ID_ALLIED ) + 
+					mReg.charList.GetNoOfFactionMembers( Faction.ALLY ) + 
 					"/" + 
 					mReg.allyPool.GetMaxActiveFactionMembers() + ").");
 				break;
@@ -617,7 +617,7 @@ public class PanelCharPool : MonoBehaviour {
 				mReg.game.ShowMessageBox("Info", 
 					chr.GetDisplayName() + " is not available.");
 				break;
-			case Char.ACTIVATE_ERROR_ALREADY_TURN_TAKEN:
+			case CharPool.ACT_FINISHED_TURN:
 				mReg.game.ShowMessageBox("Info", 
 					chr.GetDisplayName() + " has finished the turn already.");
 				break;
@@ -657,7 +657,7 @@ public class PanelCharPool : MonoBehaviour {
 	}
 	
 	private void MoveOutAndWalk(Char chr) {
-		mReg.game.panelHud.SetButtonMode( GUIHudPanel.ONLY_TURN_END );
+		mReg.game.panelHud.SetButtonMode( GameService.MODE_CANCEL );
 		
 		try {
 			mReg.action.Execute();

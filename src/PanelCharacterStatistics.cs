@@ -59,7 +59,7 @@ public class PanelCharacterStatistics : PanelCharacters
 
 		fontNonAllyMessage = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, SCALE_TEXT); 
 		fontNonAllyMessage.transform.parent = this.gameObject.transform;
-		fontNonAllyMessage.SetColorMaterial(FontBasic.COL_BLACK);
+		fontNonAllyMessage.SetColorMaterial(GameConfiguration.COLOR_BLACK);
 		fontNonAllyMessage.SetText("Statistics are only available for Allies.");
 		fontNonAllyMessage.SetPosition(fontNonAllyMessage.GetCenterX(), fontNonAllyMessage.GetCenterY(), -1.0f);
 		
@@ -114,52 +114,52 @@ public class PanelCharacterStatistics : PanelCharacters
 		}
 
 		fontStats[0].SetText("Turns survived: " + chr.statTurnsSurvived);
-		fontStats[0].SetColorMaterial(FontBasic.COL_BLACK);
+		fontStats[0].SetColorMaterial(GameConfiguration.COLOR_BLACK);
 		
 		fontStats[1].SetText("Chests collected: " + chr.statChestsCollected);
-		fontStats[1].SetColorMaterial(FontBasic.COL_BLACK);
+		fontStats[1].SetColorMaterial(GameConfiguration.COLOR_BLACK);
 		fontStats[2].SetText("Silver looted: " + chr.statGoldLooted);
-		fontStats[2].SetColorMaterial(FontBasic.COL_BLACK);
+		fontStats[2].SetColorMaterial(GameConfiguration.COLOR_BLACK);
 		fontStats[3].SetText("Items looted: " + chr.statItemsLooted);
-		fontStats[3].SetColorMaterial(FontBasic.COL_BLACK);
+		fontStats[3].SetColorMaterial(GameConfiguration.COLOR_BLACK);
 		fontStats[4].SetText("Employed in battle: " + chr.statEmployed);
-		fontStats[4].SetColorMaterial(FontBasic.COL_WHITE);
+		fontStats[4].SetColorMaterial(GameConfiguration.COLOR_WHITE);
 
 		// Slot 5 never gets text here, so the right half of that row stays blank as a spacer.
 		// Slots 13, 15, 19, 21, 23 and 25 are left empty the same way.
 		fontStats[6].SetText("Defeated opponents: " + chr.statNoOfKills);
-		fontStats[6].SetColorMaterial(FontBasic.COL_WHITE);
+		fontStats[6].SetColorMaterial(GameConfiguration.COLOR_WHITE);
 		fontStats[7].SetText("Knocked out: " + chr.statNoOfDeaths);
-		fontStats[7].SetColorMaterial(FontBasic.COL_RED);
+		fontStats[7].SetColorMaterial(GameConfiguration.COLOR_RED);
 		fontStats[8].SetText("Attacked opponents (direct): " + chr.statNoOfAttacks);
-		fontStats[8].SetColorMaterial(FontBasic.COL_WHITE);
+		fontStats[8].SetColorMaterial(GameConfiguration.COLOR_WHITE);
 		fontStats[9].SetText("Times being attacked (direct): " + chr.statNoOfTimesAttacked);
-		fontStats[9].SetColorMaterial(FontBasic.COL_RED);
+		fontStats[9].SetColorMaterial(GameConfiguration.COLOR_RED);
 		fontStats[10].SetText("Total direct damage done: " + chr.statTotalDamageDirect);
-		fontStats[10].SetColorMaterial(FontBasic.COL_WHITE);
+		fontStats[10].SetColorMaterial(GameConfiguration.COLOR_WHITE);
 		fontStats[11].SetText("Total damage taken (all): " + chr.statTotalHPLoss);
-		fontStats[11].SetColorMaterial(FontBasic.COL_RED);
+		fontStats[11].SetColorMaterial(GameConfiguration.COLOR_RED);
 		fontStats[12].SetText("Total retaliation dmg done: " + chr.statTotalDamageRetaliation);
-		fontStats[12].SetColorMaterial(FontBasic.COL_WHITE);
+		fontStats[12].SetColorMaterial(GameConfiguration.COLOR_WHITE);
 				
 		fontStats[14].SetText("Max damage done: " + chr.statMaxDamage);
-		fontStats[14].SetColorMaterial(FontBasic.COL_WHITE);
+		fontStats[14].SetColorMaterial(GameConfiguration.COLOR_WHITE);
 
 		fontStats[16].SetText("HP healing done: " + chr.statHealingDone);
-		fontStats[16].SetColorMaterial(FontBasic.COL_WHITE);
+		fontStats[16].SetColorMaterial(GameConfiguration.COLOR_WHITE);
 		fontStats[17].SetText("HP healing received: " + chr.statHealingReceived);
-		fontStats[17].SetColorMaterial(FontBasic.COL_RED);
+		fontStats[17].SetColorMaterial(GameConfiguration.COLOR_RED);
 		fontStats[18].SetText("Units affected by skills: " + chr.statUnitsAffectedBySkills);
-		fontStats[18].SetColorMaterial(FontBasic.COL_WHITE);
+		fontStats[18].SetColorMaterial(GameConfiguration.COLOR_WHITE);
 		
 		fontStats[20].SetText("Moved distance: " + chr.statMoved);		
-		fontStats[20].SetColorMaterial(FontBasic.COL_WHITE);
+		fontStats[20].SetColorMaterial(GameConfiguration.COLOR_WHITE);
 		
 		fontStats[22].SetText("Outposts conquered: " + chr.statOutpostsConquered);
-		fontStats[22].SetColorMaterial(FontBasic.COL_WHITE);
+		fontStats[22].SetColorMaterial(GameConfiguration.COLOR_WHITE);
 		
 		fontStats[24].SetText("Pillars conquered: " + chr.statPillarsConquered);
-		fontStats[24].SetColorMaterial(FontBasic.COL_WHITE);
+		fontStats[24].SetColorMaterial(GameConfiguration.COLOR_WHITE);
 	}
 
 	/// <summary>

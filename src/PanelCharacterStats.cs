@@ -542,30 +542,30 @@ public class PanelCharacterStats : PanelCharacters {
         fontMov.SetText(chr.GetMovRange() + "");
 
         // colorize the values that are being buffed
-        fontAtk.SetColorMaterial(GetColorBasedOnBuff(chr, Buff.ATK_PHY));
-        fontPow.SetColorMaterial(GetColorBasedOnBuff(chr, Buff.POW));
-        fontCrit.SetColorMaterial(GetColorBasedOnBuff(chr, Buff.CRIT));
-        fontRet.SetColorMaterial(GetColorBasedOnBuff(chr, Buff.RETAL));
+        fontAtk.SetColorMaterial(GetColorBasedOnBuff(chr, Attributes.ATK));
+        fontPow.SetColorMaterial(GetColorBasedOnBuff(chr, Attributes.POW));
+        fontCrit.SetColorMaterial(GetColorBasedOnBuff(chr, Attributes.CRIT));
+        fontRet.SetColorMaterial(GetColorBasedOnBuff(chr, Attributes.RETALIATE));
 
-        fontDPhy.SetColorMaterial(GetColorBasedOnBuff(chr, Buff.DEF_PHY));
-        fontDMag.SetColorMaterial(GetColorBasedOnBuff(chr, Buff.DEF_MAG));
-        fontDBow.SetColorMaterial(GetColorBasedOnBuff(chr, Buff.DEF_BOW));
+        fontDPhy.SetColorMaterial(GetColorBasedOnBuff(chr, Attributes.DPHY));
+        fontDMag.SetColorMaterial(GetColorBasedOnBuff(chr, Attributes.DMAG));
+        fontDBow.SetColorMaterial(GetColorBasedOnBuff(chr, Attributes.DBOW));
 
-        fontMov.SetColorMaterial(GetColorBasedOnBuff(chr, Buff.MOV));
+        fontMov.SetColorMaterial(GetColorBasedOnBuff(chr, Attributes.MOV_RG));
 
 
 
         // focus
-        focusStatHP.SetFrameSequence(FRAME_SEQUENCE_FOCUS[chr.focus.GetLevel(Attributes.HP)]);
-        focusStatSP.SetFrameSequence(FRAME_SEQUENCE_FOCUS[chr.focus.GetLevel(Attributes.SP)]);
+        focusStatHP.SetFrameSequence(FRAME_SEQUENCE_FOCUS[chr.focus.GetLevel(Attributes.HP_MAX)]);
+        focusStatSP.SetFrameSequence(FRAME_SEQUENCE_FOCUS[chr.focus.GetLevel(Attributes.MP_MAX)]);
         focusStatAtk.SetFrameSequence(FRAME_SEQUENCE_FOCUS[chr.focus.GetLevel(Attributes.ATK)]);
         focusStatPow.SetFrameSequence(FRAME_SEQUENCE_FOCUS[chr.focus.GetLevel(Attributes.POW)]);
         focusStatCrit.SetFrameSequence(FRAME_SEQUENCE_FOCUS[chr.focus.GetLevel(Attributes.CRIT)]);
-        focusStatRet.SetFrameSequence(FRAME_SEQUENCE_FOCUS[chr.focus.GetLevel(Attributes.RET)]);
+        focusStatRet.SetFrameSequence(FRAME_SEQUENCE_FOCUS[chr.focus.GetLevel(Attributes.RETALIATE)]);
         focusStatDPhy.SetFrameSequence(FRAME_SEQUENCE_FOCUS[chr.focus.GetLevel(Attributes.DPHY)]);
         focusStatDMag.SetFrameSequence(FRAME_SEQUENCE_FOCUS[chr.focus.GetLevel(Attributes.DMAG)]);
         focusStatDBow.SetFrameSequence(FRAME_SEQUENCE_FOCUS[chr.focus.GetLevel(Attributes.DBOW)]);
-        focusStatMov.SetFrameSequence(FRAME_SEQUENCE_FOCUS[chr.focus.GetLevel(Attributes.MOV)]);
+        focusStatMov.SetFrameSequence(FRAME_SEQUENCE_FOCUS[chr.focus.GetLevel(Attributes.MOV_RG)]);
         focusSkill[0].SetFrameSequence(FRAME_SEQUENCE_FOCUS[chr.focus.GetLevel(Attributes.SKILL_1)]);
         focusSkill[1].SetFrameSequence(FRAME_SEQUENCE_FOCUS[chr.focus.GetLevel(Attributes.SKILL_2)]);
         focusSkill[2].SetFrameSequence(FRAME_SEQUENCE_FOCUS[chr.focus.GetLevel(Attributes.SKILL_3)]);
@@ -738,11 +738,11 @@ public class PanelCharacterStats : PanelCharacters {
 
         // Stats
         if (bgStatHP.HitTest(mousePosition)) {
-            DisplayCursor(Attributes.HP);
+            DisplayCursor(Attributes.HP_MAX);
         }
 
         if (bgStatSP.HitTest(mousePosition)) {
-            DisplayCursor(Attributes.SP);
+            DisplayCursor(Attributes.MP_MAX);
         }
 
         if (bgStatAtk.HitTest(mousePosition)) {
@@ -758,7 +758,7 @@ public class PanelCharacterStats : PanelCharacters {
         }
 
         if (bgStatMov.HitTest(mousePosition)) {
-            DisplayCursor(Attributes.MOV);
+            DisplayCursor(Attributes.MOV_RG);
         }
         
         if (bgStatDPhy.HitTest(mousePosition)) {
@@ -774,7 +774,7 @@ public class PanelCharacterStats : PanelCharacters {
         }
 
         if (bgStatRet.HitTest(mousePosition)) {
-            DisplayCursor(Attributes.RET);
+            DisplayCursor(Attributes.RETALIATE);
         }
 
         // Skills
@@ -874,7 +874,7 @@ public class PanelCharacterStats : PanelCharacters {
             focusExplanation.SetText(SPMFactory.Create(mReg, spmId).GetDescription(charPanelCalledFor), EXPLANATION_WIDTH, 0);
             focusExplanation2.SetText(SPMFactory.Create(mReg, spmId).GetDescription2(charPanelCalledFor), EXPLANATION_WIDTH, 0);
         }
-        else if ((selectedItem == Attributes.HP) || (selectedItem == Attributes.SP)) { // hp/sp are treated as "skills"
+        else if ((selectedItem == Attributes.HP_MAX) || (selectedItem == Attributes.MP_MAX)) { // hp/sp are treated as "skills"
             cursorStat.SetActive(false);
             cursorSkill.SetActive(true);
             focusExplanation.SetText((Attributes.GetName(selectedItem)), EXPLANATION_WIDTH, 0);
@@ -895,17 +895,17 @@ public class PanelCharacterStats : PanelCharacters {
         // The cursor is moved onto the selected entry's background. Its depth of -0.8 puts it
         // above the backgrounds (-0.5) and below the labels (-1).
         switch (selectedItem) {
-            case Attributes.HP:     cursorSkill.SetPosition(bgStatHP.GetX(), bgStatHP.GetY(), -0.8f); break;
-            case Attributes.SP:     cursorSkill.SetPosition(bgStatSP.GetX(), bgStatSP.GetY(), -0.8f); break;
+            case Attributes.HP_MAX:     cursorSkill.SetPosition(bgStatHP.GetX(), bgStatHP.GetY(), -0.8f); break;
+            case Attributes.MP_MAX:     cursorSkill.SetPosition(bgStatSP.GetX(), bgStatSP.GetY(), -0.8f); break;
 
             case Attributes.ATK:    cursorStat.SetPosition(bgStatAtk.GetX(), bgStatAtk.GetY(), -0.8f); break;
             case Attributes.POW:    cursorStat.SetPosition(bgStatPow.GetX(), bgStatPow.GetY(), -0.8f); break;
             case Attributes.CRIT:   cursorStat.SetPosition(bgStatCrit.GetX(), bgStatCrit.GetY(), -0.8f); break;
-            case Attributes.MOV:    cursorStat.SetPosition(bgStatMov.GetX(), bgStatMov.GetY(), -0.8f); break;
+            case Attributes.MOV_RG:    cursorStat.SetPosition(bgStatMov.GetX(), bgStatMov.GetY(), -0.8f); break;
             case Attributes.DPHY:   cursorStat.SetPosition(bgStatDPhy.GetX(), bgStatDPhy.GetY(), -0.8f); break;
             case Attributes.DMAG:   cursorStat.SetPosition(bgStatDMag.GetX(), bgStatDMag.GetY(), -0.8f); break;
             case Attributes.DBOW:   cursorStat.SetPosition(bgStatDBow.GetX(), bgStatDBow.GetY(), -0.8f); break;
-            case Attributes.RET:    cursorStat.SetPosition(bgStatRet.GetX(), bgStatRet.GetY(), -0.8f); break;
+            case Attributes.RETALIATE:    cursorStat.SetPosition(bgStatRet.GetX(), bgStatRet.GetY(), -0.8f); break;
 
             case Attributes.SKILL_1:    cursorSkill.SetPosition(bgSkill1.GetX(), bgSkill1.GetY(), -0.8f); break;
             case Attributes.SKILL_2:    cursorSkill.SetPosition(bgSkill2.GetX(), bgSkill2.GetY(), -0.8f); break;
@@ -930,7 +930,7 @@ public class PanelCharacterStats : PanelCharacters {
     /// a change in either while the dialogue was open is still caught.
     /// </summary>
     public void CallbackTraining(int choice) {
-        if (choice == PanelDialogue.CHOICE_YES) {
+        if (choice == DlgYesNo.RESPONSE_YES) {
             int cost = charPanelCalledFor.CalcTrainingFee();
             if (Char.GetSilver() < cost) {
                 mReg.game.ShowMessageBox("Info", "Not enough silver for training.");

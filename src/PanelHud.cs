@@ -361,7 +361,7 @@ public class PanelHud : MonoBehaviour {
 				}		
 				
 				//Do not launch actions if any window panel is in action
-				if(mReg.action.GetUIState() == UIState.NONE) {
+				if(mReg.action.GetUIState() == ManagerAction.UI_STATE_START) {
 					if(!flagReplacablesHidden) {				
 						if(mReg.game.IsUserTurn() && !mReg.action.bCriticalUserInput && !mReg.game.isBusy) {
 						
@@ -440,7 +440,7 @@ public class PanelHud : MonoBehaviour {
 			
 			Char chr = mReg.charList.Get(cachedCursorPos.GetX(), cachedCursorPos.GetY());
 			
-			if(chr == null && mReg.action.GetUIState() != UIState.NONE) {
+			if(chr == null && mReg.action.GetUIState() != ManagerAction.UI_STATE_START) {
 				chr = mReg.ce.GetActionChar();
 			}
 			
@@ -495,7 +495,7 @@ public class PanelHud : MonoBehaviour {
 		if(cachedRet != chr.GetRetaliate()) {
 			cachedRet = chr.GetRetaliate();
 			fontRet.SetText("Ret " + cachedRet + "%");
-			fontRet.SetColorMaterial(GetColorBasedOnBuff(chr, Buff.ATTRIB_RET));
+			fontRet.SetColorMaterial(GetColorBasedOnBuff(chr, Attributes.RETALIATE));
 		}
 
 		if(cachedHP != chr.GetHP() || cachedHPMax != chr.GetHPMax()) {
@@ -514,43 +514,43 @@ public class PanelHud : MonoBehaviour {
 			cachedAtkType = chr.GetAtkType();
 			cachedAtk = chr.GetAtk();
 			fontAtk.SetText("Atk " + cachedAtk + " " + chr.GetAtkTypeText());
-			fontAtk.SetColorMaterial(GetColorBasedOnBuff(chr, Buff.ATTRIB_ATK));
+			fontAtk.SetColorMaterial(GetColorBasedOnBuff(chr, Attributes.ATK));
 		}
 		
 		if(cachedPow != chr.GetPow()) {
 			cachedPow = chr.GetPow();
 			fontPow.SetText("Pow " + cachedPow);
-			fontPow.SetColorMaterial(GetColorBasedOnBuff(chr, Buff.ATTRIB_POW));
+			fontPow.SetColorMaterial(GetColorBasedOnBuff(chr, Attributes.POW));
 		}
 		
 		if(cachedMov != chr.GetMovRange()) {
 			cachedMov = chr.GetMovRange();
 			fontMov.SetText("Mov " + cachedMov);
-			fontMov.SetColorMaterial(GetColorBasedOnBuff(chr, Buff.ATTRIB_MOV));
+			fontMov.SetColorMaterial(GetColorBasedOnBuff(chr, Attributes.MOV_RG));
 		}
 
 		if(cachedCrit != chr.GetCritChance()) {
 			cachedCrit = chr.GetCritChance();
 			fontCrit.SetText("Crit " + cachedCrit + "%");
-			fontCrit.SetColorMaterial(GetColorBasedOnBuff(chr, Buff.ATTRIB_CRT));
+			fontCrit.SetColorMaterial(GetColorBasedOnBuff(chr, Attributes.CRIT));
 		}
 		
 		if(cachedDPhy != chr.GetDefPhy()) {
 			cachedDPhy = chr.GetDefPhy();
 			fontDPhy.SetText("D-Phy " + cachedDPhy + "%");
-			fontDPhy.SetColorMaterial(GetColorBasedOnBuff(chr, Buff.ATTRIB_DEF_PHY));
+			fontDPhy.SetColorMaterial(GetColorBasedOnBuff(chr, Attributes.DPHY));
 		}
 
 		if(cachedDMag != chr.GetDefMag()) {
 			cachedDMag = chr.GetDefMag();
 			fontDMag.SetText("D-Mag " + cachedDMag + "%");
-			fontDMag.SetColorMaterial(GetColorBasedOnBuff(chr, Buff.ATTRIB_DEF_MAG));
+			fontDMag.SetColorMaterial(GetColorBasedOnBuff(chr, Attributes.DMAG));
 		}
 
 		if(cachedDBow != chr.GetDefBow()) {
 			cachedDBow = chr.GetDefBow();
 			fontDBow.SetText("D-Bow " + cachedDBow + "%");
-			fontDBow.SetColorMaterial(GetColorBasedOnBuff(chr, Buff.ATTRIB_DEF_BOW));
+			fontDBow.SetColorMaterial(GetColorBasedOnBuff(chr, Attributes.DBOW));
 		}
 		
 	}
@@ -622,7 +622,7 @@ public class PanelHud : MonoBehaviour {
 	
 	public void UpdateInfoLine2() {
 		
-		if(mReg.objList.ContainsType(ConstantsObject.TYPE_HARBOUR)) {
+		if(mReg.objList.ContainsType(ObjType.OUTPOST_ALLY)) {
 			fontInfoLine2.SetText(mReg.allyPool.GetNoOfReadyForBattleChars() + " Allies standing ready in outpost");
 			fontInfoLine2.SetPosition(fontInfoLine2.GetCenterXBattelfield(), ROW_2, -1f);
 		} else {
@@ -636,19 +636,19 @@ public class PanelHud : MonoBehaviour {
 		int bufAmount = mReg.buffList.GetBuffAmount(chr.GetFirstName(), attrib);
 		
 		if(bufAmount > 0) {
-			return FontBasic.COLOR_MATERIAL_BUFF_INCREASE;
+			return GameConfiguration.COLOR_GREEN;
 		} else if(bufAmount < 0) {
-			return FontBasic.COLOR_MATERIAL_BUFF_DECREASE;		
+			return GameConfiguration.COLOR_RED;		
 		} else {
-			if(attrib == Buff.ATTRIB_DEF_PHY || attrib == Buff.ATTRIB_DEF_BOW || attrib == Buff.ATTRIB_DEF_MAG || attrib == Buff.ATTRIB_MOV) {
-				return FontBasic.COLOR_MATERIAL_BUFF_BLUE;
+			if(attrib == Attributes.DPHY || attrib == Attributes.DBOW || attrib == Attributes.DMAG || attrib == Attributes.MOV_RG) {
+				return GameConfiguration.COLOR_BLUE;
 			}
-			if(attrib == Buff.ATTRIB_ATK && chr.GetAtkType() == ConstantsInteraction.ATK_TYPE_HEAL) {
-				return FontBasic.COLOR_MATERIAL_BUFF_GREEN;
+			if(attrib == Attributes.ATK && chr.GetAtkType() == ConstantsInteraction.ATK_TYPE_HEAL) {
+				return GameConfiguration.COLOR_GREEN;
 			}
 		}
 		
-		return FontBasic.COLOR_MATERIAL_FONT;
+		return GameConfiguration.COLOR_WHITE;
 	}
 	
 	
@@ -679,13 +679,13 @@ public class PanelHud : MonoBehaviour {
 		this.buttonMode = mode;
 		
 		switch(mode) {
-			case BetButtonMode.NORMAL:
+			case GameService.MODE_NEXT_ALLY:
 				btnCancelNextAlly.SetText("Next Ally");
 				break;
-			case BetButtonMode.SELECTION_MODE:
+			case GameService.MODE_CANCEL:
 				btnCancelNextAlly.SetText("Cancel");
 				break;
-			case BetButtonMode.ATTACK_ANIMATION:
+			case GameService.MODE_HURRY_UP:
 				btnCancelNextAlly.SetText("Speed up");
 				break;
 		}
@@ -697,15 +697,15 @@ public class PanelHud : MonoBehaviour {
 	}
 	
 	public bool IsNextAllyMode() {
-		return buttonMode == BetButtonMode.NORMAL;
+		return buttonMode == GameService.MODE_NEXT_ALLY;
 	}
 
 	public bool IsCancelMode() {
-		return buttonMode == BetButtonMode.SELECTION_MODE;
+		return buttonMode == GameService.MODE_CANCEL;
 	}
 
 	public bool IsHurryUpMode() {
-		return buttonMode == BetButtonMode.ATTACK_ANIMATION;
+		return buttonMode == GameService.MODE_HURRY_UP;
 	}
 	
 	public void HideReplacables(bool flag) {

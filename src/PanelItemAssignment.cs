@@ -112,24 +112,24 @@ protected bool LeqBestItem(object a, object b) {
 private void CreateEntries() {
 	fontHeaderActiveInfo = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, 0.8f);
 	fontHeaderActiveInfo.transform.parent = this.gameObject.transform;
-	fontHeaderActiveInfo.SetColorMaterial(FontBasic.CMAT_TERRACOTTA);
+	fontHeaderActiveInfo.SetColorMaterial(GameConfiguration.COLOR_BLUE);
 	
 	fontHeader = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, 0.9f);
 	fontHeader.transform.parent = this.gameObject.transform;
-	fontHeader.SetColorMaterial(FontBasic.CMAT_WHITE);
+	fontHeader.SetColorMaterial(GameConfiguration.COLOR_WHITE);
 	
 	fontHeaderAppendix = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, 0.9f);
 	fontHeaderAppendix.transform.parent = this.gameObject.transform;
-	fontHeaderAppendix.SetColorMaterial(FontBasic.CMAT_WHITE);
+	fontHeaderAppendix.SetColorMaterial(GameConfiguration.COLOR_WHITE);
 	
 	fontPageInfo = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, 0.9f);
 	fontPageInfo.transform.parent = this.gameObject.transform;
-	fontPageInfo.SetColorMaterial(FontBasic.CMAT_WHITE_SHADOW);
+	fontPageInfo.SetColorMaterial(GameConfiguration.COLOR_WHITE);
 	fontPageInfo.SetPosition(0.015f, 0.025f, DEF.Z_NEAR);
 
 	fontLongTapMessage = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, 0.8f);
 	fontLongTapMessage.transform.parent = this.gameObject.transform;
-	fontLongTapMessage.SetColorMaterial(FontBasic.CMAT_MARBLE);
+	fontLongTapMessage.SetColorMaterial(GameConfiguration.COLOR_GREY);
 	fontLongTapMessage.SetText("A short tap will equip the item. With a long tap you can inspect the unit.");
 	fontLongTapMessage.SetPosition(fontLongTapMessage.GetCenterX(), 0.908f, DEF.Z_NEAR);
 	fontLongTapMessage.SetActive(true);
@@ -145,7 +145,7 @@ private void CreateEntries() {
 
 	fontAllies = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, 0.9f);
 	fontAllies.transform.parent = this.gameObject.transform;
-	fontAllies.SetColorMaterial(FontBasic.CMAT_TERRACOTTA);
+	fontAllies.SetColorMaterial(GameConfiguration.COLOR_BLUE);
 
 	arrowLeft = mReg.factory.CreateScreenSprite(mReg, mReg.game.orthoCamera.camera, 4, 1, "btnArrows.png");
 	arrowLeft.transform.parent = this.gameObject.transform;
@@ -250,7 +250,7 @@ private void EquipItem(Char chr, Item itemToEquip) {
 	// lost when the new item takes the slot.
 	byte itemType = itemToEquip.type;
 	// Put back any equipped item to inventory
-	if (chr.equipment[(int)mReg.items.GetItemSlotForItemType(itemType)].type != ItemRegistry.ITEM_EMPTY) {
+	if (chr.equipment[(int)mReg.items.GetItemSlotForItemType(itemType)].type != Item.TYPE_NONE) {
 		mReg.items.AddItemToInventory(chr.equipment[(int)mReg.items.GetItemSlotForItemType(itemType)].type, chr.equipment[(int)mReg.items.GetItemSlotForItemType(itemType)].lvl, chr.equipment[(int)mReg.items.GetItemSlotForItemType(itemType)].classAbility);
 		mReg.items.UnequipItem(chr, chr.equipment[(int)mReg.items.GetItemSlotForItemType(itemType)].type, chr.equipment[(int)mReg.items.GetItemSlotForItemType(itemType)].lvl);
 		}
@@ -349,13 +349,13 @@ private int GetCharPoolIndexClicked(Vector3 mouse) {
 	int index = -1;
 	int ly = 0;
 	int lx = 0;
-	for (int i = 0; i < ItemAssignEntry.NUM_CHAR_ROWS; i++) {
-		for (int j = 0; j < ItemAssignEntry.NUM_CHAR_COLUMNS; j++) {
-			float pStartX = ItemAssignEntry.ENTRY_OFFSET_X + (j * ItemAssignEntry.ROW_ONE_WIDTH);
-			float pStartY = ItemAssignEntry.ENTRY_OFFSET_Y + (i * ItemAssignEntry.ROW_HEIGHT);
+	for (int i = 0; i < ItemAssignEntry.ROWS_PER_PAGE; i++) {
+		for (int j = 0; j < ItemAssignEntry.COLS_PER_PAGE; j++) {
+			float pStartX = ItemAssignEntry.START_X + (j * ItemAssignEntry.COL_WIDTH);
+			float pStartY = ItemAssignEntry.START_Y + (i * ItemAssignEntry.ROW_HEIGHT);
 			// The hit area is shrunk to 95% of the width and 80% of the height. A tap in the gap
 			// between entries then selects nothing.
-			if (XVector3.IsInRectangle(x, y, pStartX, pStartY, ItemAssignEntry.ROW_ONE_WIDTH * CORRECTION_FACTOR_X, ItemAssignEntry.ROW_HEIGHT * CORRECTION_FACTOR_Y)) {
+			if (XVector3.IsInRectangle(x, y, pStartX, pStartY, ItemAssignEntry.COL_WIDTH * CORRECTION_FACTOR_X, ItemAssignEntry.ROW_HEIGHT * CORRECTION_FACTOR_Y)) {
 				ly = i + 1;
 				lx = j + 1;
 				break;
@@ -364,7 +364,7 @@ private int GetCharPoolIndexClicked(Vector3 mouse) {
 		}
 	// ly and lx stay 0 when no entry was hit, and then -1 is returned.
 	if ((ly > 0) && (lx > 0)) {
-		int local = (ly-1)*ItemAssignEntry.NUM_CHAR_COLUMNS+(lx-1);
+		int local = (ly-1)*ItemAssignEntry.COLS_PER_PAGE+(lx-1);
 		index = (pageNo-1) * MAX_CHAR_ENTRIES + local;
 		}
 	// Slots past the end of the list count as no hit, so empty slots on the last page cannot be
@@ -395,7 +395,7 @@ private void ReturnResult(int result) {
 	}
 //=======================
 private void MoveOutAndWalk(Char chr) {
-	mReg.game.panelHud.SetButtonMode(HudMode.ActionMenu);
+	mReg.game.panelHud.SetButtonMode(GameService.MODE_CANCEL);
 	try {mReg.action.Execute();} 
 	catch {}
 	}

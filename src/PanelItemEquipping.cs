@@ -176,7 +176,7 @@ public class PanelItemEquipping : MonoBehaviour
 
 		fontSilver = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, 0.9f); 		
 		fontSilver.transform.parent = this.gameObject.transform;
-		fontSilver.SetColorMaterial(FontBasic.COL_BLACK);
+		fontSilver.SetColorMaterial(GameConfiguration.COLOR_BLACK);
 		
 		fontItemComparison = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera); 		
 		fontItemComparison.scale = 0.85f;
@@ -276,7 +276,7 @@ public class PanelItemEquipping : MonoBehaviour
 				
 				if (Char.GetSilver() < cursoredItem.price)
 				{
-					mReg.game.dlgMessage.Show(mReg, "Info", "You can't afford this item.", DialogBox.TYPE_OK, 
+					mReg.game.dlgMessage.Show(mReg, "Info", "You can't afford this item.", GameConfiguration.COLOR_BLACK, 
 					                          new GUICallbackDelegate(CallbackCantAfford));
 				}
 				else
@@ -344,7 +344,7 @@ public class PanelItemEquipping : MonoBehaviour
 	
 	public void CallbackConfirmSell(int choice)
 	{
-		if (choice == DialogBox.RESPONSE_YES)
+		if (choice == DlgYesNo.RESPONSE_YES)
 		{
 			/*
 			 * Unequip the item in case it has been equipped
@@ -379,7 +379,7 @@ public class PanelItemEquipping : MonoBehaviour
 	/// </summary>
 	public void CallbackConfirmBuy(int choice)
 	{		
-		if (choice == DialogBox.RESPONSE_YES)
+		if (choice == DlgYesNo.RESPONSE_YES)
 		{
 			Char.AddSilver(-cursoredItem.price); // negative value will _decrease_ silver 
 			
@@ -499,12 +499,12 @@ public class PanelItemEquipping : MonoBehaviour
 		
 		if (charPanelCalledFor.CanWearAmulet())
 		{
-			mReg.items.OptimizeBestStats(charPanelCalledFor, Item.TYPE_ARTEFACT);
+			mReg.items.OptimizeBestStats(charPanelCalledFor, Item.CATALOG_ID_AMULETS);
 		}
 		
 		if (charPanelCalledFor.CanWearBoots())
 		{
-			mReg.items.OptimizeBestStats(charPanelCalledFor, Item.TYPE_BOOTS);
+			mReg.items.OptimizeBestStats(charPanelCalledFor, Item.CATALOG_ID_BOOTS);
 		}
 			
 		ResetList(0);
@@ -512,7 +512,7 @@ public class PanelItemEquipping : MonoBehaviour
 	
 	public void CallbackConfirmSellAll(int choice)
 	{
-		if (choice == DialogBox.RESPONSE_YES)
+		if (choice == DlgYesNo.RESPONSE_YES)
 		{
 			try {mReg.mgrSound.PlaySound(9);} catch {}
 			Char.AddSilver(mReg.items.SellAllStandardItems(itemList));
@@ -528,7 +528,7 @@ public class PanelItemEquipping : MonoBehaviour
 	{
 		// The shop offers items up to one level above the highest ally, capped at the rare item
 		// limit. For example, a highest ally level of 3 offers items up to level 4.
-		int availableLvl = Mathf.Min(ItemsCatalog.RARE_ITEMS_MAX_LVL, mReg.allyPool.GetMaxLvl()+1);
+		int availableLvl = Mathf.Min(ItemSpec.ITEM_MAX_LEVEL, mReg.allyPool.GetMaxLvl()+1);
 		
 		bool flagShowAmulets = charPanelCalledFor.CanWearAmulet();
 		bool flagShowBoots = charPanelCalledFor.CanWearBoots();
@@ -835,7 +835,7 @@ public class PanelItemEquipping : MonoBehaviour
 	
 	/// <summary>
 	/// Cycles the sort order through 1 to 4 and rebuilds the catalog with the chosen category
-	/// first. Amulets and boots become TYPE_NONE when the unit cannot wear them. The caller must
+	/// first. Amulets and boots become CATALOG_ID_NONE when the unit cannot wear them. The caller must
 	/// call ResetList afterwards to show the new order.
 	/// </summary>
 	private void ChangeSortOrder()
@@ -845,17 +845,17 @@ public class PanelItemEquipping : MonoBehaviour
 		if (sortOrder > 4)
 			sortOrder = 1;
 		
-		byte item1 = Item.TYPE_ARTEFACT;
-		byte item2 = Item.TYPE_BOOTS;
+		byte item1 = Item.CATALOG_ID_AMULETS;
+		byte item2 = Item.CATALOG_ID_BOOTS;
 		
 		if (charPanelCalledFor.CanWearAmulet() == false)
 		{
-			item1 = Item.TYPE_NONE;
+			item1 = Item.CATALOG_ID_NONE;
 		}
 		
 		if (charPanelCalledFor.CanWearBoots() == false)
 		{
-			item2 = Item.TYPE_NONE;
+			item2 = Item.CATALOG_ID_NONE;
 		}
 		
 		switch (sortOrder)

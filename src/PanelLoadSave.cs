@@ -71,7 +71,7 @@ public class PanelLoadSave : MonoBehaviour
         topIndex = 0;		
 	
 		mReg.gameSavesList.LoadCloudGameSaveEntries(mReg);		
-		modeLocalCloud = LoadSavePanelManager.MODE_LOCAL;
+		modeLocalCloud = GameSavesList.MODE_LOCAL;
 		// Must be read before CreateEntries or InitEntries below, which size and fill the rows
 		// from saveSlotList and noOfListItems.
 		saveSlotList = mReg.gameSavesList.GetSaveGames(modeLoadSave, modeLocalCloud);
@@ -92,7 +92,7 @@ public class PanelLoadSave : MonoBehaviour
 		}
 		
         tabLocalCloud.SetFrameSequence(TAB_LOCAL);
-		if (modeLoadSave == LoadSavePanelManager.MODE_SAVE)
+		if (modeLoadSave == GameSavesList.MODE_SAVE)
 		{
 			btnDelete.SetActive(true);
 		}
@@ -200,7 +200,7 @@ public class PanelLoadSave : MonoBehaviour
 	// ________________________________________________________________________________________
 	private void InitEntries(int startIndex)
 	{
-		if (modeLocalCloud == LoadSavePanelManager.MODE_CLOUD)
+		if (modeLocalCloud == GameSavesList.MODE_CLOUD)
 		{
 			background.ChangeMaterial(mReg.factory.GetMaterial("bg_tile_opaque_shop.png"));
 		}
@@ -266,17 +266,17 @@ public class PanelLoadSave : MonoBehaviour
 		{
 			switch (modeLoadSave)
 			{
-				case LoadSavePanelManager.MODE_LOAD:	
+				case GameSavesList.MODE_LOAD:	
 					if (noOfListItems == 0)
 					{
 						return;
 					}
 					
-					// An unlinked cloud can be linked from here only when Google is the cloud. Any
+					// An unlinked cloud can be linked from here only when Dropbox is the cloud. Any
 					// other service just reports an error.
-					if ((modeLocalCloud == LoadSavePanelManager.MODE_CLOUD) && (!mReg.myCloud.IsLinked()))
+					if ((modeLocalCloud == GameSavesList.MODE_CLOUD) && (!mReg.myCloud.IsLinked()))
 					{
-						if (GameOptions.cloud == GameOptions.CLOUD_GOOGLE)
+						if (GameOptions.cloud == GameOptions.CLOUD_DROPBOX)
 						{
 							// Input stays off while the dialog is open, and each dialog callback
 							// turns it back on.
@@ -295,15 +295,15 @@ public class PanelLoadSave : MonoBehaviour
 					mReg.game.dlgYesNo.Show(mReg, "Load Game", "You will lose the recent game progress. Do you really want to continue?", new GUICallbackDelegate(CallbackLoadGame));
 					break;
 				
-				case LoadSavePanelManager.MODE_SAVE:					
+				case GameSavesList.MODE_SAVE:					
 					if (noOfListItems == 0)
 					{
 						return;
 					}
 
-					if ((modeLocalCloud == LoadSavePanelManager.MODE_CLOUD) && (!mReg.myCloud.IsLinked()))
+					if ((modeLocalCloud == GameSavesList.MODE_CLOUD) && (!mReg.myCloud.IsLinked()))
 					{
-						if (GameOptions.cloud == GameOptions.CLOUD_GOOGLE)
+						if (GameOptions.cloud == GameOptions.CLOUD_DROPBOX)
 						{
 							isInputActive = false;
 							mReg.game.dlgYesNo.Show(mReg, string.Empty, "Tactics Maiden has to be linked to your " + mReg.myCloud.GetCloudName() + " account first." + TextConstants.NEWLINE + TextConstants.NEWLINE + "This has to be done only once, but can take some time depending on network speed and traffic." + TextConstants.NEWLINE + TextConstants.NEWLINE + "Do you want to link the app now?", new GUICallbackDelegate(CallbackLinkApp));
@@ -375,7 +375,7 @@ public class PanelLoadSave : MonoBehaviour
 	// ________________________________________________________________________________________
 	private void AdjustHeaderDisplay()
 	{
-		if (modeLoadSave == LoadSavePanelManager.MODE_SAVE)
+		if (modeLoadSave == GameSavesList.MODE_SAVE)
 		{
 			// Shows used / maximum slots for the current mode, e.g. "Save Game  3 / 10".
 			fontMode.SetText("Save Game  " + mReg.gameSavesList.GetListSize(modeLocalCloud) + " / " + mReg.gameSavesList.GetListSizeMax(modeLocalCloud));	
@@ -463,15 +463,15 @@ public class PanelLoadSave : MonoBehaviour
 	// ________________________________________________________________________________________
 	protected void SwitchToLocal()
 	{
-		if (modeLocalCloud == LoadSavePanelManager.MODE_LOCAL)
+		if (modeLocalCloud == GameSavesList.MODE_LOCAL)
 		{
 			return;
 		}
 		
-		modeLocalCloud = LoadSavePanelManager.MODE_LOCAL;
+		modeLocalCloud = GameSavesList.MODE_LOCAL;
 		tabLocalCloud.SetFrameSequence(TAB_LOCAL);
 
-		if (modeLoadSave == LoadSavePanelManager.MODE_SAVE)
+		if (modeLoadSave == GameSavesList.MODE_SAVE)
 		{
 			btnDelete.SetActive(true);
 		}
@@ -489,17 +489,17 @@ public class PanelLoadSave : MonoBehaviour
 	// ________________________________________________________________________________________
 	protected void SwitchToCloud()
 	{
-		if (modeLocalCloud == LoadSavePanelManager.MODE_CLOUD)
+		if (modeLocalCloud == GameSavesList.MODE_CLOUD)
 		{
 			return;
 		}
 		
-		modeLocalCloud = LoadSavePanelManager.MODE_CLOUD;		
+		modeLocalCloud = GameSavesList.MODE_CLOUD;		
 		tabLocalCloud.SetFrameSequence(TAB_CLOUD);
 		
 		// In cloud mode, Delete is offered only when saving and Refresh only when loading. Link
-		// appears only when Google is the cloud.
-		if (modeLoadSave == LoadSavePanelManager.MODE_SAVE)
+		// appears only when Dropbox is the cloud.
+		if (modeLoadSave == GameSavesList.MODE_SAVE)
 		{
 			btnRefresh.SetActive(false);
 			btnDelete.SetActive(true);
@@ -510,7 +510,7 @@ public class PanelLoadSave : MonoBehaviour
 			btnDelete.SetActive(false);
 		}
 		
-		if (GameOptions.cloud == GameOptions.CLOUD_GOOGLE)
+		if (GameOptions.cloud == GameOptions.CLOUD_DROPBOX)
 		{
 			btnLink.SetActive(true);
 		}
@@ -547,7 +547,7 @@ public class PanelLoadSave : MonoBehaviour
 			
 			if (btnCancel.HitTest(Input.mousePosition))
 			{
-				ReturnResult(-1, LoadSavePanelManager.MODE_LOCAL);
+				ReturnResult(-1, GameSavesList.MODE_LOCAL);
 				return;
 			}
 			
@@ -583,12 +583,12 @@ public class PanelLoadSave : MonoBehaviour
 	// ________________________________________________________________________________________
 	public void Refresh()
 	{
-		// With Google, cached cloud copies are deleted first so that only files still in the cloud
+		// With Dropbox, cached cloud copies are deleted first so that only files still in the cloud
 		// reappear after the pull, and the fallback reload waits 8 s. Other services keep their
 		// copies and wait 4 s.
-		if (GameOptions.cloud == GameOptions.CLOUD_GOOGLE)
+		if (GameOptions.cloud == GameOptions.CLOUD_DROPBOX)
 		{
-			if ((modeLocalCloud == LoadSavePanelManager.MODE_CLOUD) && (!mReg.myCloud.IsLinked()))
+			if ((modeLocalCloud == GameSavesList.MODE_CLOUD) && (!mReg.myCloud.IsLinked()))
 			{
 				isInputActive = false;
 				mReg.game.dlgYesNo.Show(mReg, string.Empty, "Tactics Maiden has to be linked to your " + mReg.myCloud.GetCloudName() + " account first." + TextConstants.NEWLINE + TextConstants.NEWLINE + "This has to be done only once, but can take some time depending on network speed and traffic." + TextConstants.NEWLINE + TextConstants.NEWLINE + "Do you want to link the app now?", new GUICallbackDelegate(CallbackLinkApp));
@@ -612,7 +612,7 @@ public class PanelLoadSave : MonoBehaviour
 		}
 		else
 		{
-			if ((modeLocalCloud == LoadSavePanelManager.MODE_CLOUD) && (!mReg.myCloud.IsLinked()))
+			if ((modeLocalCloud == GameSavesList.MODE_CLOUD) && (!mReg.myCloud.IsLinked()))
 			{
 				mReg.game.ShowMessageBox(string.Empty, "Problem accessing " + mReg.myCloud.GetCloudName() + ".");
 				return;							
@@ -639,8 +639,8 @@ public class PanelLoadSave : MonoBehaviour
 		{
 			int fileId = ((GameSavesEntry) saveSlotList[i]).fileId;
 			
-			File.Delete(Application.persistentDataPath + "/" + mReg.gameSavesList.GetFilename(LoadSavePanelManager.MODE_CLOUD, fileId));
-			mReg.gameSavesList.RemoveEntry(LoadSavePanelManager.MODE_CLOUD, fileId);
+			File.Delete(Application.persistentDataPath + "/" + mReg.gameSavesList.GetFilename(GameSavesList.MODE_CLOUD, fileId));
+			mReg.gameSavesList.RemoveEntry(GameSavesList.MODE_CLOUD, fileId);
 		}		
 	}
 	
@@ -667,7 +667,7 @@ public class PanelLoadSave : MonoBehaviour
 	{
 		mReg.gameSavesList.LoadCloudGameSaveEntries(mReg);
 		// A pull leaves the local list unchanged, so the list only needs redrawing in cloud mode.
-		if (modeLocalCloud == LoadSavePanelManager.MODE_CLOUD)
+		if (modeLocalCloud == GameSavesList.MODE_CLOUD)
 		{
 			ResetList(0);	
 		}

@@ -128,7 +128,7 @@ public class PanelMercenaryMarket : MonoBehaviour
 		
 		fontNumberUnits = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, 0.8f);
 		fontNumberUnits.transform.parent = gameObject.transform;
-		fontNumberUnits.SetColorMaterial(FontBasic.MAT_YELLOW);
+		fontNumberUnits.SetColorMaterial(GameConfiguration.COLOR_TEXT);
 		
 		background = mReg.factory.CreateScreenSpriteTiled(mReg, mReg.game.orthoCamera.camera, "bg_tile_opaque_shop.png", 7, 5);
 		background.transform.parent = gameObject.transform;
@@ -137,7 +137,7 @@ public class PanelMercenaryMarket : MonoBehaviour
 
 		fontLongTapMessage = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, 0.8f);
 		fontLongTapMessage.transform.parent = gameObject.transform;
-		fontLongTapMessage.SetColorMaterial(FontBasic.MAT_YELLOW);
+		fontLongTapMessage.SetColorMaterial(GameConfiguration.COLOR_TEXT);
 		fontLongTapMessage.SetText ("Press a unit until its stats dialog pops up.");
 		fontLongTapMessage.SetPosition(fontLongTapMessage.GetCenterX(), 0.908f, -1f);
 
@@ -500,7 +500,7 @@ public class PanelMercenaryMarket : MonoBehaviour
 			// it.
 			Char.AddSilver(-mercPrice);
 			if (mercPrice != 0) {
-				try {mReg.mgrSound.PlaySound(SoundMgr.SND_PURCHASE);} catch {}
+				try {mReg.mgrSound.PlaySound(GameConfiguration.SOUND_CASH_REGISTER);} catch {}
 			}	
 
 			Char c = mercList.Get (currIndexMercList);

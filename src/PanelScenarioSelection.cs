@@ -88,7 +88,7 @@ public class PanelScenarioSelection : MonoBehaviour {
 	
 	
 	private void CallbackCampaignEnd( int choice ) {
-		if ( choice == GUIYesNoDialog.RETURN_YES ) {
+		if ( choice == DlgYesNo.RESPONSE_YES ) {
 			// Setting the finished flag changes what GetScenariosAvailable returns, so the list
 			// and markers are rebuilt from the new result.
 			mReg.sm.GetCampaignRecord().flagFinishedCampaign = true;
@@ -201,7 +201,7 @@ public class PanelScenarioSelection : MonoBehaviour {
 				lvlFont.GetWidthInScreenSpace( ) ) / 2.0f , 
 				spriteMarker.GetY() + 0.057f,
 				zCoord-0.0001f);
-			lvlFont.SetColorMaterial( AssetSpaceFontColorMaterial.WHITE_BLACK_OUTLINE );
+			lvlFont.SetColorMaterial( GameConfiguration.COLOR_WHITE );
 			
 		}		
 	}

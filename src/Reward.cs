@@ -87,12 +87,12 @@ public class Reward
 			int color = item.GetColor();
 			// Black item colours are shown as white, and rewards that are not items are always
 			// white.
-			if (color == Item.COLOR_BLACK)
+			if (color == GameConfiguration.COLOR_BLACK)
 			{
-				color = Item.COLOR_WHITE;
+				color = GameConfiguration.COLOR_WHITE;
 			}
 			return color;
 		}
-		return Item.COLOR_WHITE;
+		return GameConfiguration.COLOR_WHITE;
 	}
 }

@@ -7,6 +7,16 @@ public abstract class SPM
 	public const byte TARGET_TYPE_FOE = 1;
 	public const byte TARGET_TYPE_FRIEND = 2;
 	public const byte TARGET_TYPE_UNOCCUPIED_FIELD = 3;
+	// no skill sets it: self-targeting skills use TARGET_TYPE_FRIEND with range type 0
+	public const byte TARGET_TYPE_SELF = 0;
+	
+	// range types (ActRng) and area types (AoE) that skills name; the others write the number
+	public const int RANGE_TYPE_1_ADJACENT = 1;
+	public const int RANGE_TYPE_2_DIST_2 = 2;
+	public const int RANGE_TYPE_3_DIST_3 = 3;
+	public const int RANGE_TYPE_11_DIST_5 = 11;
+	public const int AOE_TYPE_2_CROSS_2 = 2;
+	public const int AOE_TYPE_3_ASTERICKS = 3;
 	
 	protected int id;
 	protected string description2 = string.Empty;	// info for yourself and extqueststatus

@@ -4,10 +4,10 @@ using UnityEngine;
 public class SPMAimedShot : SPM {
     private SPMAimedShot(SystemRegistry reg, int id) : base(reg) {
         this.id = id;
-        targetType = TARGET_TYPE_1_ENEMY;
+        targetType = TARGET_TYPE_FOE;
         aiUsage = true;
         rangeType = 5;
-        aoeType = AOE_TYPE_1_SINGLE;
+        aoeType = AoE.BURST1;
         name = "Aimed Shot";
         description = "105% Atk damage to one enemy";
         description2 = "+1: 110% damage    +2: 115% damage    +3: 125% damage";

@@ -4,10 +4,10 @@ using UnityEngine;
 public class SPMAllyCall : SPM {
     private SPMAllyCall(SystemRegistry reg, int id) : base(reg) {
         this.id = id;
-        targetType = TARGET_TYPE_3_EMPTY_SPOT;
+        targetType = TARGET_TYPE_UNOCCUPIED_FIELD;
         aiUsage = true;
         rangeType = RANGE_TYPE_2_DIST_2;
-        aoeType = AOE_TYPE_1_SINGLE;
+        aoeType = AoE.BURST1;
         name = "Ally Call";
         description = "Calls an ally from the outpost to your side";
         description2 = "+1, +2: range +1    +3: less MP required";
@@ -63,7 +63,7 @@ public class SPMAllyCall : SPM {
     protected override void ExecuteSPM(Char chrActor, Coord target, bool flagPlaySound) {
         try {
             mReg.cmdQueue.StartFrameSequenceAttack(chrActor, target);
-            mReg.cmdQueue.AddEffect(chrActor, EffectFactory.EFFECT_205_BUFF_1_GRND, flagPlaySound, target.GetX(), target.GetY(), (Char)null, null, null, true);
+            mReg.cmdQueue.AddEffect(chrActor, EffectFactory.SPM_TELEPORT, flagPlaySound, target.GetX(), target.GetY(), (Char)null, null, null, true);
 
             if (chrActor.IsAlly()) {
 

@@ -4,10 +4,10 @@ using UnityEngine;
 public class SPMAnimalStrike : SPM {
     private SPMAnimalStrike(SystemRegistry reg, int id) : base(reg) {
         this.id = id;
-        targetType = TARGET_TYPE_1_ENEMY;
+        targetType = TARGET_TYPE_FOE;
         aiUsage = true;
         rangeType = RANGE_TYPE_1_ADJACENT;
-        aoeType = AOE_TYPE_1_SINGLE;
+        aoeType = AoE.BURST1;
         mp = 12;
         name = "Duo Strike";
         description = "A combined strike from rider (Atk) and mount (Pow)";

@@ -4,7 +4,7 @@ using UnityEngine;
 public class SPMArmageddon : SPM {
     private SPMArmageddon(SystemRegistry reg, int id) : base(reg) {
         this.id = id;
-        targetType = TARGET_TYPE_1_ENEMY;
+        targetType = TARGET_TYPE_FOE;
         aiUsage = true;
         rangeType = RANGE_TYPE_11_DIST_5;
         aoeType = AOE_TYPE_3_ASTERICKS;
@@ -64,21 +64,21 @@ public class SPMArmageddon : SPM {
     protected override void ExecuteSPM(Char chrActor, Coord target, bool flagPlaySound) {
         try {
             int attribDamage, effId;
-            // Random roll between 1 and 3; cases 1 and 2 both deal physical damage and differ only
-            // in effect, so magic never comes up despite the description.
+            // Random roll between 1 and 3; cases 1 and 2 both deal magic damage and differ only
+            // in effect, so physical damage never comes up despite the description.
             switch (Randomizer.getInt(1, 3)) {
                 case 1:
                 default:
-                    attribDamage = Char.DMG_ATTRIB_2_PHY;
-                    effId = EffectFactory.EFFECT_105_ARMAGEDDON;
+                    attribDamage = Item.ATK_TYPE_MAG;
+                    effId = EffectFactory.ATK_FIRE;
                     break;
                 case 2:
-                    attribDamage = Char.DMG_ATTRIB_2_PHY;
-                    effId = EffectFactory.EFFECT_104_DAMAGE_2_PHY_GRND;
+                    attribDamage = Item.ATK_TYPE_MAG;
+                    effId = EffectFactory.ATK_THUNDER;
                     break;
                 case 3:
-                    attribDamage = Char.DMG_ATTRIB_4_PIERCE;
-                    effId = EffectFactory.EFFECT_109_DAMAGE_2_PIERCE_GRND;
+                    attribDamage = Item.ATK_TYPE_PIERCE;
+                    effId = EffectFactory.ATK_FIRE_HOLY;
                     break;
             }
             Char chrToAttack = mReg.charList.Get(target);

@@ -1,3 +1,5 @@
+using UnityEngine;
+
 /// <summary>
 /// Melee strike that scales with Atk and Pow. At level 1 and above it adds crit against armor
 /// catalog 7, and at level 3 it can hide the actor afterwards.

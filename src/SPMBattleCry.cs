@@ -1,3 +1,5 @@
+using UnityEngine;
+
 /// <summary>
 /// Buffs Atk of units in the area by a share of the caster's Pow. At level 3 the area grows.
 /// </summary>

@@ -1,3 +1,5 @@
+using UnityEngine;
+
 /// <summary>
 /// Restores MP to units in the area. At level 3 it also grants a one-turn Pow buff.
 /// </summary>

@@ -1,3 +1,5 @@
+using UnityEngine;
+
 /// <summary>
 /// Raises the target's defenses to a level-dependent floor for one turn. Class 65 uses a lower
 /// table, and magic defense is always 25 points lower.

@@ -1,3 +1,5 @@
+using UnityEngine;
+
 /// <summary>
 /// A bow shot scaling with Atk that then lowers the target's Atk for one turn.
 /// </summary>

@@ -96,7 +96,7 @@ public class SPMFirstAid : SPM
 			chrActor.statHealingDone += heal2;
 			if (chrActor.IsAlly())
 				mReg.sm.GetCurrentScenarioStats().statHealingAlly += heal2;
-			if (Faction.IsWarBetween((int) FactionType.PLAYER, chrActor.GetFaction()))
+			if (Faction.IsWarBetween(Faction.ALLY, chrActor.GetFaction()))
 				mReg.sm.GetCurrentScenarioStats().statHealingEnemy += heal2;
 			if (chrTarget.IsAlly())
 				chrTarget.statHealingReceived += heal2;

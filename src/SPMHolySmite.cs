@@ -8,7 +8,7 @@ public class SPMHolySmite : SPM {
 		this.id = id;
 		this.targetType = 1;
 		this.aiUsage = true;
-		this.rangeType = SPM.RANGE_1;
+		this.rangeType = SPM.RANGE_TYPE_1_ADJACENT;
 		this.aoeType = 1;
 		this.mp = 28;
 		this.name = "Holy Smite";
@@ -62,10 +62,10 @@ public class SPMHolySmite : SPM {
 				atkDmg = 110;
 			}
 			int dmg = chrActor.GetAtk() * atkDmg / 100;
-			sbyte dmgType = chrActor.GetAtkType();
+			sbyte dmgType = (sbyte)chrActor.GetAtkType();
 			// The undead bonus is applied after the base damage. Atk 50 at level 2 gives 65, then
 			// 65*110/100 = 71.
-			if (targetChr.GetRace() == Char.RACE_UNDEAD) {
+			if (targetChr.GetRace() == Race.UNDEAD) {
 				if (GetSkillLevel(chrActor) >= 3) {
 					// From level 3, undead targets take damage type 4 instead of the weapon type.
 					dmgType = 4; // pierce attack form ice cannons -> registered as 'no opponent fatigue or weapon dur loss'

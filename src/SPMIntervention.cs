@@ -80,7 +80,7 @@ public class SPMIntervention : SPM
 				chrActor.statHealingDone += heal;
 				if (chrActor.IsAlly())
 					mReg.sm.GetCurrentScenarioStats().statHealingAlly += heal;
-				if (Faction.IsWarBetween((int) FactionType.PLAYER, chrActor.GetFaction()))
+				if (Faction.IsWarBetween(Faction.ALLY, chrActor.GetFaction()))
 					mReg.sm.GetCurrentScenarioStats().statHealingEnemy += heal;
 				if (chrTarget.IsAlly())
 					chrTarget.statHealingReceived += heal;

@@ -67,7 +67,7 @@ public class SPMLegShot : SPM
 
 			mReg.ce.Attack(chrActor, chrTarget, chrActor.GetAtk() * atkMod / 100, chrActor.GetAtkType(), EffectFactory.GetWpnRelatedEffectId(chrActor), true, true, true);
 
-			if (chrTarget.HasClassAbility((int) CharAbility.NULLIFY_LEG_SHOT))
+			if (chrTarget.HasClassAbility(ClassAbility.UNSTOPPABLE))
 			{
 				mReg.cmdQueue.AddEffectLowPrio(chrActor, 6, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), null, null, null, false);
 				// Damage is still applied before the immunity check; only the Mov debuff is

@@ -106,12 +106,12 @@ public class SPMMagicShield : SPM {
 			// min(20, 30 - DMag).
 			int mpr = Mathf.Min(chrActor.GetPow() * mprMax / 100, Mathf.Max(0, mprEff - targetChr.GetDefMag()));
 			mReg.buffList.AddBuff(new Buff(targetChr, chrActor.GetFaction(), 
-				Buff.BUFF_MAG, mpr, 1));
+				Attributes.DMAG, mpr, 1));
 
-			mReg.cmdQueue.AddEffect(chrActor, Effect.MESSAGE_MAGIC_WARD,
+			mReg.cmdQueue.AddEffect(chrActor, EffectFactory.SPM_MAGIC_SHIELD,
 				flagPlaySound, targetChr.GetX(), targetChr.GetY(), null, null, null, true);
 			// changed by message at later time
-			mReg.cmdQueue.AddEffectLowPrio(chrActor, Effect.MESSAGE_CHANGED_BY, 
+			mReg.cmdQueue.AddEffectLowPrio(chrActor, EffectFactory.BAS_ATTRIBUTE_CHANGE, 
 				flagPlaySound, targetChr.GetX(), targetChr.GetY(), "DMag", 
 				mpr, false, true);
 		}

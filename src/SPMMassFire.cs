@@ -63,7 +63,7 @@ public class SPMMassFire : SPM {
 			int dmg = chrActor.GetPow() * dmgMax / 100;
 			// The fireball travel effect is queued at high priority so that it plays before the
 			// hit resolves.
-			mReg.cmdQueue.AddEffectPrioHigh(chrActor, Effect.MESSAGE_INIT, flagPlaySound, target.GetX(), target.GetY(), chrActor.GetXY(),
+			mReg.cmdQueue.AddEffectPrioHigh(chrActor, EffectFactory.ATK_FIRE_MISSILE, flagPlaySound, target.GetX(), target.GetY(), chrActor.GetXY(),
 				"ef_fireball.png", (byte)31, true);
 			// Magic damage type 2 with effect id 105.
 			mReg.ce.Attack(chrActor, targetChr, dmg, (sbyte)2/*magic*/, 105, false, true, true);

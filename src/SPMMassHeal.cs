@@ -82,8 +82,8 @@ public class SPMMassHeal : SPM {
 			if (chrActor.IsAlly()) {
 				mReg.sm.GetCurrentScenarioStats().statHealingAlly += hpReal;
 			}
-			// Healing by any faction at war with YELLOW counts as enemy healing.
-			if (Faction.IsWarBetween(Faction.YELLOW, chrActor.GetFaction())) {
+			// Healing by any faction at war with the player's faction counts as enemy healing.
+			if (Faction.IsWarBetween(Faction.ALLY, chrActor.GetFaction())) {
 				mReg.sm.GetCurrentScenarioStats().statHealingEnemy += hpReal;
 			}
 			// incoming healing
@@ -93,11 +93,11 @@ public class SPMMassHeal : SPM {
 			// Aggro rises by 3/5 of the effective healing.
 			chrActor.IncAgg(hpReal * 3 / 5);
 			// effect
-			mReg.cmdQueue.AddEffect(chrActor, Effect.MESSAGE_DISP_LIGHT, flagPlaySound,
+			mReg.cmdQueue.AddEffect(chrActor, EffectFactory.SPM_HEAL_GREEN, flagPlaySound,
 				targetChr.GetX(), targetChr.GetY(), null, null, null, true);
-			mReg.cmdQueue.AddEffect(chrActor, Effect.MESSAGE_DISP_HEAL, flagPlaySound,
+			mReg.cmdQueue.AddEffect(chrActor, EffectFactory.SPM_HEAL, flagPlaySound,
 				targetChr.GetX(), targetChr.GetY(), null, null, null, true);
-			mReg.cmdQueue.AddEffectLowPrio(chrActor, Effect.MESSAGE_CHANGED_BY, 
+			mReg.cmdQueue.AddEffectLowPrio(chrActor, EffectFactory.BAS_ATTRIBUTE_CHANGE, 
 				flagPlaySound, targetChr.GetX(), targetChr.GetY(), "HP", 
 				hpReal, true, true);
 			// cure also negative effects

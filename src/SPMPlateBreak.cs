@@ -8,7 +8,7 @@ public class SPMPlateBreak : SPM {
 		this.id = id;
 		this.targetType = 1;
 		this.aiUsage = true;
-		this.rangeType = SPM.RANGE_1;
+		this.rangeType = SPM.RANGE_TYPE_1_ADJACENT;
 		this.aoeType = 1;
 		this.name = "Plate Break";
 		this.description = "A strike that negates the defense values of plate and chain (Atk)";
@@ -57,10 +57,10 @@ public class SPMPlateBreak : SPM {
 	protected override void ExecuteSPM(Char chrActor, Coord target, bool flagPlaySound) {
 		try {
 			Char targetChr = mReg.charList.Get(target);
-			sbyte dmgType = chrActor.GetAtkType();
-			// Silk armour makes the strike use pure damage instead of the weapon type.
-			if (targetChr.GetArmorCatalogId() == ArmorSpec.ARMOR_SILK) {
-				dmgType = Char.ATK_TYPE_PURE; // hack: reproduce silk advantage verse bow
+			sbyte dmgType = (sbyte)chrActor.GetAtkType();
+			// Plate armour makes the strike use pierce damage instead of the weapon type.
+			if (targetChr.GetArmorCatalogId() == Item.CATALOG_ID_PLATES) {
+				dmgType = Item.ATK_TYPE_PIERCE; // hack: reproduce silk advantage verse bow
 			}
 			int dmgPhyMax;
 			switch (GetSkillLevel(chrActor)) {

@@ -8,7 +8,7 @@ public class SPMPowerStrike : SPM {
 		this.id = id;
 		this.targetType = 1;
 		this.aiUsage = true;
-		this.rangeType = SPM.RANGE_1;
+		this.rangeType = SPM.RANGE_TYPE_1_ADJACENT;
 		this.aoeType = 1;
 		this.mp = 10;
 		this.name = "Power Stab";

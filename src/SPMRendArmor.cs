@@ -90,13 +90,13 @@ public class SPMRendArmor : SPM {
 			defReductDmg = -Mathf.Min(15, defReductDmg); // cap to 15
 			// The same negative value is applied to physical, magic and bow defence for a duration
 			// of 1.
-			mReg.buffList.AddBuff(new Buff(targetChr, chrActor.GetFaction(), Buff.BUFF_PHY, 
+			mReg.buffList.AddBuff(new Buff(targetChr, chrActor.GetFaction(), Attributes.DPHY, 
 				defReductDmg, 1));
-			mReg.buffList.AddBuff(new Buff(targetChr, chrActor.GetFaction(), Buff.BUFF_MAG, 
+			mReg.buffList.AddBuff(new Buff(targetChr, chrActor.GetFaction(), Attributes.DMAG, 
 				defReductDmg, 1));
-			mReg.buffList.AddBuff(new Buff(targetChr, chrActor.GetFaction(), Buff.BUFF_BOW, 
+			mReg.buffList.AddBuff(new Buff(targetChr, chrActor.GetFaction(), Attributes.DBOW, 
 				defReductDmg, 1));
-			mReg.cmdQueue.AddEffectLowPrio(chrActor, Effect.MESSAGE_CHANGED_BY, 
+			mReg.cmdQueue.AddEffectLowPrio(chrActor, EffectFactory.BAS_ATTRIBUTE_CHANGE, 
 				flagPlaySound, targetChr.GetX(), targetChr.GetY(), "Def", 
 				defReductDmg, true, false);
 		}

@@ -92,19 +92,19 @@ public class SPMShield : SPM {
 			// cap gets 0.
 			int dmg = Mathf.Min(chrActor.GetPow() * dmgMax / 100, Mathf.Max(0, phyMax - targetChr.GetDefPhy()));
 			mReg.buffList.AddBuff(new Buff(targetChr, chrActor.GetFaction(), 
-				Buff.BUFF_PHY, dmg, 1));
+				Attributes.DPHY, dmg, 1));
 			int blkDmg = 0;
 			// From level 2 the same formula also raises D-Bow, using the gap to the same cap.
 			if (GetSkillLevel(chrActor) >= 2) {
 				blkDmg = Mathf.Min(chrActor.GetPow() * dmgMax / 100, Mathf.Max(0, phyMax - targetChr.GetDefBow()));
 				mReg.buffList.AddBuff(new Buff(targetChr, chrActor.GetFaction(), 
-					Buff.BUFF_BOW, blkDmg, 1));
+					Attributes.DBOW, blkDmg, 1));
 			}
 
-			mReg.cmdQueue.AddEffect(chrActor, Effect.MESSAGE_SPM,
+			mReg.cmdQueue.AddEffect(chrActor, EffectFactory.SPM_SHIELD,
 				flagPlaySound, targetChr.GetX(), targetChr.GetY(), null, null, null, true);
 			// Shows the larger of the two buffs, so a single popup covers both.
-			mReg.cmdQueue.AddEffectLowPrio(chrActor, Effect.MESSAGE_CHANGED_BY, 
+			mReg.cmdQueue.AddEffectLowPrio(chrActor, EffectFactory.BAS_ATTRIBUTE_CHANGE, 
 				flagPlaySound, targetChr.GetX(), targetChr.GetY(), "Def%", 
 				Mathf.Max(dmg, blkDmg), false, true);
 		}

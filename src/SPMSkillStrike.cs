@@ -76,7 +76,7 @@ public class SPMSkillStrike : SPM {
 			// MP is clamped at 0 so it never goes negative. The popup still shows the rolled
 			// amount.
 			targetChr.SetMP(Mathf.Max(0, targetChr.GetMP() - dmg));
-			mReg.cmdQueue.AddEffectLowPrio(chrActor, Effect.MESSAGE_CHANGED_BY, 
+			mReg.cmdQueue.AddEffectLowPrio(chrActor, EffectFactory.BAS_ATTRIBUTE_CHANGE, 
 				flagPlaySound, targetChr.GetX(), targetChr.GetY(), "MP",
 					-dmg, true, false);
 		}

@@ -69,28 +69,28 @@ public class SPMSpiderWeb : SPM {
 			}
 			// Units with this class ability or either listed class id are immune to the slow. The
 			// same condition, inverted, picks the popup further down, so both must stay in sync.
-			if (!targetChr.HasClassAbility(Char.NEGATE_MOV_DMG_PENALTIES) && 
+			if (!targetChr.HasClassAbility(ClassAbility.UNSTOPPABLE) && 
 				targetChr.GetClassId() != 116/*nomansland ftr*/ && targetChr.GetClassId() != 113/*raka ftr*/) {
 				mReg.buffList.AddBuff(new Buff(targetChr, chrActor.GetFaction(), 
-					Buff.BUFF_MOV, movRed, 1));
+					Attributes.MOV_RG, movRed, 1));
 			}
-			mReg.cmdQueue.AddEffectPrioHigh(chrActor, Effect.MESSAGE_INIT, flagPlaySound, target.GetX(), target.GetY(), chrActor.GetXY(),
+			mReg.cmdQueue.AddEffectPrioHigh(chrActor, EffectFactory.ATK_FIRE_MISSILE, flagPlaySound, target.GetX(), target.GetY(), chrActor.GetXY(),
 			                       "ef_web.png", (byte)0, true);
 			if (GetSkillLevel(chrActor) >= 2) {
 				// Damage is half of Pow plus a random amount between 1 and half the actor's level.
 				// It uses type 4 and the absolute-damage effect.
-				mReg.ce.Attack(chrActor, targetChr, chrActor.GetPow() * 50 / 100 + Randomizer.getInt(1, chrActor.GetLvl() / 2), 4, Effect.MESSAGE_ABS_DMG, false, false, true);
+				mReg.ce.Attack(chrActor, targetChr, chrActor.GetPow() * 50 / 100 + Randomizer.getInt(1, chrActor.GetLvl() / 2), 4, EffectFactory.SPM_WEB, false, false, true);
 			} else {
 				// Below level 2 only the visual is queued, with no damage.
-				mReg.cmdQueue.AddEffect(chrActor, Effect.MESSAGE_ABS_DMG, flagPlaySound, targetChr.GetX(), targetChr.GetY(), null, null, null, true);
+				mReg.cmdQueue.AddEffect(chrActor, EffectFactory.SPM_WEB, flagPlaySound, targetChr.GetX(), targetChr.GetY(), null, null, null, true);
 			}
-			if (targetChr.HasClassAbility(Char.NEGATE_MOV_DMG_PENALTIES) || 
+			if (targetChr.HasClassAbility(ClassAbility.UNSTOPPABLE) || 
 				targetChr.GetClassId() == 116/*nomansland ftr*/ || targetChr.GetClassId() == 113/*raka ftr*/) {
 				// Lowest priority so the result shows after the hit.
-				mReg.cmdQueue.AddEffectLowestPrio(chrActor, Effect.MESSAGE_NO_EFFECT,
+				mReg.cmdQueue.AddEffectLowestPrio(chrActor, EffectFactory.BAS_IMMUNE,
 					flagPlaySound, targetChr.GetX(), targetChr.GetY(), null, null, null, true);
 			} else {
-				mReg.cmdQueue.AddEffectLowestPrio(chrActor, Effect.MESSAGE_CHANGED_BY, 
+				mReg.cmdQueue.AddEffectLowestPrio(chrActor, EffectFactory.BAS_ATTRIBUTE_CHANGE, 
 					flagPlaySound, targetChr.GetX(), targetChr.GetY(), "Mov", 
 					movRed, true, true);
 			}

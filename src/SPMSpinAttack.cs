@@ -100,17 +100,17 @@ public class SPMSpinAttack : SPM {
 				// Friendly-fire rules skip targets unless the option allows both friendly fire and
 				// support.
 				if (GameOptions.flagFriendlyFire != GameOptions.TSST_2_ENABLE_FF_AND_SUPPORT) {
-					if (GetTargetType () == 2 && Faction.IsWarBetween (chrActor.GetFaction (), chrCurrTarget.GetFaction ()) && id != SPMFactory.ID_40_REVEAL) {
+					if (GetTargetType () == 2 && Faction.IsWarBetween (chrActor.GetFaction (), chrCurrTarget.GetFaction ()) && id != SPMType.ID_CHANGE_POSITIONS) {
 						continue;
 					}
-					if (GameOptions.flagFriendlyFire == GameOptions.TSST_0_DISABLE_FF && GetTargetType () == SPM.TT_1_HARM && !Faction.IsWarBetween (chrActor.GetFaction (), chrCurrTarget.GetFaction ())) {
+					if (GameOptions.flagFriendlyFire == GameOptions.TSST_0_DISABLE_FF && GetTargetType () == SPM.TARGET_TYPE_FOE && !Faction.IsWarBetween (chrActor.GetFaction (), chrCurrTarget.GetFaction ())) {
 						continue;
 					}
 				}
 				ExecuteSPM (chrActor, posCurrTarget, true);
 				// Hitting a non-hostile unit with a harmful move takes back the cast's exp once
 				// per such unit.
-				if (!Faction.IsWarBetween (chrActor.GetFaction (), chrCurrTarget.GetFaction ()) && GetTargetType () == TT_1_HARM) { // tactics EXP
+				if (!Faction.IsWarBetween (chrActor.GetFaction (), chrCurrTarget.GetFaction ()) && GetTargetType () == TARGET_TYPE_FOE) { // tactics EXP
 					chrActor.SetExp (chrActor.GetExp () - mReg.ce.GetExpForAction (chrActor));
 				}
 			}

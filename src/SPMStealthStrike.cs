@@ -8,7 +8,7 @@ public class SPMStealthStrike : SPM {
 		this.id = id;
 		this.targetType = 1;
 		this.aiUsage = true;
-		this.rangeType = SPM.RANGE_1;
+		this.rangeType = SPM.RANGE_TYPE_1_ADJACENT;
 		this.aoeType = 1;
 		this.mp = 12;
 		this.name = "Ambush";
@@ -88,7 +88,7 @@ public class SPMStealthStrike : SPM {
 	    // Hide afterwards
 		try {
 			if (effHide) {
-				mReg.cmdQueue.AddEffect(chrActor, Effect.MESSAGE_GOT_HIDDEN,
+				mReg.cmdQueue.AddEffect(chrActor, EffectFactory.SPM_STEALTH,
   			        flagPlaySound, chrActor.GetX(), chrActor.GetY(), null, null, null, false);
 				mReg.cmdQueue.SetHidden(chrActor, true);
 			} else {

@@ -82,7 +82,7 @@ public class SPMSuckBlood : SPM
 			
 			if (chrActor.IsAlly())
 				mReg.sm.GetCurrentScenarioStats().statHealingAlly += hpDrain;
-			if (Faction.IsWarBetween((int) FactionType.PLAYER, chrActor.GetFaction()))
+			if (Faction.IsWarBetween(Faction.ALLY, chrActor.GetFaction()))
 				mReg.sm.GetCurrentScenarioStats().statHealingEnemy += hpDrain;
 			if (chrTarget.IsAlly())
 				chrTarget.statHealingReceived += hpDrain;

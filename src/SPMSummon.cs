@@ -86,27 +86,27 @@ public class SPMSummon : SPM {
 	protected override void ExecuteSPM(Char chrActor, Coord target, bool flagPlaySound) {
 		try {
 			// Only staff wielders play the attack animation.
-			if (chrActor.GetWpnCatalogId() == WpnSpec.WPN_STAFF) {
+			if (chrActor.GetWpnCatalogId() == Item.CATALOG_ID_STAFFS) {
 				mReg.cmdQueue.StartFrameSequenceAttack(chrActor, target);
 			}
-			mReg.cmdQueue.AddEffect(chrActor, Effect.MESSAGE_SUMMON,
+			mReg.cmdQueue.AddEffect(chrActor, EffectFactory.SPM_TELEPORT,
 				flagPlaySound, target.GetX(), target.GetY(), null, null, null, true);
-			byte charRef = CharmapSpec.GHD_ID_FTRRGL;
+			byte charRef = ClassId.CLASS_BEAR;
 			if (GetSkillLevel(chrActor) >= 3) {
-				charRef = CharmapSpec.GHD_ID_COM3;
+				charRef = ClassId.CLASS_BEAR_BLACK;
 			}
 			// class
 			if (chrActor.GetClassId() == 65) { // dk ftr
-				charRef = CharmapSpec.GHD_ID_FTRNML;
+				charRef = ClassId.CLASS_SPIDER;
 				if (GetSkillLevel(chrActor) >= 3) {
-					charRef = CharmapSpec.GHD_ID_FTRRAK;
+					charRef = ClassId.CLASS_SPIDER_BLACK;
 				}
 			}
 			// race
-			if (chrActor.GetRace() == Char.RACE_UNDEAD) {
-				charRef = CharmapSpec.GHD_ID_SKE;
+			if (chrActor.GetRace() == Race.UNDEAD) {
+				charRef = ClassId.CLASS_SKELETON;
 				if (GetSkillLevel(chrActor) >= 3) {
-					charRef = CharmapSpec.GHD_ID_SKES;
+					charRef = ClassId.CLASS_SKELETON_ARCHER;
 				}
 			}
 			if (chrActor.IsAlly()) {

@@ -173,6 +173,14 @@ public abstract class ScreenFontBaseClass : MonoBehaviour
 	}
 
 	/// <summary>
+	/// Same as SetPosition( x, y, z ), keeping the current z.
+	/// </summary>
+	public void SetPosition( float x, float y )
+	{
+		SetPosition( x, y, transform.position.z );
+	}
+
+	/// <summary>
 	/// An empty or null string becomes a single space, so BuildMesh always has at least one quad to
 	/// build.
 	/// </summary>

@@ -137,6 +137,14 @@ public class ScreenSprite : MonoBehaviour {
 			screenHeightWorld / 2 - y * screenHeightWorld,
 			z);
 	}
+
+	/// <summary>
+	/// Same as SetPosition (x, y, z), keeping the current z.
+	/// </summary>
+	public void SetPosition (float x, float y)
+	{
+		SetPosition (x, y, myTransform.position.z);
+	}
 	
 	public float GetX ()
 	{

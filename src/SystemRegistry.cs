@@ -20,6 +20,12 @@ public class SystemRegistry
     public static int DRAG_THRESHOLD_PIXEL = 0;
     public static int DRAG_THRESHOLD_PIXEL_SCROLL_LIST;
 
+    // z depths of screen elements, as the panels write them: header background, buttons and
+    // labels, and the message text (its background one behind)
+    public const float Z_BACKGROUND_HEADER = -0.1f;
+    public const float Z_GUI_MAIN = -1f;
+    public const float Z_MESSAGE = -2f;
+
     public GameConfiguration cfg;
     public GameService game;
     public PrefabFactory factory;
