@@ -808,7 +808,7 @@ public class GameService
 		}
 	}
 
-	// --- returns nextScenId if interrupted, the following scenId if won, otherwise 0 ---
+	// --- returns nextScenId if interrupted, the following scenId if won with its auto start, otherwise 0 ---
 	public int FinishScenario()
 	{
 		if (mReg.sm.GetScenarioState() == ManagerScenario.STATE_RETREAT)
@@ -848,7 +848,7 @@ public class GameService
 			mReg.sm.ClearRegisteredEvents();
 			mReg.cursor.Destroy();
 			mReg.tileGrid.Destroy();
-			if ((mReg.sm.GetScenarioState() == ManagerScenario.STATE_WON) && (mReg.sm.GetScenId() != 0))
+			if ((mReg.sm.GetScenarioState() == ManagerScenario.STATE_WON_AND_AUTO_START_NEXT) && (mReg.sm.GetScenId() != 0))
 			{
 				return mReg.sm.GetScenId() + 1;
 			}

@@ -147,12 +147,18 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 
-	/// <summary>The device's Java bridge: no Java runs here, so every answer is the default.</summary>
+	/// <summary>The device's Java bridge: no Java runs here, so every answer is the default: 0 for
+	/// a number, and for a Java object a bridge object whose own answers are defaults.</summary>
 	public class AndroidJavaObject
 	{
-		public T Call<T>(string methodName, params object[] args) { return default(T); }
-		public T CallStatic<T>(string methodName, params object[] args) { return default(T); }
-		public T GetStatic<T>(string fieldName) { return default(T); }
+		public T Call<T>(string methodName, params object[] args) { return Answer<T>(); }
+		public T CallStatic<T>(string methodName, params object[] args) { return Answer<T>(); }
+		public T GetStatic<T>(string fieldName) { return Answer<T>(); }
+
+		static T Answer<T>()
+		{
+			return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject() : default(T);
+		}
 	}
 
 	public class AndroidJavaClass : AndroidJavaObject
