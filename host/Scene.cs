@@ -8,6 +8,7 @@ public static class Scene
 {
 	const int LAYER_ORTHO = 8, LAYER_MESSAGE = 9, LAYER_SCROLL = 10, LAYER_OBJECTS = 11, LAYER_ZOOM = 12;
 	const int FONT_COLORS = 11;
+	const float WORLD_FONT_SCALE = 0.01f;
 
 	public static void Load(int index)
 	{
@@ -100,6 +101,16 @@ public static class Scene
 		return go;
 	}
 
+	/// <summary>A font shown on the battlefield: sized in world units, a tile being one.</summary>
+	static GameObject WorldFontPrefab<T>(string name) where T : ScreenFontBaseClass, new()
+	{
+		GameObject go = FontPrefab<T>(name);
+		T font = go.GetComponent<T>();
+		font.orthoViewFont = false;
+		font.scale = WORLD_FONT_SCALE;
+		return go;
+	}
+
 	static GameObject TilePrefab(string name, string texture)
 	{
 		GameObject go = Prefab(name);
@@ -153,7 +164,7 @@ public static class Scene
 		gc.gameVersion = Font<FontBasic>("Game Version", null);
 		gc.starTwinkle = new ScreenSprite[3];
 		for (int i = 0; i < gc.starTwinkle.Length; i++)
-			gc.starTwinkle[i] = Sprite("Star Twinkle " + i, null, "star_twinkle");
+			gc.starTwinkle[i] = Sprite("Star Twinkle " + i, gc.gameLogo.gameObject, "star_twinkle");
 		gc.messageDisplayer = Obj("Message Displayer", null, false).AddComponent<MessageDisplayer>();
 
 		gc.panelHud = Panel<PanelHud>("Panel Hud");
@@ -219,9 +230,7 @@ public static class Scene
 		f.hiddenSprite = GridPrefab<GridSprite>("Hidden", "hidden", 8, 4);
 		f.flagsForOutposts = GridPrefab<GridSprite>("Outpost Flags", "flags", 10, 4);
 		f.cursor = GridPrefab<Cursor>("Cursor", "cursors", 4, 6);
-		FontHP cursorText = Font<FontHP>("CursorText", null);
-		cursorText.transform.parent = f.cursor.transform;
-		GameObject.all.Remove(cursorText.gameObject);
+		WorldFontPrefab<FontHP>("CursorText").transform.parent = f.cursor.transform;
 		f.screenSprite = Prefab("Screen Sprite");
 		Visual<ScreenSprite>(f.screenSprite, null);
 		f.tileGrass = TilePrefab("Tiles Grass", "tileset_grass");
@@ -238,8 +247,8 @@ public static class Scene
 		f.btnWithoutLabel = Prefab("Button");
 		Visual<Button>(f.btnWithoutLabel, "btn_without_label");
 		f.hpBar = GridPrefab<GridSprite>("HP Bar", "hp_bar", 1, 8);
-		f.fontHP = FontPrefab<FontHP>("Font HP");
-		f.fontHPLoss = FontPrefab<FontHP>("Font HP Loss");
+		f.fontHP = WorldFontPrefab<FontHP>("Font HP");
+		f.fontHPLoss = WorldFontPrefab<FontHP>("Font HP Loss");
 		f.screenFontBasic = FontPrefab<FontBasic>("Screen Font");
 		f.mapMarker = Prefab("Map Marker");
 		Visual<ScreenSprite>(f.mapMarker, "map_marker");
@@ -250,9 +259,9 @@ public static class Scene
 		f.transparentTile = GridPrefab<GridSprite>("Transparent Tile", "transparent_tile", 1, 1);
 		f.effectFrameSequence = GridPrefab<EffectFrameSequence>("Effect Frame Sequence", null, 1, 1);
 		f.effectScrollingImage = GridPrefab<EffectScrollingImage>("Effect Scrolling Image", null, 1, 1);
-		f.effectScrollingText = FontPrefab<EffectScrollingText>("Effect Scrolling Text");
+		f.effectScrollingText = WorldFontPrefab<EffectScrollingText>("Effect Scrolling Text");
 		f.effectMissile = GridPrefab<EffectMissile>("Effect Missile", null, 1, 1);
-		f.effectHPLoss = FontPrefab<EffectHPLoss>("Effect HP Loss");
+		f.effectHPLoss = WorldFontPrefab<EffectHPLoss>("Effect HP Loss");
 		f.effectSpriteZoom = Prefab("Effect Sprite Zoom");
 		Visual<EffectSpriteZoom>(f.effectSpriteZoom, null);
 	}

@@ -9,4 +9,13 @@ public class BootTests
 			Assert.True(game.Shows("New campaign"), string.Join("\n", game.ScreenLines()));
 		}
 	}
+
+	[Fact]
+	public void ANewCampaignReachesTheFirstBattle()
+	{
+		using (GameProcess game = new GameProcess()) {
+			game.StartFirstBattle();
+			Assert.True(game.Shows("End Turn"), string.Join("\n", game.ScreenLines()));
+		}
+	}
 }

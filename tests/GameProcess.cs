@@ -25,11 +25,11 @@ public sealed class GameProcess : IDisposable
 		public override string ToString() { return X + " " + Y + " " + W + " " + H + " " + What; }
 	}
 
-	public GameProcess(string dataDir = null)
+	public GameProcess(string dataDir = null, int seed = 1)
 	{
 		ownsData = dataDir == null;
 		DataDir = dataDir ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
-		ProcessStartInfo psi = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Game.dll") + "\" --data \"" + DataDir + "\"");
+		ProcessStartInfo psi = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Game.dll") + "\" --data \"" + DataDir + "\" --seed " + seed);
 		psi.RedirectStandardInput = psi.RedirectStandardOutput = psi.RedirectStandardError = true;
 		psi.WorkingDirectory = AppContext.BaseDirectory;
 		process = Process.Start(psi);
@@ -91,6 +91,38 @@ public sealed class GameProcess : IDisposable
 	{
 		Send(string.Format(CultureInfo.InvariantCulture, "tap {0:0} {1:0}", x, y));
 		Wait(settleFrames);
+	}
+
+	/// <summary>The screen centre of grid tile (x, y), from the tiles line of the screen.</summary>
+	public Item Tile(int x, int y)
+	{
+		string line = ScreenLines().First(l => l.StartsWith("tiles "));
+		string[] p = line.Replace(",", " ").Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+		float cx = float.Parse(p[6], CultureInfo.InvariantCulture), cy = float.Parse(p[7], CultureInfo.InvariantCulture);
+		float dx = float.Parse(p[10].TrimStart('+'), CultureInfo.InvariantCulture), dy = float.Parse(p[13].TrimStart('-'), CultureInfo.InvariantCulture);
+		Item i = new Item();
+		i.X = cx + (x - 1) * dx - dx / 2;
+		i.Y = cy - (y - 1) * dy - dy / 2;
+		i.W = dx;
+		i.H = dy;
+		i.What = "tile";
+		return i;
+	}
+
+	public void TapTile(int x, int y, int settleFrames = 5)
+	{
+		Item t = Tile(x, y);
+		Tap(t.CX, t.CY, settleFrames);
+	}
+
+	/// <summary>From the main menu: a new campaign, its first briefing, the battlefield after the talk.</summary>
+	public void StartFirstBattle()
+	{
+		Tap("New campaign", 10);
+		Tap("Tutorial", 20);
+		Tap("Proceed", 100);
+		while (Shows("\"Skip\""))
+			Tap("Skip", 30);
 	}
 
 	public void Dispose()
