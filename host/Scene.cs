@@ -260,7 +260,8 @@ public static class Scene
 		f.effectFrameSequence = GridPrefab<EffectFrameSequence>("Effect Frame Sequence", null, 1, 1);
 		f.effectScrollingImage = GridPrefab<EffectScrollingImage>("Effect Scrolling Image", null, 1, 1);
 		f.effectScrollingText = WorldFontPrefab<EffectScrollingText>("Effect Scrolling Text");
-		f.effectMissile = GridPrefab<EffectMissile>("Effect Missile", null, 1, 1);
+		// RotationSprite.Init puts the missile's texture into the prefab's own material
+		f.effectMissile = GridPrefab<EffectMissile>("Effect Missile", "ef_staff_missile", 1, 1);
 		f.effectHPLoss = WorldFontPrefab<EffectHPLoss>("Effect HP Loss");
 		f.effectSpriteZoom = Prefab("Effect Sprite Zoom");
 		Visual<EffectSpriteZoom>(f.effectSpriteZoom, null);

@@ -156,9 +156,11 @@ public class GameController : MonoBehaviour
 			return;
 
 		// While a block flag is set or a message is pending, no input, scenario end or command
-		// processing happens this frame.
-		if (mReg.game.flagMainUpdateBlocked || mReg.game.flagCharPoolBlock || messageDisplayer.IsMessagePending())
+		// processing happens this frame, and a press begun before it is dropped.
+		if (mReg.game.flagMainUpdateBlocked || mReg.game.flagCharPoolBlock || messageDisplayer.IsMessagePending()) {
+			mouseClickStarted = false;
 			return;
+		}
 
 		if (mReg.game.isBattlefieldInputActive)
 			ProcessUserInput();

@@ -92,6 +92,7 @@ public class PanelItemManager : MonoBehaviour {
 		mReg.game.scrollListCamera.SetActive(true);
 		ResetList(clickedIndex);
 		isInputActive = true;
+		mouseController.Reset();
 	}
 
 	private void CreateEntries() {
