@@ -9,6 +9,7 @@ public static class Scene
 	const int LAYER_ORTHO = 8, LAYER_MESSAGE = 9, LAYER_SCROLL = 10, LAYER_OBJECTS = 11, LAYER_ZOOM = 12;
 	const int FONT_COLORS = 11;
 	const float WORLD_FONT_SCALE = 0.01f;
+	static readonly Rect BATTLEFIELD_VIEW = new Rect(0, 0.1f, 0.865f, 0.9f);
 
 	public static void Load(int index)
 	{
@@ -127,11 +128,13 @@ public static class Scene
 		// the GameController comes first, so that its Start runs before the camera's
 		GameObject root = Obj("GameController", null, true);
 		// cameras: the main camera looks at the battlefield, the orthographic ones draw the GUI
-		Camera main = Cam("Main Camera", false, 0, new Rect(0, 0, 1, 1));
+		// the battlefield leaves the HUD's right column and bottom bar free, as the code's input
+		// bounds (0.865 of the width, 0.1 of the height) and PanelTalk.EndDialog show
+		Camera main = Cam("Main Camera", false, 0, BATTLEFIELD_VIEW);
 		main.gameObject.tag = "MainCamera";
 		main.transform.position = new Vector3(0, 0, -8);
 		main.gameObject.AddComponent<TileGridCamera>();
-		Camera objects = Cam("Objects Camera", false, LAYER_OBJECTS, new Rect(0, 0, 1, 1));
+		Camera objects = Cam("Objects Camera", false, LAYER_OBJECTS, BATTLEFIELD_VIEW);
 		objects.transform.parent = main.transform;
 		objects.transform.position = main.transform.position;
 		Camera ortho = Cam("Ortho Camera", true, LAYER_ORTHO, new Rect(0, 0, 1, 1));
