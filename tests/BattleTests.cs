@@ -122,15 +122,25 @@ public static class Battle
 	/// </summary>
 	public static void EndTurn(GameProcess game)
 	{
-		int turn = Stat(game, "Turn ");
-		if (!Until(game, () => game.Shows("\"Speed up\""), 100)) {
-			game.Tap("End Turn");
-			Until(game, () => game.Shows("\"Speed up\""), 50);
-		}
-		if (game.Shows("\"Speed up\""))
-			game.Tap("Speed up");
-		Assert.True(Until(game, () => game.Shows("\"Turn " + (turn + 1) + "\"") || game.Shows("\"Continue\""), 1500), "the turn does not come back\n" + Dump(game));
-		game.Wait(30);
+		string next = "\"Turn " + (Stat(game, "Turn ") + 1) + "\"";
+		// End Turn counts only in the player's turn and once nothing moves any more
+		Assert.True(Until(game, () => {
+			if (game.Shows(next) || game.Shows("\"Continue\""))
+				return true;
+			if (!Tapped(game, "\"Speed up\""))
+				Tapped(game, "\"End Turn\"");
+			return false;
+		}, 1500), "the turn does not come back\n" + Dump(game));
+		Until(game, () => game.Shows("\"Continue\"") || !game.Shows("sprite msg_victory_defeat") && !game.Shows("sprite dlg_message_bg"), 400);
+	}
+
+	/// <summary>Taps the text if it is on the screen; true if it was.</summary>
+	public static bool Tapped(GameProcess game, string what)
+	{
+		GameProcess.Item i = game.Find(what);
+		if (i != null)
+			game.Tap(i.CX, i.CY, 10);
+		return i != null;
 	}
 
 	/// <summary>Turn 1 of battle 1: Aldric walks to (4,4) and strikes Snag, Mira's Firestorm hits both bandits.</summary>
@@ -193,13 +203,19 @@ public static class Battle
 		FinishFirstBattle(game, new int[] { 4, 4 }, new int[] { 2, 5 });
 	}
 
-	/// <summary>From the main menu through a won battle 1 and the camp map to battle 2, "The Outpost".</summary>
-	public static void StartSecondBattle(GameProcess game)
+	/// <summary>From the main menu through a won battle 1 to the ally camp.</summary>
+	public static void WinFirstBattleToCamp(GameProcess game)
 	{
 		WinFirstBattle(game);
 		game.Tap("Continue");
 		Assert.True(game.WaitFor("Victories: "), "no camp\n" + Dump(game));
 		game.Wait(20);
+	}
+
+	/// <summary>From the main menu through a won battle 1 and the camp map to battle 2, "The Outpost".</summary>
+	public static void StartSecondBattle(GameProcess game)
+	{
+		WinFirstBattleToCamp(game);
 		// the camp's map icon: the upper middle panel
 		game.Tap(game.Screen().First(i => i.What.StartsWith("sprite panel_camp frame 1")).CX, game.Screen().First(i => i.What.StartsWith("sprite panel_camp frame 1")).CY, 30);
 		GameProcess.Item marker = game.Screen().First(i => i.What.StartsWith("sprite map_marker"));

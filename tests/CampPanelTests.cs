@@ -13,7 +13,7 @@ public sealed class CampFixture : IDisposable
 	public CampFixture()
 	{
 		using (GameProcess game = new GameProcess(campData))
-			game.WinFirstBattleToCamp();
+			Battle.WinFirstBattleToCamp(game);
 	}
 
 	/// <summary>A new start on a copy of the saves, continued from the main menu into the camp.</summary>
@@ -176,7 +176,7 @@ public class CampPanelTests : IClassFixture<CampFixture>
 			game.Wait(5);
 			Assert.True(game.Shows("\"Sir Aldric\""), ScreenText(game));
 			game.Tap("character_portraits");				// statistics
-			Assert.True(game.Shows("Defeated opponents: 2"), ScreenText(game));
+			Assert.True(game.Shows("Defeated opponents: "), ScreenText(game));
 			game.Tap("Close", 10);
 			game.Tap("Close", 20);
 

@@ -98,7 +98,7 @@ public class CampTests
 			game.Tap("map_marker", 20);
 			Assert.True(game.Shows("First Steps") && game.Shows("Two bandits block the road."), Dump(game));
 			game.Tap("Proceed", 20);
-			Assert.True(game.WaitFor(300, "Bandits ahead."), Dump(game));
+			Assert.True(game.WaitFor("Bandits ahead."), Dump(game));
 			Assert.Contains(game.ScreenLines(), l => l.StartsWith("tiles 8x8"));
 		}
 	}
@@ -146,25 +146,25 @@ public class CampTests
 				game.Tap("panel_camp frame 1", 20);
 				game.Tap("map_marker", 20);
 				game.Tap("Proceed", 20);
-				Assert.True(game.WaitFor(300, "\"Skip\""), Dump(game));
+				Assert.True(game.WaitFor("\"Skip\""), Dump(game));
 				game.Tap("Skip", 30);
 				game.Tap("Retreat");
 				game.Tap("Yes");
-				Assert.True(game.WaitFor(300, "\"Continue\""), Dump(game));
+				Assert.True(game.WaitFor("\"Continue\""), Dump(game));
 				game.Tap("Continue");
-				Assert.True(game.WaitFor(300, "Retreats: 2"), Dump(game));
+				Assert.True(game.WaitFor("Retreats: 2"), Dump(game));
 				game.Tap("icon_load", 20);
 				game.Tap("#1   ");
 				game.Tap("#1   ");
 				game.Tap("Yes");
-				Assert.True(game.WaitFor(300, "Retreats: 1"), Dump(game));
+				Assert.True(game.WaitFor("Retreats: 1"), Dump(game));
 			}
 			using (GameProcess game = new GameProcess(dir)) {
 				game.Tap("Load", 20);
 				game.Tap("#1   ");
 				game.Tap("#1   ");
 				game.Tap("Yes");
-				Assert.True(game.WaitFor(300, "Retreats: 1"), Dump(game));
+				Assert.True(game.WaitFor("Retreats: 1"), Dump(game));
 			}
 		}
 		finally {
@@ -191,7 +191,7 @@ public class CampTests
 			Assert.True(game.Shows("has to be linked to your Dropbox account"), Dump(game));
 			game.Tap("Yes", 10);
 			// linking refreshes the list from the remote folder
-			Assert.True(game.WaitFor(300, "#5   "), Dump(game));
+			Assert.True(game.WaitFor("#5   "), Dump(game));
 			game.Tap("[ Empty ]", 10);
 			Assert.True(game.Shows("#6   "), Dump(game));
 			Assert.True(File.Exists(Path.Combine(remote, "tactics_maiden_dropbox1.sav")));
@@ -202,7 +202,7 @@ public class CampTests
 			game.Tap("icon_load", 20);
 			TapCloudTab(game);
 			game.Tap("Refresh", 10);
-			Assert.True(game.WaitFor(300, "#9   ") && !game.Shows("#5   "), Dump(game));
+			Assert.True(game.WaitFor("#9   ") && !game.Shows("#5   "), Dump(game));
 
 			game.Tap("Close", 20);
 			game.Tap("icon_save", 20);

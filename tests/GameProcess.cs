@@ -125,39 +125,6 @@ public sealed class GameProcess : IDisposable
 			Tap("Skip", 30);
 	}
 
-	/// <summary>Runs ten frames at a time until the screen shows every text; false after maxFrames.</summary>
-	public bool WaitFor(int maxFrames, params string[] texts)
-	{
-		for (int i = 0; ; i += 10) {
-			List<string> lines = ScreenLines();
-			if (texts.All(t => lines.Any(l => l.Contains(t))))
-				return true;
-			if (i >= maxFrames)
-				return false;
-			Wait(10);
-		}
-	}
-
-	/// <summary>From the main menu (seed 1): wins the first battle in three turns and continues to the ally camp.</summary>
-	public void WinFirstBattleToCamp()
-	{
-		StartFirstBattle();
-		TapTile(2, 4); TapTile(4, 4); TapTile(4, 4, 60);		// Aldric next to Snag
-		TapTile(5, 4); TapTile(5, 4, 100);						// attack
-		TapTile(2, 5); TapTile(3, 4); TapTile(3, 4, 60);		// Mira
-		Tap("Fire Bolt"); TapTile(5, 4); TapTile(5, 4);
-		Assert.True(WaitFor(1500, "Turn 2", "Next Ally"), "turn 2 not reached");
-		TapTile(4, 4); TapTile(4, 3); TapTile(4, 3, 60);		// Aldric finishes Snag
-		TapTile(3, 3); TapTile(3, 3, 150);
-		TapTile(3, 4); Tap("Fire Bolt"); TapTile(3, 5); TapTile(3, 5);	// Mira burns Grub
-		Assert.True(WaitFor(1500, "Turn 3", "Next Ally"), "turn 3 not reached");
-		TapTile(4, 3); TapTile(3, 4); TapTile(3, 4, 60);		// Aldric finishes Grub
-		Tap("Power Stab"); TapTile(3, 5); TapTile(3, 5);
-		Assert.True(WaitFor(1000, "\"Continue\""), "no mission result\n" + string.Join("\n", ScreenLines()));
-		Tap("\"Continue\"");
-		Assert.True(WaitFor(300, "Victories"), "no camp\n" + string.Join("\n", ScreenLines()));
-	}
-
 	/// <summary>Runs frames until the screen shows the text; false if it still does not after maxFrames.</summary>
 	public bool WaitFor(string what, int maxFrames = 300)
 	{
@@ -175,9 +142,9 @@ public sealed class GameProcess : IDisposable
 		StartFirstBattle();
 		Tap("Retreat");
 		Tap("Yes");
-		Assert.True(WaitFor(300, "\"Continue\""), "no mission result\n" + string.Join("\n", ScreenLines()));
+		Assert.True(WaitFor("\"Continue\""), "no mission result\n" + string.Join("\n", ScreenLines()));
 		Tap("Continue");
-		Assert.True(WaitFor(300, "Victories: "), "no camp\n" + string.Join("\n", ScreenLines()));
+		Assert.True(WaitFor("Victories: "), "no camp\n" + string.Join("\n", ScreenLines()));
 	}
 
 	public void Dispose()

@@ -209,7 +209,7 @@ public class SaveFileRulesTests
 			game.Tap("#1   ");
 			game.Tap("#1   ");
 			game.Tap("Yes");
-			Assert.True(game.WaitFor(300, "Victories: "), Dump(game));
+			Assert.True(game.WaitFor("Victories: "), Dump(game));
 			game.Tap("icon_save", 20);
 			game.Tap("[ Empty ]", 10);
 			Assert.True(game.Shows("#2   "), Dump(game));
@@ -283,7 +283,7 @@ public class SaveFileRulesTests
 			WriteCampSave(dir, layout);
 			using (GameProcess game = new GameProcess(dir)) {
 				LoadFirstSlot(game);
-				Assert.True(game.WaitFor(300, "Victories: 1"), Dump(game));
+				Assert.True(game.WaitFor("Victories: 1"), Dump(game));
 				foreach (string text in new string[] { "Silver: 345", "Retreats: 3", "Play Time 1:02" })
 					Assert.True(game.Shows(text), text + "\n" + Dump(game));
 			}

@@ -50,7 +50,7 @@ public class ScenarioFlowTests
 	public void AWinShowsTheResultAndItsStatisticsAndContinueLeadsToTheCamp()
 	{
 		using (GameProcess game = new GameProcess()) {
-			FlowSteps.WinFirstBattle(game);
+			Battle.WinFirstBattle(game);
 			foreach (string text in new string[] { "sprite msg_victory_defeat frame 0", "You defeated all enemies.", "\"Rewards\"", "\"100 Silver\"", "\"Chests " })
 				Assert.True(game.Shows(text), text + " is not on the result\n" + Battle.Dump(game));
 
@@ -71,7 +71,7 @@ public class ScenarioFlowTests
 	public void ReplayAfterAWinStartsTheBattleAgainWithoutItsGains()
 	{
 		using (GameProcess game = new GameProcess()) {
-			FlowSteps.WinFirstBattle(game);
+			Battle.WinFirstBattle(game);
 			game.Tap("\"Replay\"", 10);
 			Assert.True(game.Shows("repeat the last tutorial lesson"), "a won battle is replayed without asking\n" + Battle.Dump(game));
 			game.Tap("Yes");
@@ -90,11 +90,11 @@ public class ScenarioFlowTests
 		using (GameProcess game = new GameProcess()) {
 			game.StartFirstBattle();
 			FlowSteps.Move(game, 2, 4, 1, 2);
-			FlowSteps.EndTurn(game);
+			Battle.EndTurn(game);
 			FlowSteps.Move(game, 1, 2, 1, 1);
 			// the defeat on (1,1) is checked at the end of the turn
 			Assert.False(game.Shows("\"Continue\""));
-			FlowSteps.EndTurn(game);
+			Battle.EndTurn(game);
 			foreach (string text in new string[] { "sprite msg_victory_defeat frame 1", "Aldric has reached position (1,1).", "\"Hints\"", "Mira hits several foes" })
 				Assert.True(game.Shows(text), text + " is not on the result\n" + Battle.Dump(game));
 
@@ -138,7 +138,7 @@ public class ScenarioFlowTests
 		using (GameProcess game = new GameProcess()) {
 			game.StartFirstBattle();
 			FlowSteps.Move(game, 2, 5, 2, 6);
-			FlowSteps.EndTurn(game);
+			Battle.EndTurn(game);
 			string units = Units(game);
 			game.Tap("Main Menu", 20);
 			game.Tap("\"Continue\"", 40);
@@ -161,70 +161,8 @@ public static class FlowSteps
 	/// <summary>Walks the ally on (fromX, fromY) to (toX, toY) and finishes its turn there.</summary>
 	public static void Move(GameProcess game, int fromX, int fromY, int toX, int toY)
 	{
-		game.TapTile(fromX, fromY);
-		game.TapTile(toX, toY);
-		Assert.True(Battle.Until(game, () => Battle.StandsAt(game, "hero", toX, toY) && !Battle.StandsAt(game, "hero", fromX, fromY)), "no walk to (" + toX + "," + toY + ")\n" + Battle.Dump(game));
+		Battle.Walk(game, fromX, fromY, toX, toY);
 		// the HUD takes taps again once the walk is over
-		Assert.True(Battle.Until(game, () => { if (game.Shows("\"End Turn\"")) return true; Tapped(game, "\"Finish\""); return false; }, 200), "the unit turn does not end\n" + Battle.Dump(game));
-	}
-
-	/// <summary>
-	/// Ends the turn (or waits for the turn that the last ally's action ended), speeds the computer's
-	/// turn up and waits until the next turn is the player's again or the result shows.
-	/// </summary>
-	public static void EndTurn(GameProcess game)
-	{
-		string next = "\"Turn " + (int.Parse(Regex.Match(game.Find("text \"Turn ").What, "\\d+").Value) + 1) + "\"";
-		// End Turn counts only in the player's turn and once nothing moves any more
-		Assert.True(Battle.Until(game, () => {
-			if (game.Shows(next) || game.Shows("\"Continue\""))
-				return true;
-			if (!Tapped(game, "\"Speed up\""))
-				Tapped(game, "\"End Turn\"");
-			return false;
-		}, 1500), "the turn does not come back\n" + Battle.Dump(game));
-		Battle.Until(game, () => game.Shows("\"Continue\"") || !game.Shows("sprite msg_victory_defeat") && !game.Shows("sprite dlg_message_bg"), 400);
-	}
-
-	/// <summary>
-	/// From the main menu to the result of a won battle 1: each turn Mira (2,5) casts Firestorm on a
-	/// bandit; on the first, which hits both, Aldric walks next to them and spins.
-	/// </summary>
-	public static void WinFirstBattle(GameProcess game)
-	{
-		game.StartFirstBattle();
-		for (int turn = 1; turn <= 6 && !game.Shows("\"Continue\""); turn++) {
-			List<int[]> foes = Battle.Tiles(game, "ch_warrior");
-			if (foes.Count > 0 && Battle.StandsAt(game, "hero", 2, 5)) {
-				game.TapTile(2, 5);
-				if (game.Shows("\"Firestorm\"")) {
-					game.Tap("\"Firestorm\"");
-					game.TapTile(foes[0][0], foes[0][1]);
-					game.TapTile(foes[0][0], foes[0][1]);
-				}
-				else if (game.Shows("\"Cancel\""))
-					game.Tap("\"Cancel\"");
-				Battle.Until(game, () => game.Shows("\"End Turn\"") || game.Shows("\"Continue\""), 600);
-			}
-			if (turn == 1) {
-				game.TapTile(2, 4);
-				game.TapTile(4, 4);
-				Battle.Until(game, () => Battle.StandsAt(game, "hero", 4, 4) && !Battle.StandsAt(game, "hero", 2, 4));
-				Battle.Until(game, () => { if (game.Shows("+1: 85% damage")) return true; Tapped(game, "\"Spin Attack\""); return false; }, 100);
-				game.TapTile(4, 4);
-				game.TapTile(4, 4);
-			}
-			EndTurn(game);
-		}
-		Assert.True(game.WaitFor("\"Continue\"", 600), "battle 1 is not won\n" + Battle.Dump(game));
-	}
-
-	/// <summary>Taps the text if it is on the screen; true if it was.</summary>
-	static bool Tapped(GameProcess game, string what)
-	{
-		GameProcess.Item i = game.Find(what);
-		if (i != null)
-			game.Tap(i.CX, i.CY, 10);
-		return i != null;
+		Assert.True(Battle.Until(game, () => { if (game.Shows("\"End Turn\"")) return true; Battle.Tapped(game, "\"Finish\""); return false; }, 200), "the unit turn does not end\n" + Battle.Dump(game));
 	}
 }

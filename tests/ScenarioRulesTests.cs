@@ -13,7 +13,7 @@ public class ScenarioRulesTests
 		using (GameProcess game = new GameProcess()) {
 			game.StartFirstBattle();
 			FlowSteps.Move(game, 2, 5, 3, 6);
-			FlowSteps.EndTurn(game);
+			Battle.EndTurn(game);
 			Assert.True(Battle.StandsAt(game, "hero", 3, 6) && !Battle.StandsAt(game, "objects", 3, 6), "no chest taken\n" + Battle.Dump(game));
 			game.Tap("Retreat");
 			game.Tap("Yes");
@@ -30,9 +30,9 @@ public class ScenarioRulesTests
 		using (GameProcess game = new GameProcess()) {
 			game.StartFirstBattle();
 			FlowSteps.Move(game, 2, 4, 1, 2);
-			FlowSteps.EndTurn(game);
+			Battle.EndTurn(game);
 			FlowSteps.Move(game, 1, 2, 1, 1);
-			FlowSteps.EndTurn(game);
+			Battle.EndTurn(game);
 			Assert.True(game.Shows("Aldric has reached position (1,1)."), "no defeat\n" + Battle.Dump(game));
 			game.Tap("\"Replay\"", 10);
 			Assert.False(game.Shows("\"Yes\""));
