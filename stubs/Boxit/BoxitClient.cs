@@ -21,7 +21,6 @@ namespace Boxit
 	public class MetaData
 	{
 		public string Path;
-		public DateTime Modified;
 		public List<MetaData> Contents = new List<MetaData>();
 	}
 
@@ -125,7 +124,6 @@ namespace Boxit
 		{
 			MetaData m = new MetaData();
 			m.Path = "/" + path.TrimStart('/');
-			m.Modified = File.GetLastWriteTimeUtc(Remote(path));
 			return m;
 		}
 	}
