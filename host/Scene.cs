@@ -133,7 +133,11 @@ public static class Scene
 		Camera main = Cam("Main Camera", false, 0, BATTLEFIELD_VIEW);
 		main.gameObject.tag = "MainCamera";
 		main.transform.position = new Vector3(0, 0, -8);
-		main.gameObject.AddComponent<TileGridCamera>();
+		// a held zoom button goes from one zoom limit to the other in about a second of fixed steps
+		TileGridCamera gridCamera = main.gameObject.AddComponent<TileGridCamera>();
+		gridCamera.zoomSpeedMin = 0.05f;
+		gridCamera.zoomSpeedMax = 0.2f;
+		gridCamera.zoomSpeedAcceleration = 0.01f;
 		Camera objects = Cam("Objects Camera", false, LAYER_OBJECTS, BATTLEFIELD_VIEW);
 		objects.transform.parent = main.transform;
 		objects.transform.position = main.transform.position;
@@ -142,8 +146,10 @@ public static class Scene
 		Camera zoom = Cam("Zoom Image Camera", true, LAYER_ZOOM, new Rect(0, 0, 1, 1));
 		Camera scroll = Cam("Scroll List Camera", true, LAYER_SCROLL, new Rect(0, 0.22f, 1, 0.66f));
 		ScrollListCamera scrollList = scroll.gameObject.AddComponent<ScrollListCamera>();
-		scrollList.scrollBar = Sprite("Scroll Bar", scroll.gameObject, "scroll_bar");
-		scrollList.scrollSlider = Sprite("Scroll Slider", scroll.gameObject, "scroll_slider");
+		// the bar and the slider stand in the ortho camera's space, where the list camera's
+		// movement does not carry them; ScrollListCamera switches them on and off
+		scrollList.scrollBar = Visual<ScreenSprite>(Obj("Scroll Bar", null, false), "scroll_bar");
+		scrollList.scrollSlider = Visual<ScreenSprite>(Obj("Scroll Slider", null, false), "scroll_slider");
 		scrollList.selectionCursor = Sprite("Selection Cursor", scroll.gameObject, "selection_cursor");
 		scroll.gameObject.SetActive(false);
 

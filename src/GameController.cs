@@ -329,8 +329,8 @@ public class GameController : MonoBehaviour
 							gridPos = mReg.tileGrid.GetHitPosition(hit);
 
 						// The move runs only on an empty tile. gridPos stays null when the ray
-						// hits nothing, and Get is then called with null.
-						if (mReg.action.uiState != 0 && mReg.charList.Get(gridPos) == null) {
+						// hits nothing.
+						if (mReg.action.uiState != 0 && gridPos != null && mReg.charList.Get(gridPos) == null) {
 							mReg.game.previouslyTappedGridPos.Set(mReg.cursor.GetX(), mReg.cursor.GetY());
 							mReg.cursor.SetXY(gridPos);
 							mouseClickStarted = false;
@@ -357,7 +357,7 @@ public class GameController : MonoBehaviour
 						}
 
 						// character touch
-						Char c = mReg.charList.Get(gridPos);
+						Char c = gridPos != null ? mReg.charList.Get(gridPos) : null;
 						if (c != null && mReg.sm.GetScenarioState() == 0) {
 							mReg.game.previouslyTappedGridPos.Set(mReg.cursor.GetX(), mReg.cursor.GetY());
 							mReg.cursor.SetXY(gridPos);

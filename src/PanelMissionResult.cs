@@ -543,7 +543,9 @@ public class PanelMissionResult : MonoBehaviour
 			Randomizer.SetPseudoSeed(mReg.lastUsedSeed);
 		}
 		else {
-			// "No" re-enables this panel's input.
+			// "No" re-enables this panel's input and blocks the main update again, which the
+			// yes/no box released.
+			mReg.game.flagMainUpdateBlocked = true;
 			flagBlockUpdate = false;
 		}
 	}

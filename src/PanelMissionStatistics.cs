@@ -332,7 +332,7 @@ public class PanelMissionStatistics : MonoBehaviour
 
 	/// <summary>
 	/// yesNo == 1 marks a replay and releases the main update. Any other value unblocks this
-	/// panel's input.
+	/// panel's input and blocks the main update again.
 	/// </summary>
 	public void CallbackConfirmReplay(int yesNo)
 	{
@@ -343,6 +343,7 @@ public class PanelMissionStatistics : MonoBehaviour
 		}
 		else 
 		{
+			mReg.game.flagMainUpdateBlocked = true;
 			flagBlockUpdate = false;
 		}
 	}

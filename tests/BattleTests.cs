@@ -265,6 +265,21 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void ALongPressBesideTheBoardThrowsNothing()
+	{
+		using (GameProcess game = new GameProcess()) {
+			game.StartFirstBattle();
+			// inside the battlefield's input area, right of the 8x8 board
+			Battle.LongPress(game, 783, 389, 40);
+			game.TapTile(2, 4);
+			Battle.LongPress(game, 783, 389, 40);
+			Assert.True(Battle.StandsAt(game, "hero", 2, 4), Battle.Dump(game));
+			lock (game.Errors)
+				Assert.False(game.Errors.Any(e => e.Contains("Exception")), string.Join("\n", game.Errors));
+		}
+	}
+
+	[Fact]
 	public void AnAttackHurtsTheFoeDrawsTheCounterAndKillsWin()
 	{
 		using (GameProcess game = new GameProcess()) {
@@ -361,8 +376,10 @@ public class BattleTests
 
 			GameProcess.Item magnify = game.Find("sprite btnMagnifyMinify frame 3");
 			Battle.LongPress(game, magnify.CX, magnify.CY, 10);
+			float step = game.Tile(1, 1).W;
+			Battle.LongPress(game, magnify.CX, magnify.CY, 30);
 			float zoomed = game.Tile(1, 1).W;
-			Assert.True(zoomed > size, "the magnify button does not zoom in");
+			Assert.True(zoomed > step && step > size, "the magnify button does not zoom in step by step: " + size + " " + step + " " + zoomed);
 
 			GameProcess.Item before = game.Tile(1, 1);
 			game.Send("drag 400 500 300 400");

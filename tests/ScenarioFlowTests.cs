@@ -85,6 +85,24 @@ public class ScenarioFlowTests
 	}
 
 	[Fact]
+	public void NoOnTheReplayQuestionKeepsTheResultOnBothTabs()
+	{
+		using (GameProcess game = new GameProcess()) {
+			Battle.WinFirstBattle(game);
+			game.Tap("\"Replay\"", 10);
+			game.Tap("\"No\"", 20);
+			Assert.True(game.Shows("You defeated all enemies.") && !game.Shows("repeat the last") && !game.Shows("Victories: "), "No leaves the result\n" + Battle.Dump(game));
+			GameProcess.Item tabs = game.Find("sprite tabs_mission_result");
+			game.Tap(tabs.CX, tabs.Y + 40, 10);
+			game.Tap("\"Replay\"", 10);
+			game.Tap("\"No\"", 20);
+			Assert.True(game.Shows("Turns played: ") && !game.Shows("repeat the last") && !game.Shows("Victories: "), "No leaves the statistics\n" + Battle.Dump(game));
+			game.Tap("\"Continue\"");
+			Assert.True(game.WaitFor("Victories: 1"), "Continue does not lead to the camp\n" + Battle.Dump(game));
+		}
+	}
+
+	[Fact]
 	public void ADefeatShowsItsHintsAndLeadsToTheCamp()
 	{
 		using (GameProcess game = new GameProcess()) {
