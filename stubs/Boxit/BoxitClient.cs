@@ -1,5 +1,5 @@
-// Stand-in for the Boxit cloud client. The remote app folder is a local folder (remoteFolder, by
-// default under persistentDataPath); each call does its work there at once and reports through
+// Stand-in for the Boxit cloud client. The remote app folder is a local folder,
+// persistentDataPath/cloud; each call does its work there at once and reports through
 // its success or failure delegate. Link is a sign-in service and is not rebuilt: it links without
 // asking, and the link is kept as a marker file, as a client keeps its token.
 using System;
@@ -26,13 +26,11 @@ namespace Boxit
 
 	public class BoxitClient : MonoBehaviour
 	{
-		/// <summary>The folder standing for the remote app folder; empty means persistentDataPath/cloud.</summary>
-		public string remoteFolder;
 		private long lastRequestID;
 
 		string Remote(string path)
 		{
-			string folder = string.IsNullOrEmpty(remoteFolder) ? Path.Combine(Application.persistentDataPath, "cloud") : remoteFolder;
+			string folder = Local("cloud");
 			Directory.CreateDirectory(folder);
 			return Path.Combine(folder, path.TrimStart('/'));
 		}

@@ -2,7 +2,7 @@
 // one non-consumable item that was never bought, a purchase is cancelled, and a restore fails.
 using System;
 
-public enum UnibillState { SUCCESS, SUCCESS_WITH_ERRORS, CRITICAL_ERROR }
+public enum UnibillState { SUCCESS }
 
 public class PurchasableItem
 {

@@ -7,7 +7,7 @@ using System.IO;
 
 namespace UnityEngine
 {
-	public enum RuntimePlatform { LinuxPlayer, WindowsPlayer, OSXPlayer, IPhonePlayer, Android }
+	public enum RuntimePlatform { LinuxPlayer, IPhonePlayer }
 
 	public static class Application
 	{
@@ -16,7 +16,6 @@ namespace UnityEngine
 		public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
 		/// <summary>Set by the host: builds the scene with the given index.</summary>
 		public static Action<int> levelLoader;
-		public static string lastOpenedURL;
 
 		public static void LoadLevel(int index)
 		{
@@ -24,7 +23,8 @@ namespace UnityEngine
 				levelLoader(index);
 		}
 
-		public static void OpenURL(string url) { lastOpenedURL = url; }
+		/// <summary>There is no browser here: the page is not opened.</summary>
+		public static void OpenURL(string url) {}
 	}
 
 	public static class Screen
@@ -135,9 +135,8 @@ namespace UnityEngine
 	{
 		public AudioClip clip;
 		public float volume = 1f;
-		public bool isPlaying;
-		public void Play() { isPlaying = clip != null; }
-		public void Stop() { isPlaying = false; }
+		public void Play() {}
+		public void Stop() {}
 		public void PlayOneShot(AudioClip clip, float volumeScale) {}
 	}
 
