@@ -173,8 +173,8 @@ public class BoxitWrapper : IMyCloud
 	//
 	private void DelegateDownloadFileSuccess(long requestID, string fullLocalFilePath)
 	{
-		// Failed downloads only log and never decrement. If one fails, the counter never reaches 0
-		// and the pull-complete callback does not fire.
+		// Failed downloads are counted down here as well, so the counter still reaches 0
+		// and the pull-complete callback fires.
 		if(pendingDownloads > 0){
 			pendingDownloads--;
 		}
@@ -200,6 +200,7 @@ public class BoxitWrapper : IMyCloud
 	private void DelegateDownloadFileFailure(long requestID, string error)
 	{
 		Debug.Log("Download file error: " + error);
+		DelegateDownloadFileSuccess(requestID, null);
 	}
 	
 	//--------------------------------------------------------------------------------
