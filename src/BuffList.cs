@@ -198,6 +198,11 @@ public class BuffList
     foreach (Buff buff in v)
     {
       Char chr = mReg.charList.GetCharByName(buff.name);
+      if (chr == null)
+      {
+        // player's char might not be on the board
+        chr = mReg.allyPool.GetCharByName(buff.name);
+      }
       buff.Remove(chr);
     }
     v.Clear();
