@@ -84,7 +84,10 @@ using UnityEngine;
 	public override void SetPosition(float x, float y, float z)
 	{
 		base.SetPosition(x,y,z);
-		SetFontPosition();
+		if (font1 != null)
+		{
+			SetFontPosition();
+		}
 	}
 	
 	public  void SetColorMaterialFont1(int color)
