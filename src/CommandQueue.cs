@@ -202,9 +202,9 @@ public class CommandQueue {
   }
   
   public void MoveTo(Char chr, CoordList coords) {
-    // Skips a path whose last tile is the character's current tile. A null list passes this check
-    // and fails at the loop below.
-    if (coords != null && coords.GetLast().Equals(chr.GetXY())) {
+    // Skips a path whose last tile is the character's current tile. A null list is skipped as
+    // well.
+    if (coords == null || coords.GetLast().Equals(chr.GetXY())) {
       return;
     }
     if (Faction.IsWarBetween(0, chr.GetFaction())) {
