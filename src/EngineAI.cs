@@ -824,7 +824,7 @@ public class EngineAI : EngineCharacter {
                 continue;
             }
 
-            if (buddy.GetHPPercent() >= HP_ALMOST_DEAD) { 
+            if (buddy.GetHPPercent() <= SHIELD_REQUIRED_FOR_PER_CENT_HP) { 
                 AIAprVector reportsTmp = GetSPMAffectedCharRecords(currActor, buddy.GetXY(), SPMFactory.Create(mReg, 5), FOCUS_COUNT_BUDDIES);
                 foreach (AIActionPosRecord report in reportsTmp) {
                     if (report.noOfAffectedBuddies >= 2) {
@@ -833,8 +833,8 @@ public class EngineAI : EngineCharacter {
                 }
             }
             else {
-                // The loop stops at the first buddy under HP_ALMOST_DEAD, which relies on the
-                // caller's ascending HP sort.
+                // The loop stops at the first buddy above SHIELD_REQUIRED_FOR_PER_CENT_HP, which
+                // relies on the caller's ascending HP sort.
                 break;  //list is ordered by hp ascending
             }
         }
