@@ -102,7 +102,8 @@ public class GameController : MonoBehaviour
 		InitOnce();
 		Run();
 		// Set only after both steps, so Update does nothing until mReg and all services exist; an
-		// exception inside InitOnce or Run is swallowed and the flag is still set.
+		// exception inside InitOnce is swallowed and the flag is still set, while one inside Run
+		// is logged and propagates, leaving the flag unset.
 		flagInitFinished = true;
 	}
 
@@ -147,7 +148,10 @@ public class GameController : MonoBehaviour
 			// show up the main menu
 			mReg.game.DisplayMainMenu();
 		}
-		catch {}
+		catch (Exception e) {
+			Debug.LogException(e);
+			throw;
+		}
 	}
 
 	private void Update () 
