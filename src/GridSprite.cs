@@ -98,7 +98,10 @@ public class GridSprite : MonoBehaviour
 		{
 			MeshRenderer meshrenderer = GetComponent<MeshRenderer>();
 			meshrenderer.sharedMaterial = material;
-			meshrenderer.sharedMaterial.renderQueue = renderQueue;
+			if (renderQueue != 0)
+			{
+				meshrenderer.sharedMaterial.renderQueue = renderQueue;
+			}
 		}
 		
 		InitTileGridRelatedSettings(theTileGrid);
@@ -431,21 +434,20 @@ public class GridSprite : MonoBehaviour
         	if (flagFlippedVertically)
         	{
 	        	// Both fill rates crop the texture region to match the shrunken vertices. The
-	        	// horizontal rate scales the right edge from 0 rather than from the column start,
-	        	// so it only lines up when col is 1.
+	        	// horizontal rate places the right edge relative to the column start.
 	        	uv[i*4+1].Set(((col-1) * uvWidth), (row-fillRateVertically) * uvHeight);
-	        	uv[i*4].Set((col * uvWidth) * fillRateHorizontally, (row-fillRateVertically) * uvHeight);
+	        	uv[i*4].Set(((col-1) + fillRateHorizontally) * uvWidth, (row-fillRateVertically) * uvHeight);
 	        	
 	        	uv[i*4+3].Set(((col-1) * uvWidth), (row * uvHeight));
-	        	uv[i*4+2].Set((col * uvWidth) * fillRateHorizontally, (row * uvHeight));
+	        	uv[i*4+2].Set(((col-1) + fillRateHorizontally) * uvWidth, (row * uvHeight));
         	}
 			else
 			{
 	        	uv[i*4].Set(((col-1) * uvWidth), (row-fillRateVertically) * uvHeight);
-	        	uv[i*4+1].Set((col * uvWidth) * fillRateHorizontally, (row-fillRateVertically) * uvHeight);
+	        	uv[i*4+1].Set(((col-1) + fillRateHorizontally) * uvWidth, (row-fillRateVertically) * uvHeight);
 	        	
 	        	uv[i*4+2].Set(((col-1) * uvWidth), (row * uvHeight));
-	        	uv[i*4+3].Set((col * uvWidth) * fillRateHorizontally, (row * uvHeight));        		
+	        	uv[i*4+3].Set(((col-1) + fillRateHorizontally) * uvWidth, (row * uvHeight));        		
         	}
         }
         
