@@ -248,6 +248,7 @@ public class GridSpriteChar : MonoBehaviour {
 			SetFlipVertically(false);
 			SetFrameSequence(MOVE_WEST);
 		} else if(newX > GetX()) {
+			SetFrameSequence(MOVE_EAST);
 			SetFlipVertically(true);
 			SetFrameSequence(MOVE_EAST);		// flip vertically
 		}			
