@@ -282,7 +282,10 @@ public class ManagerAction
 		catch
 		{
 		}
-		this.mReg.game.isBattlefieldInputActive = true;
+		finally
+		{
+			this.mReg.game.isBattlefieldInputActive = true;
+		}
 	}
 
 	public void Move()
