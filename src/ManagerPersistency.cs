@@ -132,7 +132,7 @@ using System.IO;
 
 		/// <summary>
 		/// Under the save lock the slot list entry is updated first, and its save counter becomes
-		/// the running number written into the file. Returns -1 only if it is never assigned.
+		/// the running number written into the file. Returns -1 when the write fails.
 		/// </summary>
 		public int Save(SystemRegistry reg, int modeLocalCloud, int fileId, string campaignId, int scenId, int turnNo, TileGrid tileGrid)
 		{
@@ -142,18 +142,26 @@ using System.IO;
 				mReg.gameSavesList.AddOrChangeEntry(reg, modeLocalCloud, fileId, -1, mReg.gameSavesList.GetTimeStamp(), mReg.sm.GetCampaignRecord().GetName(), mReg.sm.GetCampaignRecord().accomplishedScenarios, Char.GetSilver(), mReg.rating, mReg.game.Cmp().GetMaxRating(), mReg.minDifficultyUsed, -1L);
 				newSaveCounter = mReg.gameSavesList.GetSaveCounter();
 
-				if (modeLocalCloud == 2 && GameOptions.cloud != 0) {
-					// not local but in cloud
-					byte[] byteArray = GetByteArrayForSaving(newSaveCounter, fileId, campaignId, scenId, turnNo, tileGrid); 
-					mReg.myCloud.SaveToCloudFile (mReg.gameSavesList.GetFilename(modeLocalCloud, fileId), byteArray);
-				} else {
-					// locally 
-					using (FileStream fs = new FileStream (Application.persistentDataPath + "/" + mReg.gameSavesList.GetFilename(modeLocalCloud, fileId), FileMode.Create, FileAccess.Write)) {
-						using (BinaryWriter bw = new BinaryWriter (fs)) {
-							WriteContents  (bw, fileId, newSaveCounter, campaignId, scenId, turnNo, tileGrid);
-							bw.Close ();
+				try {
+					if (modeLocalCloud == 2 && GameOptions.cloud != 0) {
+						// not local but in cloud
+						byte[] byteArray = GetByteArrayForSaving(newSaveCounter, fileId, campaignId, scenId, turnNo, tileGrid); 
+						mReg.myCloud.SaveToCloudFile (mReg.gameSavesList.GetFilename(modeLocalCloud, fileId), byteArray);
+					} else {
+						// locally 
+						using (FileStream fs = new FileStream (Application.persistentDataPath + "/" + mReg.gameSavesList.GetFilename(modeLocalCloud, fileId), FileMode.Create, FileAccess.Write)) {
+							using (BinaryWriter bw = new BinaryWriter (fs)) {
+								WriteContents  (bw, fileId, newSaveCounter, campaignId, scenId, turnNo, tileGrid);
+								bw.Close ();
+							}
 						}
 					}
+				} catch {
+					// A write that fails partway leaves neither a partial file nor a slot entry behind,
+					// and -1 tells the caller that nothing was saved.
+					File.Delete (Application.persistentDataPath + "/" + mReg.gameSavesList.GetFilename(modeLocalCloud, fileId));
+					mReg.gameSavesList.RemoveEntry (modeLocalCloud, fileId);
+					newSaveCounter = -1;
 				}
 
 				mReg.gameSavesList.Save ();
@@ -220,8 +228,8 @@ using System.IO;
 
 	    /// <summary>
 	    /// Always writes the "TM_02" layout, where the two play-time counters follow the
-	    /// accomplished-scenario count in the header. Any exception is only logged, so a partial
-	    /// file can be left behind and Save still returns the new counter.
+	    /// accomplished-scenario count in the header. Any exception is logged and passed on to the
+	    /// caller.
 	    /// </summary>
 	    private void WriteContents(BinaryWriter bw, int fileId, int runningNo, string campaignId, int scenId, int turnNo, TileGrid tileGrid)
 	    {
@@ -374,113 +382,108 @@ using System.IO;
 	        catch
 	        {
 	            Debug.Log("Error while saving the game");
+	            throw;
 	        }
 	    }
 
 		/// <summary>
 		/// The per-character layout is mirrored field for field by ReadCharacter. A failure partway
-		/// is swallowed, so a character can be written incompletely while the outer save carries
-		/// on.
+		/// is passed on to the outer save.
 		/// </summary>
 		private void WriteCharacter(Char chr, BinaryWriter bw)
 		{
-			try {
-				bw.Write(chr.GetClassId());
-				bw.Write(chr.GetLvl());
-				bw.Write(chr.GetFirstName());
-				bw.Write(chr.GetDisplayName());
-				bw.Write(chr.GetX());
-				bw.Write(chr.GetY());
-				bw.Write(chr.GetFaction());
-				bw.Write(chr.IsKeyChar());
-				bw.Write(chr.GetEliteLvl());
-				bw.Write(chr.IsSummoned());
-				bw.Write(chr.GetNoOfTimesDefeated());
-				// The reader restores this with a single ReadByte through AddCondition.
-				bw.Write(chr.GetConditions());
+			bw.Write(chr.GetClassId());
+			bw.Write(chr.GetLvl());
+			bw.Write(chr.GetFirstName());
+			bw.Write(chr.GetDisplayName());
+			bw.Write(chr.GetX());
+			bw.Write(chr.GetY());
+			bw.Write(chr.GetFaction());
+			bw.Write(chr.IsKeyChar());
+			bw.Write(chr.GetEliteLvl());
+			bw.Write(chr.IsSummoned());
+			bw.Write(chr.GetNoOfTimesDefeated());
+			// The reader restores this with a single ReadByte through AddCondition.
+			bw.Write(chr.GetConditions());
 
-				// equipment
-				bw.Write(chr.equipment[0].type);
-				bw.Write(chr.equipment[0].lvl);
-				bw.Write(chr.equipment[0].classAbility);
+			// equipment
+			bw.Write(chr.equipment[0].type);
+			bw.Write(chr.equipment[0].lvl);
+			bw.Write(chr.equipment[0].classAbility);
 
-				bw.Write(chr.equipment[1].type);
-				bw.Write(chr.equipment[1].lvl);
-				bw.Write(chr.equipment[1].classAbility);
+			bw.Write(chr.equipment[1].type);
+			bw.Write(chr.equipment[1].lvl);
+			bw.Write(chr.equipment[1].classAbility);
 
-				bw.Write(chr.equipment[2].type);
-				bw.Write(chr.equipment[2].lvl);
-				bw.Write(chr.equipment[2].classAbility);
+			bw.Write(chr.equipment[2].type);
+			bw.Write(chr.equipment[2].lvl);
+			bw.Write(chr.equipment[2].classAbility);
 
-				bw.Write(chr.equipment[3].type);
-				bw.Write(chr.equipment[3].lvl);
-				bw.Write(chr.equipment[3].classAbility);
+			bw.Write(chr.equipment[3].type);
+			bw.Write(chr.equipment[3].lvl);
+			bw.Write(chr.equipment[3].classAbility);
 
-				bw.Write(chr.GetExp());
-				bw.Write(chr.GetHP());
-				bw.Write(chr.GetTurnsStillKnockedOut());
-				bw.Write(chr.GetMP());
-				bw.Write(chr.GetAgg());
-				bw.Write(chr.HasFinishedTurn());
-				bw.Write(chr.IsHidden());
-				bw.Write(chr.canLootChest);
-				// polymorph
-				bw.Write(chr.IsPoolCharacter());
-				bw.Write(chr.GetAIRole());
-				bw.Write(chr.GetAICourierTarget ().GetX ());
-				bw.Write(chr.GetAICourierTarget ().GetY ());
-				bw.Write(chr.GetAIWaypoint1 ().GetX ());
-				bw.Write(chr.GetAIWaypoint1 ().GetY ());
-				bw.Write(chr.GetAIWaypoint2 ().GetX ());
-				bw.Write(chr.GetAIWaypoint2 ().GetY ());
-
-
-				// Meta-Skills
-				bw.Write(chr.defaultSkill);
-				chr.focus.WriteFocusLevels (bw);
+			bw.Write(chr.GetExp());
+			bw.Write(chr.GetHP());
+			bw.Write(chr.GetTurnsStillKnockedOut());
+			bw.Write(chr.GetMP());
+			bw.Write(chr.GetAgg());
+			bw.Write(chr.HasFinishedTurn());
+			bw.Write(chr.IsHidden());
+			bw.Write(chr.canLootChest);
+			// polymorph
+			bw.Write(chr.IsPoolCharacter());
+			bw.Write(chr.GetAIRole());
+			bw.Write(chr.GetAICourierTarget ().GetX ());
+			bw.Write(chr.GetAICourierTarget ().GetY ());
+			bw.Write(chr.GetAIWaypoint1 ().GetX ());
+			bw.Write(chr.GetAIWaypoint1 ().GetY ());
+			bw.Write(chr.GetAIWaypoint2 ().GetX ());
+			bw.Write(chr.GetAIWaypoint2 ().GetY ());
 
 
-				// Statistics are only written for allies. The reader uses the same IsAlly test
-				// after creating the character, so the faction must decide ally status identically
-				// at save and load time.
-				if (chr.IsAlly()) {
-					// statistics
-					bw.Write (chr.statEmployed);
-					bw.Write (chr.statNoOfKills);
-					bw.Write (chr.statNoOfDeaths);
-					bw.Write (chr.statTurnsSurvived);
-					bw.Write (chr.statMoved);
-					bw.Write (chr.statMaxDamage);
-					bw.Write (chr.statTotalDamageDirect);
-					bw.Write (chr.statTotalDamageRetaliation);
-					bw.Write (chr.statTotalHPLoss);
-					bw.Write (chr.statOutpostsConquered);
-					bw.Write (chr.statPillarsConquered);
-					bw.Write (chr.statGoldLooted);
-					bw.Write (chr.statItemsLooted);
-					bw.Write (chr.statChestsCollected);
-					bw.Write (chr.statNoOfTimesAttacked);
-					bw.Write (chr.statNoOfAttacks);
-					bw.Write (chr.statHealingDone);
-					bw.Write (chr.statHealingReceived);
-					bw.Write (chr.statUnitsAffectedBySkills);
+			// Meta-Skills
+			bw.Write(chr.defaultSkill);
+			chr.focus.WriteFocusLevels (bw);
 
-					// spare for future use
-					bw.Write (0);
-					bw.Write (0);
-				}
 
-				bw.Write(chr.statDamageThisTurn);
+			// Statistics are only written for allies. The reader uses the same IsAlly test
+			// after creating the character, so the faction must decide ally status identically
+			// at save and load time.
+			if (chr.IsAlly()) {
+				// statistics
+				bw.Write (chr.statEmployed);
+				bw.Write (chr.statNoOfKills);
+				bw.Write (chr.statNoOfDeaths);
+				bw.Write (chr.statTurnsSurvived);
+				bw.Write (chr.statMoved);
+				bw.Write (chr.statMaxDamage);
+				bw.Write (chr.statTotalDamageDirect);
+				bw.Write (chr.statTotalDamageRetaliation);
+				bw.Write (chr.statTotalHPLoss);
+				bw.Write (chr.statOutpostsConquered);
+				bw.Write (chr.statPillarsConquered);
+				bw.Write (chr.statGoldLooted);
+				bw.Write (chr.statItemsLooted);
+				bw.Write (chr.statChestsCollected);
+				bw.Write (chr.statNoOfTimesAttacked);
+				bw.Write (chr.statNoOfAttacks);
+				bw.Write (chr.statHealingDone);
+				bw.Write (chr.statHealingReceived);
+				bw.Write (chr.statUnitsAffectedBySkills);
+
+				// spare for future use
+				bw.Write (0);
+				bw.Write (0);
 			}
-			catch {
-			}
+
+			bw.Write(chr.statDamageThisTurn);
 	    }
 
 
 	    /// <summary>
 	    /// Pools, character list and objects are cleared before anything is read, so a failed load
-	    /// still leaves them empty. Exceptions are logged and whatever grid was built so far, or
-	    /// null, is returned.
+	    /// still leaves them empty. Exceptions are logged and null is returned.
 	    /// </summary>
 	    private TileGrid ReadContents (BinaryReader br, int fileId)
 	    {
@@ -708,6 +711,7 @@ using System.IO;
 	        catch
 	        {
 	            Debug.Log("Error while loading the save game");
+	            tg = null;
 	        }
 	        return tg;
 	    }
