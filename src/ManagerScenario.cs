@@ -1231,6 +1231,7 @@ public class ManagerScenario
                 {
                     mReg.enemyPool.Add(tmp);
                 }
+                mReg.charList.Remove(tmp);
             }
         }
         if (!IsScenarioWonEvent(registeredEvent))
