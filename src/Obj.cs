@@ -36,6 +36,7 @@ public class Obj {
       }
     }
     // create game object by type
+    Discard();
     this.goObject = mReg.factory.CreateObject(mReg, this.type);
     
     // set xy
