@@ -358,7 +358,7 @@ public class ObjList
 
 	/// <summary>
 	/// Returns right after removing so the enumerator is never advanced over the changed list. This
-	/// overload neither adjusts the treasure count nor discards the object.
+	/// overload adjusts the treasure count but does not discard the object.
 	/// </summary>
 	public void Remove(int x, int y)
 	{
@@ -368,6 +368,9 @@ public class ObjList
 			Obj obj = (Obj)e.Current;
 			if (obj.GetXY().Equals(x, y)) {
 				objList.Remove (obj);
+				if ( obj.GetType() == ObjType.TREASURE ) {
+					treasureCount--;
+				}
 				return;
 			}
 		}
