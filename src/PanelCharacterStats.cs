@@ -860,9 +860,10 @@ public class PanelCharacterStats : PanelCharacters {
                     break;
             }
 
-            // An empty skill slot (id 0) cannot be selected: the text is cleared and the old
-            // selection and cursor are left as they were.
-            if (spmId == 0) {
+            // An empty skill slot (id 0), or an id the factory cannot create, cannot be selected:
+            // the text is cleared and the old selection and cursor are left as they were.
+            SPM spm = (spmId == 0) ? null : SPMFactory.Create(mReg, spmId);
+            if (spm == null) {
                 selectedItem = tempSelected;
                 focusExplanation.SetText(string.Empty);
                 focusExplanation2.SetText(string.Empty);
@@ -871,8 +872,8 @@ public class PanelCharacterStats : PanelCharacters {
 
             cursorStat.SetActive(false);
             cursorSkill.SetActive(true);
-            focusExplanation.SetText(SPMFactory.Create(mReg, spmId).GetDescription(charPanelCalledFor), EXPLANATION_WIDTH, 0);
-            focusExplanation2.SetText(SPMFactory.Create(mReg, spmId).GetDescription2(charPanelCalledFor), EXPLANATION_WIDTH, 0);
+            focusExplanation.SetText(spm.GetDescription(charPanelCalledFor), EXPLANATION_WIDTH, 0);
+            focusExplanation2.SetText(spm.GetDescription2(charPanelCalledFor), EXPLANATION_WIDTH, 0);
         }
         else if ((selectedItem == Attributes.HP_MAX) || (selectedItem == Attributes.MP_MAX)) { // hp/sp are treated as "skills"
             cursorStat.SetActive(false);
