@@ -491,7 +491,7 @@ public class PanelItemEquipping : MonoBehaviour
 	/// </summary>
 	private void OptimizeAll()
 	{
-		if (itemList.Count == 0)
+		if (itemList.Count == 0 || charPanelCalledFor == null)
 			return;
 		
 		mReg.items.OptimizeBestStats(charPanelCalledFor, charPanelCalledFor.GetWpnCatalogId());
@@ -530,8 +530,8 @@ public class PanelItemEquipping : MonoBehaviour
 		// limit. For example, a highest ally level of 3 offers items up to level 4.
 		int availableLvl = Mathf.Min(ItemSpec.ITEM_MAX_LEVEL, mReg.allyPool.GetMaxLvl()+1);
 		
-		bool flagShowAmulets = charPanelCalledFor.CanWearAmulet();
-		bool flagShowBoots = charPanelCalledFor.CanWearBoots();
+		bool flagShowAmulets = charPanelCalledFor == null || charPanelCalledFor.CanWearAmulet();
+		bool flagShowBoots = charPanelCalledFor == null || charPanelCalledFor.CanWearBoots();
 		
 		return mReg.items.GetVendorItemsSpecial(availableLvl, itemCatalogId, flagShowAmulets, flagShowBoots);
 	}
