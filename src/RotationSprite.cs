@@ -435,6 +435,9 @@ public class RotationSprite : MonoBehaviour {
 	private void ActivateNextMoveCoordinate ()
 	{
 		Coord c = mMoveToCoordList.PopFirst ();
+		while (c.GetX () == mPosGrid.GetX () && c.GetY () == mPosGrid.GetY () && !mMoveToCoordList.IsEmpty ()) {
+			c = mMoveToCoordList.PopFirst ();
+		}
 		MoveToXY (c.GetX (), c.GetY (), mMoveToSpeedPerTile, this.flagArc);
 	}
 	
