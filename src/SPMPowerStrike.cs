@@ -55,20 +55,20 @@ public class SPMPowerStrike : SPM {
 			int powMax;
 			switch (GetSkillLevel(chrActor)) {
 			case 3:
-				powMax = 75;
+				powMax = 90;
 				break;
 			case 2:
-				powMax = 60;
+				powMax = 75;
 				break;
 			case 1:
-				powMax = 50;
+				powMax = 65;
 				break;
 			case 0:
 			default:
-				powMax = 45;
+				powMax = 60;
 				break;
 			}
-			// The Atk share is fixed at 60%. Atk 50 and Pow 40 at level 0 give 30 + 18 = 48.
+			// The Atk share is fixed at 60%. Atk 50 and Pow 40 at level 0 give 30 + 24 = 54.
 			int dmg = chrActor.GetAtk() * 60 / 100 + chrActor.GetPow() * powMax / 100;
 			// Uses the actor's own weapon damage type and weapon effect.
 			mReg.ce.Attack(chrActor, targetChr, dmg, chrActor.GetAtkType(), 
