@@ -193,6 +193,8 @@ public abstract class ScreenFontBaseClass : MonoBehaviour
 	
 		text = newText;
 		
+		SwitchOffCharByCharDisplay();
+		
 		// The buffers only grow; a shorter text reuses them, and BuildMesh clears the UVs of the
 		// unused quads.
 		if( text.Length > currNumberOfQuads )
@@ -214,6 +216,8 @@ public abstract class ScreenFontBaseClass : MonoBehaviour
 		
 		text = newText;
 		lineSpace = spaceBetweenLines;
+		
+		SwitchOffCharByCharDisplay();
 		
 		// maxTextWidth and spaceBetweenLines are screen fractions and are converted into world
 		// units here.
@@ -351,7 +355,7 @@ public abstract class ScreenFontBaseClass : MonoBehaviour
 	public float GetTextHeightInWorldSpace()
 	{
 		// The line count is lineBreaks.Count + 1; the gaps between lines are added Count times.
-		return FONT_HEIGHT_IN_PIXEL * gameScaleY * scale * globalScale * ( lineBreaks.Count + 1 ) + lineSpace * lineBreaks.Count;
+		return FONT_HEIGHT_IN_PIXEL * gameScaleY * scale * globalScale * ( lineBreaks.Count + 1 ) + lineSpace * screenHeightHalf * 2f * lineBreaks.Count;
 	}
 
 	/// <summary>
