@@ -435,25 +435,25 @@ public class ScreenSprite : MonoBehaviour {
 		int cnt = this.uv.GetLength(0) / 4;
 		for(int i=0; i < cnt; i++) {
 			// fillRate values cut the UVs to match the shrunk quad: the bottom edge moves up by (1
-			// - vertical fill) of a frame, the right edge is scaled by the horizontal fill.
+			// - vertical fill) of a frame, the right edge moves left by (1 - horizontal fill).
 			if (flagFlippedVertically) {
 				uv[i*4+1].Set ((col-1) * this.uvWidth , 
 							(row - fillRateVertically) * this.uvHeight);
-				uv[i*4].Set ((col) * this.uvWidth * fillRateHorizontally , 
+				uv[i*4].Set ((col - 1 + fillRateHorizontally) * this.uvWidth , 
 							(row- fillRateVertically) * this.uvHeight);
 				uv[i*4+3].Set ((col-1) * this.uvWidth , 
 							(row) * this.uvHeight);
-				uv[i*4+2].Set ((col) * this.uvWidth * fillRateHorizontally , 
+				uv[i*4+2].Set ((col - 1 + fillRateHorizontally) * this.uvWidth , 
 							(row) * this.uvHeight);
 				
 			} else {
 				uv [i * 4].Set ((col - 1) * this.uvWidth, 
 							(row - fillRateVertically) * this.uvHeight);
-				uv [i * 4 + 1].Set ((col) * this.uvWidth * fillRateHorizontally, 
+				uv [i * 4 + 1].Set ((col - 1 + fillRateHorizontally) * this.uvWidth, 
 							(row- fillRateVertically) * this.uvHeight);
 				uv [i * 4 + 2].Set ((col - 1) * this.uvWidth, 
 							(row) * this.uvHeight);
-				uv [i * 4 + 3].Set ((col) * this.uvWidth * fillRateHorizontally, 
+				uv [i * 4 + 3].Set ((col - 1 + fillRateHorizontally) * this.uvWidth, 
 							(row) * this.uvHeight);
 			}
 			
