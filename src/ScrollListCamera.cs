@@ -149,7 +149,7 @@ public class ScrollListCamera : MonoBehaviour
     	if (Input.GetAxis("Mouse ScrollWheel") < 0) { // wheel moves down
     		wheelDelta = 20;
     	}
-    	if (wheelDelta != 0) {
+    	if (wheelDelta != 0 && isScrollingAvailable) {
     		mouseY = mouseY + wheelDelta;
     		DragSlider(); 
     	}
@@ -239,7 +239,7 @@ public class ScrollListCamera : MonoBehaviour
 	            // Converts the tap height to a row counted from the top of the view; negative rows
 	            // pass the upper bound check, so the camera rect check below also limits the
 	            // result.
-	            int itemIndex = (int)(-((tmpVector.y - Screen.height / 2) / entryHeightInWorldSpace));
+	            int itemIndex = (int)(-((tmpVector.y - XScreen.GetViewHeightWorldPoint(camera) / 2) / entryHeightInWorldSpace));
 	            if (itemIndex < noOfListItems && v.x < mouseXScrollbar && v.x > mouseXLeftDelimiter) {
 	            	if (camera.pixelRect.Contains(v)) {
 	            		selectionCursor.SetPosition(selectionCursor.GetX(), itemIndex * entryHeight, selectionCursor.transform.position.z);

@@ -161,6 +161,11 @@ public class CampTests
 			}
 			using (GameProcess game = new GameProcess(dir)) {
 				game.Tap("Load", 20);
+				// the wheel does not move a list that fits on the screen
+				string slot = game.Find("#1   ").ToString();
+				game.Send("scroll 1");
+				game.Wait(5);
+				Assert.Equal(slot, game.Find("#1   ")?.ToString());
 				game.Tap("#1   ");
 				game.Tap("#1   ");
 				game.Tap("Yes");
