@@ -60,9 +60,8 @@ public class TileGrid : MonoBehaviour
 				obj.layer = gameObject.layer;
 				
 				float xPosInWorldSpace = transform.position.x + tileDisplayWidth * ( tileBlockCol - 1 ) * blockSize;
-				// The block's top edge is offset by tileDisplayWidth, even though the quads use
-				// tileDisplayHeight.
-				float yPosInWorldSpace = transform.position.y - tileDisplayWidth * ( 1 + ( tileBlockRow - 1 ) * blockSize );
+				// The block's top edge is offset by tileDisplayHeight, matching the quads.
+				float yPosInWorldSpace = transform.position.y - tileDisplayHeight * ( 1 + ( tileBlockRow - 1 ) * blockSize );
 				obj.transform.Translate( xPosInWorldSpace, yPosInWorldSpace, 0 );
 			}
 		}
