@@ -379,6 +379,10 @@ public class TileGridCamera : MonoBehaviour
             mTimeElapsedSinceMoveActivation = 0;
             flagCameraPanningActive = true;
         }
+        else
+        {
+            flagCameraPanningActive = false;
+        }
     }
 
     public bool IsDragActive()
