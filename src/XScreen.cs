@@ -13,23 +13,13 @@ public class XScreen : MonoBehaviour {
 	
 	public static Vector3 GetTopLeftCornerWorldPoint(Camera usedCamera)
 	{
-		Vector3 worldPos = usedCamera.ViewportToWorldPoint(new Vector3(0f, 1f, usedCamera.transform.position.z));
-		if (usedCamera.isOrthoGraphic == true)
-		{
-			// For orthographic cameras both x and y are mirrored about the origin before
-			// returning.
-			worldPos.Set(-worldPos.x, -worldPos.y, worldPos.z);
-		}
+		Vector3 worldPos = usedCamera.ViewportToWorldPoint(new Vector3(0f, 1f, Mathf.Abs(usedCamera.transform.position.z)));
 		return worldPos;
 	}
 
 	public static Vector3 GetBottomRightCornerWorldPoint(Camera usedCamera)
 	{
-		Vector3 worldPos = usedCamera.ViewportToWorldPoint(new Vector3(1f, 0f, usedCamera.transform.position.z));
-		if (usedCamera.isOrthoGraphic == true)
-		{
-			worldPos.Set(-worldPos.x, -worldPos.y, worldPos.z);
-		}
+		Vector3 worldPos = usedCamera.ViewportToWorldPoint(new Vector3(1f, 0f, Mathf.Abs(usedCamera.transform.position.z)));
 		return worldPos;
 	}
 
