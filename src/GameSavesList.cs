@@ -488,24 +488,23 @@ public class GameSavesList {
 		
 		int size = GetListSizeMax(GameSavesList.MODE_CLOUD);
 		
-		// The flag is named "available", but it is true when the id is already taken. The method
-		// returns the first id from 1 to 5 that no entry uses. When all are used it returns 6,
+		// The method returns the first id from 1 to 5 that no entry uses. When all are used it returns 6,
 		// which is outside the five Dropbox names.
 		for(int i = 1; i <= size; ++i){
 			
-			bool available = false;
+			bool taken = false;
 			
 			int size2 = list.Count;
 			for(int j=0; j<size2; j++){
 				GameSavesEntry	gse = (GameSavesEntry) list[j];
 				
 				if(gse.fileId == i){
-					available = true;
+					taken = true;
 					break;
 				}
 			}
 			
-			if(!available){
+			if(!taken){
 				return i;
 			}
 		}

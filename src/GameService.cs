@@ -1061,8 +1061,8 @@ public class GameService
 	public bool IsTileFullyVisible(int x, int y)
 	{
 		Vector3 worldPos = new Vector3(mReg.tileGrid.GetWorldX(x), mReg.tileGrid.GetWorldY(y), 0);
-		Vector3 gridPos = mReg.camera.camera.WorldToViewportPoint(worldPos);
-		if ((gridPos.x >= 0) && (gridPos.x <= 0.8f) && (gridPos.y >= 0) && (gridPos.y <= 0.8f))
+		Vector3 viewportPos = mReg.camera.camera.WorldToViewportPoint(worldPos);
+		if ((viewportPos.x >= 0) && (viewportPos.x <= 0.8f) && (viewportPos.y >= 0) && (viewportPos.y <= 0.8f))
 		{
 			return true;
 		}
