@@ -1332,7 +1332,7 @@ public class EngineCharacter : IEngineCharacter
 	{
 		// The same tile, or a target beyond movement range, returns null, which CanMoveTo reads as
 		// not movable.
-		if (chr.GetXY ().Equals ((object)toXY)) {
+		if (chr.GetXY ().Equals (toXY)) {
 
 			return null;
 		}
@@ -1591,7 +1591,7 @@ public class EngineCharacter : IEngineCharacter
 		// any character or unwalkable tile between them blocks sight. Equal positions give true.
 		Coord testSight = new Coord();
 		testSight.Set(pos1.GetX(), pos1.GetY());
-		while (!testSight.Equals((object)pos2))
+		while (!testSight.Equals(pos2))
 		{
 			if (testSight.GetX() < pos2.GetX())
 			{
@@ -1610,7 +1610,7 @@ public class EngineCharacter : IEngineCharacter
 				testSight.AddY(-1);
 			}
 
-			if (testSight.Equals((object)pos2))
+			if (testSight.Equals(pos2))
 			{
 				break;
 			}

@@ -15,7 +15,7 @@ public class FlexList : List<object>
 
   public object Get(int index)
   {
-    return (object) this[index];
+    return this[index];
   }
 
   public object SetElementAnchor(object o)

@@ -767,7 +767,7 @@ public class GameService
 		}
 
 		// --- align camera ---
-		mReg.camera = ((Camera)Camera.main).GetComponent<TileGridCamera>();
+		mReg.camera = Camera.main.GetComponent<TileGridCamera>();
 		mReg.camera.Init(mReg.tileGrid);
 		mReg.camera.SetGridPositionCentred(mReg.cursor.GetX(), mReg.cursor.GetY());
 		
@@ -1196,7 +1196,7 @@ public class GameService
 			mReg.game.SuspendSave();
 		}
 		panelCharPool.Reinit();
-		((GameObject)panelCharPool.gameObject).SetActive(true);
+		panelCharPool.gameObject.SetActive(true);
 	}
 
 	/// <summary>
@@ -1369,7 +1369,7 @@ public class GameService
 		}
 		else
 		{
-			((GameObject)mainMenu.gameObject).SetActive(true);
+			mainMenu.gameObject.SetActive(true);
 			gameLogo.SetActive(true);
 		}
 	}
@@ -1411,7 +1411,7 @@ public class GameService
 	public void CallbackOptions(int choice)
 	{
 		mainMenu.ResetSettingsButton();
-		((GameObject)mainMenu.gameObject).SetActive(true);
+		mainMenu.gameObject.SetActive(true);
 		GameOptions.Save(mReg);
 	}
 
