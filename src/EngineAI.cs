@@ -1945,8 +1945,7 @@ public class EngineAI : EngineCharacter {
         AIApproachVector approach = new AIApproachVector(mReg, currActor.GetXY(), currActor.GetMovRange(), pos);
         approach.SortDistAsc();
         foreach(AIApproachVector.Position appPos in approach) {
-            Coord coord  = appPos.pos;
-            path = DetermineWalkingPath(currActor, coord, false);  //search for a simulated walking path...this can also occur if an opponents moves with a character...
+            path = DetermineWalkingPath(currActor, appPos.pos, false);  //search for a simulated walking path...this can also occur if an opponents moves with a character...
             if (path != null) {
                 approach = null;
                 return path; 
@@ -2334,8 +2333,7 @@ public class EngineAI : EngineCharacter {
 
     private int GetNoOfThreatenedEnemyPools() {
         int noOfThreatenedEnemyPools = 0;
-        CoordList unocPool = unoccupiedEnemyOutposts;
-        foreach(Coord unocPoolCoord in unocPool) {
+        foreach(Coord unocPoolCoord in unoccupiedEnemyOutposts) {
             if (ExistsCharThatCanMoveTo(unocPoolCoord, AGRESSIVE_PLAYSTYLE, false, true)) {
                 noOfThreatenedEnemyPools++;
             } 
@@ -2347,8 +2345,7 @@ public class EngineAI : EngineCharacter {
         if (coord == null) {
             return false;
         }
-        bool threatened = ExistsCharThatCanMoveTo(coord, AGRESSIVE_PLAYSTYLE, false, true);
-        return threatened;
+        return ExistsCharThatCanMoveTo(coord, AGRESSIVE_PLAYSTYLE, false, true);
     }
 
     public int GetNoOfRemainingSpawns() {

@@ -560,9 +560,7 @@ public class EngineCharacter : IEngineCharacter
 			// Counter damage is Atk scaled by Retaliate percent. Atk 50 with Retaliate 60 rolls
 			// 28..32. It then gets the same level and class adaptation as a normal hit, but no
 			// critical roll.
-			int effectiveDamage = this.GetLvlDiffAndClassAbilityAdaptedDamage(chrDefender, chrAttacker, retaliateDmg);
-
-			effectiveDmg = effectiveDamage;
+			effectiveDmg = this.GetLvlDiffAndClassAbilityAdaptedDamage(chrDefender, chrAttacker, retaliateDmg);
 
 			// Defence is taken from the original attacker against the counter-attacker's attack
 			// type. This call also sets flagLifeSaverOrigDamage for the counter's own animation.

@@ -421,9 +421,7 @@ public class GameSavesList {
 	// GetTimeStamp
 	//
 	public string GetTimeStamp(){
-		DateTime t = DateTime.Now;
-			
-		return t.ToString();
+		return DateTime.Now.ToString();
 	}
 	
 	

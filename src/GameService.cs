@@ -1781,9 +1781,8 @@ public class GameService
 		{
 			return;
 		}
-		int thisScenId = mReg.sm.GetScenId();
 		mReg.pm.Save(mReg, GameSavesList.MODE_LOCAL, GameSavesList.FILE_ID_SUSPENSION, mReg.sm.GetCampaignId(),
-			thisScenId, mReg.sm.GetTurnNo(), mReg.tileGrid);
+			mReg.sm.GetScenId(), mReg.sm.GetTurnNo(), mReg.tileGrid);
 	}
 
 	public bool IsHighscore()
