@@ -74,7 +74,7 @@ public class EngineAI : EngineCharacter {
                 mReg.buffList.AddBuff(new Buff(chr, chr.GetFaction(), Attributes.AGGRO, 70, 1));
             }
 
-            if (chr.GetArmorCatalogId() == 7 || chr.GetClassId() == 1) { //mage female or arcane bomb
+            if (chr.GetArmorCatalogId() == Item.CATALOG_ID_ROBES || chr.GetClassId() == 1) { //mage female or arcane bomb
                 mReg.buffList.AddBuff(new Buff(chr, chr.GetFaction(), Attributes.AGGRO, 80, 1));
             }
 
@@ -212,7 +212,7 @@ public class EngineAI : EngineCharacter {
             }
         }
 
-        if (faction == 1 && currActor.GetAIWalkingPath() == null && currActor.GetAIRole() != ChrAIRol.SUPPORT) { //walk to walk target outpost only: no walking required if actor stays and attacks an opponent that stays where he is.
+        if (faction == Faction.ENEMY && currActor.GetAIWalkingPath() == null && currActor.GetAIRole() != ChrAIRol.SUPPORT) { //walk to walk target outpost only: no walking required if actor stays and attacks an opponent that stays where he is.
             DetermineUnoccupiedOutpostWalkingPathOptions(currActor);
         }
 
@@ -468,10 +468,10 @@ public class EngineAI : EngineCharacter {
                     teamSelected = DetermineSPMOnOpponent(currActor, currOpponent, SPM.TARGET_TYPE_FOE, victimHPAfterAttack);
                 }
                 // If one adjacent hit would kill, giving up here lets the plain attack fallback of
-                // the caller take the kill. The exception is an actor near death facing weapon
-                // catalog id 3.
+                // the caller take the kill. The exception is an actor near death facing
+                // a bow.
                 if (! teamSelected && victimHPAfterAttack <= -3 && currActor.GetDistance(currOpponent.GetXY()) <= 1) {  //allows HTH if victim would die...for SPM not possible due to intended nonlethal or too less damage
-                    if (currActor.GetHPPercent() > Char.HP_ALMOST_DEAD || currOpponent.GetWpnCatalogId() != 3) {
+                    if (currActor.GetHPPercent() > Char.HP_ALMOST_DEAD || currOpponent.GetWpnCatalogId() != Item.CATALOG_ID_BOWS) {
                         return false;
                     }
                 }
@@ -596,7 +596,7 @@ public class EngineAI : EngineCharacter {
                 }
             }
 
-            if ((spm.GetId() == 59 || spm.GetId() == 32) && (opponent.GetFaction() != 0)) {  //only for player and not npcs
+            if ((spm.GetId() == 59 || spm.GetId() == 32) && (opponent.GetFaction() != Faction.ALLY)) {  //only for player and not npcs
                 continue;
             }
 
@@ -701,7 +701,7 @@ public class EngineAI : EngineCharacter {
     private bool DetermineUnoccupiedFieldTypeSPM(Char currActor) {
         bool teamSelected = false;
         // Faction 2 never summons.
-        if (currAIFaction == 2) {  //allies cant summon at all
+        if (currAIFaction == Faction.NEUTRAL) {  //allies cant summon at all
             return false;
         }
 
@@ -1059,7 +1059,7 @@ public class EngineAI : EngineCharacter {
                         }
 
                         // Friend SPMs count opponents only when friendly fire mode is 2.
-                        if (GameOptions.flagFriendlyFire != 2 && spm.GetTargetType() == SPM.TARGET_TYPE_FRIEND) {
+                        if (GameOptions.flagFriendlyFire != GameOptions.TSST_2_ENABLE_FF_AND_SUPPORT && spm.GetTargetType() == SPM.TARGET_TYPE_FRIEND) {
                             continue;
                         }
                         record.noOfAffectedOpponents++;
@@ -1067,7 +1067,7 @@ public class EngineAI : EngineCharacter {
                     else {
                         // Friendly fire mode 0 stops enemy SPMs from counting buddies at all, so
                         // such records pass the no-buddy check.
-                        if (GameOptions.flagFriendlyFire == 0 && spm.GetTargetType() == SPM.TARGET_TYPE_FOE )
+                        if (GameOptions.flagFriendlyFire == GameOptions.TSST_0_DISABLE_FF && spm.GetTargetType() == SPM.TARGET_TYPE_FOE )
                         {  //skip ally-net if this option is chosen: for enemies wont fire at all (even fragile mages), for friendly fire there wont be any reports regarding friends with limited skilllvs
                             continue;
                         }                        
@@ -1814,7 +1814,7 @@ public class EngineAI : EngineCharacter {
         foreach(AIActionPosRecord targetPos in actorPositions) {
             actRecord = targetPos;
             // Own pools are skipped while spawns remain, unless this is the only candidate.
-            if (currAIFaction == 1 && IsFactionPool(actRecord.posActor.GetX(), actRecord.posActor.GetY()) && GetNoOfRemainingSpawns() > 0 && actorPositions.Count > 1) {  //no stand buff if spawns are still available
+            if (currAIFaction == Faction.ENEMY && IsFactionPool(actRecord.posActor.GetX(), actRecord.posActor.GetY()) && GetNoOfRemainingSpawns() > 0 && actorPositions.Count > 1) {  //no stand buff if spawns are still available
                 continue;
             }
             CalculateNoOfPossibleAttackers(actRecord);
@@ -2124,7 +2124,7 @@ public class EngineAI : EngineCharacter {
 
     private bool SpawnFactionMember(int faction) {
         
-        if (faction == 2) {
+        if (faction == Faction.NEUTRAL) {
             return false;
         }
 
@@ -2241,7 +2241,7 @@ public class EngineAI : EngineCharacter {
             level = mReg.sm.GetSpawnLvl();
         }
         Char newChar = CharFactory.Create(mReg, false, classId, level, string.Empty, string.Empty, x, y, faction, flagKeyChar, spawnType, flagSummoned, true, level);
-        if (faction == 0) {
+        if (faction == Faction.ALLY) {
             mReg.game.SetNextAllyListResetRequired();
             mReg.charList.Add(newChar);
             if (flagSummoned) {
