@@ -850,9 +850,9 @@ public class EngineCharacter : IEngineCharacter
 			{
 				this.mReg.sm.GetCurrentScenarioStats().statNoOfDeaths++;
 			}
-			else if (Faction.IsWarBetween(0, chrDefender.GetFaction()))
+			else if (Faction.IsWarBetween(Faction.ALLY, chrDefender.GetFaction()))
 			{
-				// Scenario kills count only foes of faction 0, and scenario deaths count only
+				// Scenario kills count only foes of the ally faction, and scenario deaths count only
 				// allies.
 				this.mReg.sm.GetCurrentScenarioStats().statNoOfKills++;
 			}
@@ -948,7 +948,7 @@ public class EngineCharacter : IEngineCharacter
 			// second defeat on difficulty 1 gives 8 turns, or 6 with FAST_RECOVERY.
 			chr.SetTurnsStillKnockedOut(draggleTurns);
 
-			this.commandQueue.CheckEvent (new GameEvent(2, 0/*none*/, chr.GetFirstName(), chr.GetFaction(), GameEvent.IGNORE_COORD, GameEvent.IGNORE_COORD, null));
+			this.commandQueue.CheckEvent (new GameEvent(GameEvent.EVT_KILLED, 0/*none*/, chr.GetFirstName(), chr.GetFaction(), GameEvent.IGNORE_COORD, GameEvent.IGNORE_COORD, null));
 
 			if (chr.IsAlly())
 			{
@@ -1254,8 +1254,8 @@ public class EngineCharacter : IEngineCharacter
 
 		bool flagItemLooted = false;
 
-		// Only faction 0 attackers at war with the victim are rewarded.
-		if ((chrAttacker.GetFaction() == 0) && Faction.IsWarBetween(chrAttacker.GetFaction(), chrDefender.GetFaction()))
+		// Only ally attackers at war with the victim are rewarded.
+		if ((chrAttacker.GetFaction() == Faction.ALLY) && Faction.IsWarBetween(chrAttacker.GetFaction(), chrDefender.GetFaction()))
 		{
 			// only give reward for killing first time, if last fake damage goes below 0 point multiple reward happens otherwise
 			if (chrDefender.flagKillRewardGranted)
@@ -1283,12 +1283,12 @@ public class EngineCharacter : IEngineCharacter
 
 				rewardMsg = this.mReg.items.GetItemTypeLabel (item.type);
 
-				if (item.type >= 80)
+				if (item.type >= Item.LEGENDARY_ITEMS_MIN_ID)
 				{
 					// RULE big highlite importance for bfield cleaning items means progress items
 					rewardRow = 10;
 				}
-				else if (item.type >= 50)
+				else if (item.type >= Item.RARE_ITEMS_MIN_ID)
 				{
 					rewardRow = 1;
 				}
@@ -1682,11 +1682,11 @@ public class EngineCharacter : IEngineCharacter
 				Obj nearObj = this.mReg.objList.Get(checkX, checkY);
 				if (nearObj != null)
 				{
-					// Cover counts double a normal foe: type 2 against allies, type 1 against
-					// enemies, and type 3 against anyone at war with faction 2.
-					if (((nearObj.GetType() == 2) && chrActor.IsAlly())
-						|| ((nearObj.GetType() == 1) && chrActor.IsEnemy())
-						|| ((nearObj.GetType() == 3) && Faction.IsWarBetween(chrActor.GetFaction(), 2))
+					// Cover counts double a normal foe: an enemy outpost against allies, an ally outpost
+					// against enemies, and a neutral outpost against anyone at war with the neutrals.
+					if (((nearObj.GetType() == ObjType.OUTPOST_ENEMY) && chrActor.IsAlly())
+						|| ((nearObj.GetType() == ObjType.OUTPOST_ALLY) && chrActor.IsEnemy())
+						|| ((nearObj.GetType() == ObjType.OUTPOST_NEUTRAL) && Faction.IsWarBetween(chrActor.GetFaction(), Faction.NEUTRAL))
 						)
 					{
 						if (distance == 4)
