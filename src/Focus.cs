@@ -124,7 +124,7 @@ public class Focus {
 		if(previousLevel == newLevel){
 			return false;
 		}
-		if(newLevel < 0 || newLevel > 3){
+		if(newLevel < 0 || newLevel > FocusManager.LEVEL_3){
 			return false;
 		}
         // Lowering a level gives a negative cost, so points are refunded.
@@ -198,7 +198,7 @@ public class Focus {
             case 1:
                 chr.SetMPMax(chr.GetMPMax() + amount);
                 int mpRegenTransformationFactor = 5;
-                if (chr.GetArmorCatalogId() == 7 && chr.GetClassId() == 40)
+                if (chr.GetArmorCatalogId() == Item.CATALOG_ID_ROBES && chr.GetClassId() == ClassId.CLASS_ASSASSIN)
                 {
                     mpRegenTransformationFactor = 6;
                 }
@@ -232,24 +232,24 @@ public class Focus {
 		}
 		switch(attrib){
 			case 0: 
-				if(chr.GetArmorCatalogId() == 9){
+				if(chr.GetArmorCatalogId() == Item.CATALOG_ID_PLATES){
 					return (STAGES_HP_MAX_PLATE[skillLevel-1]);
-				}else if(chr.GetArmorCatalogId() == 8){
+				}else if(chr.GetArmorCatalogId() == Item.CATALOG_ID_LEATHERS){
 					return (STAGES_HP_MAX_LEATHER[skillLevel-1]);
-				}else if(chr.GetArmorCatalogId() == 7){
+				}else if(chr.GetArmorCatalogId() == Item.CATALOG_ID_ROBES){
 					return (STAGES_HP_MAX_CLOTH[skillLevel-1]);
 				}else{				//no armor? here are some leather armor class >_<
 					return (STAGES_HP_MAX_LEATHER[skillLevel-1]);
 				}
 			case 1:
-				if(chr.GetClassId() == 40){
+				if(chr.GetClassId() == ClassId.CLASS_ASSASSIN){
 					return STAGES_SP_MAX_LEATHER[skillLevel-1];
 				}
-				else if(chr.GetArmorCatalogId() == 9){
+				else if(chr.GetArmorCatalogId() == Item.CATALOG_ID_PLATES){
 					return (STAGES_SP_MAX_PLATE[skillLevel-1]);
-				}else if(chr.GetArmorCatalogId() == 8){
+				}else if(chr.GetArmorCatalogId() == Item.CATALOG_ID_LEATHERS){
 					return (STAGES_SP_MAX_LEATHER[skillLevel-1]);
-				}else if(chr.GetArmorCatalogId() == 7){
+				}else if(chr.GetArmorCatalogId() == Item.CATALOG_ID_ROBES){
 					return (STAGES_SP_MAX_CLOTH[skillLevel-1]);
 				}else{				//no armor? here are some leather armor class >_<
 					return (STAGES_SP_MAX_LEATHER[skillLevel-1]);
