@@ -114,14 +114,14 @@ public class GameController : MonoBehaviour
 			// first ever game start -> determine most nice option (cloud is benefitial for iOS only)
 			if (GameOptions.flagFirstGameStart) {
 				if (Application.platform == RuntimePlatform.IPhonePlayer)
-					GameOptions.cloud = 1;
+					GameOptions.cloud = GameOptions.CLOUD_ICLOUD;
 				else 
-					GameOptions.cloud = 0;
+					GameOptions.cloud = GameOptions.CLOUD_DROPBOX;
 				// The backend is chosen from cloudAfterRestart, so a change in options takes
 				// effect only on the next launch.
 				GameOptions.cloudAfterRestart = GameOptions.cloud;
 			}
-			if (GameOptions.cloudAfterRestart == 1) {
+			if (GameOptions.cloudAfterRestart == GameOptions.CLOUD_ICLOUD) {
 				mReg.myCloud = new ICloudWrapper();
 				mReg.myCloud.SynchronizePull(true);
 			}
@@ -172,7 +172,7 @@ public class GameController : MonoBehaviour
 			mouseClickStarted = false;
 
 		// scenario finished?
-		if (mReg.sm.GetScenarioState() != 0 && !mReg.game.isBusy && mReg.sm.CanBeFinished()) {
+		if (mReg.sm.GetScenarioState() != ManagerScenario.STATE_ONGOING && !mReg.game.isBusy && mReg.sm.CanBeFinished()) {
 			// Cleared first so the end handling below runs once per finished scenario.
 			mReg.sm.SetCanBeFinished(false);
 			int scenId = mReg.sm.GetScenId();
@@ -182,10 +182,10 @@ public class GameController : MonoBehaviour
 
 			if (panelMissionResult.flagReplayChosen) {
 				bool fail = false;
-				if (mReg.sm.GetScenarioState() == -1)
+				if (mReg.sm.GetScenarioState() == ManagerScenario.STATE_LOST)
 					fail = true;
 				// go for replay
-				mReg.game.CallbackLoadGame(0, 1);
+				mReg.game.CallbackLoadGame(GameSavesList.FILE_ID_AUTOSAVE, GameSavesList.MODE_LOCAL);
 				if (fail)
 					mReg.noOfDefeats++;
 				// State -2 makes the second FinishScenario close the reloaded state without
@@ -200,9 +200,9 @@ public class GameController : MonoBehaviour
 			else {
 				// A defeat without replay reloads and sends the player to the ally camp; returning
 				// skips StartScenario.
-				if (mReg.sm.GetScenarioState() == -1) {
+				if (mReg.sm.GetScenarioState() == ManagerScenario.STATE_LOST) {
 					// go to AllyCamp
-					mReg.game.CallbackLoadGame(0, 1);
+					mReg.game.CallbackLoadGame(GameSavesList.FILE_ID_AUTOSAVE, GameSavesList.MODE_LOCAL);
 					mReg.noOfDefeats++;
 					mReg.mgrSound.FadeToDialogMusic();
 					mReg.game.ShowAllyCamp();
@@ -213,7 +213,7 @@ public class GameController : MonoBehaviour
 		}
 		
 		// manage view (use status in game manager)
-		if (!mReg.game.IsUserTurn() && mReg.action.GetState() != 0) // lock camera if enemy char is acting?
+		if (!mReg.game.IsUserTurn() && mReg.action.GetState() != ManagerAction.ST_START) // lock camera if enemy char is acting?
 			mReg.camera.Lock(mReg.cursor.transform);
 		else
 			mReg.camera.Unlock();
@@ -334,7 +334,7 @@ public class GameController : MonoBehaviour
 
 						// The move runs only on an empty tile. gridPos stays null when the ray
 						// hits nothing.
-						if (mReg.action.uiState != 0 && gridPos != null && mReg.charList.Get(gridPos) == null) {
+						if (mReg.action.uiState != ManagerAction.UI_STATE_START && gridPos != null && mReg.charList.Get(gridPos) == null) {
 							mReg.game.previouslyTappedGridPos.Set(mReg.cursor.GetX(), mReg.cursor.GetY());
 							mReg.cursor.SetXY(gridPos);
 							mouseClickStarted = false;
@@ -352,17 +352,17 @@ public class GameController : MonoBehaviour
 
 						// A long press on an ally outpost opens the character pool, but only while
 						// the scenario is running and no action mode is active.
-						if (gridPos != null && mReg.objList.IsOutpostAlly(gridPos.GetX(), gridPos.GetY()) && mReg.sm.GetScenarioState() == 0 && mReg.action.uiState == 0) {
+						if (gridPos != null && mReg.objList.IsOutpostAlly(gridPos.GetX(), gridPos.GetY()) && mReg.sm.GetScenarioState() == ManagerScenario.STATE_ONGOING && mReg.action.uiState == ManagerAction.UI_STATE_START) {
 							mReg.game.previouslyTappedGridPos.Set(mReg.cursor.GetX(), mReg.cursor.GetY());
 							mReg.cursor.SetXY(gridPos);
 							mouseClickStarted = false;
-							mReg.game.ShowCharPool(0);
+							mReg.game.ShowCharPool(PanelCharPool.CALL_TYPE_NORMAL);
 							return;
 						}
 
 						// character touch
 						Char c = gridPos != null ? mReg.charList.Get(gridPos) : null;
-						if (c != null && mReg.sm.GetScenarioState() == 0) {
+						if (c != null && mReg.sm.GetScenarioState() == ManagerScenario.STATE_ONGOING) {
 							mReg.game.previouslyTappedGridPos.Set(mReg.cursor.GetX(), mReg.cursor.GetY());
 							mReg.cursor.SetXY(gridPos);
 							mouseClickStarted = false;
@@ -453,8 +453,8 @@ public class GameController : MonoBehaviour
 			mReg.effects = new EffectList();
 			mReg.charList = new CharList(mReg);
 			mReg.buffList = new BuffList(mReg);
-			mReg.allyPool = new CharPool(mReg, 0);
-			mReg.enemyPool = new CharPool(mReg, 1);
+			mReg.allyPool = new CharPool(mReg, Faction.ALLY);
+			mReg.enemyPool = new CharPool(mReg, Faction.ENEMY);
 			
 			mReg.sm = new ManagerScenario(mReg);
 			mReg.cmdQueue = new CommandQueue(mReg);
@@ -512,10 +512,10 @@ public class GameController : MonoBehaviour
 		mReg.cursor.SetXY(gridX, gridY);
 
 		// outpost detection
-		if (mReg.ce.GetCharacterCursored() == null && mReg.objList.IsOutpostAlly(mReg.cursor.GetX(), mReg.cursor.GetY()) && mReg.action.uiState == 0) {
+		if (mReg.ce.GetCharacterCursored() == null && mReg.objList.IsOutpostAlly(mReg.cursor.GetX(), mReg.cursor.GetY()) && mReg.action.uiState == ManagerAction.UI_STATE_START) {
 			mReg.mat.RemoveRangeTilesMov();
 			mReg.mat.RemoveRangeTilesSPMAttack();
-			mReg.game.ShowCharPool(0);
+			mReg.game.ShowCharPool(PanelCharPool.CALL_TYPE_NORMAL);
 			return;
 		}
 
