@@ -321,11 +321,11 @@ public class GameController : MonoBehaviour
 		
 		// touch moves pointer
 		if (mReg.game.IsUserTurn()  && !mReg.game.isBusy && Input.GetMouseButton(0) & mouseClickStarted)
-			if (Input.mousePosition.y >= 0.1f * Screen.height)
-				if (Input.mousePosition.x <= 0.865f * Screen.width) {
+			if (Input.mousePosition.y >= GameConfiguration.BATTLEFIELD_Y * Screen.height)
+				if (Input.mousePosition.x <= GameConfiguration.BATTLEFIELD_WIDTH * Screen.width) {
 					// Holding for over 0.52 s without dragging is a long press. The lower 10 % and
 					// the right 13.5 % of the screen are left to UI panels.
-					if (Time.time - timestampClickStarted > 0.52f && !tileGridCamera.IsDragActive()) {
+					if (Time.time - timestampClickStarted > GameConfiguration.LONG_TAP_TIMER && !tileGridCamera.IsDragActive()) {
 						// new way to find Coordinates
 						Coord gridPos = null;
 						ray = Camera.main.ScreenPointToRay(Input.mousePosition);  // from the center of the screen
@@ -343,7 +343,7 @@ public class GameController : MonoBehaviour
 					}
 
 					// outpost and character touch
-					if (Time.time - timestampClickStarted > 0.52f && !tileGridCamera.IsDragActive()) {
+					if (Time.time - timestampClickStarted > GameConfiguration.LONG_TAP_TIMER && !tileGridCamera.IsDragActive()) {
 						// new way to find Coordinates
 						Coord gridPos = null;
 						ray = Camera.main.ScreenPointToRay(Input.mousePosition);  // from the center of the screen
@@ -378,8 +378,8 @@ public class GameController : MonoBehaviour
 
 			// clicked on battleground?
 			if (!tileGridCamera.IsDragActive() && mReg.game.IsUserTurn() && !mReg.action.bCriticalUserInput && !mReg.game.isCharBusy)
-				if (Input.mousePosition.y >= 0.1f * Screen.height)
-					if (Input.mousePosition.x <= 0.865f * Screen.width) {
+				if (Input.mousePosition.y >= GameConfiguration.BATTLEFIELD_Y * Screen.height)
+					if (Input.mousePosition.x <= GameConfiguration.BATTLEFIELD_WIDTH * Screen.width) {
 
 						// see what game coordinates we're clicking at
 						ray = Camera.main.ScreenPointToRay(Input.mousePosition);  // from the center of the screen
