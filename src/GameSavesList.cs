@@ -175,7 +175,7 @@ public class GameSavesList {
 		for(int i=1; i<=size; i++){
 			GameSavesEntry entry;
 			
-			if(GameOptions.cloud == 0){		// dropbox
+			if(GameOptions.cloud == GameOptions.CLOUD_DROPBOX){		// dropbox
 				entry = reg.pm.GetGameSavesEntryFromFile(GetFilename(MODE_CLOUD, i));
 			}else{							// icloud
 				entry = reg.pm.GetGameSavesEntryFromCloudFile(GetFilename(MODE_CLOUD, i));
@@ -236,7 +236,7 @@ public class GameSavesList {
 			if(modeLocalCloud == GameSavesList.MODE_LOCAL){
 				return "game" + fileId + ".sav";
 			}else{
-				if(GameOptions.cloud == 1){ // ICloud
+				if(GameOptions.cloud == GameOptions.CLOUD_ICLOUD){ // ICloud
 					return GameSavesList.CLOUD_FILENAME_ICLOUD_PREFIX + fileId + ".sav";
 				}else{						// Dropbox
 					return GameSavesList.CLOUD_FILENAME_DROPBOX_PREFIX + fileId + ".sav";
