@@ -1454,17 +1454,17 @@ public class GameService
 	{
 		switch (choice)
 		{
-			case 0: // continue
+			case PanelMainMenu.ITEM_CONTINUE: // continue
 				LoadScenario(GameSavesList.MODE_LOCAL, GameSavesList.FILE_ID_SUSPENSION);
 				SwitchOffMainMenu();
 				mReg.fader.FadeIn();
 				break;
 
-			case 1: // new game
+			case PanelMainMenu.ITEM_NEW_CAMPAIGN: // new game
 				panelCampaign.Show(mReg, CallbackCampaignSelected);
 				break;
 
-			case 2: // load game
+			case PanelMainMenu.ITEM_LOAD: // load game
 				MenuActionLoadFromMainMenu();
 				break;
 
