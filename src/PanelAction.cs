@@ -78,7 +78,7 @@ public class PanelAction : MonoBehaviour {
 	}
 	
 	private void AdjustGUI(Char chr) {
-		string teamSkill;
+		string skillName;
 		string skillDescription;
 		
 		spmAvailableList = new FlexList();
@@ -96,14 +96,14 @@ public class PanelAction : MonoBehaviour {
 				
 			// Only skills whose required level is reached get a button.
 			if (chr.GetLvl() >= spmMini.reqLvl) {
-				teamSkill = spm.GetName(chr);
+				skillName = spm.GetName(chr);
 
 				skillDescription = spm.GetMP(chr) + " MP";
 				if (spm.GetSkillLevel(chr) > 0) {
 					skillDescription = "+" + spm.GetSkillLevel(chr) + "   " + skillDescription;
 				}
 				
-				button[buttonCounter].SetText(teamSkill, skillDescription);
+				button[buttonCounter].SetText(skillName, skillDescription);
 				// Unaffordable or silenced skills stay listed but greyed, so the button-to-list
 				// mapping keeps its indices.
 				if (chr.GetMP() < spm.GetMP(chr) || chr.IsSilenced()) {

@@ -584,11 +584,11 @@ public class PanelCharacterStats : PanelCharacters {
     /// character's first name.
     /// </summary>
     private int GetColorBasedOnBuff(Char chr, byte attrib) {
-        int zero = mReg.buffList.GetBuffAmount(chr.GetFirstName(), attrib);
+        int buffAmount = mReg.buffList.GetBuffAmount(chr.GetFirstName(), attrib);
 
-        if (zero > 0)
+        if (buffAmount > 0)
             return 1;
-        else if (zero < 0)
+        else if (buffAmount < 0)
             return 2;
 
         return 0;
