@@ -420,7 +420,6 @@ public class ManagerSound : MonoBehaviour {
 	/// the straight line between the endpoints.
 	/// </summary>
 	private float MyLerpArc(float from, float to, float t) {
-		float temp = from * (1.0f-t) + to * t + Mathf.Sin(t * Mathf.PI) * 0.7f;
-		return temp;
+		return from * (1.0f-t) + to * t + Mathf.Sin(t * Mathf.PI) * 0.7f;
 	}
 }

@@ -604,9 +604,7 @@ public class PanelCharacterStats : PanelCharacters {
         SPMMiniList spmmini = chr.GetSPMMiniList();
 
         noOfSkills = chr.spmId.Length;
-        int i = 0;
-        for (int j = 0; j < noOfSkills; j++) {
-            i = j;
+        for (int i = 0; i < noOfSkills; i++) {
             if (chr.spmId[i] <= 0) {
                 fontSkillLabel[i].SetText(string.Empty);
                 fontSkill[i].SetText(string.Empty);

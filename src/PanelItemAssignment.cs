@@ -232,9 +232,7 @@ public void Reinit() {
 //=======================
 private void RefreshHeaderInfo() {
 	if (assignedItem == null) return;
-	string appendix = string.Empty;
-	appendix = assignedItem.name + " ";
-	fontHeader.SetText(appendix);
+	fontHeader.SetText(assignedItem.name + " ");
 	fontHeader.SetColorMaterial(assignedItem.GetColor());
 	fontHeaderAppendix.SetText(mReg.items.GetItemInfo(assignedItem));
 	// The name and the info text are centred together as one line. A total width of 0.3 starts at
@@ -374,12 +372,11 @@ private int GetCharPoolIndexClicked(Vector3 mouse) {
 }
 //=======================
 private void InfoButtonClicked(int index) {
-	int charPoolIndex = index;
-	if (charPoolIndex != -1) {
+	if (index != -1) {
 		// The panel is hidden while the details panel is open. CallbackFromPanelItemAssignment
 		// shows it again on the same page.
 		this.gameObject.SetActive(false);
-		mReg.game.panelCharacterInv.Show(mReg, (Char)charList[charPoolIndex], mReg.allyPool.GetChars(), CallbackFromPanelItemAssignment);
+		mReg.game.panelCharacterInv.Show(mReg, (Char)charList[index], mReg.allyPool.GetChars(), CallbackFromPanelItemAssignment);
 		}
 }
 //=======================
