@@ -84,124 +84,124 @@ public class ManagerSound : MonoBehaviour {
 			return;
 		}
 		switch(type) {
-		case 1:
+		case GameConfiguration.SOUND_SLASH:
 			PlaySoundNormal(soundSlash,volumeSound);
 			break;
-		case 18:
+		case GameConfiguration.SOUND_SLASH2:
 			PlaySoundNormal(soundSlash2,volumeSound);
 			break;
-		case 2:
+		case GameConfiguration.SOUND_ARROW:
 			PlaySoundNormal(soundArrow,volumeSound);
 			break;
-		case 22:
+		case GameConfiguration.SOUND_ARROW2:
 			PlaySoundNormal(soundArrow2,volumeSound);
 			break;
-		case 3:
+		case GameConfiguration.SOUND_THUNDER:
 			PlaySoundNormal(soundThunder,volumeSound);
 			break;
-		case 4:
+		case GameConfiguration.SOUND_FIRE:
 			PlaySoundNormal(soundFire,volumeSound);
 			break;
-		case 5:
+		case GameConfiguration.SOUND_HEAL:
 			PlaySoundNormal(soundHeal,volumeSound);
 			break;
-		case 6:
+		case GameConfiguration.SOUND_BOAR:
 			PlaySoundNormal(soundBoar,volumeSound);
 			break;
-		case 30:
+		case GameConfiguration.SOUND_SPIDER:
 			PlaySoundNormal(soundSpider,volumeSound);
 			break;
-		case 7:
+		case GameConfiguration.SOUND_SKULL:
 			PlaySoundNormal(soundSkull,volumeSound);
 			break;
-		case 8:
+		case GameConfiguration.SOUND_SPEAR:
 			PlaySoundNormal(soundSpear,volumeSound);
 			break;
-		case 20:
+		case GameConfiguration.SOUND_SPEAR2:
 			PlaySoundNormal(soundSpear2,volumeSound);
 			break;
-		case 21:
+		case GameConfiguration.SOUND_SPEAR3:
 			PlaySoundNormal(soundSpear3,volumeSound);
 			break;
-		case 9:
+		case GameConfiguration.SOUND_CASH_REGISTER:
 			PlaySoundNormal(soundCashRegister,volumeSound);
 			break;
-		case 10:
+		case GameConfiguration.SOUND_STAFF_MISSILE:
 			PlaySoundNormal(soundStaffMissile,volumeSound);
 			break;
-		case 11:
+		case GameConfiguration.SOUND_BEWITCH:
 			PlaySoundNormal(soundBewitch,volumeSound);
 			break;
-		case 12:
+		case GameConfiguration.SOUND_BTN_CLICK:
 			PlaySoundNormal(soundBtnClick,volumeSound);
 			break;
-		case 13:
+		case GameConfiguration.SOUND_EXPLODE:
 			PlaySoundNormal(soundExplode,volumeSound);
 			break;
-		case 14:
+		case GameConfiguration.SOUND_DEATH:
 			PlaySoundNormal(soundDeath,volumeSound);
 			break;
-		case 15:
+		case GameConfiguration.SOUND_ANIMAL_GROWL:
 			PlaySoundNormal(soundAnimalGrowl,volumeSound);
 			break;
-		case 16:
+		case GameConfiguration.SOUND_TELEPORT:
 			PlaySoundNormal(soundTeleport,volumeSound);
 			break;
-		case 17:
+		case GameConfiguration.SOUND_WAR_CRY:
 			PlaySoundNormal(soundWarCry,volumeSound);
 			break;
-		case 19:
+		case GameConfiguration.SOUND_MAGIC_MISSILE:
 			PlaySoundNormal(soundMagicMissile,volumeSound);
 			break;
-		case 23:
+		case GameConfiguration.SOUND_BODY_HIT:
 			PlaySoundNormal(soundBodyHit,volumeSound);
 			break;
-		case 24:
+		case GameConfiguration.SOUND_SHIELD:
 			PlaySoundNormal(soundShield,volumeSound);
 			break;
-		case 25:
+		case GameConfiguration.SOUND_MEDITATE:
 			PlaySoundNormal(soundMeditate,volumeSound);
 			break;
-		case 26:
+		case GameConfiguration.SOUND_WOLF:
 			PlaySoundNormal(soundWolf,volumeSound);
 			break;
-		case 27:
+		case GameConfiguration.SOUND_KNIFE_THROW:
 			PlaySoundNormal(soundKnifeThrow,volumeSound);
 			break;
-		case 28:
+		case GameConfiguration.SOUND_KNIFE_SLASH1:
 			PlaySoundNormal(soundKnifeSlash1,volumeSound);
 			break;
-		case 29:
+		case GameConfiguration.SOUND_KNIFE_SLASH2:
 			PlaySoundNormal(soundKnifeSlash2,volumeSound);
 			break;
-		case 31:
+		case GameConfiguration.SOUND_FIRE_MISSILE:
 			PlaySoundNormal(soundFireMissile,volumeSound);
 			break;
-		case 32:
+		case GameConfiguration.SOUND_VANISH:
 			PlaySoundNormal(soundVanish,volumeSound);
 			break;
-		case 33:
+		case GameConfiguration.SOUND_POISON:
 			PlaySoundNormal(soundPoison,volumeSound);
 			break;
-		case 34:
+		case GameConfiguration.SOUND_ITEM_DROP:
 			PlaySoundNormal(soundItemDrop,volumeSound);
 			break;
-		case 35:
+		case GameConfiguration.SOUND_LEVEL_UP:
 			PlaySoundNormal(soundLevelUp,volumeSound);
 			break;
-		case 36:
+		case GameConfiguration.SOUND_VAMPIRE:
 			PlaySoundNormal(soundVampire,volumeSound);
 			break;
-		case 37:
+		case GameConfiguration.SOUND_FAILURE:
 			PlaySoundNormal(soundFailure,volumeSound);
 			break;
-		case 38:
+		case GameConfiguration.SOUND_GIANT:
 			PlaySoundNormal(soundGiant,volumeSound);
 			break;
-		case 39:
+		case GameConfiguration.SOUND_STAR_BURST:
 			PlaySoundNormal(soundStarBurst,volumeSound);
 			break;
-		case 40:
+		case GameConfiguration.SOUND_SHIELD2:
 			PlaySoundNormal(soundShield2,volumeSound);
 			break;
 		}
