@@ -232,7 +232,7 @@ public class PanelAction : MonoBehaviour {
         for (int i = 1; i < button.Length; i++) { 
             if (!button[i].IsDisabled() && button[i].HitTest(Input.mousePosition, 0f, 0.05f) && button[i].HitTest(mouseController.GetStartClickPosition(), 0f, 0.05f)) {
 				try {
-					mReg.mgrSound.PlaySound(12); 
+					mReg.mgrSound.PlaySound(GameConfiguration.SOUND_BTN_CLICK); 
 				} catch {
 				}
 				
@@ -280,7 +280,7 @@ public class PanelAction : MonoBehaviour {
 		if (result != STAY_BUTTON_INDEX && result != ATTACK_BUTTON_INDEX) {
 			if (result - 1 > spmAvailableList.Count) {
 				try {
-					mReg.mgrSound.PlaySound(12);
+					mReg.mgrSound.PlaySound(GameConfiguration.SOUND_BTN_CLICK);
 				} catch {
 				}
 				
@@ -292,7 +292,7 @@ public class PanelAction : MonoBehaviour {
 			// result.
 			if (spm.GetMP(mReg.ce.GetActionChar()) > mReg.ce.GetActionChar().GetMP()) {
 				try {
-					mReg.mgrSound.PlaySound(12);
+					mReg.mgrSound.PlaySound(GameConfiguration.SOUND_BTN_CLICK);
 				} catch {
 				}
 				

@@ -484,7 +484,7 @@ public class PanelCharacterInv : PanelCharacters {
                 // A sound failure is swallowed so that optimizing still happens even if audio
                 // playback throws.
                 try {
-                    mReg.mgrSound.PlaySound(12);
+                    mReg.mgrSound.PlaySound(GameConfiguration.SOUND_BTN_CLICK);
                 } catch { }
                 mReg.items.OptimizeBestStats(this.charPanelCalledFor);
                 InitEntriesDerived(this.charPanelCalledFor);
@@ -497,7 +497,7 @@ public class PanelCharacterInv : PanelCharacters {
         if (this.btnRemoveAll.HitTest(mousePosition) && this.charPanelCalledFor.IsInPool()) {
             if (CanChangeEquipment(this.charPanelCalledFor, -1)) {
                 try {
-                    mReg.mgrSound.PlaySound(12);
+                    mReg.mgrSound.PlaySound(GameConfiguration.SOUND_BTN_CLICK);
                 } catch { }
                 mReg.items.UnequipAll(this.charPanelCalledFor);
                 InitEntriesDerived(this.charPanelCalledFor);

@@ -673,7 +673,7 @@ public class PanelCharacterStats : PanelCharacters {
             if (btnResetAll.HitTest(mousePosition)) {
                 // Sound failures are swallowed so that a missing sound manager or clip never
                 // blocks the button action.
-                try { mReg.mgrSound.PlaySound(12); } catch { }
+                try { mReg.mgrSound.PlaySound(GameConfiguration.SOUND_BTN_CLICK); } catch { }
     
                 if (modeResetSkills)
                     charPanelCalledFor.focus.ResetAll(charPanelCalledFor);
@@ -694,7 +694,7 @@ public class PanelCharacterStats : PanelCharacters {
             }
 
             if (btnMinus.HitTest(mousePosition)) {
-                try { mReg.mgrSound.PlaySound(12); } catch { }
+                try { mReg.mgrSound.PlaySound(GameConfiguration.SOUND_BTN_CLICK); } catch { }
                 
                 // The order of the checks matters. DecLevel is only called once something is
                 // selected, because -1 means "no selection" (the class ability view) and is not an
@@ -710,7 +710,7 @@ public class PanelCharacterStats : PanelCharacters {
             }
 
             if (btnPlus.HitTest(mousePosition)) {
-                try { mReg.mgrSound.PlaySound(12); } catch { }
+                try { mReg.mgrSound.PlaySound(GameConfiguration.SOUND_BTN_CLICK); } catch { }
 
                 if (selectedItem != -1) {
                     if (charPanelCalledFor.focus.IncLevel(charPanelCalledFor, selectedItem)) {
@@ -936,7 +936,7 @@ public class PanelCharacterStats : PanelCharacters {
                 return;
             }
             
-            try { mReg.mgrSound.PlaySound(9); } catch { }
+            try { mReg.mgrSound.PlaySound(GameConfiguration.SOUND_CASH_REGISTER); } catch { }
             // The silver is taken first. Then experience is set to the next level's threshold so
             // that DoLvlUp has what it needs. Rest runs after the level-up, so it applies to the
             // new maximums.

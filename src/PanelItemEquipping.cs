@@ -357,7 +357,7 @@ public class PanelItemEquipping : MonoBehaviour
 			
 			mReg.items.RemoveItemFromInventory(cursoredItem.type, cursoredItem.lvl);
 			
-			try {mReg.mgrSound.PlaySound(9);} catch {}
+			try {mReg.mgrSound.PlaySound(GameConfiguration.SOUND_CASH_REGISTER);} catch {}
 			
 			Char.AddSilver((cursoredItem.price*20)/100);
 			AdjustSilverDisplay();
@@ -385,7 +385,7 @@ public class PanelItemEquipping : MonoBehaviour
 			
 			mReg.items.AddItemToInventory(cursoredItem.type, cursoredItem.lvl, cursoredItem.classAbility);
 			
-			try {mReg.mgrSound.PlaySound(9);} catch {}
+			try {mReg.mgrSound.PlaySound(GameConfiguration.SOUND_CASH_REGISTER);} catch {}
 			
 			AdjustSilverDisplay();
 			InitEntries(topIndex);
@@ -514,7 +514,7 @@ public class PanelItemEquipping : MonoBehaviour
 	{
 		if (choice == DlgYesNo.RESPONSE_YES)
 		{
-			try {mReg.mgrSound.PlaySound(9);} catch {}
+			try {mReg.mgrSound.PlaySound(GameConfiguration.SOUND_CASH_REGISTER);} catch {}
 			Char.AddSilver(mReg.items.SellAllStandardItems(itemList));
 			AdjustSilverDisplay();
 			ResetList(0);
@@ -813,7 +813,7 @@ public class PanelItemEquipping : MonoBehaviour
 				
 					if (btnOptimize.HitTest(Input.mousePosition))
 					{							
-						try {mReg.mgrSound.PlaySound(12);} catch {}
+						try {mReg.mgrSound.PlaySound(GameConfiguration.SOUND_BTN_CLICK);} catch {}
 						OptimizeAll();
 					}
 				
@@ -823,7 +823,7 @@ public class PanelItemEquipping : MonoBehaviour
 					
 					if (btnSellAll.HitTest(Input.mousePosition))
 					{
-						try {mReg.mgrSound.PlaySound(12);} catch {}
+						try {mReg.mgrSound.PlaySound(GameConfiguration.SOUND_BTN_CLICK);} catch {}
 						SellAll();
 						
 						return;
