@@ -193,11 +193,11 @@ public class MercEntry {
 
         // Active state
         if (shopMode == 1 && price > Char.GetSilver()) {
-            fontPrice.SetColorMaterial(5);
-            fontName.SetColorMaterial(5);
-            fontLvl.SetColorMaterial(5);
-            fontHP.SetColorMaterial(5);
-            fontAtk.SetColorMaterial(5);
+            fontPrice.SetColorMaterial(GameConfiguration.COLOR_GREY);
+            fontName.SetColorMaterial(GameConfiguration.COLOR_GREY);
+            fontLvl.SetColorMaterial(GameConfiguration.COLOR_GREY);
+            fontHP.SetColorMaterial(GameConfiguration.COLOR_GREY);
+            fontAtk.SetColorMaterial(GameConfiguration.COLOR_GREY);
             spriteElite.SetFrameSequence(FRAME_SEQUENCE_0);
             spriteCharacter.SetFrameSequence(FRAME_SEQUENCE_0);
         } else {

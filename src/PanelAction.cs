@@ -108,11 +108,11 @@ public class PanelAction : MonoBehaviour {
 				// mapping keeps its indices.
 				if (chr.GetMP() < spm.GetMP(chr) || chr.IsSilenced()) {
 					button[buttonCounter].SetStateDisabledWithGrayColor();
-					button[buttonCounter].SetColorMaterialFont2(2);
+					button[buttonCounter].SetColorMaterialFont2(GameConfiguration.COLOR_RED);
 				} else {
 					button[buttonCounter].SetStateInactive();
-					button[buttonCounter].SetColorMaterialFont1(3);
-					button[buttonCounter].SetColorMaterialFont2(0);
+					button[buttonCounter].SetColorMaterialFont1(GameConfiguration.COLOR_TEXT);
+					button[buttonCounter].SetColorMaterialFont2(GameConfiguration.COLOR_WHITE);
 				}
 				
 				buttonCounter++;

@@ -137,11 +137,11 @@ public class PanelCharPool : MonoBehaviour {
 	private void CreateEntries() {
 		fontHeaderActiveInfo = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, 0.8f);
 		fontHeaderActiveInfo.transform.parent = gameObject.transform;
-		fontHeaderActiveInfo.SetColorMaterial(1);
+		fontHeaderActiveInfo.SetColorMaterial(GameConfiguration.COLOR_BLUE);
 
 		fontHeader = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, 0.9f);
 		fontHeader.transform.parent = gameObject.transform;
-		fontHeader.SetColorMaterial(0);
+		fontHeader.SetColorMaterial(GameConfiguration.COLOR_WHITE);
 		
 		fontHeaderAppendix = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, 0.9f);
 		fontHeaderAppendix.transform.parent = gameObject.transform;
@@ -176,7 +176,7 @@ public class PanelCharPool : MonoBehaviour {
 		
 		fontAllies = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, 0.9f);
 		fontAllies.transform.parent = gameObject.transform;
-		fontAllies.SetColorMaterial(1);
+		fontAllies.SetColorMaterial(GameConfiguration.COLOR_BLUE);
 		
 		arrowLeft = mReg.factory.CreateScreenSprite(mReg, mReg.game.orthoCamera.camera, 4, 1, "btnArrows.png");
 		arrowLeft.transform.parent = gameObject.transform;

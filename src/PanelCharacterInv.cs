@@ -192,16 +192,16 @@ public class PanelCharacterInv : PanelCharacters {
 
         this.fontAmuletAbilityDescription = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, 0.59040004f);
         this.fontAmuletAbilityDescription.transform.parent = this.gameObject.transform;
-        this.fontAmuletAbilityDescription.SetColorMaterial(8);
+        this.fontAmuletAbilityDescription.SetColorMaterial(GameConfiguration.COLOR_GREY_DARK);
         this.fontArmorAbilityDescription = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, 0.59040004f);
         this.fontArmorAbilityDescription.transform.parent = this.gameObject.transform;
-        this.fontArmorAbilityDescription.SetColorMaterial(8);
+        this.fontArmorAbilityDescription.SetColorMaterial(GameConfiguration.COLOR_GREY_DARK);
         this.fontWeaponAbilityDescription = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, 0.59040004f);
         this.fontWeaponAbilityDescription.transform.parent = this.gameObject.transform;
-        this.fontWeaponAbilityDescription.SetColorMaterial(8);
+        this.fontWeaponAbilityDescription.SetColorMaterial(GameConfiguration.COLOR_GREY_DARK);
         this.fontBootsAbilityDescription = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, 0.59040004f);
         this.fontBootsAbilityDescription.transform.parent = this.gameObject.transform;
-        this.fontBootsAbilityDescription.SetColorMaterial(8);
+        this.fontBootsAbilityDescription.SetColorMaterial(GameConfiguration.COLOR_GREY_DARK);
 
         this.btnOptimize = mReg.factory.CreateButton(mReg, false);
         this.btnOptimize.transform.parent = this.gameObject.transform;
@@ -277,11 +277,11 @@ public class PanelCharacterInv : PanelCharacters {
             this.fontAmuletName.SetText((this.itemAmulet == null) ? ITEM_NONE : this.itemAmulet.name);
             this.fontAmuletAttributes.SetText(mReg.items.GetItemInfo(this.itemAmulet));
             this.fontAmuletAttributes.SetPosition(COL_TEXT, ROW_1 + ATTRIB_Y_OFFSET, -1);
-            // A better item waiting in the inventory tints the attributes with color material 2.
+            // A better item waiting in the inventory tints the attributes with COLOR_RED.
             // The up/down arrow is placed just right of the wider of the name and attributes
             // texts, plus COL_UP_DOWN_DIFF.
             if (this.flagBetterAmuletInInventory) {
-                fontAmuletAttributes.SetColorMaterial(2);
+                fontAmuletAttributes.SetColorMaterial(GameConfiguration.COLOR_RED);
                 this.spriteUpDownAmulet.SetActive(true);
                 this.spriteUpDownAmulet.SetPosition(COL_TEXT + Mathf.Max(this.fontAmuletName.GetWidthInScreenSpace(), this.fontAmuletAttributes.GetWidthInScreenSpace()) + COL_UP_DOWN_DIFF, ROW_1_UP_DOWN);
                 // For an empty slot, the hint text replaces the attributes and is moved to the
@@ -294,7 +294,7 @@ public class PanelCharacterInv : PanelCharacters {
                     this.spriteUpDownAmulet.SetActive(false);
                 }
             } else {
-                fontAmuletAttributes.SetColorMaterial(0);
+                fontAmuletAttributes.SetColorMaterial(GameConfiguration.COLOR_WHITE);
             }
             if (this.itemAmulet != null) {
                 if (this.itemAmulet.classAbility == 0) {
@@ -330,7 +330,7 @@ public class PanelCharacterInv : PanelCharacters {
             this.fontWeaponAttributes.SetText(mReg.items.GetItemInfo(this.itemWeapon));
             this.fontWeaponAttributes.SetPosition(COL_TEXT, ROW_3 + ATTRIB_Y_OFFSET, -1);
             if (this.flagBetterWeaponInInventory) {
-                fontWeaponAttributes.SetColorMaterial(2);
+                fontWeaponAttributes.SetColorMaterial(GameConfiguration.COLOR_RED);
                 this.spriteUpDownWeapon.SetActive(true);
                 this.spriteUpDownWeapon.SetPosition(COL_TEXT + Mathf.Max(this.fontWeaponName.GetWidthInScreenSpace(), this.fontWeaponAttributes.GetWidthInScreenSpace()) + COL_UP_DOWN_DIFF, ROW_3_UP_DOWN);
                 if (this.itemWeapon == null) {
@@ -340,7 +340,7 @@ public class PanelCharacterInv : PanelCharacters {
                     this.spriteUpDownWeapon.SetActive(false);
                 }
             } else {
-                fontWeaponAttributes.SetColorMaterial(0);
+                fontWeaponAttributes.SetColorMaterial(GameConfiguration.COLOR_WHITE);
             }
             if (this.itemWeapon != null) {
                 if (this.itemWeapon.classAbility == 0) {
@@ -372,7 +372,7 @@ public class PanelCharacterInv : PanelCharacters {
             this.fontArmorAttributes.SetText(mReg.items.GetItemInfo(this.itemArmor));
             this.fontArmorAttributes.SetPosition(COL_TEXT, ROW_2 + ATTRIB_Y_OFFSET, -1);
             if (this.flagBetterArmorInInventory) {
-                fontArmorAttributes.SetColorMaterial(2);
+                fontArmorAttributes.SetColorMaterial(GameConfiguration.COLOR_RED);
                 this.spriteUpDownArmor.SetActive(true);
                 this.spriteUpDownArmor.SetPosition(COL_TEXT + Mathf.Max(this.fontArmorName.GetWidthInScreenSpace(), this.fontArmorAttributes.GetWidthInScreenSpace()) + COL_UP_DOWN_DIFF, ROW_2_UP_DOWN);
                 if (this.itemArmor == null) {
@@ -382,7 +382,7 @@ public class PanelCharacterInv : PanelCharacters {
                     this.spriteUpDownArmor.SetActive(false);
                 }
             } else {
-                fontArmorAttributes.SetColorMaterial(0);
+                fontArmorAttributes.SetColorMaterial(GameConfiguration.COLOR_WHITE);
             }
             if (this.itemArmor != null) {
                 if (this.itemArmor.classAbility == 0) {
@@ -418,7 +418,7 @@ public class PanelCharacterInv : PanelCharacters {
             this.fontBootsAttributes.SetText(mReg.items.GetItemInfo(this.itemBoots));
             this.fontBootsAttributes.SetPosition(COL_TEXT, ROW_4 + ATTRIB_Y_OFFSET, -1);
             if (this.flagBetterBootsInInventory) {
-                fontBootsAttributes.SetColorMaterial(2);
+                fontBootsAttributes.SetColorMaterial(GameConfiguration.COLOR_RED);
                 this.spriteUpDownBoots.SetActive(true);
                 this.spriteUpDownBoots.SetPosition(COL_TEXT + Mathf.Max(this.fontBootsName.GetWidthInScreenSpace(), this.fontBootsAttributes.GetWidthInScreenSpace()) + COL_UP_DOWN_DIFF, ROW_4_UP_DOWN);
                 if (this.itemBoots == null) {
@@ -428,7 +428,7 @@ public class PanelCharacterInv : PanelCharacters {
                     this.fontBootsAbilityDescription.SetText(string.Empty);
                 }
             } else {
-                fontBootsAttributes.SetColorMaterial(0);
+                fontBootsAttributes.SetColorMaterial(GameConfiguration.COLOR_WHITE);
             }
             if (this.itemBoots != null) {
                 if (this.itemBoots.classAbility == 0) {

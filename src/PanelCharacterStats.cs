@@ -285,73 +285,73 @@ public class PanelCharacterStats : PanelCharacters {
         // skill and attribute labels
         FontBasic fontLabel = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, SCALE_LABELS);
         fontLabel.transform.parent = this.gameObject.transform;
-        fontLabel.SetColorMaterial(3);
+        fontLabel.SetColorMaterial(GameConfiguration.COLOR_TEXT);
         fontLabel.SetText("HP");
         fontLabel.SetPosition(bgStatHP.GetX() + DIST_COL, bgStatHP.GetY() + DIST_ROW_ATTRIBUTE, -1f);
 
         fontLabel = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, SCALE_LABELS);
         fontLabel.transform.parent = this.gameObject.transform;
-        fontLabel.SetColorMaterial(3);
+        fontLabel.SetColorMaterial(GameConfiguration.COLOR_TEXT);
         fontLabel.SetText("Regen");
         fontLabel.SetPosition(bgStatHP.GetX() + DIST_COL_REGEN, bgStatHP.GetY() + DIST_ROW_ATTRIBUTE, -1f);
 
         fontLabel = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, SCALE_LABELS);
         fontLabel.transform.parent = this.gameObject.transform;
-        fontLabel.SetColorMaterial(3);
+        fontLabel.SetColorMaterial(GameConfiguration.COLOR_TEXT);
         fontLabel.SetText("MP");
         fontLabel.SetPosition(bgStatSP.GetX() + DIST_COL, bgStatSP.GetY() + DIST_ROW_ATTRIBUTE, -1f);
 
         fontLabel = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, SCALE_LABELS);
         fontLabel.transform.parent = this.gameObject.transform;
-        fontLabel.SetColorMaterial(3);
+        fontLabel.SetColorMaterial(GameConfiguration.COLOR_TEXT);
         fontLabel.SetText("Regen");
         fontLabel.SetPosition(bgStatSP.GetX() + DIST_COL_REGEN, bgStatSP.GetY() + DIST_ROW_ATTRIBUTE, -1f);
 
         fontLabel = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, SCALE_LABELS);
         fontLabel.transform.parent = this.gameObject.transform;
-        fontLabel.SetColorMaterial(3);
+        fontLabel.SetColorMaterial(GameConfiguration.COLOR_TEXT);
         fontLabel.SetText("Atk");
         fontLabel.SetPosition(bgStatAtk.GetX() + DIST_COL, bgStatAtk.GetY() + DIST_ROW_ATTRIBUTE, -1f);
 
         fontLabel = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, SCALE_LABELS);
         fontLabel.transform.parent = this.gameObject.transform;
-        fontLabel.SetColorMaterial(3);
+        fontLabel.SetColorMaterial(GameConfiguration.COLOR_TEXT);
         fontLabel.SetText("Pow");
         fontLabel.SetPosition(bgStatPow.GetX() + DIST_COL, bgStatPow.GetY() + DIST_ROW_ATTRIBUTE, -1f);
 
         fontLabel = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, SCALE_LABELS);
         fontLabel.transform.parent = this.gameObject.transform;
-        fontLabel.SetColorMaterial(3);
+        fontLabel.SetColorMaterial(GameConfiguration.COLOR_TEXT);
         fontLabel.SetText("Crit");
         fontLabel.SetPosition(bgStatCrit.GetX() + DIST_COL, bgStatCrit.GetY() + DIST_ROW_ATTRIBUTE, -1f);
 
         fontLabel = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, SCALE_LABELS);
         fontLabel.transform.parent = this.gameObject.transform;
-        fontLabel.SetColorMaterial(3);
+        fontLabel.SetColorMaterial(GameConfiguration.COLOR_TEXT);
         fontLabel.SetText("Ret");
         fontLabel.SetPosition(bgStatRet.GetX() + DIST_COL, bgStatRet.GetY() + DIST_ROW_ATTRIBUTE, -1f);
 
         fontLabel = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, SCALE_LABELS);
         fontLabel.transform.parent = this.gameObject.transform;
-        fontLabel.SetColorMaterial(3);
+        fontLabel.SetColorMaterial(GameConfiguration.COLOR_TEXT);
         fontLabel.SetText("Mov");
         fontLabel.SetPosition(bgStatMov.GetX() + DIST_COL, bgStatMov.GetY() + DIST_ROW_ATTRIBUTE, -1f);
 
         fontLabel = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, SCALE_LABELS);
         fontLabel.transform.parent = this.gameObject.transform;
-        fontLabel.SetColorMaterial(3);
+        fontLabel.SetColorMaterial(GameConfiguration.COLOR_TEXT);
         fontLabel.SetText("D-Phy");
         fontLabel.SetPosition(bgStatDPhy.GetX() + DIST_COL, bgStatDPhy.GetY() + DIST_ROW_ATTRIBUTE, -1f);
 
         fontLabel = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, SCALE_LABELS);
         fontLabel.transform.parent = this.gameObject.transform;
-        fontLabel.SetColorMaterial(3);
+        fontLabel.SetColorMaterial(GameConfiguration.COLOR_TEXT);
         fontLabel.SetText("D-Mag");
         fontLabel.SetPosition(bgStatDMag.GetX() + DIST_COL, bgStatDMag.GetY() + DIST_ROW_ATTRIBUTE, -1f);
 
         fontLabel = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, SCALE_LABELS);
         fontLabel.transform.parent = this.gameObject.transform;
-        fontLabel.SetColorMaterial(3);
+        fontLabel.SetColorMaterial(GameConfiguration.COLOR_TEXT);
         fontLabel.SetText("D-Bow");
         fontLabel.SetPosition(bgStatDBow.GetX() + DIST_COL, bgStatDBow.GetY() + DIST_ROW_ATTRIBUTE, -1f);
 
@@ -501,7 +501,7 @@ public class PanelCharacterStats : PanelCharacters {
         focusExplanation.name = "_explanation";
         focusExplanation.transform.parent = this.gameObject.transform;
         focusExplanation.scale = SCALE_VALUES;
-        focusExplanation.SetColorMaterial(3);
+        focusExplanation.SetColorMaterial(GameConfiguration.COLOR_TEXT);
         focusExplanation.SetPosition(EXPLANATION2_Y, EXPLANATION_Y, -1.2f);
 
 
@@ -511,7 +511,7 @@ public class PanelCharacterStats : PanelCharacters {
         // The second line copies the first line's scale so the two description lines always match
         // in size.
         focusExplanation2.scale = focusExplanation.scale;
-        focusExplanation2.SetColorMaterial(6);
+        focusExplanation2.SetColorMaterial(GameConfiguration.COLOR_GREEN);
         focusExplanation2.SetPosition(EXPLANATION2_Y, EXPLANATION2_Y, -1.2f);
 
     }
@@ -579,19 +579,19 @@ public class PanelCharacterStats : PanelCharacters {
 
 
     /// <summary>
-    /// Maps the buff total for one attribute to a font colour material. A positive total gives 1, a
-    /// negative total gives 2, and zero gives 0, the normal colour. Buffs are looked up by the
-    /// character's first name.
+    /// Maps the buff total for one attribute to a font colour material. A positive total gives
+    /// COLOR_BLUE, a negative total gives COLOR_RED, and zero gives COLOR_WHITE, the normal
+    /// colour. Buffs are looked up by the character's first name.
     /// </summary>
     private int GetColorBasedOnBuff(Char chr, byte attrib) {
         int buffAmount = mReg.buffList.GetBuffAmount(chr.GetFirstName(), attrib);
 
         if (buffAmount > 0)
-            return 1;
+            return GameConfiguration.COLOR_BLUE;
         else if (buffAmount < 0)
-            return 2;
+            return GameConfiguration.COLOR_RED;
 
-        return 0;
+        return GameConfiguration.COLOR_WHITE;
     }
 
 
@@ -616,13 +616,13 @@ public class PanelCharacterStats : PanelCharacters {
 
                 // colorize it
                 if (chr.GetLvl() >= temp.reqLvl) {
-                    fontSkillLabel[i].SetColorMaterial(3);
-                    fontSkill[i].SetColorMaterial(0);
+                    fontSkillLabel[i].SetColorMaterial(GameConfiguration.COLOR_TEXT);
+                    fontSkill[i].SetColorMaterial(GameConfiguration.COLOR_WHITE);
                     fontSkill[i].SetText(temp.GetMP(chr) + " MP");
                 }
                 else {
-                    fontSkillLabel[i].SetColorMaterial(8);
-                    fontSkill[i].SetColorMaterial(8);
+                    fontSkillLabel[i].SetColorMaterial(GameConfiguration.COLOR_GREY_DARK);
+                    fontSkill[i].SetColorMaterial(GameConfiguration.COLOR_GREY_DARK);
                     fontSkill[i].SetText("Available at Lv." + temp.reqLvl);
                 }
 
@@ -817,8 +817,8 @@ public class PanelCharacterStats : PanelCharacters {
     /// </summary>
     private void DisplayCursor(int selection) {
         if (selection == -1) {
-            focusExplanation.SetColorMaterial(3);
-            focusExplanation2.SetColorMaterial(0);
+            focusExplanation.SetColorMaterial(GameConfiguration.COLOR_TEXT);
+            focusExplanation2.SetColorMaterial(GameConfiguration.COLOR_WHITE);
 
             focusExplanation.SetText("Class Ability: " + charPanelCalledFor.GetClassAbilityName());
             focusExplanation2.SetText(charPanelCalledFor.GetClassAbilityDescription());
@@ -831,8 +831,8 @@ public class PanelCharacterStats : PanelCharacters {
             return;
         }
 
-        focusExplanation.SetColorMaterial(3);
-        focusExplanation2.SetColorMaterial(6);
+        focusExplanation.SetColorMaterial(GameConfiguration.COLOR_TEXT);
+        focusExplanation2.SetColorMaterial(GameConfiguration.COLOR_GREEN);
 
         // The previous selection is kept so it can be restored if the chosen skill slot turns out
         // to be empty. That way "+"/"-" keep acting on the last valid entry.

@@ -124,13 +124,13 @@ public abstract class PanelCharacters : MonoBehaviour {
 		fontFocusPointsLabel = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera);
 		fontFocusPointsLabel.transform.parent = gameObject.transform;
 		fontFocusPointsLabel.scale = 0.8f;
-		fontFocusPointsLabel.SetColorMaterial(6);
+		fontFocusPointsLabel.SetColorMaterial(GameConfiguration.COLOR_GREEN);
 		fontFocusPointsLabel.name = "Skills Label";
 
 		fontFocusPoints = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera);
 		fontFocusPoints.transform.parent = gameObject.transform;
 		fontFocusPoints.scale = 0.95f;
-		fontFocusPoints.SetColorMaterial(6);
+		fontFocusPoints.SetColorMaterial(GameConfiguration.COLOR_GREEN);
 		fontFocusPoints.name = "Skills";
 
 		spriteProgressFrame = mReg.factory.CreateScreenSprite(mReg, mReg.game.orthoCamera.camera, 1, 1, "progress_frame.png");
@@ -178,14 +178,14 @@ public abstract class PanelCharacters : MonoBehaviour {
 		fontCurrIndex = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera);
 		fontCurrIndex.scale = 0.76f;
 		fontCurrIndex.transform.parent = gameObject.transform;
-		fontCurrIndex.SetColorMaterial(3);
+		fontCurrIndex.SetColorMaterial(GameConfiguration.COLOR_TEXT);
 		fontCurrIndex.SetPosition(0.008f, 0.016f, -1.5f);
 		fontCurrIndex.name  ="Index";
 
 		fontName = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera);
 		fontName.transform.parent = gameObject.transform;
 		fontName.scale = 0.9f;
-		fontName.SetColorMaterial(3);
+		fontName.SetColorMaterial(GameConfiguration.COLOR_TEXT);
 		fontName.name = "Name";
 
 		fontExp = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera);

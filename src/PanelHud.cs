@@ -110,7 +110,7 @@ public class PanelHud : MonoBehaviour {
 	private float ROW_FLAG_ALLY = 0.01f;
 	private float ROW_FLAG_ENEMY = 0.085f;
 	
-	private int colorLowerLine = 9;
+	private int colorLowerLine = GameConfiguration.COLOR_HUD;
 	
 	public void Init(SystemRegistry reg) {
 		mReg = reg;
@@ -191,7 +191,7 @@ public class PanelHud : MonoBehaviour {
 		
 		fontSPMText2 = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera, SCALE_STAT);
 		fontSPMText2.transform.parent = this.gameObject.transform;
-		fontSPMText2.SetColorMaterial(6); //hack because colors below are overwritten
+		fontSPMText2.SetColorMaterial(GameConfiguration.COLOR_GREEN); //hack because colors below are overwritten
 		fontSPMText2.Init(reg, mReg.game.orthoCamera);
 
 		btnDefaultDistance = mReg.factory.CreateScreenSprite(mReg, mReg.game.orthoCamera, 2, 1, "btnDefaultDistance.png");
@@ -216,7 +216,7 @@ public class PanelHud : MonoBehaviour {
 		//Chars info		
 		fontName = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera, SCALE_STAT);
 		fontName.transform.parent = tabChar.transform;
-		fontName.SetColorMaterial(3); //hack because colors below are overwritten
+		fontName.SetColorMaterial(GameConfiguration.COLOR_TEXT); //hack because colors below are overwritten
 		fontName.Init(reg, mReg.game.orthoCamera);
 		fontName.SetPosition(COL_1, ROW_1, -1f);
 

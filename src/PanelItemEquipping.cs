@@ -575,7 +575,7 @@ public class PanelItemEquipping : MonoBehaviour
 			if (charBetterItemCursored == null)
 			{
 				strToDisplay = "No improvement";
-				fontItemComparison.SetColorMaterial(0);
+				fontItemComparison.SetColorMaterial(GameConfiguration.COLOR_WHITE);
 			}
 			else
 			{
