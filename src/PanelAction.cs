@@ -245,7 +245,7 @@ public class PanelAction : MonoBehaviour {
 	}
 
 	private void CallbackConfirmPreselection(int choice) {
-		if (choice == 1) {
+		if (choice == DlgYesNo.RESPONSE_YES) {
 			for (int i = 1; i < button.Length; i++) {
 				if (!button[i].IsDisabled()) {
 					button[i].SetStateInactive();

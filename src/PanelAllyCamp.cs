@@ -277,7 +277,7 @@ public class PanelAllyCamp : MonoBehaviour {
 	/// 1 means yes. If the map fails to open, camp input stays off; a no answer turns it back on.
 	/// </summary>
 	public void CallbackConfirmMapStart(int yesNo) {
-		if (yesNo == 1) {
+		if (yesNo == DlgYesNo.RESPONSE_YES) {
 			if (mReg.game.ShowMap()) {
 				gameObject.SetActive(false);
 			} else {
@@ -308,7 +308,7 @@ public class PanelAllyCamp : MonoBehaviour {
 						return;
 					}
 					                                       
-					CallbackConfirmMapStart(1);
+					CallbackConfirmMapStart(DlgYesNo.RESPONSE_YES);
 					return;
 				} catch {
 				}
