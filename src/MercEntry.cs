@@ -184,15 +184,15 @@ public class MercEntry {
             fontAtk.SetText("Atk " + chr.GetAtk());
         }
         fontLvl.SetText("Lvl " + chr.GetLvl());
-        // Any shopMode other than 1 turns the price into a release label.
-        if (shopMode == 1) {
+        // Any shopMode other than MODE_BUY turns the price into a release label.
+        if (shopMode == PanelMercenaryMarket.MODE_BUY) {
             fontPrice.SetText("Price: " + price);
         } else {
             fontPrice.SetText("Release");
         }
 
         // Active state
-        if (shopMode == 1 && price > Char.GetSilver()) {
+        if (shopMode == PanelMercenaryMarket.MODE_BUY && price > Char.GetSilver()) {
             fontPrice.SetColorMaterial(GameConfiguration.COLOR_GREY);
             fontName.SetColorMaterial(GameConfiguration.COLOR_GREY);
             fontLvl.SetColorMaterial(GameConfiguration.COLOR_GREY);
