@@ -345,7 +345,7 @@ public class PanelCharPool : MonoBehaviour {
 				
 				// Failure code 1 is the activation limit, which is ignored for replacements.
 				if ( failureCode == CharPool.ACT_OK || 
-				    ( failureCode == 1 && 
+				    ( failureCode == CharPool.ACT_MAX_ACTIVE_FACTION_LIMIT_REACHED && 
 					callType == CALL_TYPE_REPLACE ) )
 					mReg.action.allyCallName = selChar.GetFirstName();
 				else {
@@ -606,14 +606,14 @@ public class PanelCharPool : MonoBehaviour {
 	
 	private void DisplayActivationFailure( int result, Char chr ) {
 		switch ( result ) {
-			case 1:
+			case CharPool.ACT_MAX_ACTIVE_FACTION_LIMIT_REACHED:
 				mReg.game.ShowMessageBox("Info", 
 					"Activation limit reached (" + 
 					mReg.charList.GetNoOfFactionMembers( Faction.ALLY ) + 
 					"/" + 
 					mReg.allyPool.GetMaxActiveFactionMembers() + ").");
 				break;
-			case 2:
+			case CharPool.ACT_WOUNDED:
 				mReg.game.ShowMessageBox("Info", 
 					chr.GetDisplayName() + " is not available.");
 				break;
