@@ -244,9 +244,9 @@ public class ObjList
 			case ObjType.OUTPOST_ENEMY:
 			case ObjType.OUTPOST_NEUTRAL:
 				
-				if (faction == 0) {
+				if (faction == Faction.ALLY) {
 					obj.SetType (ObjType.OUTPOST_ALLY);
-				} else if (faction == 1) {
+				} else if (faction == Faction.ENEMY) {
 					obj.SetType (ObjType.OUTPOST_ENEMY);
 				} else {
 					obj.SetType (ObjType.OUTPOST_NEUTRAL);
@@ -262,9 +262,9 @@ public class ObjList
 			case ObjType.PILLAR_ENEMY:
 			case ObjType.PILLAR_NEUTRAL:
 				
-				if (faction == 0) {
+				if (faction == Faction.ALLY) {
 					obj.SetType (ObjType.PILLAR_ALLY);
-				} else if (faction == 1) {
+				} else if (faction == Faction.ENEMY) {
 					obj.SetType (ObjType.PILLAR_ENEMY);
 				} else {
 					obj.SetType (ObjType.PILLAR_NEUTRAL);

@@ -228,8 +228,8 @@ public abstract class PanelCharacters : MonoBehaviour {
 		// GetExp is treated as a percentage. For example, 45 fills 0.45 of the bar.
 		spriteProgressBar.SetFillRateHorizontally(chr.GetExp()/100f);
 		switch (chr.GetFaction()) {
-		case 0: spriteFlag.SetFrameSequence(new int[] {8}); break;
-		case 1: spriteFlag.SetFrameSequence(new int[] {18}); break;
+		case Faction.ALLY: spriteFlag.SetFrameSequence(new int[] {8}); break;
+		case Faction.ENEMY: spriteFlag.SetFrameSequence(new int[] {18}); break;
 		default: if (Faction.IsWarNeutralAlly())
 				spriteFlag.SetFrameSequence(new int[] {28});
 			else
