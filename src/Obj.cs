@@ -24,15 +24,15 @@ public class Obj {
   public void ConfigureObj(int posGridX, int posGridY) {
     // select type by random number
     int ran = Randomizer.getInt(1, 3);
-    // Type 9 is replaced by 1, 2 or 3 before the sprite is created, so the factory never receives
-    // 9.
-    if (this.type == 9) {
+    // OUTPOST_RANDOM_FACTION is replaced by OUTPOST_ALLY, OUTPOST_ENEMY or OUTPOST_NEUTRAL before
+    // the sprite is created, so the factory never receives it.
+    if (this.type == ObjType.OUTPOST_RANDOM_FACTION) {
       if (ran == 1) {
-        this.type = 1;
+        this.type = ObjType.OUTPOST_ALLY;
       } else if (ran == 2) {
-        this.type = 2;
+        this.type = ObjType.OUTPOST_ENEMY;
       } else {
-        this.type = 3;
+        this.type = ObjType.OUTPOST_NEUTRAL;
       }
     }
     // create game object by type
