@@ -50,15 +50,15 @@ public class Obj {
     int[] frameSequence = null;
     float frameSequenceSpeed = 0.3f;
     switch (this.type) {
-    case 0:
+    case ObjType.TREASURE:
       frameSequence = new int[] { 5, 6, 7, 6, 5, 5, 5 };
       break;
-    case 1:
+    case ObjType.OUTPOST_ALLY:
       // A single frame with index 0 shows a static image.
       frameSequence = new int[1];
       frameSequenceSpeed = 0.25f;
       break;
-    case 2:   
+    case ObjType.OUTPOST_ENEMY:   
       // Shows frame 15 instead of frame 1 when the scenario has only non-human classes.
       if (mReg.sm.HasNonHumanClassesOnly()) {
         frameSequence = new int[] { 15 };
@@ -67,66 +67,66 @@ public class Obj {
       }
       frameSequenceSpeed = 0.25f;
       break;
-    case 3:  
+    case ObjType.OUTPOST_NEUTRAL:  
       frameSequence = new int[] { 26 };
       frameSequenceSpeed = 0.25f;
       break;
-    case 4:
+    case ObjType.PILLAR_ALLY:
       frameSequence = new int[] {17, 18, 19, 18};
       break;
-    case 5:
+    case ObjType.PILLAR_ENEMY:
       frameSequence = new int[] {20, 21, 22, 21};
       break;
-    case 6:
+    case ObjType.PILLAR_NEUTRAL:
       frameSequence = new int[] {23, 24, 25, 24};
       break;
-    case 7:
+    case ObjType.TARGET_MARKER_ALLY:
       frameSequence = new int[] {8, 9};
       break;
-    case 8:
+    case ObjType.TARGET_MARKER_ENEMY:
       frameSequence = new int[] {10, 11};
       break;
-    case 15:
+    case ObjType.TORCH:
       frameSequence = new int[] {12, 13, 14};
       frameSequenceSpeed = 0.14f;
       break;
-    case 16:
+    case ObjType.FIRE_POT:
       frameSequence = new int[] {2, 3, 4};
       frameSequenceSpeed = 0.12f;
       break;
-    case 14:
+    case ObjType.ORB_SKELETON:
       frameSequence = new int[] {30};
       break;
-    case 18:
+    case ObjType.WATER_ANIMATION:
       // The last frame repeats four times, so the cycle pauses on frame 31 before looping.
       frameSequence = new int[] {27, 28, 29,  31,31,31,31};
       frameSequenceSpeed = 0.3f;
       break;
-    case 17:
+    case ObjType.WELL:
       frameSequence = new int[] {16};
       break;
-    case 20:
+    case ObjType.HOUSE_1:
       frameSequence = new int[1];
       break;
-    case 21:
+    case ObjType.HOUSE_2:
       frameSequence = new int[] {1} ;
       break;
-    case 22:
+    case ObjType.HUT_1:
       frameSequence = new int[] {2} ;
       break;
-    case 23:
+    case ObjType.HUT_2:
       frameSequence = new int[] {3} ;
       break;
-    case 24:
+    case ObjType.BARN:
       frameSequence = new int[] {6} ;
       break;
-    case 25:
+    case ObjType.CHURCH:
       frameSequence = new int[] {4} ;
       break;
-    case 26:
+    case ObjType.MAGE_TOWER:
       frameSequence = new int[] {5} ;
       break;
-    case 27:
+    case ObjType.HOUSE_UNDERGROUND:
       frameSequence = new int[] {7} ;
       // Any type not listed leaves the sequence null, and null is passed to SetFrameSequence.
       break;
