@@ -249,12 +249,12 @@ public class PanelCharacterInv : PanelCharacters {
         this.iconRemoveAmulet.SetActive(false);
         if (this.itemAmulet == null) {
             if (chr.CanWearAmulet()) {
-                // An empty amulet slot shows the generic amulet icon (catalog 10) when the unit
-                // can wear one, or the catalog 0 frame when it cannot. Boots follow the same rule
-                // with catalog 11.
-                this.iconAmulet.ReplaceFirstFrame(ItemSpec.GetFrameForCatalogId(10));
+                // An empty amulet slot shows the generic amulet icon (CATALOG_ID_AMULETS) when the
+                // unit can wear one, or the CATALOG_ID_NONE frame when it cannot. Boots follow the
+                // same rule with CATALOG_ID_BOOTS.
+                this.iconAmulet.ReplaceFirstFrame(ItemSpec.GetFrameForCatalogId(Item.CATALOG_ID_AMULETS));
             } else {
-                this.iconAmulet.ReplaceFirstFrame(ItemSpec.GetFrameForCatalogId(0));
+                this.iconAmulet.ReplaceFirstFrame(ItemSpec.GetFrameForCatalogId(Item.CATALOG_ID_NONE));
             }
         } else {
             this.iconAmulet.ReplaceFirstFrame(ItemSpec.GetFrameForItemType(this.itemAmulet.type));
@@ -318,9 +318,9 @@ public class PanelCharacterInv : PanelCharacters {
             }
         }
 
-        // A weapon catalog id of 0 means the unit has no weapon category, so the text is blanked.
-        // Armor is handled the same way with its catalog id.
-        if (chr.GetWpnCatalogId() == 0) {
+        // A weapon catalog id of CATALOG_ID_NONE means the unit has no weapon category, so the
+        // text is blanked. Armor is handled the same way with its catalog id.
+        if (chr.GetWpnCatalogId() == Item.CATALOG_ID_NONE) {
             this.fontWeaponName.SetText(string.Empty);
             this.fontWeaponAttributes.SetText(string.Empty);
             this.fontWeaponAbilityDescription.SetText(string.Empty);
@@ -362,7 +362,7 @@ public class PanelCharacterInv : PanelCharacters {
             }
         }
 
-        if (chr.GetArmorCatalogId() == 0) {
+        if (chr.GetArmorCatalogId() == Item.CATALOG_ID_NONE) {
             this.fontArmorName.SetText(string.Empty);
             this.fontArmorAttributes.SetText(string.Empty);
             this.fontArmorAbilityDescription.SetText(string.Empty);
@@ -397,9 +397,9 @@ public class PanelCharacterInv : PanelCharacters {
         this.iconRemoveBoots.SetActive(false);
         if (this.itemBoots == null) {
             if (chr.CanWearBoots()) {
-                this.iconBoots.ReplaceFirstFrame(ItemSpec.GetFrameForCatalogId(11));
+                this.iconBoots.ReplaceFirstFrame(ItemSpec.GetFrameForCatalogId(Item.CATALOG_ID_BOOTS));
             } else {
-                this.iconBoots.ReplaceFirstFrame(ItemSpec.GetFrameForCatalogId(0));
+                this.iconBoots.ReplaceFirstFrame(ItemSpec.GetFrameForCatalogId(Item.CATALOG_ID_NONE));
             }
         } else {
             this.iconBoots.ReplaceFirstFrame(ItemSpec.GetFrameForItemType(this.itemBoots.type));
@@ -529,7 +529,7 @@ public class PanelCharacterInv : PanelCharacters {
             InitEntriesDerived(this.charPanelCalledFor);
         }
         if (this.iconRemoveAmulet.HitTest(mousePosition) && this.charPanelCalledFor.IsInPool()) {
-            item = this.charPanelCalledFor.GetEquippedItem(10);
+            item = this.charPanelCalledFor.GetEquippedItem(Item.CATALOG_ID_AMULETS);
             if (item != null) {
                 mReg.items.AddItemToInventory(item.type, item.lvl, item.classAbility);
                 mReg.items.UnequipItem(this.charPanelCalledFor, item.type, item.lvl);
@@ -537,7 +537,7 @@ public class PanelCharacterInv : PanelCharacters {
             InitEntriesDerived(this.charPanelCalledFor);
         }
         if (this.iconRemoveBoots.HitTest(mousePosition) && this.charPanelCalledFor.IsInPool()) {
-            item = this.charPanelCalledFor.GetEquippedItem(11);
+            item = this.charPanelCalledFor.GetEquippedItem(Item.CATALOG_ID_BOOTS);
             if (item != null) {
                 mReg.items.AddItemToInventory(item.type, item.lvl, item.classAbility);
                 mReg.items.UnequipItem(this.charPanelCalledFor, item.type, item.lvl);
@@ -569,10 +569,10 @@ public class PanelCharacterInv : PanelCharacters {
     /// first, so a non-ally outside a pool sees only the ally message.
     /// </summary>
     public bool CanChangeEquipment(Char chr, int cursorPos) {
-        if (cursorPos == 1 && chr.GetWpnCatalogId() == 0) {
+        if (cursorPos == 1 && chr.GetWpnCatalogId() == Item.CATALOG_ID_NONE) {
             return false;
         }
-        if (cursorPos == 2 && chr.GetArmorCatalogId() == 0) {
+        if (cursorPos == 2 && chr.GetArmorCatalogId() == Item.CATALOG_ID_NONE) {
             return false;
         }
         if (cursorPos == 3 && !chr.CanWearAmulet()) {
@@ -631,11 +631,11 @@ public class PanelCharacterInv : PanelCharacters {
             this.flagBetterArmorInInventory = true;
         }
 
-        // Amulet and boots are looked up with the fixed catalog ids 10 and 11, while weapon and
-        // armor use the unit's own catalog ids. The same ids appear in the icon placeholders, the
-        // picker catalog and the single-unequip lookups.
+        // Amulet and boots are looked up with the fixed catalog ids CATALOG_ID_AMULETS and
+        // CATALOG_ID_BOOTS, while weapon and armor use the unit's own catalog ids. The same ids
+        // appear in the icon placeholders, the picker catalog and the single-unequip lookups.
         if (chr.CanWearAmulet()) {
-            item = mReg.items.GetBestInventoryItemHighestStat(chr, 10, this.itemAmulet);
+            item = mReg.items.GetBestInventoryItemHighestStat(chr, Item.CATALOG_ID_AMULETS, this.itemAmulet);
             if (item == null || item.Equals(this.itemAmulet)) {
                 this.flagBetterAmuletInInventory = false;
             } else {
@@ -643,7 +643,7 @@ public class PanelCharacterInv : PanelCharacters {
             }
         }
         if (chr.CanWearBoots()) {
-            item = mReg.items.GetBestInventoryItemHighestStat(chr, 11, this.itemBoots);
+            item = mReg.items.GetBestInventoryItemHighestStat(chr, Item.CATALOG_ID_BOOTS, this.itemBoots);
             if (item == null || item.Equals(this.itemBoots)) {
                 this.flagBetterBootsInInventory = false;
             } else {
@@ -654,33 +654,33 @@ public class PanelCharacterInv : PanelCharacters {
 
     /// <summary>
     /// Prepares the equip picker for a slot. It rebuilds the custom item catalog with the clicked
-    /// slot's catalog id first and the other three after it, then returns 17 as the catalog id the
-    /// picker opens with. Any cursor outside 1..4 builds nothing and returns 0.
+    /// slot's catalog id first and the other three after it, then returns CATALOG_ID_CUSTOM as the
+    /// catalog id the picker opens with. Any cursor outside 1..4 builds nothing and returns 0.
     /// </summary>
     private byte GetSelectedItemCatalogId(Char chr, int cursorPos) {
-        byte catalogId3 = 10;
-        byte catalogId4 = 11;
-        // A 0 catalog id stands for a slot the unit cannot use. Passing it keeps the argument
+        byte catalogId3 = Item.CATALOG_ID_AMULETS;
+        byte catalogId4 = Item.CATALOG_ID_BOOTS;
+        // CATALOG_ID_NONE stands for a slot the unit cannot use. Passing it keeps the argument
         // count fixed while leaving that category out of the picker.
         if (!chr.CanWearAmulet()) {
-            catalogId3 = 0;
+            catalogId3 = Item.CATALOG_ID_NONE;
         }
         if (!chr.CanWearBoots()) {
-            catalogId4 = 0;
+            catalogId4 = Item.CATALOG_ID_NONE;
         }
         switch (cursorPos) {
             case 1:
                 mReg.items.BuildCustomItemCatalog(chr.GetWpnCatalogId(), chr.GetArmorCatalogId(), catalogId3, catalogId4);
-                return 17;
+                return Item.CATALOG_ID_CUSTOM;
             case 2:
                 mReg.items.BuildCustomItemCatalog(chr.GetArmorCatalogId(), chr.GetWpnCatalogId(), catalogId3, catalogId4);
-                return 17;
+                return Item.CATALOG_ID_CUSTOM;
             case 3:
                 mReg.items.BuildCustomItemCatalog(catalogId3, chr.GetWpnCatalogId(), chr.GetArmorCatalogId(), catalogId4);
-                return 17;
+                return Item.CATALOG_ID_CUSTOM;
             case 4:
                 mReg.items.BuildCustomItemCatalog(catalogId4, chr.GetWpnCatalogId(), chr.GetArmorCatalogId(), catalogId3);
-                return 17;
+                return Item.CATALOG_ID_CUSTOM;
             default:
                 return 0;
         }
