@@ -599,10 +599,10 @@ public class PanelCharacterInv : PanelCharacters {
     /// in step when adding a slot.
     /// </summary>
     private void DetermineEquippedItems(Char chr) {   
-        this.itemWeapon = mReg.items.GetItem(chr.equipment[0].type, chr.equipment[0].lvl);
-        this.itemArmor = mReg.items.GetItem(chr.equipment[1].type, chr.equipment[1].lvl);
-        this.itemAmulet = mReg.items.GetItem(chr.equipment[2].type, chr.equipment[2].lvl);
-        this.itemBoots = mReg.items.GetItem(chr.equipment[3].type, chr.equipment[3].lvl);
+        this.itemWeapon = mReg.items.GetItem(chr.equipment[ItemInventory.SLOT_WEAPON].type, chr.equipment[ItemInventory.SLOT_WEAPON].lvl);
+        this.itemArmor = mReg.items.GetItem(chr.equipment[ItemInventory.SLOT_ARMOR].type, chr.equipment[ItemInventory.SLOT_ARMOR].lvl);
+        this.itemAmulet = mReg.items.GetItem(chr.equipment[ItemInventory.SLOT_AMULET].type, chr.equipment[ItemInventory.SLOT_AMULET].lvl);
+        this.itemBoots = mReg.items.GetItem(chr.equipment[ItemInventory.SLOT_BOOTS].type, chr.equipment[ItemInventory.SLOT_BOOTS].lvl);
 
         // All flags are cleared first so that a non-ally, or a unit that cannot wear amulets or
         // boots, never keeps a stale "better item" marker from a unit shown earlier.
