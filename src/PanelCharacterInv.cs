@@ -297,7 +297,7 @@ public class PanelCharacterInv : PanelCharacters {
                 fontAmuletAttributes.SetColorMaterial(GameConfiguration.COLOR_WHITE);
             }
             if (this.itemAmulet != null) {
-                if (this.itemAmulet.classAbility == 0) {
+                if (this.itemAmulet.classAbility == ClassAbility.NONE) {
                     this.fontAmuletAbilityDescription.SetText(string.Empty);
                 } else {
                     this.fontAmuletAbilityDescription.SetText(ClassAbility.GetDescription(this.itemAmulet.classAbility));
@@ -343,7 +343,7 @@ public class PanelCharacterInv : PanelCharacters {
                 fontWeaponAttributes.SetColorMaterial(GameConfiguration.COLOR_WHITE);
             }
             if (this.itemWeapon != null) {
-                if (this.itemWeapon.classAbility == 0) {
+                if (this.itemWeapon.classAbility == ClassAbility.NONE) {
                     this.fontWeaponAbilityDescription.SetText(string.Empty);
                 } else {
                     this.fontWeaponAbilityDescription.SetText(ClassAbility.GetDescription(this.itemWeapon.classAbility));
@@ -385,7 +385,7 @@ public class PanelCharacterInv : PanelCharacters {
                 fontArmorAttributes.SetColorMaterial(GameConfiguration.COLOR_WHITE);
             }
             if (this.itemArmor != null) {
-                if (this.itemArmor.classAbility == 0) {
+                if (this.itemArmor.classAbility == ClassAbility.NONE) {
                     this.fontArmorAbilityDescription.SetText(string.Empty);
                 } else {
                     this.fontArmorAbilityDescription.SetText(ClassAbility.GetDescription(this.itemArmor.classAbility));
@@ -431,7 +431,7 @@ public class PanelCharacterInv : PanelCharacters {
                 fontBootsAttributes.SetColorMaterial(GameConfiguration.COLOR_WHITE);
             }
             if (this.itemBoots != null) {
-                if (this.itemBoots.classAbility == 0) {
+                if (this.itemBoots.classAbility == ClassAbility.NONE) {
                     this.fontBootsAbilityDescription.SetText(string.Empty);
                 } else {
                     this.fontBootsAbilityDescription.SetText(ClassAbility.GetDescription(this.itemBoots.classAbility));
