@@ -294,8 +294,8 @@ public class GridSpriteChar : MonoBehaviour {
 		int x = (frameNo-1)%frameColsCount+1;
 		int y = (frameNo-1)/(frameColsCount)+1;
         y = frameRowsCount - y + 1;      
-		int pol = uv.GetLength(0) / 4;
-		for(int i = 0; i < pol; i++) {
+		int quadCount = uv.GetLength(0) / 4;
+		for(int i = 0; i < quadCount; i++) {
 			if(flagFlippedVertically) {
 				uv[i*4+1].Set((x-1)*uvWidth, (y-1)*uvHeight);		// left lower corner, 0, 0
 				uv[i*4].Set(x*uvWidth, (y-1)*uvHeight);		// right lower corner, 1, 0

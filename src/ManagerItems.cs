@@ -35,7 +35,7 @@ public class ManagerItems
         int type = 0;
         
         int rareItemProbability = 2; // % chance of a rare item drop
-        int elitePerFiveDungeonLevel = 0; // % chance of an elite item drop
+        int eliteItemProbability = 0; // % chance of an elite item drop
         
         // Elite chars have better drop chances.
         if (chrKilled != null && chrKilled.GetEliteLvl() > 0)
@@ -43,7 +43,7 @@ public class ManagerItems
             // Elite drop odds scale with the elite level modulo 100: elite level 3 gives a 27%
             // rare chance and a 3% elite chance, and an elite level of 100 gives 0 for both.
             rareItemProbability = (chrKilled.GetEliteLvl() % 100) * 9;
-            elitePerFiveDungeonLevel = (chrKilled.GetEliteLvl() % 100) ;
+            eliteItemProbability = (chrKilled.GetEliteLvl() % 100) ;
         }
         
         // Small chance for a normal char to drop an elite item.
@@ -53,7 +53,7 @@ public class ManagerItems
             // other methods test these same bounds.
             type = Randomizer.getInt(80, 88);
         }
-        else if (Randomizer.getInt(1, 100) <= elitePerFiveDungeonLevel)
+        else if (Randomizer.getInt(1, 100) <= eliteItemProbability)
         {
             type = Randomizer.getInt(80, 88);
         }

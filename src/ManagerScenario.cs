@@ -679,8 +679,8 @@ public class ManagerScenario
                 registeredEvent.SetFired(true);
                 break;
             case 34:
-                Buff item = new Buff(registeredEvent.GetCharName(), 0, (byte)registeredEvent.GetCoord().GetX(), registeredEvent.GetCoord().GetY(), registeredEvent.GetNumber());
-                mReg.buffList.AddBuff(item);
+                Buff buff = new Buff(registeredEvent.GetCharName(), 0, (byte)registeredEvent.GetCoord().GetX(), registeredEvent.GetCoord().GetY(), registeredEvent.GetNumber());
+                mReg.buffList.AddBuff(buff);
                 registeredEvent.SetFired(true);
                 break;
             case 28:
@@ -720,12 +720,12 @@ public class ManagerScenario
         }
         try
         {
-            Char ally = CharFactory.Create(mReg, false, cid, lvl, string.Empty, string.Empty, currEvent.GetCoord().GetX(), currEvent.GetCoord().GetY(), faction, false, tmpEliteLvl, false, true, lvl);
+            Char chr = CharFactory.Create(mReg, false, cid, lvl, string.Empty, string.Empty, currEvent.GetCoord().GetX(), currEvent.GetCoord().GetY(), faction, false, tmpEliteLvl, false, true, lvl);
             if (faction == 0)
             {
                 mReg.game.SetNextAllyListResetRequired();
             }
-            mReg.charList.Add(ally);
+            mReg.charList.Add(chr);
         }
         catch
         {
