@@ -317,7 +317,7 @@ public class GridSpriteChar : MonoBehaviour {
 		mFrameSequence = sequence;
 		mFrameIndex = 0;
 		if(mFlagRandomFrameStart) {
-			mFrameIndex = Randomizer.getInt(0, (int) mFrameNoMax);
+			mFrameIndex = Randomizer.getInt(0, mFrameNoMax);
 		}
 		SetFrame(mFrameSequence[mFrameIndex]);
 		mBackupFrameSequence = mFrameSequence;

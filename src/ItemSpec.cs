@@ -1209,39 +1209,39 @@ public class ItemSpec
 		{
 		case Item.CATALOG_ID_SWORDS:
 			{
-				return (int)ItemManager.SWORD_STRIDE;
+				return ItemManager.SWORD_STRIDE;
 			}
 		case Item.CATALOG_ID_SPEARS:
 			{
-				return (int)ItemManager.SPEAR_STRIDE;
+				return ItemManager.SPEAR_STRIDE;
 			}
 		case Item.CATALOG_ID_BOWS:
 			{
-				return (int)ItemManager.BOW_STRIDE;
+				return ItemManager.BOW_STRIDE;
 			}
 		case Item.CATALOG_ID_STAFFS:
 			{
-				return (int)ItemManager.STAFF_STRIDE;
+				return ItemManager.STAFF_STRIDE;
 			}
 		case Item.CATALOG_ID_ROBES:
 			{
-				return (int)ItemManager.ROBE_STRIDE;
+				return ItemManager.ROBE_STRIDE;
 			}
 		case Item.CATALOG_ID_LEATHERS:
 			{
-				return (int)ItemManager.LEATHER_STRIDE;
+				return ItemManager.LEATHER_STRIDE;
 			}
 		case Item.CATALOG_ID_PLATES:
 			{
-				return (int)ItemManager.METAL_STRIDE;
+				return ItemManager.METAL_STRIDE;
 			}
 		case Item.CATALOG_ID_AMULETS:
 			{
-				return (int)ItemManager.AMULET_STRIDE;
+				return ItemManager.AMULET_STRIDE;
 			}
 		case Item.CATALOG_ID_BOOTS:
 			{
-				return (int)ItemManager.BOOT_STRIDE;
+				return ItemManager.BOOT_STRIDE;
 			}
 		default:
 			return 63;
@@ -1257,132 +1257,132 @@ public class ItemSpec
 		switch(itemType)
 		{
 		case Item.TYPE_WPN_SWORD:
-			return (int)ItemManager.SWORD_STRIDE + 1;
+			return ItemManager.SWORD_STRIDE + 1;
 		case Item.TYPE_WPN_SWORD_2:
-			return (int)ItemManager.SWORD_STRIDE + 2;
+			return ItemManager.SWORD_STRIDE + 2;
 		case Item.TYPE_WPN_SWORD_3:
-			return (int)ItemManager.SWORD_STRIDE + 3;
+			return ItemManager.SWORD_STRIDE + 3;
 		case Item.TYPE_WPN_SWORD_RARE:
-			return (int)ItemManager.SWORD_STRIDE + 4;
+			return ItemManager.SWORD_STRIDE + 4;
 		case Item.TYPE_WPN_SWORD_RARE_2:
 		case Item.TYPE_WPN_SWORD_RARE_3:
-			return (int)ItemManager.SWORD_STRIDE + 5;
+			return ItemManager.SWORD_STRIDE + 5;
 		case Item.TYPE_WPN_SWORD_LEGENDARY:
-			return (int)ItemManager.SWORD_STRIDE + 6;
+			return ItemManager.SWORD_STRIDE + 6;
 		
 		case Item.TYPE_WPN_SPEAR:
-			return (int)ItemManager.SPEAR_STRIDE + 1;
+			return ItemManager.SPEAR_STRIDE + 1;
 		case Item.TYPE_WPN_SPEAR_2:
-			return (int)ItemManager.SPEAR_STRIDE + 2;
+			return ItemManager.SPEAR_STRIDE + 2;
 		case Item.TYPE_WPN_SPEAR_3:
-			return (int)ItemManager.SPEAR_STRIDE + 3;
+			return ItemManager.SPEAR_STRIDE + 3;
 		case Item.TYPE_WPN_SPEAR_RARE:
 		case Item.TYPE_WPN_SPEAR_RARE_2:
-			return (int)ItemManager.SPEAR_STRIDE + 4;
+			return ItemManager.SPEAR_STRIDE + 4;
 		case Item.TYPE_WPN_SPEAR_RARE_3:
-			return (int)ItemManager.SPEAR_STRIDE + 5;
+			return ItemManager.SPEAR_STRIDE + 5;
 		case Item.TYPE_WPN_SPEAR_LEGENDARY:
-			return (int)ItemManager.SPEAR_STRIDE + 6;
+			return ItemManager.SPEAR_STRIDE + 6;
 
 		
 		case Item.TYPE_WPN_BOW:
-			return (int)ItemManager.BOW_STRIDE + 1;
+			return ItemManager.BOW_STRIDE + 1;
 		case Item.TYPE_WPN_BOW_2:
-			return (int)ItemManager.BOW_STRIDE + 2;
+			return ItemManager.BOW_STRIDE + 2;
 		case Item.TYPE_WPN_BOW_3:
-			return (int)ItemManager.BOW_STRIDE + 3;
+			return ItemManager.BOW_STRIDE + 3;
 		case Item.TYPE_WPN_BOW_RARE:
-			return (int)ItemManager.BOW_STRIDE + 4;
+			return ItemManager.BOW_STRIDE + 4;
 		case Item.TYPE_WPN_BOW_RARE_2:
 		case Item.TYPE_WPN_BOW_RARE_3:
-			return (int)ItemManager.BOW_STRIDE + 5;
+			return ItemManager.BOW_STRIDE + 5;
 		case Item.TYPE_WPN_BOW_LEGENDARY:
-			return (int)ItemManager.BOW_STRIDE + 6;
+			return ItemManager.BOW_STRIDE + 6;
 
 		
 		case Item.TYPE_WPN_STAFF:
-			return (int)ItemManager.STAFF_STRIDE + 1;
+			return ItemManager.STAFF_STRIDE + 1;
 		case Item.TYPE_WPN_STAFF_2:
-			return (int)ItemManager.STAFF_STRIDE + 2;
+			return ItemManager.STAFF_STRIDE + 2;
 		case Item.TYPE_WPN_STAFF_3:
-			return (int)ItemManager.STAFF_STRIDE + 3;
+			return ItemManager.STAFF_STRIDE + 3;
 		case Item.TYPE_WPN_STAFF_RARE:
-			return (int)ItemManager.STAFF_STRIDE + 4;
+			return ItemManager.STAFF_STRIDE + 4;
 		case Item.TYPE_WPN_STAFF_RARE_2:
 		case Item.TYPE_WPN_STAFF_RARE_3:
-			return (int)ItemManager.STAFF_STRIDE + 5;
+			return ItemManager.STAFF_STRIDE + 5;
 		case Item.TYPE_WPN_STAFF_LEGENDARY:
-			return (int)ItemManager.STAFF_STRIDE + 6;
+			return ItemManager.STAFF_STRIDE + 6;
 
 		
 		case Item.TYPE_ARMOR_ROBE:
-			return (int)ItemManager.ROBE_STRIDE + 1;
+			return ItemManager.ROBE_STRIDE + 1;
 		// Index 0 of every name table is empty and the last is index 21, so
 		// Mathf.Min(ITEM_MAX_LEVEL, itemLvl) keeps any level above 21 on the top name; a level of
 		// 0 picks the empty entry and leaves only the prefix or suffix.
 		case Item.TYPE_ARMOR_ROBE_2:
-			return (int)ItemManager.ROBE_STRIDE + 2;
+			return ItemManager.ROBE_STRIDE + 2;
 		case Item.TYPE_ARMOR_ROBE_3:
-			return (int)ItemManager.ROBE_STRIDE + 3;
+			return ItemManager.ROBE_STRIDE + 3;
 		case Item.TYPE_ARMOR_ROBE_RARE:
-			return (int)ItemManager.ROBE_STRIDE + 4;
+			return ItemManager.ROBE_STRIDE + 4;
 		case Item.TYPE_ARMOR_ROBE_RARE_2:
-			return (int)ItemManager.ROBE_STRIDE + 5;
+			return ItemManager.ROBE_STRIDE + 5;
 		case Item.TYPE_ARMOR_ROBE_LEGENDARY:
-			return (int)ItemManager.ROBE_STRIDE + 6;
+			return ItemManager.ROBE_STRIDE + 6;
 
 		case Item.TYPE_ARMOR_LEATHER:
-			return (int)ItemManager.LEATHER_STRIDE + 1;
+			return ItemManager.LEATHER_STRIDE + 1;
 		case Item.TYPE_ARMOR_LEATHER_2:
-			return (int)ItemManager.LEATHER_STRIDE + 2;
+			return ItemManager.LEATHER_STRIDE + 2;
 		case Item.TYPE_ARMOR_LEATHER_3:
-			return (int)ItemManager.LEATHER_STRIDE + 3;
+			return ItemManager.LEATHER_STRIDE + 3;
 		case Item.TYPE_ARMOR_LEATHER_RARE:
-			return (int)ItemManager.LEATHER_STRIDE + 4;
+			return ItemManager.LEATHER_STRIDE + 4;
 		case Item.TYPE_ARMOR_LEATHER_RARE_2:
-			return (int)ItemManager.LEATHER_STRIDE + 5;
+			return ItemManager.LEATHER_STRIDE + 5;
 		case Item.TYPE_ARMOR_LEATHER_LEGENDARY:
-			return (int)ItemManager.LEATHER_STRIDE + 6;
+			return ItemManager.LEATHER_STRIDE + 6;
 		
 	
 		case Item.TYPE_ARMOR_PLATE:
-			return (int)ItemManager.METAL_STRIDE + 1;
+			return ItemManager.METAL_STRIDE + 1;
 		case Item.TYPE_ARMOR_PLATE_2:
-			return (int)ItemManager.METAL_STRIDE + 2;
+			return ItemManager.METAL_STRIDE + 2;
 		case Item.TYPE_ARMOR_PLATE_3:
-			return (int)ItemManager.METAL_STRIDE + 3;
+			return ItemManager.METAL_STRIDE + 3;
 		case Item.TYPE_ARMOR_PLATE_RARE:
-			return (int)ItemManager.METAL_STRIDE + 4;
+			return ItemManager.METAL_STRIDE + 4;
 		case Item.TYPE_ARMOR_PLATE_RARE_2:
-			return (int)ItemManager.METAL_STRIDE + 5;
+			return ItemManager.METAL_STRIDE + 5;
 		case Item.TYPE_ARMOR_PLATE_LEGENDARY:
-			return (int)ItemManager.METAL_STRIDE + 6;
+			return ItemManager.METAL_STRIDE + 6;
 		
 		case Item.TYPE_AMULET_HEALTH:
-			return (int)ItemManager.AMULET_STRIDE + 1;
+			return ItemManager.AMULET_STRIDE + 1;
 		case Item.TYPE_AMULET_SKILLS:
-			return (int)ItemManager.AMULET_STRIDE + 2;
+			return ItemManager.AMULET_STRIDE + 2;
 		case Item.TYPE_AMULET_DUAL_HOLY:
-			return (int)ItemManager.AMULET_STRIDE + 3;
+			return ItemManager.AMULET_STRIDE + 3;
 		case Item.TYPE_AMULET_RARE_2:
-			return (int)ItemManager.AMULET_STRIDE + 5;
+			return ItemManager.AMULET_STRIDE + 5;
 		case Item.TYPE_AMULET_LEGENDARY:
-			return (int)ItemManager.AMULET_STRIDE + 6;
+			return ItemManager.AMULET_STRIDE + 6;
 		case Item.TYPE_AMULET_RARE:
-			return (int)ItemManager.AMULET_STRIDE + 4;
+			return ItemManager.AMULET_STRIDE + 4;
 		
 		case Item.TYPE_BOOT_ATK:
-			return (int)ItemManager.BOOT_STRIDE + 2;
+			return ItemManager.BOOT_STRIDE + 2;
 		case Item.TYPE_BOOT_POW:
-			return (int)ItemManager.BOOT_STRIDE + 3;
+			return ItemManager.BOOT_STRIDE + 3;
 		case Item.TYPE_BOOT_LUCK:
-			return (int)ItemManager.BOOT_STRIDE + 1;
+			return ItemManager.BOOT_STRIDE + 1;
 		case Item.TYPE_BOOT_RARE:
-			return (int)ItemManager.BOOT_STRIDE + 4;
+			return ItemManager.BOOT_STRIDE + 4;
 		case Item.TYPE_BOOT_RARE_2:
-			return (int)ItemManager.BOOT_STRIDE + 5;
+			return ItemManager.BOOT_STRIDE + 5;
 		case Item.TYPE_BOOT_LEGENDARY:
-			return (int)ItemManager.BOOT_STRIDE + 6;
+			return ItemManager.BOOT_STRIDE + 6;
 		
 		default:
 			return 0;
