@@ -240,7 +240,7 @@ public class ItemSpec
 	/// </summary>
 	public static Item GetItem(byte itemType, byte itemLvl)
 	{
-		if(itemType == 0)
+		if(itemType == Item.TYPE_NONE)
 			return null;
 		
 		Item item = new Item();
@@ -291,13 +291,13 @@ public class ItemSpec
 				// prefixes, so raising a level by one changes the item's ability.
 				if(itemLvl % 2 == 0)
 				{
-					item.classAbility = 5; //Berserk
+					item.classAbility = ClassAbility.BERSERKER; //Berserk
 					item.name = "Angry " + BLADE_TYPE[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)];
 					
 				}
 				else
 				{
-					item.classAbility = 25; //Crit+
+					item.classAbility = ClassAbility.MASSIVE_CRITICALS; //Crit+
 					item.name = "Brutal " + BLADE_TYPE[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)];
 				}
 				break;
@@ -310,12 +310,12 @@ public class ItemSpec
 				
 				if(itemLvl % 2 == 0)
 				{
-					item.classAbility = 21; //Poison
+					item.classAbility = ClassAbility.POISONER; //Poison
 					item.name = "Toxic " + BLADE_TYPE[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)];
 				}
 				else
 				{
-					item.classAbility = 10; //Hit+
+					item.classAbility = ClassAbility.STEALTH_HUNTER; //Hit+
 					item.name = "Seeking " + BLADE_TYPE[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)];
 				}
 				break;
@@ -330,12 +330,12 @@ public class ItemSpec
 				
 				if(itemLvl % 2 == 0)
 				{
-					item.classAbility = 22; //Win Inflict HP
+					item.classAbility = ClassAbility.SILENCER; //Win Inflict HP
 					item.name = "Dreaded " + BLADE_TYPE[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)];
 				}
 				else
 				{
-					item.classAbility = 1; //Undead
+					item.classAbility = ClassAbility.UNDEAD_HUNTER; //Undead
 					item.name = "Undead " + BLADE_TYPE[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)];
 				}
 				break;
@@ -343,7 +343,7 @@ public class ItemSpec
 			case Item.TYPE_WPN_SWORD_LEGENDARY:
 				
 				SetWpnEpicAttributes(item);
-				item.classAbility = 5;
+				item.classAbility = ClassAbility.BERSERKER;
 				// Legendary weapons cost half as much again as their stat-based price, with
 				// integer division; a base of 101 gives 101 * 3 / 2 = 151.
 				item.price = GetWpnBuyPrice(item) * 3 / 2;
@@ -381,11 +381,11 @@ public class ItemSpec
 				if(itemLvl % 2 == 0)
 				{
 					item.name = "Beast " + SPEAR_TYPE[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)];
-					item.classAbility = 3; //Beast
+					item.classAbility = ClassAbility.BEAST_HUNTER; //Beast
 				}
 				else
 				{
-					item.classAbility = 25; //Crit+
+					item.classAbility = ClassAbility.MASSIVE_CRITICALS; //Crit+
 					item.name = "Brutal " + SPEAR_TYPE[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)];
 				}
 				break;
@@ -397,12 +397,12 @@ public class ItemSpec
 				
 				if(itemLvl % 2 == 0)
 				{
-					item.classAbility = 22; //Win Inflict HP
+					item.classAbility = ClassAbility.SILENCER; //Win Inflict HP
 					item.name = "Dreaded " + SPEAR_TYPE[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)];
 				}
 				else
 				{
-					item.classAbility = 1; //Undead
+					item.classAbility = ClassAbility.UNDEAD_HUNTER; //Undead
 					item.name = "Undead " + SPEAR_TYPE[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)];
 				}		
 				break;
@@ -414,12 +414,12 @@ public class ItemSpec
 				
 				if(itemLvl % 2 == 0)
 				{
-					item.classAbility = 21; //Poison
+					item.classAbility = ClassAbility.POISONER; //Poison
 					item.name = "Toxic " + SPEAR_TYPE[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)];
 				}
 				else
 				{
-					item.classAbility = 2;
+					item.classAbility = ClassAbility.MAN_HUNTER;
 					item.name = "Deadly " + SPEAR_TYPE[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)];
 				}
 				break;
@@ -458,12 +458,12 @@ public class ItemSpec
 				
 				if(itemLvl % 2 == 0)
 				{
-					item.classAbility = 1; //Undead
+					item.classAbility = ClassAbility.UNDEAD_HUNTER; //Undead
 					item.name = "Undead " + BOW_TYPE[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)];
 				}
 				else
 				{
-					item.classAbility = 3; //beast
+					item.classAbility = ClassAbility.BEAST_HUNTER; //beast
 					item.name = "Beast " + BOW_TYPE[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)];
 				}
 				break;
@@ -476,12 +476,12 @@ public class ItemSpec
 				
 				if(itemLvl % 2 == 0)
 				{
-					item.classAbility = 2;
+					item.classAbility = ClassAbility.MAN_HUNTER;
 					item.name = "Deadly " + BOW_TYPE[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)];
 				}
 				else
 				{
-					item.classAbility = 26; //team
+					item.classAbility = ClassAbility.TEAM_SPIRIT; //team
 					item.name = "Team " + BOW_TYPE[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)];
 				}
 				break;
@@ -492,12 +492,12 @@ public class ItemSpec
 				item.price = GetWpnBuyPrice(item);
 				if(itemLvl % 2 == 0)
 				{
-					item.classAbility = 22; //Win Inflict HP
+					item.classAbility = ClassAbility.SILENCER; //Win Inflict HP
 					item.name = "Dreaded " + BOW_TYPE[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)];
 				}
 				else
 				{
-					item.classAbility = 25; //crit+
+					item.classAbility = ClassAbility.MASSIVE_CRITICALS; //crit+
 					item.name = "Brutal " + BOW_TYPE[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)];
 				}
 				break;
@@ -546,7 +546,7 @@ public class ItemSpec
 				item.pow = 4 + item.lvl * 3 / 2;
 				item.critChance = 1 + item.lvl;
 				item.price = GetWpnBuyPrice(item);
-				item.classAbility = 3; //Beast
+				item.classAbility = ClassAbility.BEAST_HUNTER; //Beast
 								
 				item.name = "Revenge " + STAFF_TYPE[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)];
 				break;
@@ -560,12 +560,12 @@ public class ItemSpec
 				
 				if(itemLvl % 2 == 0)
 				{
-					item.classAbility = 20; //Vocal
+					item.classAbility = ClassAbility.SILENCE_IMMUNITY; //Vocal
 					item.name = "Vocal " + STAFF_TYPE[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)];
 				}
 				else
 				{
-					item.classAbility = 1; //Undead
+					item.classAbility = ClassAbility.UNDEAD_HUNTER; //Undead
 					item.name = "Rune " + STAFF_TYPE[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)];
 				}
 				break;
@@ -579,12 +579,12 @@ public class ItemSpec
 				
 				if(itemLvl % 2 == 0)
 				{
-					item.classAbility = 21; //Poison
+					item.classAbility = ClassAbility.POISONER; //Poison
 					item.name = "Toxic " + STAFF_TYPE[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)];
 				}
 				else
 				{
-					item.classAbility = 25; //Crit+
+					item.classAbility = ClassAbility.MASSIVE_CRITICALS; //Crit+
 					item.name = "Brutal " + STAFF_TYPE[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)];
 				}
 				break;
@@ -631,7 +631,7 @@ public class ItemSpec
 				
 				item.defMag = 3 + (itemLvl * 6 / ITEM_ARMOR_DIVISOR);
 				item.defPhy = 3 + (itemLvl * 3 / ITEM_ARMOR_DIVISOR);
-				item.classAbility = 20; //vocal
+				item.classAbility = ClassAbility.SILENCE_IMMUNITY; //vocal
 				item.price = GetArmorClothBuyPrice(item);
 				item.name = "Superb " + CLOTH_QUALITY[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)] + " Tunic";
 				break;
@@ -644,12 +644,12 @@ public class ItemSpec
 				
 				if(itemLvl % 2 == 0)
 				{
-					item.classAbility = 8; //magen
+					item.classAbility = ClassAbility.GOLD_DIGGER; //magen
 					item.name = "Lucky " + CLOTH_QUALITY[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)] + " Coat";
 				}
 				else
 				{
-					item.classAbility = 6; //Eful
+					item.classAbility = ClassAbility.LOYALTY; //Eful
 					item.name = "Elegant " + CLOTH_QUALITY[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)] + " Coat";
 				}
 				break;
@@ -659,7 +659,7 @@ public class ItemSpec
 
 				item.defMag = 3 + (itemLvl * 7 / ITEM_ARMOR_DIVISOR);
 				item.defPhy = 3 + (itemLvl * 7 / ITEM_ARMOR_DIVISOR);
-				item.classAbility = 17; //Incense
+				item.classAbility = ClassAbility.PIERCE_DAMAGE_RESISTANCE; //Incense
 				item.price = GetArmorClothBuyPrice(item);
 				
 				item.name = "Legendary " + CLOTH_QUALITY[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)] + " Robe";
@@ -698,12 +698,12 @@ public class ItemSpec
 				
 				if(itemLvl % 2 == 0)
 				{
-					item.classAbility = 18; //Interveen
+					item.classAbility = ClassAbility.LIFE_SAVER; //Interveen
 					item.name = "Rescue " + LEATHER_QUALITY[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)] + " Suede";
 				}
 				else
 				{
-					item.classAbility = 14; //Unbreakable
+					item.classAbility = ClassAbility.UNSTOPPABLE; //Unbreakable
 					item.name = "Unstoppable " + LEATHER_QUALITY[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)] + " Suede";
 				}
 				break;
@@ -716,12 +716,12 @@ public class ItemSpec
 				
 				if(itemLvl % 2 == 0)
 				{
-					item.classAbility = 4; //Evade+
+					item.classAbility = ClassAbility.EVADE; //Evade+
 					item.name = "Evasive " + LEATHER_QUALITY[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)] + " Leather";
 				}
 				else
 				{
-					item.classAbility = 20; //Vocal
+					item.classAbility = ClassAbility.SILENCE_IMMUNITY; //Vocal
 					item.name = "Vocal " + LEATHER_QUALITY[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)] + " Leather";
 				}
 				break;
@@ -731,7 +731,7 @@ public class ItemSpec
 
 				item.defBow = 3 + (itemLvl * 7 / ITEM_ARMOR_DIVISOR);
 				item.defMag = 3 + (itemLvl * 7 / ITEM_ARMOR_DIVISOR);
-				item.classAbility = 12;
+				item.classAbility = ClassAbility.IMMUNITY_CRITICAL;
 				item.price = GetArmorLeatherBuyPrice(item);
 				
 				item.name = "Legendary " + LEATHER_QUALITY[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)] + " Leather";
@@ -765,7 +765,7 @@ public class ItemSpec
 
 				item.defPhy = 3 + (itemLvl * 6 / ITEM_ARMOR_DIVISOR);
 				item.defBow = 3 + (itemLvl * 6 / ITEM_ARMOR_DIVISOR);
-				item.classAbility = 6;
+				item.classAbility = ClassAbility.LOYALTY;
 				item.price = GetArmorMetalBuyPrice(item);
 				
 				item.name = "Loyal " + METAL_ARMOR_TYPE[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)] + " Plate Mail";
@@ -777,12 +777,12 @@ public class ItemSpec
 				// set.
 				if(itemLvl % 2 == 0)
 				{
-					item.classAbility = 19; //Antipoison
+					item.classAbility = ClassAbility.POISON_IMMUNITY; //Antipoison
 					item.name = "Antidote " + METAL_ARMOR_TYPE[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)] + " Plate Mail";
 				}
 				else
 				{
-					item.classAbility = 17;
+					item.classAbility = ClassAbility.PIERCE_DAMAGE_RESISTANCE;
 					item.name = "Old " + METAL_ARMOR_TYPE[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)] + " Plate Mail";
 				}
 				item.defPhy = 3 + (itemLvl * 6 / ITEM_ARMOR_DIVISOR);
@@ -841,7 +841,7 @@ public class ItemSpec
 					item.hp = itemLvl * 11 / 8;
 					item.mp = itemLvl * 11 / 8;
 					item.price = GetAmuletBuyPrice(item.hp + item.mp * 2, itemLvl);
-					item.classAbility = 24;
+					item.classAbility = ClassAbility.WOUNDED_PRIDE;
 					item.name = GEM_QUALITY[Mathf.Min(ITEM_MAX_LEVEL, itemLvl)] + " Talisman";
 				}
 				else
@@ -849,7 +849,7 @@ public class ItemSpec
 					item.hp = itemLvl * 2;
 					item.hpRegen = itemLvl;
 					item.price = (item.hp + item.hpRegen) * 16;
-					item.classAbility = 19;
+					item.classAbility = ClassAbility.POISON_IMMUNITY;
 					// The name suffix shows the hp bonus, so it reads "+2" per level; level 3
 					// gives "Antidote Charm +6".
 					item.name = "Antidote Charm +" + item.hp;
@@ -873,7 +873,7 @@ public class ItemSpec
 					item.hp = itemLvl * 2;
 					item.hpRegen = itemLvl / 2;
 					item.price = (item.hp + item.hpRegen) * 16;
-					item.classAbility = 20;
+					item.classAbility = ClassAbility.SILENCE_IMMUNITY;
 					item.name = "Amulet of Life +" + item.hp;
 				}
 				break;
@@ -884,7 +884,7 @@ public class ItemSpec
 				{
 					item.hp = itemLvl * 2;
 					item.mpRegen = 2 + itemLvl / 3;					
-					item.classAbility = 16;
+					item.classAbility = ClassAbility.STEALTH_MASTER;
 					item.price = (item.hp + item.mpRegen) * 16;
 					item.name = "Night Charm +" + item.hp;
 				}
@@ -893,7 +893,7 @@ public class ItemSpec
 					item.hp = itemLvl * 2;
 					item.mp = itemLvl * 2;
 					item.mpRegen = 2 + itemLvl / 3;
-					item.classAbility = 25;
+					item.classAbility = ClassAbility.MASSIVE_CRITICALS;
 					item.price = (item.hp + item.mpRegen + item.mp) * 16;
 					item.name = "Caster's Dream +" + item.hp;
 				}
@@ -948,7 +948,7 @@ public class ItemSpec
 					item.pow = 1 + (itemLvl * 2 / 3);
 					item.critChance = ((itemLvl % 3 == 1) ? 1 : 0) + (itemLvl * 1 / 3);
 					item.price = 150 + GetBootsBuyPrice(item.pow + item.critChance, itemLvl);
-					item.classAbility = 14;
+					item.classAbility = ClassAbility.UNSTOPPABLE;
 					item.name = "Unstoppable Magic Boots +" + item.pow;
 				}
 				break;
@@ -961,7 +961,7 @@ public class ItemSpec
 					item.pow = 2 + itemLvl / 2;
 					item.price = 150 + GetBootsBuyPrice(item.atk + item.pow, itemLvl);
 					item.name = "Rabbit Boots +" + item.pow;
-					item.classAbility = 9;
+					item.classAbility = ClassAbility.RABBIT_RUN;
 				}
 				else
 				{
@@ -969,7 +969,7 @@ public class ItemSpec
 					item.pow = itemLvl / 2;
 					item.price = 150 + GetBootsBuyPrice(item.atk + item.pow, itemLvl);
 					item.name = "Berserker Boots +" + item.atk;
-					item.classAbility = 5;
+					item.classAbility = ClassAbility.BERSERKER;
 				}
 				break;
 			
@@ -983,13 +983,13 @@ public class ItemSpec
 				
 				if(itemLvl % 2 == 0)
 				{
-					item.classAbility = 6;
+					item.classAbility = ClassAbility.LOYALTY;
 					item.movRange = 1;
 					item.name = "Royal Boots +" + item.atk;
 				}
 				else
 				{
-					item.classAbility = 27;
+					item.classAbility = ClassAbility.FAST_RECOVERY;
 					item.movRange = 1;
 					item.name = "Recovery Boots +" + item.atk;
 				}
