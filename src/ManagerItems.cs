@@ -51,19 +51,19 @@ public class ManagerItems
         {
             // Elite item types are the range 80..88, rare types 50..71 and standard types 1..27;
             // other methods test these same bounds.
-            type = Randomizer.getInt(80, 88);
+            type = Randomizer.getInt(Item.LEGENDARY_ITEMS_MIN_ID, Item.LEGENDARY_ITEMS_MAX_ID);
         }
         else if (Randomizer.getInt(1, 100) <= eliteItemProbability)
         {
-            type = Randomizer.getInt(80, 88);
+            type = Randomizer.getInt(Item.LEGENDARY_ITEMS_MIN_ID, Item.LEGENDARY_ITEMS_MAX_ID);
         }
         else if (Randomizer.getInt(1, 100) <= rareItemProbability)
         {
-            type = Randomizer.getInt(50, 71);
+            type = Randomizer.getInt(Item.RARE_ITEMS_MIN_ID, Item.RARE_ITEMS_MAX_ID);
         }
         else
         {
-            type = Randomizer.getInt(1, 27);
+            type = Randomizer.getInt(1, Item.STANDARD_ITEMS_MAX_ID);
         }
         
         // The level is clamped to 1..21 before the byte cast, so a range such as 18..30 still
@@ -119,7 +119,7 @@ public class ManagerItems
     {
         // Catalog 10 is the one used for amulets throughout this class; GetItemSlotForCatalogId
         // maps it to slot 2.
-        byte catalogId = 10;
+        byte catalogId = Item.CATALOG_ID_AMULETS;
     
         byte type = Item.CATALOG[catalogId][Randomizer.getInt(3, 5)];
         
@@ -137,19 +137,19 @@ public class ManagerItems
     {
         // Catalog 11 is the one used for boots throughout this class; the type 25/26/27 choice
         // below does not read it, only the upgrade does.
-        byte catalogId = 11;
+        byte catalogId = Item.CATALOG_ID_BOOTS;
     
         // Type 25 is the fallback when the roll below fails. On a tie between Pow and Atk, type 27
         // is chosen.
-        byte type = 25;
+        byte type = Item.TYPE_BOOT_LUCK;
         
         // Usually pick boots matching the char's stronger stat.
 		if (Randomizer.getInt(0, 100) <= 72)
         {
             if (chr.GetPow() > chr.GetAtk())
-                type = 26;
+                type = Item.TYPE_BOOT_POW;
             else
-                type = 27;
+                type = Item.TYPE_BOOT_ATK;
         }
         
         // Chance of being upgraded, higher with level and difficulty.
@@ -204,7 +204,7 @@ public class ManagerItems
     public void AddItemToInventory(byte itemType, byte itemLvl, byte classAbility)
     {
         // Type 0 marks an empty equipment slot, so it is never stored as an item.
-        if (itemType == 0)
+        if (itemType == Item.TYPE_NONE)
             return;
             
         MiniItem mini = new MiniItem();
@@ -220,7 +220,7 @@ public class ManagerItems
     /// </summary>
     public void RemoveItemFromInventory(byte itemType, byte itemLvl)
     {
-        if (itemType == 0)
+        if (itemType == Item.TYPE_NONE)
             return;
     
         int size = inventory.Count;
@@ -246,9 +246,9 @@ public class ManagerItems
             if (item.flagEquipped)
                 continue;
 
-            if (item.type <= 27)
+            if (item.type <= Item.STANDARD_ITEMS_MAX_ID)
             {
-                totalSum += item.price * 20/100;
+                totalSum += item.price * GameConfiguration.SELL_PER_CENT/100;
                 // One inventory entry of the same type and level is removed per sold item.
                 inventory.Remove( GetInventoryItem(item.type, item.lvl) );
             }
@@ -270,9 +270,9 @@ public class ManagerItems
             if (item.flagEquipped)
                 continue;
 
-            if (item.type <= 27)
+            if (item.type <= Item.STANDARD_ITEMS_MAX_ID)
             {
-                totalSum += item.price * 20/100;
+                totalSum += item.price * GameConfiguration.SELL_PER_CENT/100;
             }
         }
 
@@ -330,7 +330,7 @@ public class ManagerItems
             // Piercing weapons
             if (itemType >= 80 && itemType <= 83)
             {
-                chr.SetAtkType(4);
+                chr.SetAtkType(Item.ATK_TYPE_PIERCE);
             }
         }
         catch { }
@@ -350,9 +350,9 @@ public class ManagerItems
                 return;
             
             // Clear the slot
-            chr.equipment[GetItemSlot(item)].type = 0;
+            chr.equipment[GetItemSlot(item)].type = Item.TYPE_NONE;
             chr.equipment[GetItemSlot(item)].lvl = 0;
-            chr.equipment[GetItemSlot(item)].classAbility = 0;
+            chr.equipment[GetItemSlot(item)].classAbility = ClassAbility.NONE;
             
             // Remove the stats
             chr.SetHPMax(chr.GetHPMax() - item.hp);
@@ -399,8 +399,8 @@ public class ManagerItems
     {
         Item wpnItem = chr.GetEquippedItem(chr.GetWpnCatalogId());
         Item armorItem = chr.GetEquippedItem(chr.GetArmorCatalogId());
-        Item amuletItem = chr.GetEquippedItem(10);
-        Item bootsItem = chr.GetEquippedItem(11);
+        Item amuletItem = chr.GetEquippedItem(Item.CATALOG_ID_AMULETS);
+        Item bootsItem = chr.GetEquippedItem(Item.CATALOG_ID_BOOTS);
 
         if (wpnItem != null)
         {
@@ -431,8 +431,8 @@ public class ManagerItems
     {
         Item wpnItem = chr.GetEquippedItem( chr.GetWpnCatalogId() );
         Item armorItem = chr.GetEquippedItem( chr.GetArmorCatalogId() );
-        Item amuletItem = chr.GetEquippedItem( 10 );
-        Item bootsItem = chr.GetEquippedItem( 11 );
+        Item amuletItem = chr.GetEquippedItem( Item.CATALOG_ID_AMULETS );
+        Item bootsItem = chr.GetEquippedItem( Item.CATALOG_ID_BOOTS );
     
         Item wpnInventoryItem = null;
         Item armorInventoryItem = null;
@@ -448,12 +448,12 @@ public class ManagerItems
             return false;
 
         if (chr.CanWearAmulet())
-            amuletInventoryItem = mReg.items.GetBestInventoryItemHighestStat(chr, 10, amuletItem);     
+            amuletInventoryItem = mReg.items.GetBestInventoryItemHighestStat(chr, Item.CATALOG_ID_AMULETS, amuletItem);     
         if (amuletInventoryItem != null && !amuletInventoryItem.Equals(amuletItem))
             return false;
         
         if (chr.CanWearBoots())
-            bootsInventoryItem = mReg.items.GetBestInventoryItemHighestStat(chr, 11, bootsItem);
+            bootsInventoryItem = mReg.items.GetBestInventoryItemHighestStat(chr, Item.CATALOG_ID_BOOTS, bootsItem);
         if (bootsInventoryItem != null && !bootsInventoryItem.Equals(bootsItem))
             return false;
         
@@ -467,8 +467,8 @@ public class ManagerItems
     {
         Item wpnItem = chr.GetEquippedItem( chr.GetWpnCatalogId() );
         Item armorItem = chr.GetEquippedItem( chr.GetArmorCatalogId() );
-        Item amuletItem = chr.GetEquippedItem( 10 );
-        Item bootsItem = chr.GetEquippedItem( 11 );
+        Item amuletItem = chr.GetEquippedItem( Item.CATALOG_ID_AMULETS );
+        Item bootsItem = chr.GetEquippedItem( Item.CATALOG_ID_BOOTS );
     
         Item wpnInventoryItem = null;
         Item armorInventoryItem = null;
@@ -478,9 +478,9 @@ public class ManagerItems
         wpnInventoryItem = mReg.items.GetBestInventoryItemOfSameType(chr, chr.GetWpnCatalogId(), wpnItem);
         armorInventoryItem = mReg.items.GetBestInventoryItemOfSameType(chr, chr.GetArmorCatalogId(), armorItem);
         if (chr.CanWearAmulet())
-            amuletInventoryItem = mReg.items.GetBestInventoryItemOfSameType(chr, 10, amuletItem);
+            amuletInventoryItem = mReg.items.GetBestInventoryItemOfSameType(chr, Item.CATALOG_ID_AMULETS, amuletItem);
         if (chr.CanWearBoots())
-            bootsInventoryItem = mReg.items.GetBestInventoryItemOfSameType(chr, 11, bootsItem);
+            bootsInventoryItem = mReg.items.GetBestInventoryItemOfSameType(chr, Item.CATALOG_ID_BOOTS, bootsItem);
         
         if (wpnInventoryItem != null && !wpnInventoryItem.Equals(wpnItem))
             return false;
@@ -505,13 +505,13 @@ public class ManagerItems
         OptimizeBestStats(chr, chr.GetArmorCatalogId());
         if (chr.CanWearAmulet())
         {
-            OptimizeKeepType(chr, (byte)10);
-            OptimizeBestStats(chr, (byte)10);
+            OptimizeKeepType(chr, Item.CATALOG_ID_AMULETS);
+            OptimizeBestStats(chr, Item.CATALOG_ID_AMULETS);
         }
         if (chr.CanWearBoots())
         {
-            OptimizeKeepType(chr, (byte)11);
-            OptimizeBestStats(chr, (byte)11);
+            OptimizeKeepType(chr, Item.CATALOG_ID_BOOTS);
+            OptimizeBestStats(chr, Item.CATALOG_ID_BOOTS);
         }
     }
     
@@ -522,9 +522,9 @@ public class ManagerItems
         OptimizeKeepType(chr, chr.GetWpnCatalogId());
         OptimizeKeepType(chr, chr.GetArmorCatalogId());
         if (chr.CanWearAmulet())
-            OptimizeKeepType(chr, (byte)10);
+            OptimizeKeepType(chr, Item.CATALOG_ID_AMULETS);
         if (chr.CanWearBoots())
-            OptimizeKeepType(chr, (byte)11);
+            OptimizeKeepType(chr, Item.CATALOG_ID_BOOTS);
     }
     
     //
@@ -532,9 +532,9 @@ public class ManagerItems
     public void OptimizeBestStats(Char chr, byte itemCatalogId)
     {
         byte itemSlot = GetItemSlotForCatalogId(itemCatalogId);
-        if (itemSlot == 2 && !chr.CanWearAmulet())
+        if (itemSlot == ItemInventory.SLOT_AMULET && !chr.CanWearAmulet())
             return;
-        if (itemSlot == 3 && !chr.CanWearBoots())
+        if (itemSlot == ItemInventory.SLOT_BOOTS && !chr.CanWearBoots())
             return;
     
         // First unequip the currently carried item.
@@ -564,9 +564,9 @@ public class ManagerItems
     public void OptimizeKeepType(Char chr, byte itemCatalogId)
     {
         byte itemSlot = GetItemSlotForCatalogId(itemCatalogId);
-        if (itemSlot == 2 && !chr.CanWearAmulet())
+        if (itemSlot == ItemInventory.SLOT_AMULET && !chr.CanWearAmulet())
             return;
-        if (itemSlot == 3 && !chr.CanWearBoots())
+        if (itemSlot == ItemInventory.SLOT_BOOTS && !chr.CanWearBoots())
             return;
             
         // First unequip the currently carried item.
@@ -598,7 +598,7 @@ public class ManagerItems
             Item realItem = GetItem(item.type, item.lvl);
             
             // If the char has nothing equipped, don't do a filter and show all items
-            if ((wpnCatalogId != 0) &&
+            if ((wpnCatalogId != Item.CATALOG_ID_NONE) &&
                 !IsCorrectItemCatalog(realItem, wpnCatalogId, armorCatalogId) )
             {
                 continue;
@@ -688,7 +688,7 @@ public class ManagerItems
     // Used to sort the list first by custom item catalog order and then by level.
     private int GetCustomItemCatalogRank(byte queriedType)
     {
-        byte[] catalog = Item.CATALOG[17];
+        byte[] catalog = Item.CATALOG[Item.CATALOG_ID_CUSTOM];
         int catalogRangeMax = catalog.GetLength(0);
 
         for (int j = 0; j < catalogRangeMax; ++j)
@@ -757,7 +757,7 @@ public class ManagerItems
                     continue;
 
                 // Only stealth classes are allowed to use stealth items.
-                if (item.classAbility == 16 && !chr.IsStealthClass())
+                if (item.classAbility == ClassAbility.STEALTH_MASTER && !chr.IsStealthClass())
                     continue;
 
                 // Item must be better than the currently equipped item, and
@@ -787,7 +787,7 @@ public class ManagerItems
                 if (bestItem == null || GetItemQuality(item) > bestQuality)
                 {
                     // Only stealth classes are allowed to use stealth items.
-                    if (item.classAbility == 16 && !chr.IsStealthClass())
+                    if (item.classAbility == ClassAbility.STEALTH_MASTER && !chr.IsStealthClass())
                         continue;
                     
                     bestItem = item;
@@ -826,7 +826,7 @@ public class ManagerItems
                     continue;
                     
                 // Only stealth classes are allowed to use stealth items.
-                if (item.classAbility == 16 && !chr.IsStealthClass())
+                if (item.classAbility == ClassAbility.STEALTH_MASTER && !chr.IsStealthClass())
                     continue;
 
                 // Item must be better than the currently equipped item.
@@ -852,7 +852,7 @@ public class ManagerItems
                 if (bestItem == null || GetItemQuality(item) > bestQuality)
                 {
                     // Only stealth classes are allowed to use stealth items.
-                    if (item.classAbility == 16 && !chr.IsStealthClass())
+                    if (item.classAbility == ClassAbility.STEALTH_MASTER && !chr.IsStealthClass())
                         continue;
                     
                     bestItem = item;
@@ -871,15 +871,15 @@ public class ManagerItems
     /// </summary>
     public FlexList GetBuyableItemsInLevelRange(int lowLevel, int highLevel, byte wpnCatalogId, byte armorCatalogId)
     {
-        byte[] catalog = Item.CATALOG[13];
-        if (wpnCatalogId != 0)
-            catalog = Combine(Item.CATALOG[10], Item.CATALOG[armorCatalogId], Item.CATALOG[wpnCatalogId], Item.CATALOG[11]);
+        byte[] catalog = Item.CATALOG[Item.CATALOG_ID_ALL_MARKET];
+        if (wpnCatalogId != Item.CATALOG_ID_NONE)
+            catalog = Combine(Item.CATALOG[Item.CATALOG_ID_AMULETS], Item.CATALOG[armorCatalogId], Item.CATALOG[wpnCatalogId], Item.CATALOG[Item.CATALOG_ID_BOOTS]);
         
         FlexList list = new FlexList();
         for (int i=0; i<catalog.Length ; i++)
         {
             // Only standard items are added to the list.
-            if (catalog[i] > 27)
+            if (catalog[i] > Item.STANDARD_ITEMS_MAX_ID)
                 continue;
             
             for (int j=highLevel; j>=lowLevel ; j--)
@@ -893,15 +893,15 @@ public class ManagerItems
 
     public FlexList GetVendorItemsSpecial(int level, byte wpnCatalogId, byte armorCatalogId)
     {
-        byte[] catalog = Item.CATALOG[13];
-        if (wpnCatalogId != 0)
-            catalog = Combine(Item.CATALOG[10], Item.CATALOG[armorCatalogId], Item.CATALOG[wpnCatalogId], Item.CATALOG[11]);
+        byte[] catalog = Item.CATALOG[Item.CATALOG_ID_ALL_MARKET];
+        if (wpnCatalogId != Item.CATALOG_ID_NONE)
+            catalog = Combine(Item.CATALOG[Item.CATALOG_ID_AMULETS], Item.CATALOG[armorCatalogId], Item.CATALOG[wpnCatalogId], Item.CATALOG[Item.CATALOG_ID_BOOTS]);
         
         FlexList list = new FlexList();
         for (int i=0; i<catalog.Length ; i++)
         {
             // Only standard items are added to the list.
-            if (catalog[i] > 27)
+            if (catalog[i] > Item.STANDARD_ITEMS_MAX_ID)
                 continue;
             
             // Each standard type is offered at the given level plus one lower level. Level 7 gives
@@ -935,7 +935,7 @@ public class ManagerItems
         for (int i=0; i<catalog.Length ; i++)
         {
             // Only standard items are added to the list.
-            if (catalog[i] > 27)
+            if (catalog[i] > Item.STANDARD_ITEMS_MAX_ID)
                 continue;
             // Amulets and boots are dropped from the offer when the party cannot wear them; other
             // types are kept even if the char cannot use them.
@@ -971,7 +971,7 @@ public class ManagerItems
     {
         // Catalog 17 is shared and replaced outright, so every later sort by custom rank uses the
         // most recent build.
-        Item.CATALOG[17] = Combine(
+        Item.CATALOG[Item.CATALOG_ID_CUSTOM] = Combine(
                                         Item.CATALOG[catalogId1],
                                         Item.CATALOG[catalogId2],
                                         Item.CATALOG[catalogId3],
@@ -1012,17 +1012,17 @@ public class ManagerItems
     /// </summary>
     public void SetItemColor(Item item, FontBasic font)
     {
-        if (item == null || item.type <= 27)
+        if (item == null || item.type <= Item.STANDARD_ITEMS_MAX_ID)
         {
-            font.SetColorMaterial(3);
+            font.SetColorMaterial(GameConfiguration.COLOR_TEXT);
         }
-        else if (item.type >= 80)
+        else if (item.type >= Item.LEGENDARY_ITEMS_MIN_ID)
         {
-            font.SetColorMaterial(7);
+            font.SetColorMaterial(GameConfiguration.COLOR_PURPLE);
         }
         else
         {
-            font.SetColorMaterial(1);
+            font.SetColorMaterial(GameConfiguration.COLOR_BLUE);
         }
     }
     public string GetItemInfo(Item item)
@@ -1113,7 +1113,7 @@ public class ManagerItems
             str += " Exp" + item.xpBonus + "%,";
 
         // The class ability adds its name but no number.
-        if (item.classAbility != 0)
+        if (item.classAbility != ClassAbility.NONE)
             str += " " + ClassAbility.GetName(item.classAbility) + ",";
 
         // Piercing weapons
@@ -1205,9 +1205,9 @@ public class ManagerItems
         int itemSlot = GetItemSlot(item);
         foreach (Char chr in chars)
         {
-            if (itemSlot == 2 && !chr.CanWearAmulet())
+            if (itemSlot == ItemInventory.SLOT_AMULET && !chr.CanWearAmulet())
                 continue;
-            if (itemSlot == 3 && !chr.CanWearBoots())
+            if (itemSlot == ItemInventory.SLOT_BOOTS && !chr.CanWearBoots())
                 continue;
 
             // Slots 0 and 1 require the type to be in the char's weapon or armor catalog; amulets
@@ -1243,9 +1243,9 @@ public class ManagerItems
         // To check if the char can equip this item, we resolve
         // its type. The returned index represents the catalog id.
         int itemSlot = GetItemSlot(item);
-        if (itemSlot == 2 && !currChr.CanWearAmulet())
+        if (itemSlot == ItemInventory.SLOT_AMULET && !currChr.CanWearAmulet())
             return false;
-        if (itemSlot == 3 && !currChr.CanWearBoots())
+        if (itemSlot == ItemInventory.SLOT_BOOTS && !currChr.CanWearBoots())
             return false;
 
         if (itemSlot <= 1 && 
@@ -1280,7 +1280,7 @@ public class ManagerItems
 		item.luck       / 5 +
 		item.xpBonus    / 5 );
 
-		if (item.classAbility != 0)
+		if (item.classAbility != ClassAbility.NONE)
 			quality += 5;
 
 		// Piercing weapons
@@ -1288,7 +1288,7 @@ public class ManagerItems
 			quality += 100;
 
 		// Slot 2 items also add their level, which separates levels of the same amulet type.
-		if (GetItemSlotForItemType(item.type) == 2)
+		if (GetItemSlotForItemType(item.type) == ItemInventory.SLOT_AMULET)
 			quality += item.lvl;
 
 		return quality;
