@@ -71,7 +71,7 @@ public class ItemEntry {
         // text char name
         fontCharNameBestFit = mReg.factory.CreateScreenFont(mReg, mReg.game.scrollListCamera.camera, localScale -0.22f);
         fontCharNameBestFit.transform.parent = parent.transform;
-        fontCharNameBestFit.SetColorMaterial(1);
+        fontCharNameBestFit.SetColorMaterial(GameConfiguration.COLOR_BLUE);
 
         // attribs
         fontAttributes = mReg.factory.CreateScreenFont(mReg, mReg.game.scrollListCamera.camera, localScale - 0.15f);
@@ -205,16 +205,16 @@ public class ItemEntry {
 
             int itemPrice = item.price;
             if (shopMode == PanelItemManager.MODE_SELL) {
-                // Repair costs 20% of price in integer maths: price 47 gives 9.
-                itemPrice = itemPrice * 20 / 100;
+                // The sale pays SELL_PER_CENT of the price in integer maths: price 47 gives 9.
+                itemPrice = itemPrice * GameConfiguration.SELL_PER_CENT / 100;
             }
             fontPrice.SetText("" + itemPrice);
 
             // Active state
             if (shopMode == PanelItemManager.MODE_BUY && item.price > Char.GetSilver()) {
-                fontName.SetColorMaterial(8);
-                fontPrice.SetColorMaterial(8);
-                fontAttributes.SetColorMaterial(8);
+                fontName.SetColorMaterial(GameConfiguration.COLOR_GREY_DARK);
+                fontPrice.SetColorMaterial(GameConfiguration.COLOR_GREY_DARK);
+                fontAttributes.SetColorMaterial(GameConfiguration.COLOR_GREY_DARK);
             } else {
                 fontPrice.SetColorMaterial(GameConfiguration.COLOR_WHITE);
                 fontAttributes.SetColorMaterial(GameConfiguration.COLOR_WHITE);
