@@ -19,8 +19,8 @@ public class ManagerAction
 	protected IEngineCharacter ce;
 	protected GameConfiguration res;
 	private ManagerActionTiles mat;
-	public int uiState = 0;
-	public int charState = 0;
+	public int uiState = UI_STATE_START;
+	public int charState = ST_START;
 	public string allyCallName = null;
 	public bool bCriticalUserInput = false;
 	public PanelAction actionPanel = null;
@@ -31,8 +31,8 @@ public class ManagerAction
 		this.ce = this.mReg.ce;
 		this.res = this.mReg.cfg;
 		this.mat = this.mReg.mat;
-		this.uiState = 0;
-		this.charState = 0;
+		this.uiState = UI_STATE_START;
+		this.charState = ST_START;
 		this.actionPanel = theActionPanel;
 	}
 
@@ -59,17 +59,17 @@ public class ManagerAction
 		Char cursorChar = this.mReg.charList.Get(this.mReg.cursor.GetXY());
 		switch (this.uiState)
 		{
-			case 0:
+			case UI_STATE_START:
 				this.SelectCharacter();
 				break;
-			case 1:
+			case UI_STATE_SELECTED:
 				this.DetermineActionForSelectedChar();
 				break;
-			case 2:
+			case UI_STATE_SKILL_USAGE:
 				// In skill mode, tapping another ally that can still act switches selection to it,
 				// except for a support skill with a non-zero range type or a single-target skill
 				// aimed at allies.
-				if (this.ce.GetActionChar().GetSPMUsed().GetTargetType() != 2 || this.mReg.ce.GetActionChar().GetSPMUsed().GetRangeType(this.ce.GetActionChar()) == 0)
+				if (this.ce.GetActionChar().GetSPMUsed().GetTargetType() != SPM.TARGET_TYPE_FRIEND || this.mReg.ce.GetActionChar().GetSPMUsed().GetRangeType(this.ce.GetActionChar()) == 0)
 				{
 					if (this.ce.GetActionChar().GetSPMUsed().GetAoEType(this.ce.GetActionChar()) == 1 && cursorChar != null && !cursorChar.Equals(this.mReg.ce.GetActionChar()) && cursorChar.IsAlly())
 					{
@@ -88,7 +88,7 @@ public class ManagerAction
 				// the affected area.
 				if (this.mReg.game.IsSameGridPosTappedAgain() && this.ExecuteSPM())
 				{
-					this.uiState = 0;
+					this.uiState = UI_STATE_START;
 					this.mReg.cursor.SetCursorNormal();
 				}
 				else
@@ -96,7 +96,7 @@ public class ManagerAction
 					// A second tap outside both move and skill range drops the selection and tries
 					// to pick whatever is under the cursor, but never when an opponent stands
 					// there.
-					if (this.mReg.game.IsSameGridPosTappedAgain() && !this.ce.GetActionChar().GetXY().Equals(this.mReg.cursor.GetXY()) && !this.mReg.mat.IsRangeTileMov(this.mReg.cursor.GetXY()) && !this.mReg.mat.IsRangeTileSPMAttack(this.mReg.cursor.GetXY()) && this.ce.GetActionChar().GetSPMUsed().GetTargetType() != 3)
+					if (this.mReg.game.IsSameGridPosTappedAgain() && !this.ce.GetActionChar().GetXY().Equals(this.mReg.cursor.GetXY()) && !this.mReg.mat.IsRangeTileMov(this.mReg.cursor.GetXY()) && !this.mReg.mat.IsRangeTileSPMAttack(this.mReg.cursor.GetXY()) && this.ce.GetActionChar().GetSPMUsed().GetTargetType() != SPM.TARGET_TYPE_UNOCCUPIED_FIELD)
 					{
 						if (cursorChar != null && !cursorChar.IsAlly())
 						{
@@ -104,7 +104,7 @@ public class ManagerAction
 							return;
 						}
 						this.CancelCharacterSelection();
-						this.uiState = 0;
+						this.uiState = UI_STATE_START;
 						this.SelectCharacter();
 					}
 					else
@@ -113,14 +113,14 @@ public class ManagerAction
 						// Tapping an empty tile in skill mode moves the unit unless that tile
 						// already targets units within skill range; type 3 skills move only when
 						// the tile is out of skill range.
-						if (this.mReg.charList.Get(xY) == null && this.ce.GetActionChar().GetSPMUsed().GetTargetType() != 3)
+						if (this.mReg.charList.Get(xY) == null && this.ce.GetActionChar().GetSPMUsed().GetTargetType() != SPM.TARGET_TYPE_UNOCCUPIED_FIELD)
 						{
 							if (!this.mReg.mat.IsCharInAffectedZone() || !this.mReg.mat.IsRangeTileSPMAttack(xY))
 							{
 								this.Move();
 							}
 						}
-						else if (this.mReg.charList.Get(xY) == null && this.ce.GetActionChar().GetSPMUsed().GetTargetType() == 3)
+						else if (this.mReg.charList.Get(xY) == null && this.ce.GetActionChar().GetSPMUsed().GetTargetType() == SPM.TARGET_TYPE_UNOCCUPIED_FIELD)
 						{
 							if (!this.mReg.mat.IsRangeTileSPMAttack(xY))
 							{
@@ -138,14 +138,14 @@ public class ManagerAction
 	{
 		switch (this.uiState)
 		{
-			case 0:
+			case UI_STATE_START:
 				break;
-			case 1:
-				this.uiState = 0;
+			case UI_STATE_SELECTED:
+				this.uiState = UI_STATE_START;
 				this.CancelCharacterSelection();
 				break;
-			case 2:
-				this.uiState = 0;
+			case UI_STATE_SKILL_USAGE:
+				this.uiState = UI_STATE_START;
 				this.CancelCharacterSelection();
 				break;
 		}
@@ -176,11 +176,11 @@ public class ManagerAction
 			this.mReg.game.ShowMessageBox(string.Empty, "Bewitched units cannot be used.^^A fully skilled 'Heal' can remove this status effect.");
 			return;
 		}
-		this.uiState = 1;
+		this.uiState = UI_STATE_SELECTED;
 		this.VisualizeSelectedMode(characterCursored);
 		if (this.mReg.game.IsUserTurn())
 		{
-			this.mReg.game.panelHud.SetButtonMode(2);
+			this.mReg.game.panelHud.SetButtonMode(GameService.MODE_CANCEL);
 		}
 		this.mReg.game.panelHud.HideReplacables(true);
 		this.actionPanel.Show(this.mReg, this.ce.GetActionChar(), new GUICallbackDelegateActionPanel(this.CallbackActionPanel));
@@ -204,7 +204,7 @@ public class ManagerAction
 			if (this.mReg.game.IsSameGridPosTappedAgain() && !this.mReg.mat.IsRangeTileSPMAttack(this.mReg.cursor.GetXY()) && !this.mReg.cursor.IsWalking())
 			{
 				this.CancelCharacterSelection();
-				this.uiState = 0;
+				this.uiState = UI_STATE_START;
 			}
 			else
 			{
@@ -251,7 +251,7 @@ public class ManagerAction
 			Char cursorChar = this.mReg.charList.Get(this.mReg.cursor.GetXY());
 			// Item 1 is the normal attack, 0 ends the turn and any other positive item is a skill
 			// already set on the unit.
-			if (chosenItem == 1)
+			if (chosenItem == PanelAction.ATTACK_BUTTON_INDEX)
 			{
 				this.ce.GetActionChar().SetSPMUsed(null);
 				this.VisualizeAttackMode(this.ce.GetActionChar());
@@ -259,11 +259,11 @@ public class ManagerAction
 				{
 					this.mReg.mat.RemoveAffectedAreaTiles();
 				}
-				this.uiState = 1;
+				this.uiState = UI_STATE_SELECTED;
 				this.mReg.game.panelHud.SetSPMInfo();
 				return;
 			}
-			if (chosenItem == 0)
+			if (chosenItem == PanelAction.STAY_BUTTON_INDEX)
 			{
 				this.Finish();
 				return;
@@ -271,11 +271,11 @@ public class ManagerAction
 			if (chosenItem > 0)
 			{
 				this.VisualizeSpecialMoveMode(this.ce.GetActionChar());
-				if (cursorChar != null && !cursorChar.Equals(this.mReg.ce.GetActionChar()) && cursorChar.IsAlly() && this.mReg.ce.GetActionChar().GetSPMUsed().GetTargetType() != 2 && this.mReg.ce.GetActionChar().GetSPMUsed().GetAoEType(this.ce.GetActionChar()) == 1)
+				if (cursorChar != null && !cursorChar.Equals(this.mReg.ce.GetActionChar()) && cursorChar.IsAlly() && this.mReg.ce.GetActionChar().GetSPMUsed().GetTargetType() != SPM.TARGET_TYPE_FRIEND && this.mReg.ce.GetActionChar().GetSPMUsed().GetAoEType(this.ce.GetActionChar()) == 1)
 				{
 					this.mReg.mat.RemoveAffectedAreaTiles();
 				}
-				this.uiState = 2;
+				this.uiState = UI_STATE_SKILL_USAGE;
 				this.mReg.game.panelHud.SetSPMInfo();
 			}
 		}
@@ -295,7 +295,7 @@ public class ManagerAction
 		{
 			try
 			{
-				this.mReg.mgrSound.PlaySound(12);
+				this.mReg.mgrSound.PlaySound(GameConfiguration.SOUND_BTN_CLICK);
 			}
 			catch
 			{
@@ -343,7 +343,7 @@ public class ManagerAction
 		if (chr.GetSPMUsed() != null)
 		{
 			this.mat.RemoveRangeTilesSPMAttack();
-			if (chr.GetSPMUsed().GetTargetType() == 1)
+			if (chr.GetSPMUsed().GetTargetType() == SPM.TARGET_TYPE_FOE)
 			{
 				this.mat.SetAttackRangeTiles(chr.GetXY(), chr.GetSPMUsed().GetRangeType(chr));
 			}
@@ -368,7 +368,7 @@ public class ManagerAction
 		// The unit is blocked before its skill is cleared and the statistics are taken while the
 		// action unit is still set.
 		this.ce.GetActionChar().SetCharBlockedForThisTurn();
-		this.uiState = 0;
+		this.uiState = UI_STATE_START;
 		this.mReg.game.SetTextUsedSPM(string.Empty);
 		this.ce.GetActionChar().SetSPMUsed(null);
 		this.VisualizeStartMode();
@@ -401,7 +401,7 @@ public class ManagerAction
 		// must confirm, and with it off the attack is dropped silently.
 		if (!Faction.IsWarBetween(this.ce.GetCharacterCursored().GetFaction(), this.ce.GetActionChar().GetFaction()))
 		{
-			if (GameOptions.flagFriendlyFire != 0)
+			if (GameOptions.flagFriendlyFire != GameOptions.TSST_0_DISABLE_FF)
 			{
 				this.mReg.game.dlgYesNo.Show(this.mReg, "Query", "Do you really want to attack an ally?", new GUICallbackDelegate(this.CallbackConfirmAttack));
 			}
@@ -417,7 +417,7 @@ public class ManagerAction
 		if (choice != -1)
 		{
 			this.ce.GetActionChar().SetCharBlockedForThisTurn();
-			this.uiState = 0;
+			this.uiState = UI_STATE_START;
 			this.mReg.cmdQueue.VisualizeNormalMode(this.ce.GetActionChar());
 			this.ce.Attack(this.ce.GetActionChar(), this.ce.GetCharacterCursored(), this.ce.GetActionChar().GetAtk(), this.ce.GetActionChar().GetAtkType(), EffectFactory.GetWpnRelatedEffectId(this.ce.GetActionChar()), true, true, false);
 			this.ApplyMovementStatistics();
@@ -439,7 +439,7 @@ public class ManagerAction
 			return false;
 		}
 		int targetType = sPMUsed.GetTargetType();
-		if (targetType == 1)
+		if (targetType == SPM.TARGET_TYPE_FOE)
 		{
 			if (!this.mat.IsCharInAffectedZone())
 			{
@@ -447,11 +447,11 @@ public class ManagerAction
 			}
 			// With friendly fire off, an attack skill needs at least one opponent in the affected
 			// zone.
-			if (GameOptions.flagFriendlyFire == 0 && !this.mat.IsOpponentInAffectedZone(0))
+			if (GameOptions.flagFriendlyFire == GameOptions.TSST_0_DISABLE_FF && !this.mat.IsOpponentInAffectedZone(Faction.ALLY))
 			{
 				return false;
 			}
-			if (sPMUsed.GetId() == 2 && this.ce.GetAdjacentCharacter(this.ce.GetActionChar().GetXY(), 2) == null)
+			if (sPMUsed.GetId() == SPMType.ID_SPIN_ATTACK && this.ce.GetAdjacentCharacter(this.ce.GetActionChar().GetXY(), 2) == null)
 			{
 				return false;
 			}
@@ -460,7 +460,7 @@ public class ManagerAction
 				this.mReg.game.ShowMessageBox("Info", "Free line of sight is required between unit and opponent.");
 				return false;
 			}
-			if (sPMUsed.GetId() == 65 || sPMUsed.GetId() == 19 || sPMUsed.GetId() == 90 || sPMUsed.GetId() == 26)
+			if (sPMUsed.GetId() == SPMType.ID_STEALTH_SHOT || sPMUsed.GetId() == SPMType.ID_STEALTH_STRIKE || sPMUsed.GetId() == SPMType.ID_THROW_KNIFE_ROGUE || sPMUsed.GetId() == SPMType.ID_ASSASSINATE)
 			{
 				if (this.ce.GetActionChar() != null && this.mReg.objList.IsTreasure(this.ce.GetActionChar().GetX(), this.ce.GetActionChar().GetY()))
 				{
@@ -468,14 +468,14 @@ public class ManagerAction
 					return false;
 				}
 			}
-			if (sPMUsed.GetId() == 86 && this.mReg.objList.IsOutpost(this.mReg.cursor.GetX(), this.mReg.cursor.GetY()))
+			if (sPMUsed.GetId() == SPMType.ID_WEB_HAUL && this.mReg.objList.IsOutpost(this.mReg.cursor.GetX(), this.mReg.cursor.GetY()))
 			{
 				this.mReg.game.ShowMessageBox("Info", "'" + sPMUsed.GetName(this.ce.GetActionChar()) + "' cannot be used on outposts.");
 				return false;
 			}
 			// With friendly fire on and no opponent in the zone, ask first; the dialog's callback
 			// runs the skill, so false is returned here.
-			if (this.mat.IsCharInAffectedZone() && sPMUsed.GetRangeType(this.ce.GetActionChar()) != 0 && GameOptions.flagFriendlyFire != 0 && !this.mat.IsOpponentInAffectedZone(0))
+			if (this.mat.IsCharInAffectedZone() && sPMUsed.GetRangeType(this.ce.GetActionChar()) != 0 && GameOptions.flagFriendlyFire != GameOptions.TSST_0_DISABLE_FF && !this.mat.IsOpponentInAffectedZone(Faction.ALLY))
 			{
 				this.mReg.game.dlgYesNo.Show(this.mReg, "Query", "Only allies are in the affected zone. Do you really want to continue?", new GUICallbackDelegate(this.CallbackConfirmSPMAttack));
 				return false;
@@ -489,7 +489,7 @@ public class ManagerAction
 				Char characterCursored = this.ce.GetCharacterCursored();
 				if (characterCursored != null && !Faction.IsWarBetween(characterCursored.GetFaction(), this.ce.GetActionChar().GetFaction()))
 				{
-					if (sPMUsed.GetId() == 35 || sPMUsed.GetId() == 49)
+					if (sPMUsed.GetId() == SPMType.ID_SUCK_BLOOD || sPMUsed.GetId() == SPMType.ID_DRAIN_LIFE)
 					{
 						this.mReg.game.ShowMessageBox("Info", "'" + sPMUsed.GetName(this.ce.GetActionChar()) + "' cannot be used on allies.");
 						return false;
@@ -498,7 +498,7 @@ public class ManagerAction
 				}
 			}
 		}
-		else if (targetType == 2)
+		else if (targetType == SPM.TARGET_TYPE_FRIEND)
 		{
 			if (!this.mat.IsCharInAffectedZone())
 			{
@@ -506,15 +506,15 @@ public class ManagerAction
 			}
 			// A support skill needs a buddy in the zone unless friendly-fire option 2 is set;
 			// skill 40 is exempt from this rule.
-			if (GameOptions.flagFriendlyFire != 2 && !this.mat.IsBuddyInAffectedZone(0) && this.ce.GetActionChar().GetSPMUsed().GetId() != 40)
+			if (GameOptions.flagFriendlyFire != GameOptions.TSST_2_ENABLE_FF_AND_SUPPORT && !this.mat.IsBuddyInAffectedZone(Faction.ALLY) && this.ce.GetActionChar().GetSPMUsed().GetId() != SPMType.ID_CHANGE_POSITIONS)
 			{
 				return false;
 			}
-			if (this.ce.GetActionChar().GetSPMUsed().GetId() == 75 && !this.mat.IsAllyInAffectedZone())
+			if (this.ce.GetActionChar().GetSPMUsed().GetId() == SPMType.ID_SEND_HOME && !this.mat.IsAllyInAffectedZone())
 			{
 				return false;
 			}
-			if (this.ce.GetActionChar().GetSPMUsed().GetId() == 75 && this.ce.GetCharacterCursored() != null)
+			if (this.ce.GetActionChar().GetSPMUsed().GetId() == SPMType.ID_SEND_HOME && this.ce.GetCharacterCursored() != null)
 			{
 				if (this.ce.GetCharacterCursored().IsHiddenOrProtected())
 				{
@@ -527,11 +527,11 @@ public class ManagerAction
 					return false;
 				}
 			}
-			if (this.ce.GetActionChar().GetSPMUsed().GetId() == 40 && this.ce.GetActionChar().GetXY().Equals(this.mReg.cursor.GetXY()))
+			if (this.ce.GetActionChar().GetSPMUsed().GetId() == SPMType.ID_CHANGE_POSITIONS && this.ce.GetActionChar().GetXY().Equals(this.mReg.cursor.GetXY()))
 			{
 				return false;
 			}
-			if (this.ce.GetActionChar().GetSPMUsed().GetId() == 27 || this.ce.GetActionChar().GetSPMUsed().GetId() == 17)
+			if (this.ce.GetActionChar().GetSPMUsed().GetId() == SPMType.ID_CHANGE_SPEAR || this.ce.GetActionChar().GetSPMUsed().GetId() == SPMType.ID_CHANGE_BLADE)
 			{
 				if (this.ce.GetActionChar().GetAtkType() == 4)
 				{
@@ -539,7 +539,7 @@ public class ManagerAction
 					return false;
 				}
 			}
-			if (this.ce.GetActionChar().GetSPMUsed().GetId() == 29)
+			if (this.ce.GetActionChar().GetSPMUsed().GetId() == SPMType.ID_INTERVENTION)
 			{
 				Char characterCursored2 = this.ce.GetCharacterCursored();
 				if (characterCursored2 != null && Faction.IsWarBetween(characterCursored2.GetFaction(), this.ce.GetActionChar().GetFaction()))
@@ -548,7 +548,7 @@ public class ManagerAction
 					return false;
 				}
 			}
-			if (sPMUsed.GetId() == 40 || sPMUsed.GetId() == 29)
+			if (sPMUsed.GetId() == SPMType.ID_CHANGE_POSITIONS || sPMUsed.GetId() == SPMType.ID_INTERVENTION)
 			{
 				if (this.mReg.objList.IsOutpost(this.mReg.cursor.GetX(), this.mReg.cursor.GetY()) || this.mReg.objList.IsPillar(this.mReg.cursor.GetX(), this.mReg.cursor.GetY()))
 				{
@@ -556,25 +556,25 @@ public class ManagerAction
 					return false;
 				}
 			}
-			if (sPMUsed.GetId() == 4 && this.ce.GetActionChar() != null && this.mReg.objList.IsTreasure(this.ce.GetActionChar().GetX(), this.ce.GetActionChar().GetY()))
+			if (sPMUsed.GetId() == SPMType.ID_STEALTH && this.ce.GetActionChar() != null && this.mReg.objList.IsTreasure(this.ce.GetActionChar().GetX(), this.ce.GetActionChar().GetY()))
 			{
 				this.mReg.game.dlgYesNo.Show(this.mReg, "Query", "Stealthed units cannot loot treasure chests.^^Do you want to continue nevertheless?", new GUICallbackDelegate(this.CallbackConfirmStealth));
 				return false;
 			}
-			if (sPMUsed.GetId() == 40)
+			if (sPMUsed.GetId() == SPMType.ID_CHANGE_POSITIONS)
 			{
 				this.bCriticalUserInput = true;
 			}
-			if (sPMUsed.GetId() == 88)
+			if (sPMUsed.GetId() == SPMType.ID_REPLACE)
 			{
 				this.allyCallName = null;
-				// Checks whether faction 1 has any outposts.
-				if (this.mReg.objList.GetCoords(1).GetSize() == 0)
+				// Checks whether the ally faction has any outposts.
+				if (this.mReg.objList.GetCoords(ObjType.OUTPOST_ALLY).GetSize() == 0)
 				{
 					this.mReg.game.ShowMessageBox("Info", "The Ally faction doesn't have any outposts here.");
 					return false;
 				}
-				if (SPMFactory.Create(this.mReg, 88).GetSkillLevel(this.ce.GetActionChar()) < 2)
+				if (SPMFactory.Create(this.mReg, SPMType.ID_REPLACE).GetSkillLevel(this.ce.GetActionChar()) < 2)
 				{
 					Char randomActiveUnitFromAllyPool = this.GetRandomActiveUnitFromAllyPool();
 					if (randomActiveUnitFromAllyPool == null)
@@ -595,18 +595,18 @@ public class ManagerAction
 					// At skill level 2 or more the player picks from the pool; the skill then
 					// finishes in CallbackCharPoolSPMReplace, so false is returned here to keep
 					// the state unchanged.
-					this.mReg.game.panelCharPool.Show(this.mReg, new GUICallbackDelegate(this.CallbackCharPoolSPMReplace), 2, false);
+					this.mReg.game.panelCharPool.Show(this.mReg, new GUICallbackDelegate(this.CallbackCharPoolSPMReplace), PanelCharPool.CALL_TYPE_REPLACE, false);
 					return false;
 				}
 			}
 		}
-		else if (targetType == 3)
+		else if (targetType == SPM.TARGET_TYPE_UNOCCUPIED_FIELD)
 		{
 			if (!this.mReg.ce.IsWalkable(this.mReg.cursor.GetX(), this.mReg.cursor.GetY()))
 			{
 				return false;
 			}
-			if (sPMUsed.GetId() == 23 || sPMUsed.GetId() == 62)
+			if (sPMUsed.GetId() == SPMType.ID_SUMMON || sPMUsed.GetId() == SPMType.ID_ALLY_CALL)
 			{
 				// Both summons are refused when the ally count has reached the active-member cap.
 				if (this.mReg.charList.GetNoOfAllies() >= this.mReg.allyPool.GetMaxActiveFactionMembers())
@@ -622,7 +622,7 @@ public class ManagerAction
 					return false;
 				}
 			}
-			if (sPMUsed.GetId() == 23 || sPMUsed.GetId() == 62)
+			if (sPMUsed.GetId() == SPMType.ID_SUMMON || sPMUsed.GetId() == SPMType.ID_ALLY_CALL)
 			{
 				if (this.mReg.objList.IsOutpost(this.mReg.cursor.GetX(), this.mReg.cursor.GetY()) || this.mReg.objList.IsPillar(this.mReg.cursor.GetX(), this.mReg.cursor.GetY()))
 				{
@@ -630,20 +630,20 @@ public class ManagerAction
 					return false;
 				}
 			}
-			if (sPMUsed.GetId() == 62)
+			if (sPMUsed.GetId() == SPMType.ID_ALLY_CALL)
 			{
 				this.allyCallName = null;
-				if (this.mReg.objList.GetCoords(1).GetSize() == 0)
+				if (this.mReg.objList.GetCoords(ObjType.OUTPOST_ALLY).GetSize() == 0)
 				{
 					this.mReg.game.ShowMessageBox("Info", "The Ally faction doesn't have any outposts here.");
 					return false;
 				}
-				if (this.mReg.charList.GetNoOfFactionMembers(0) >= this.mReg.allyPool.GetMaxActiveFactionMembers())
+				if (this.mReg.charList.GetNoOfFactionMembers(Faction.ALLY) >= this.mReg.allyPool.GetMaxActiveFactionMembers())
 				{
 					this.mReg.game.ShowMessageBox("Info", string.Concat(new object[]
 					{
 						"Activation limit reached (",
-						this.mReg.charList.GetNoOfFactionMembers(0),
+						this.mReg.charList.GetNoOfFactionMembers(Faction.ALLY),
 						"/",
 						this.mReg.allyPool.GetMaxActiveFactionMembers(),
 						")."
@@ -654,7 +654,7 @@ public class ManagerAction
 				this.actionPanel.SetActive(false);
 				// The summon finishes in CallbackCharPoolSPMAlly after the picker closes;
 				// returning false keeps Execute from resetting the UI state now.
-				this.mReg.game.panelCharPool.Show(this.mReg, new GUICallbackDelegate(this.CallbackCharPoolSPMAlly), 1, false);
+				this.mReg.game.panelCharPool.Show(this.mReg, new GUICallbackDelegate(this.CallbackCharPoolSPMAlly), PanelCharPool.CALL_TYPE_ALLY_CALL, false);
 				return false;
 			}
 		}
@@ -704,7 +704,7 @@ public class ManagerAction
 			this.ce.GetActionChar().SetCharBlockedForThisTurn();
 			this.ce.GetActionChar().GetSPMUsed().Execute(this.ce.GetActionChar(), this.mReg.cursor.GetXY());
 			this.bCriticalUserInput = true;
-			this.uiState = 0;
+			this.uiState = UI_STATE_START;
 			this.mReg.game.CheckCursorSwitchRequired();
 			this.VisualizeStartMode();
 			this.ApplyMovementStatistics();
@@ -714,13 +714,13 @@ public class ManagerAction
 				this.ce.GetActionChar().SetActionInvokedFromPool(false);
 			}
 			this.mReg.game.SwitchOnBattlefield();
-			this.mReg.game.panelHud.SetButtonMode(1);
+			this.mReg.game.panelHud.SetButtonMode(GameService.MODE_NEXT_ALLY);
 		}
 		else
 		{
 			this.mReg.game.SwitchOnBattlefield();
 			this.actionPanel.SetActive(true);
-			this.mReg.game.panelHud.SetButtonMode(2);
+			this.mReg.game.panelHud.SetButtonMode(GameService.MODE_CANCEL);
 		}
 	}
 
@@ -731,7 +731,7 @@ public class ManagerAction
 			this.ce.GetActionChar().SetCharBlockedForThisTurn();
 			this.ce.GetActionChar().GetSPMUsed().Execute(this.ce.GetActionChar(), this.mReg.cursor.GetXY());
 			this.bCriticalUserInput = true;
-			this.uiState = 0;
+			this.uiState = UI_STATE_START;
 			this.mReg.game.CheckCursorSwitchRequired();
 			this.VisualizeStartMode();
 			this.ApplyMovementStatistics();
@@ -742,20 +742,20 @@ public class ManagerAction
 				this.ce.GetActionChar().SetActionInvokedFromPool(false);
 			}
 			this.mReg.game.SwitchOnBattlefield();
-			this.mReg.game.panelHud.SetButtonMode(1);
+			this.mReg.game.panelHud.SetButtonMode(GameService.MODE_NEXT_ALLY);
 		}
 		else
 		{
 			this.mReg.game.SwitchOnBattlefield();
 			this.actionPanel.SetActive(true);
-			this.mReg.game.panelHud.SetButtonMode(2);
+			this.mReg.game.panelHud.SetButtonMode(GameService.MODE_CANCEL);
 		}
 	}
 
 	protected void CallbackConfirmStealth(int choice)
 	{
 		// Confirming the stealth warning gives up looting for this unit before the skill runs.
-		if (choice == 1)
+		if (choice == DlgYesNo.RESPONSE_YES)
 		{
 			this.ce.GetActionChar().canLootChest = false;
 		}
@@ -766,10 +766,10 @@ public class ManagerAction
 	{
 		// Choice 1 comes from a confirmation dialog; the UI reset here is done by Execute itself
 		// on the direct path that passes 2.
-		if (choice == 1)
+		if (choice == DlgYesNo.RESPONSE_YES)
 		{
 			this.bCriticalUserInput = true;
-			this.uiState = 0;
+			this.uiState = UI_STATE_START;
 			this.mReg.cursor.SetCursorNormal();
 		}
 		// Any choice but -1 (dialog declined) carries out the skill, so 1 and 2 both end the
@@ -795,7 +795,7 @@ public class ManagerAction
 		{
 			return;
 		}
-		this.uiState = 0;
+		this.uiState = UI_STATE_START;
 		this.ce.GetActionChar().SetSPMUsed(null);
 		this.mReg.game.panelHud.fontSPMText.SetActive(false);
 		Char cursorChar = this.mReg.charList.Get(this.mReg.cursor.GetXY());
@@ -836,7 +836,7 @@ public class ManagerAction
 		this.mReg.game.CheckCursorSwitchRequired();
 		if (this.mReg.game.IsUserTurn())
 		{
-			this.mReg.game.panelHud.SetButtonMode(1);
+			this.mReg.game.panelHud.SetButtonMode(GameService.MODE_NEXT_ALLY);
 		}
 		this.mReg.game.panelHud.HideReplacables(false);
 		this.actionPanel.SetActive(false);
@@ -863,7 +863,7 @@ public class ManagerAction
 		this.mat.SetMovementRangeTiles(chr, true);
 		// The greyed preview adds one tile of reach when the unit can use skill 41.
 		int maxRange = ActRng.GetMaxRange(chr.GetRangeType());
-		if (chr.CanUseSPM(41))
+		if (chr.CanUseSPM(SPMType.ID_REACH_OUT))
 		{
 			maxRange++;
 		}
@@ -884,7 +884,7 @@ public class ManagerAction
 
 	public void VisualizeSpecialMoveMode(Char chr)
 	{
-		if (chr.GetSPMUsed().GetTargetType() == 1)
+		if (chr.GetSPMUsed().GetTargetType() == SPM.TARGET_TYPE_FOE)
 		{
 			this.mat.SetAttackRangeTiles(chr.GetXY(), chr.GetSPMUsed().GetRangeType(chr));
 		}
