@@ -92,12 +92,12 @@ public class ManagerActionTiles{
 		mReg.rangeTilesMov = ce.GetCanMoveToPositionsIgnoreNewCharPos(character, startPos, character.GetMovRange());
 		if (!mReg.game.IsHurryUp())
 		{
-			// Any faction other than 0 gets the greyed-out look.
-			gsWalkRange = mReg.factory.CreateWalkRangeTiles(mReg, mReg.rangeTilesMov, character.GetFaction() != 0);
+			// Any faction other than Faction.ALLY gets the greyed-out look.
+			gsWalkRange = mReg.factory.CreateWalkRangeTiles(mReg, mReg.rangeTilesMov, character.GetFaction() != Faction.ALLY);
 			gsWalkRange.SetXY(0,0);
 		}
 
-		gsStartPosition = mReg.factory.CreateStartPosition(mReg, character.GetFaction() != 0);
+		gsStartPosition = mReg.factory.CreateStartPosition(mReg, character.GetFaction() != Faction.ALLY);
 		// The start marker stays at startPos, not at the unit's new tile.
 		gsStartPosition.SetXY(startPos);
 	}
@@ -235,7 +235,7 @@ public class ManagerActionTiles{
 		{	
 			Coord coord = atkSPMCs.Get(i);
 			// Don't add this sprite if it's going to interfere with the desired cursor sprite.
-			if (flagAttack == false && ce.GetActionChar().GetSPMUsed().GetTargetType() == 3){
+			if (flagAttack == false && ce.GetActionChar().GetSPMUsed().GetTargetType() == SPM.TARGET_TYPE_UNOCCUPIED_FIELD){
 				if (!ce.IsWalkable(coord.GetX(), coord.GetY()) && !coord.Equals(centrePos)){
 					continue;
 				}
@@ -261,11 +261,11 @@ public class ManagerActionTiles{
 			bool flagCharacter = false;
 			switch (type)
 			{
-			case 1:		
+			case SPM.TARGET_TYPE_FOE:		
 				flagCharacter = true;
 				break;
-			case 2:
-			case 3:
+			case SPM.TARGET_TYPE_FRIEND:
+			case SPM.TARGET_TYPE_UNOCCUPIED_FIELD:
 				flagCharacter = false;
 				break;
 			}
