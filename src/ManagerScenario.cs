@@ -84,7 +84,7 @@ public class ManagerScenario
         for (int i = 0; i < noOfRewards; i++)
         {
             Reward reward = collectedChests[i];
-            if (reward.type == 1)
+            if (reward.type == Reward.TYPE_SILVER)
             {
                 Char.AddSilver(reward.lvlAmount);
             }
@@ -282,7 +282,7 @@ public class ManagerScenario
         while (iter.MoveNext())
         {
             GameEvent evt = (GameEvent)iter.Current;
-            if (evt.GetEventType() == 5 && evt.GetActionType() == 90)
+            if (evt.GetEventType() == GameEvent.EVT_SCENARIO_LOST && evt.GetActionType() == GameEvent.ACTION_HINTS)
             {
                 currScenario.hints = evt.GetDataArray();
             }
@@ -316,22 +316,22 @@ public class ManagerScenario
                 {
                     switch (currEvent.GetEventType())
                     {
-                        case 1:
+                        case GameEvent.EVT_NEW_SCENARIO:
                             // Action types 91 and 92 lead on to further automatic steps, so the
                             // suspend save at the end of a new-scenario event is skipped for them.
-                            if (evt.GetActionType() == 91 || evt.GetActionType() == 92)
+                            if (evt.GetActionType() == GameEvent.ACTION_FORCE_END_TURN || evt.GetActionType() == GameEvent.ACTION_START_NEXT_SCENARIO)
                             {
                                 flagAllowSave = false;
                             }
                             tmp = HandleEventNewScenario(currEvent, evt);
                             break;
-                        case 7:
+                        case GameEvent.EVT_TURN_STARTED:
                             tmp = HandleEventTurnStarted(currEvent, evt);
                             break;
-                        case 3:
+                        case GameEvent.EVT_TURN_ENDED:
                             tmp = HandleEventTurnEnded(currEvent, evt);
                             break;
-                        case 2:
+                        case GameEvent.EVT_KILLED:
                             tmp = HandleEventKill(currEvent, evt);
                             break;
                     }
@@ -363,7 +363,7 @@ public class ManagerScenario
         }
         // The defeat check comes before the victory check. If the last ally and the last opponent
         // die in the same kill, the result is a loss.
-        if (currEvent.GetEventType() == 2 || currEvent.GetEventType() == 6)
+        if (currEvent.GetEventType() == GameEvent.EVT_KILLED || currEvent.GetEventType() == GameEvent.EVT_POOL_CONQUERED)
         {
             // Ongoing and won states are above STATE_LOST. Losing everyone can therefore turn a
             // win that a handler set earlier in this call into a loss.
@@ -388,14 +388,14 @@ public class ManagerScenario
         {
             // Event type 6 also re-checks the "defeat all enemies" goal (action 1 with number 1)
             // outside the per-event handlers.
-            if (currEvent.GetEventType() == 6)
+            if (currEvent.GetEventType() == GameEvent.EVT_POOL_CONQUERED)
             {
                 len = currScenario.registeredEvents.Count;
                 for (int i = 0; i < len; i++)
                 {
                     GameEvent evt = (GameEvent)currScenario.registeredEvents[i];
                     int actionType = evt.GetActionType();
-                    if (actionType != 1)
+                    if (actionType != GameEvent.ACTION_SCEN_WON)
                     {
                         continue;
                     }
@@ -422,7 +422,7 @@ public class ManagerScenario
         if (scenarioState >= STATE_WON)
         {
             mReg.game.isBattlefieldInputActive = false;
-            mReg.cmdQueue.AddEffectPrioHigh(null, 300, true, 0, 0, null, null, null, false);
+            mReg.cmdQueue.AddEffectPrioHigh(null, EffectFactory.SHOW_VICTORY_IMAGE, true, 0, 0, null, null, null, false);
             mReg.game.CheckOccupiedTreasures();
             // Camp scenarios never count as accomplished and never raise the campaign's
             // accomplished count.
@@ -437,7 +437,7 @@ public class ManagerScenario
             while (iter.MoveNext())
             {
                 GameEvent evt = (GameEvent)iter.Current;
-                if (evt.GetEventType() == 4)
+                if (evt.GetEventType() == GameEvent.EVT_SCENARIO_WON)
                 {
                     mReg.cmdQueue.HandleEventScenarioWon(evt);
                 }
@@ -447,14 +447,14 @@ public class ManagerScenario
         if (scenarioState <= STATE_LOST)
         {
             mReg.game.isBattlefieldInputActive = false;
-            mReg.cmdQueue.AddEffectPrioHigh(null, 301, true, 0, 0, null, null, null, false);
+            mReg.cmdQueue.AddEffectPrioHigh(null, EffectFactory.SHOW_DEFEAT_IMAGE, true, 0, 0, null, null, null, false);
             IEnumerator iter = currScenario.registeredEvents.GetEnumerator();
             while (iter.MoveNext())
             {
                 GameEvent evt = (GameEvent)iter.Current;
                 // The hints shown on the failure screen come from the defeat event with action 90.
                 // If several match, the last one wins.
-                if (evt.GetEventType() == 5 && evt.GetActionType() == 90)
+                if (evt.GetEventType() == GameEvent.EVT_SCENARIO_LOST && evt.GetActionType() == GameEvent.ACTION_HINTS)
                 {
                     currScenario.hints = evt.GetDataArray();
                 }
@@ -478,10 +478,10 @@ public class ManagerScenario
         }
         // The turn counter moves forward only when a turn-ended event leaves the mission ongoing.
         // Turn-ended handlers compare against the number before it is increased.
-        if (currEvent.GetEventType() == 3 && scenarioState == STATE_ONGOING)
+        if (currEvent.GetEventType() == GameEvent.EVT_TURN_ENDED && scenarioState == STATE_ONGOING)
         {
             turn++;
-            mReg.cmdQueue.AddEffectPrioHigh(null, 302, true, 0, 0, null, null, null, false);
+            mReg.cmdQueue.AddEffectPrioHigh(null, EffectFactory.SHOW_PLAYER_TURN_IMAGE, true, 0, 0, null, null, null, false);
             try
             {
                 mReg.game.CheckOccupiedTreasures();
@@ -494,7 +494,7 @@ public class ManagerScenario
         }
         // When a new-scenario event postponed the rest of the events, the save waits until the
         // postponed pass runs.
-        if (currEvent.GetEventType() == 1 && flagAllowSave && !flagPostponeRemainingEvents)
+        if (currEvent.GetEventType() == GameEvent.EVT_NEW_SCENARIO && flagAllowSave && !flagPostponeRemainingEvents)
         {
             mReg.game.SuspendSave();
         }
@@ -518,14 +518,14 @@ public class ManagerScenario
         Char chr = null;
         switch (registeredEvent.GetActionType())
         {
-            case 4:
+            case GameEvent.ACTION_TALK:
                 mReg.mgrSound.FadeToDialogMusic();
                 ActionTalk(registeredEvent);
                 break;
-            case 30:
+            case GameEvent.ACTION_MARK_AS_HUNTED:
                 ActionMarkAsPrimaryTarget(registeredEvent);
                 break;
-            case 31:
+            case GameEvent.ACTION_SET_COURIER_POS:
                 chr = mReg.charList.GetCharByName(registeredEvent.GetCharName());
                 if (chr == null)
                 {
@@ -537,7 +537,7 @@ public class ManagerScenario
                     registeredEvent.SetFired(true);
                 }
                 break;
-            case 33:
+            case GameEvent.ACTION_SET_WAYPOINTS:
                 chr = mReg.charList.GetCharByName(registeredEvent.GetCharName());
                 if (chr == null)
                 {
@@ -550,7 +550,7 @@ public class ManagerScenario
                     registeredEvent.SetFired(true);
                 }
                 break;
-            case 19:
+            case GameEvent.ACTION_DISABLE_ALLY:
                 // Coord (1,0) knocks out every elite ally in the pool for 1000 turns, which keeps
                 // them out of this mission.
                 if (registeredEvent.GetCoord().Equals(1, 0))
@@ -601,16 +601,16 @@ public class ManagerScenario
                     }
                 }
                 break;
-            case 20:
+            case GameEvent.ACTION_ACTIVATE_ALLY:
                 ActionActivateAlly(registeredEvent);
                 break;
-            case 27:
+            case GameEvent.ACTION_ACTIVATE_RANDOM_ALLY:
                 ActionActivateRandomAlly(registeredEvent);
                 break;
-            case 21:
+            case GameEvent.ACTION_ACTIVATE_ENEMY_OR_NEUTRAL:
                 ActionActivateEnemy(registeredEvent);
                 break;
-            case 40:
+            case GameEvent.ACTION_DECLARE_WAR:
                 if (registeredEvent.GetNumber() == 0)
                 {
                     Faction.DeclareWarNeutralAlly(true);
@@ -622,7 +622,7 @@ public class ManagerScenario
                 mReg.charList.RefreshNeutralFlags();
                 registeredEvent.SetFired(true);
                 break;
-            case 41:
+            case GameEvent.ACTION_DECLARE_PEACE:
                 if (registeredEvent.GetNumber() == 0)
                 {
                     Faction.DeclareWarNeutralAlly(false);
@@ -634,16 +634,16 @@ public class ManagerScenario
                 mReg.charList.RefreshNeutralFlags();
                 registeredEvent.SetFired(true);
                 break;
-            case 10:
+            case GameEvent.ACTION_SET_POOL_FLAG:
                 ActionSetPoolFlagAlly(registeredEvent);
                 break;
-            case 22:
+            case GameEvent.ACTION_DEACTIVATE_CHAR:
                 ActionDeactivateChar(registeredEvent);
                 break;
-            case 51:
+            case GameEvent.ACTION_EQUIP_ITEM:
                 ActionEquipItem(registeredEvent);
                 break;
-            case 91:
+            case GameEvent.ACTION_FORCE_END_TURN:
                 if (registeredEvent.GetNumber() == -1)
                 {
                     mReg.cmdQueue.ExecuteEndOfUserTurn();
@@ -658,7 +658,7 @@ public class ManagerScenario
                 }
                 registeredEvent.SetFired(true);
                 break;
-            case 32:
+            case GameEvent.ACTION_SET_HP:
                 chr = mReg.charList.GetCharByName(registeredEvent.GetCharName());
                 // There is no null check here. When the name is not on the map, the exception is
                 // swallowed by CheckEvent's catch, which also stops the scan of the rest of this
@@ -666,30 +666,30 @@ public class ManagerScenario
                 chr.SetHP(registeredEvent.GetNumber());
                 registeredEvent.SetFired(true);
                 break;
-            case 23:
+            case GameEvent.ACTION_SET_CURSOR:
                 registeredEvent.SetFired(true);
                 mReg.game.ScrollCursorTo(registeredEvent.GetCoord());
                 break;
-            case 25:
-                SpawnCharacter(0, registeredEvent);
+            case GameEvent.ACTION_SPAWN_RANDOM_ALLY:
+                SpawnCharacter(Faction.ALLY, registeredEvent);
                 registeredEvent.SetFired(true);
                 break;
-            case 26:
-                SpawnCharacter(1, registeredEvent);
+            case GameEvent.ACTION_SPAWN_RANDOM_ENEMY:
+                SpawnCharacter(Faction.ENEMY, registeredEvent);
                 registeredEvent.SetFired(true);
                 break;
-            case 34:
+            case GameEvent.ACTION_SET_BUFF:
                 Buff buff = new Buff(registeredEvent.GetCharName(), 0, (byte)registeredEvent.GetCoord().GetX(), registeredEvent.GetCoord().GetY(), registeredEvent.GetNumber());
                 mReg.buffList.AddBuff(buff);
                 registeredEvent.SetFired(true);
                 break;
-            case 28:
-                mReg.objList.Add((byte)1, string.Empty, registeredEvent.GetCoord().GetX(), registeredEvent.GetCoord().GetY());
+            case GameEvent.ACTION_ADD_OUTPOST_ALLY:
+                mReg.objList.Add(ObjType.OUTPOST_ALLY, string.Empty, registeredEvent.GetCoord().GetX(), registeredEvent.GetCoord().GetY());
                 registeredEvent.SetFired(true);
                 mReg.game.SetNextAllyListResetRequired();
                 break;
-            case 29:
-                mReg.objList.Add((byte)2, string.Empty, registeredEvent.GetCoord().GetX(), registeredEvent.GetCoord().GetY());
+            case GameEvent.ACTION_ADD_OUTPOST_ENEMY:
+                mReg.objList.Add(ObjType.OUTPOST_ENEMY, string.Empty, registeredEvent.GetCoord().GetX(), registeredEvent.GetCoord().GetY());
                 registeredEvent.SetFired(true);
                 break;
         }
@@ -721,7 +721,7 @@ public class ManagerScenario
         try
         {
             Char chr = CharFactory.Create(mReg, false, cid, lvl, string.Empty, string.Empty, currEvent.GetCoord().GetX(), currEvent.GetCoord().GetY(), faction, false, tmpEliteLvl, false, true, lvl);
-            if (faction == 0)
+            if (faction == Faction.ALLY)
             {
                 mReg.game.SetNextAllyListResetRequired();
             }
@@ -741,7 +741,7 @@ public class ManagerScenario
         Char chr = null;
         switch (registeredEvent.GetActionType())
         {
-            case 5:
+            case GameEvent.ACTION_TALK_AFTER_POSITION_REACHED:
                 chr = mReg.charList.GetCharByName(registeredEvent.GetCharName());
                 if (chr != null)
                 {
@@ -752,7 +752,7 @@ public class ManagerScenario
                     }
                 }
                 break;
-            case 11:
+            case GameEvent.ACTION_SET_POOL_FLAG_AFTER_POSITION_REACHED:
                 chr = mReg.charList.Get(registeredEvent.GetCoord());
                 if (chr != null)
                 {
@@ -763,7 +763,7 @@ public class ManagerScenario
                     }
                 }
                 break;
-            case 12:
+            case GameEvent.ACTION_SET_ELITE_LVL_AFTER_POSITION_REACHED:
                 chr = mReg.charList.Get(registeredEvent.GetCoord());
                 if (chr != null)
                 {
@@ -774,7 +774,7 @@ public class ManagerScenario
                         chr.SetKeyChar(true);
                         try
                         {
-                            mReg.mgrSound.PlaySound(35);
+                            mReg.mgrSound.PlaySound(GameConfiguration.SOUND_LEVEL_UP);
                         }
                         catch
                         {
@@ -782,7 +782,7 @@ public class ManagerScenario
                     }
                 }
                 break;
-            case 2:
+            case GameEvent.ACTION_SCEN_WON_AFTER_POSITION_REACHED:
                 // The flag is set before the check succeeds. Just having a position goal turns off
                 // the "all opponents dead" victory for the rest of the mission.
                 flagScenWonAfterPositionReached = true;
@@ -824,21 +824,21 @@ public class ManagerScenario
         Char chr = null;
         switch (registeredEvent.GetActionType())
         {
-            case 4:
+            case GameEvent.ACTION_TALK:
                 if (currEvent.GetNumber() == registeredEvent.GetNumber())
                 {
                     ActionTalk(registeredEvent);
                     return string.Empty;
                 }
                 break;
-            case 30:
+            case GameEvent.ACTION_MARK_AS_HUNTED:
                 if (currEvent.GetNumber() == registeredEvent.GetNumber())
                 {
                     ActionMarkAsPrimaryTarget(registeredEvent);
                     return string.Empty;
                 }
                 break;
-            case 91:
+            case GameEvent.ACTION_FORCE_END_TURN:
                 // Ignore if Number (turn) doesn't match.
                 if (registeredEvent.GetNumber() == turn)
                 {
@@ -846,7 +846,7 @@ public class ManagerScenario
                     registeredEvent.SetFired(true);
                 }
                 return string.Empty;
-            case 1:
+            case GameEvent.ACTION_SCEN_WON:
                 if (registeredEvent.GetNumber() == turn)
                 {
                     // Surviving counts only while an ally remains on the map or can still be
@@ -865,7 +865,7 @@ public class ManagerScenario
                     }
                 }
                 break;
-            case 6:
+            case GameEvent.ACTION_SCEN_LOSS_AFTER_POSITION_REACHED:
                 chr = mReg.charList.GetCharByName(registeredEvent.GetCharName());
                 if (chr != null)
                 {
@@ -877,7 +877,7 @@ public class ManagerScenario
                     }
                 }
                 break;
-            case 2:
+            case GameEvent.ACTION_SCEN_WON_AFTER_POSITION_REACHED:
                 flagScenWonAfterPositionReached = true;
                 chr = mReg.charList.Get(registeredEvent.GetCoord());
                 if (chr != null)
@@ -902,7 +902,7 @@ public class ManagerScenario
                     }
                 }
                 break;
-            case 3:
+            case GameEvent.ACTION_SCEN_LOSS:
                 if (registeredEvent.GetNumber() == turn)
                 {
                     Char tmp = mReg.charList.GetCharByName(registeredEvent.GetCharName());
@@ -915,38 +915,38 @@ public class ManagerScenario
                     }
                 }
                 break;
-            case 20:
+            case GameEvent.ACTION_ACTIVATE_ALLY:
                 if (registeredEvent.GetNumber() == turn)
                 {
                     ActionActivateAlly(registeredEvent);
                     return string.Empty;
                 }
                 break;
-            case 21:
+            case GameEvent.ACTION_ACTIVATE_ENEMY_OR_NEUTRAL:
                 if (registeredEvent.GetNumber() == turn)
                 {
                     ActionActivateEnemy(registeredEvent);
                     return string.Empty;
                 }
                 break;
-            case 28:
+            case GameEvent.ACTION_ADD_OUTPOST_ALLY:
                 // Objects added here do not mark the event as fired, yet they only trigger on the
                 // matching turn.
                 if (registeredEvent.GetNumber() == turn)
                 {
-                    mReg.objList.Add((byte)1, string.Empty, registeredEvent.GetCoord().GetX(), registeredEvent.GetCoord().GetY());
+                    mReg.objList.Add(ObjType.OUTPOST_ALLY, string.Empty, registeredEvent.GetCoord().GetX(), registeredEvent.GetCoord().GetY());
                     mReg.game.SetNextAllyListResetRequired();
                     return string.Empty;
                 }
                 break;
-            case 29:
+            case GameEvent.ACTION_ADD_OUTPOST_ENEMY:
                 if (registeredEvent.GetNumber() == turn)
                 {
-                    mReg.objList.Add((byte)2, string.Empty, registeredEvent.GetCoord().GetX(), registeredEvent.GetCoord().GetY());
+                    mReg.objList.Add(ObjType.OUTPOST_ENEMY, string.Empty, registeredEvent.GetCoord().GetX(), registeredEvent.GetCoord().GetY());
                     return string.Empty;
                 }
                 break;
-            case 31:
+            case GameEvent.ACTION_SET_COURIER_POS:
                 chr = mReg.charList.GetCharByName(registeredEvent.GetCharName());
                 if (chr == null)
                 {
@@ -980,7 +980,7 @@ public class ManagerScenario
     {
         switch (registeredEvent.GetActionType())
         {
-            case 1:
+            case GameEvent.ACTION_SCEN_WON:
                 if (registeredEvent.GetCharName().Equals(currEvent.GetCharName()))
                 {
                     scenarioState = STATE_WON;
@@ -997,7 +997,7 @@ public class ManagerScenario
                     }
                 }
                 break;
-            case 7:
+            case GameEvent.ACTION_SCEN_LOSS_ALL_DEFEATED:
                 if (registeredEvent.GetNumber() == currEvent.GetNumber())
                 {
                     // The mission is lost only when the killed unit's faction has no members left.
@@ -1010,7 +1010,7 @@ public class ManagerScenario
                 }
                 break;
 
-            case 3:
+            case GameEvent.ACTION_SCEN_LOSS:
                 if (registeredEvent.GetCharName().Equals(currEvent.GetCharName()))
                 {
                     string tmp = getDisplayNameFromEventCharName(currEvent.GetCharName());
@@ -1060,16 +1060,16 @@ public class ManagerScenario
     {
         switch (registeredEvent.GetActionType())
         {
-            case 10:
+            case GameEvent.ACTION_SET_POOL_FLAG:
                 ActionSetPoolFlagAlly(registeredEvent);
                 break;
-            case 55:
+            case GameEvent.ACTION_SET_KEY_FLAG:
                 ActionSetKeyFlagAlly(registeredEvent);
                 break;
-            case 53:
+            case GameEvent.ACTION_FORCE_SET:
                 ActionForceSetChar(registeredEvent);
                 break;
-            case 4:
+            case GameEvent.ACTION_TALK:
                 if (registeredEvent.GetCharName().Equals(string.Empty))
                 {
                     mReg.mgrSound.FadeToDialogMusic();
@@ -1085,16 +1085,16 @@ public class ManagerScenario
                     }
                 }
                 break;
-            case 50:
+            case GameEvent.ACTION_ADD_ITEM_TO_INVENTORY:
                 ActionAddItemToInventory(registeredEvent);
                 break;
-            case 52:
+            case GameEvent.ACTION_ADD_SILVER:
                 ActionAddSilver(registeredEvent);
                 break;
-            case 22:
+            case GameEvent.ACTION_DEACTIVATE_CHAR:
                 ActionDeactivateChar(registeredEvent);
                 break;
-            case 54:
+            case GameEvent.ACTION_ADD_HIRABLE_MERC:
                 CampaignRecord cr = mReg.cmps.GetCampaignRecord(mReg.sm.GetCampaignId());
                 // A non-zero X in the second coord means the mercenary only becomes hirable if
                 // that character is still on the map. The same rule is used by
@@ -1117,7 +1117,7 @@ public class ManagerScenario
                 cr.AddHirableMerc((byte)registeredEvent.GetNumber(), registeredEvent.GetCharName(), string.Empty, defeatedLvl, registeredEvent.GetCoord().GetY(), 0, false, false);
                 flagNewMercenaryAvailable = true;
                 break;
-            case 92:
+            case GameEvent.ACTION_START_NEXT_SCENARIO:
                 scenarioState = STATE_WON_AND_AUTO_START_NEXT;
                 break;
         }
@@ -1367,9 +1367,9 @@ public class ManagerScenario
         {
             return;
         }
-        // The character becomes faction 0. Number 1 makes it a pool member that joins the party,
+        // The character becomes Faction.ALLY. Number 1 makes it a pool member that joins the party,
         // and any other number makes it leave with all its items unequipped.
-        chr.SetFaction(0);
+        chr.SetFaction(Faction.ALLY);
         chr.SetPoolCharacter(registeredEvent.GetNumber() == 1 ? true : false);
         chr.spmMiniList.SortLvAsc(chr);
         if (registeredEvent.GetNumber() == 1)
@@ -1463,7 +1463,7 @@ public class ManagerScenario
         {
             byte classId = spawnClassIds[i];
             CharClassSpecification ccs = CharFactory.GetCharClassSpecification(mReg, classId);
-            if (ccs.race == 1)
+            if (ccs.race == Race.HUMAN)
             {
                 return false;
             }
@@ -1473,7 +1473,7 @@ public class ManagerScenario
 
     public bool IsScenarioWonEvent(GameEvent checkEvent)
     {
-        if (checkEvent.GetEventType() == 4)
+        if (checkEvent.GetEventType() == GameEvent.EVT_SCENARIO_WON)
         {
             return true;
         }
@@ -1492,7 +1492,7 @@ public class ManagerScenario
             for (int i = 0; i < len; i++)
             {
                 GameEvent evt = (GameEvent)currScenario.registeredEvents[i];
-                if (evt.GetActionType() == 54)
+                if (evt.GetActionType() == GameEvent.ACTION_ADD_HIRABLE_MERC)
                 {
                     if (evt.GetCoord2().GetX() != 0)
                     {
