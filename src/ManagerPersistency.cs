@@ -102,9 +102,9 @@ using System.IO;
 		{
 			TileGrid tileGrid = null;
 			try {
-				// Cloud is used only when the slot mode is 2 and cloud is enabled; every other
-				// case reads the local file.
-				if (modeLocalCloud == 2 && GameOptions.cloud != 0) {
+				// Cloud is used only when the slot mode is 2 and the cloud option is not Dropbox;
+				// every other case reads the local file.
+				if (modeLocalCloud == GameSavesList.MODE_CLOUD && GameOptions.cloud != GameOptions.CLOUD_DROPBOX) {
 					// not local but in cloud
 					byte[] byteArray = mReg.myCloud.LoadFromCloudFile (mReg.gameSavesList.GetFilename(modeLocalCloud, fileId));
 					tileGrid = LoadFromByteArray (byteArray);
@@ -143,7 +143,7 @@ using System.IO;
 				newSaveCounter = mReg.gameSavesList.GetSaveCounter();
 
 				try {
-					if (modeLocalCloud == 2 && GameOptions.cloud != 0) {
+					if (modeLocalCloud == GameSavesList.MODE_CLOUD && GameOptions.cloud != GameOptions.CLOUD_DROPBOX) {
 						// not local but in cloud
 						byte[] byteArray = GetByteArrayForSaving(newSaveCounter, fileId, campaignId, scenId, turnNo, tileGrid); 
 						mReg.myCloud.SaveToCloudFile (mReg.gameSavesList.GetFilename(modeLocalCloud, fileId), byteArray);
@@ -204,13 +204,13 @@ using System.IO;
 		public void Delete (int modeLocalCloud, int fileId)
 		{
 			lock (mSaveLock) {
-				// Mode 1 deletes only the local file. Any other mode with cloud off deletes the
-				// local file and also asks the cloud to delete it.
-				if (modeLocalCloud == 1) {
+				// Mode 1 deletes only the local file. Any other mode with the Dropbox cloud option
+				// deletes the local file and also asks the cloud to delete it.
+				if (modeLocalCloud == GameSavesList.MODE_LOCAL) {
 					File.Delete (Application.persistentDataPath + "/" + mReg.gameSavesList.GetFilename(modeLocalCloud, fileId));
 				}
 				else {
-					if (GameOptions.cloud == 0) {
+					if (GameOptions.cloud == GameOptions.CLOUD_DROPBOX) {
 						// remove from local too
 						File.Delete (Application.persistentDataPath + "/" + mReg.gameSavesList.GetFilename (modeLocalCloud, fileId));
 						mReg.myCloud.DelteFile (mReg.gameSavesList.GetFilename (modeLocalCloud, fileId));
@@ -276,7 +276,7 @@ using System.IO;
 					// Type 1 rewards are stored as subtype -1; ReadContents maps -1 back to type 1
 					// with subtype 0 and everything else to type 2, so only these two reward types
 					// survive a round trip.
-					if (reward.type == 1) {
+					if (reward.type == Reward.TYPE_SILVER) {
 						bw.Write (-1);
 					} else {
 						bw.Write (reward.subType);
@@ -545,7 +545,7 @@ using System.IO;
 				// comment below about a successful campaign.
 				int noOfDefeats = br.ReadInt32();
 	            // in case of successfull campaign noOfDefeats is reset
-	            if (fileId != 0)
+	            if (fileId != GameSavesList.FILE_ID_AUTOSAVE)
 	            {
 	                mReg.noOfDefeats = noOfDefeats;
 	            }
@@ -559,8 +559,8 @@ using System.IO;
 	            for (int i = 0; i < chestLen; i ++) {
 					int rewardType = br.ReadInt32 ();
 					int rewardAmount =  br.ReadInt32();
-					if (rewardType == -1) mReg.sm.collectedChests.Add (1, 0, rewardAmount);
-					else mReg.sm.collectedChests.Add (2, rewardType, rewardAmount);
+					if (rewardType == -1) mReg.sm.collectedChests.Add (Reward.TYPE_SILVER, 0, rewardAmount);
+					else mReg.sm.collectedChests.Add (Reward.TYPE_ITEM, rewardType, rewardAmount);
 				}
 
 				// hired mercs
@@ -585,7 +585,7 @@ using System.IO;
 
 	            // fileId 0 always builds scenario 0 and keeps the creation defaults for the
 	            // cursor; other slots rebuild the saved scenario.
-	            if (fileId == 0)
+	            if (fileId == GameSavesList.FILE_ID_AUTOSAVE)
 	            {
 	                tg = sm.CreateScenario (campaignId, 0, true);
 	            }
@@ -601,7 +601,7 @@ using System.IO;
 				// stream stays aligned.
 				int gx = br.ReadInt32();
 				int gy = br.ReadInt32();
-				if (fileId != 0)
+				if (fileId != GameSavesList.FILE_ID_AUTOSAVE)
 				{
 					// cursor is set to initial position at creation of scenario above
 					mReg.cursor.SetXY(gx, gy);
