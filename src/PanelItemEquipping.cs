@@ -333,9 +333,9 @@ public class PanelItemEquipping : MonoBehaviour
 				cursoredItem = (Item)itemList[clickedIndex];
 				
 				isInputActive = false; // will be reactivated at different places
-				// The resale value is 20% of the price with integer division, so a price of 57
+				// The resale value is SELL_PER_CENT (20%) of the price with integer division, so a price of 57
 				// yields 1140 / 100 = 11 silver. CallbackConfirmSell must use the same formula.
-				mReg.game.dlgYesNo.Show(mReg, "Query", "Sell " + cursoredItem.name + " for " + ((cursoredItem.price * 20)/100) + " silver?", 
+				mReg.game.dlgYesNo.Show(mReg, "Query", "Sell " + cursoredItem.name + " for " + ((cursoredItem.price * GameConfiguration.SELL_PER_CENT)/100) + " silver?", 
 				                        new GUICallbackDelegate(CallbackConfirmSell));
 
 				break;
@@ -359,7 +359,7 @@ public class PanelItemEquipping : MonoBehaviour
 			
 			try {mReg.mgrSound.PlaySound(GameConfiguration.SOUND_CASH_REGISTER);} catch {}
 			
-			Char.AddSilver((cursoredItem.price*20)/100);
+			Char.AddSilver((cursoredItem.price*GameConfiguration.SELL_PER_CENT)/100);
 			AdjustSilverDisplay();
 			
 			ResetList(clickedIndex);
