@@ -581,12 +581,12 @@ public class PanelMercenaryMarket : MonoBehaviour
 		// mercRecords is replaced on every buy-list build, so its indices match the returned list.
 		// A record the factory throws on is skipped, which would shift later indices.
 		mercRecords = mReg.game.Cmp().GetHirableMercs ();
-		int noUnitsHired = mercRecords.Count;
+		int noOfHirableMercs = mercRecords.Count;
 		
 		int highestUnitInTeam = mReg.allyPool.GetMaxLvl ();
 
 
-		for (int i=0; i<noUnitsHired; i++) {
+		for (int i=0; i<noOfHirableMercs; i++) {
 			MercRecord m = (MercRecord)mercRecords.Get(i);	
 			if (m.wasBought == false) {
 				//level setting at creation only applies for the first hire.

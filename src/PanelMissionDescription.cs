@@ -88,19 +88,19 @@ public class PanelMissionDescription : MonoBehaviour
             {
                 // The match always starts with '@', so Substring(1) yields the bare name, possibly
                 // empty when '@' stands alone or is followed by punctuation.
-                string pattern = match.ToString().Substring(1); // Skip '@'
+                string charName = match.ToString().Substring(1); // Skip '@'
                 // Names are looked up in the character list first and only then in the ally pool,
                 // so a name present in both resolves to the character list entry.
-                Char character = mReg.charList.GetCharByName(pattern);
+                Char character = mReg.charList.GetCharByName(charName);
                 if (character == null){
-                    character = mReg.allyPool.GetCharByName(pattern);
+                    character = mReg.allyPool.GetCharByName(charName);
                 }
                 if (character != null){
                     return character.GetDisplayName();
                 }
                 // An unknown name is written back without its '@', so the marker never reaches the
                 // screen even when no character matches.
-                return pattern;
+                return charName;
             });
         }
 

@@ -82,9 +82,9 @@ public class SPMAssassinate : SPM {
         // The hide roll happens before the attack is resolved, whatever the skill level. Only
         // level 3 uses the result.
         int rnd = Randomizer.getInt(1, 100);
-        int hideChanceRunner = mReg.ce.GetHideFailureChance(chrActor, chrActor.GetXY(), SPMFactory.Create(mReg, 4).GetSkillLevel(chrActor));
-        int hideChanceRunnee = (100 - hideChanceRunner) * 2 / 3;
-        bool targetHid = (rnd <= hideChanceRunnee);
+        int hideFailureChance = mReg.ce.GetHideFailureChance(chrActor, chrActor.GetXY(), SPMFactory.Create(mReg, 4).GetSkillLevel(chrActor));
+        int hideChance = (100 - hideFailureChance) * 2 / 3;
+        bool targetHid = (rnd <= hideChance);
         //now inflict damage
 
         mReg.ce.Attack(chrActor, chrTarget, dmg, chrActor.GetAtkType(), EffectFactory.GetWpnRelatedEffectId(chrActor), false, true, true);
@@ -99,7 +99,7 @@ public class SPMAssassinate : SPM {
                 else {
                     // A failed hide attempt shows effect 0 with the success percentage that was
                     // rolled against.
-                    mReg.cmdQueue.AddEffect(chrActor, 0, flagPlaySound, chrActor.GetX(), chrActor.GetY(), " (" + hideChanceRunnee + "% success)", null, null, false);
+                    mReg.cmdQueue.AddEffect(chrActor, 0, flagPlaySound, chrActor.GetX(), chrActor.GetY(), " (" + hideChance + "% success)", null, null, false);
                 }
             }
         }

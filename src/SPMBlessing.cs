@@ -74,12 +74,12 @@ public class SPMBlessing : SPM {
             int amountRegainMP = chrActor.GetPow() * ptg / 100;
             // Clipped to the MP missing from the target, so MP never goes above the maximum. For
             // example, Pow 30 at 100% gives 30, but with 10 MP missing only 10 is restored.
-            int clipDecidedOnHealth = Mathf.Min(amountRegainMP, chrTarget.GetMPMax() - chrTarget.GetMP());
+            int mpRegained = Mathf.Min(amountRegainMP, chrTarget.GetMPMax() - chrTarget.GetMP());
             mReg.cmdQueue.AddEffect(chrActor, 210, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), null, null, null, true);
             // The low-priority queue shows the MP number after effect 210. The Pow number uses an
             // even lower priority and follows it.
-            mReg.cmdQueue.AddEffectLowPrio(chrActor, 4, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), "MP", clipDecidedOnHealth, false, true);
-            chrTarget.SetMP(chrTarget.GetMP() + clipDecidedOnHealth);
+            mReg.cmdQueue.AddEffectLowPrio(chrActor, 4, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), "MP", mpRegained, false, true);
+            chrTarget.SetMP(chrTarget.GetMP() + mpRegained);
             if (GetSkillLevel(chrActor) >= 3) {
                 // The Pow buff is a quarter of the caster's Pow, rounded down.
                 int amountBuff = chrActor.GetPow() / 4;

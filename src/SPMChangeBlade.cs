@@ -45,9 +45,9 @@ public class SPMChangeBlade : SPM {
         try {
             // Type 1 becomes 2, and any other type becomes 1. This is not a pure swap, because a
             // third type also ends up as 1.
-            int atk = (chrActor.GetAtkType() == 1) ? 2 : 1;
+            int atkType = (chrActor.GetAtkType() == 1) ? 2 : 1;
 
-            chrActor.SetAtkType(atk);
+            chrActor.SetAtkType(atkType);
             mReg.mgrSound.PlaySound(34);
         }
         catch {} 
