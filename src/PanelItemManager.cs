@@ -353,8 +353,7 @@ public class PanelItemManager : MonoBehaviour {
 	}
 	
 	private FlexList GetSellItems() {
-		FlexList result = mReg.items.GetAllInventoryItems(0,0);	
-		return result;
+		return mReg.items.GetAllInventoryItems(0,0);
 	}
 
 	private void AdjustSilverDisplay() {

@@ -418,7 +418,7 @@ public class PanelMissionResult : MonoBehaviour
 					// Type 5 rewards hold a character name in info. If no such character exists,
 					// that slot is left untouched and does not move currPosY down.
 					if (rewards[i].type == 5) {
-						if (mReg.charList.GetCharByName((string)rewards[i].info) == null) {
+						if (mReg.charList.GetCharByName(rewards[i].info) == null) {
 							continue;
 						}
 					}
