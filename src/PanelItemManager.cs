@@ -251,7 +251,7 @@ public class PanelItemManager : MonoBehaviour {
 	/// until this callback, so they cannot change while the dialog is open.
 	/// </summary>
 	public void CallbackConfirmSell(int choice) {
-		if(choice == 1) {
+		if(choice == DlgYesNo.RESPONSE_YES) {
 			mReg.items.RemoveItemFromInventory(cursoredItem.type, cursoredItem.lvl);
 			try {mReg.mgrSound.PlaySound(9);} catch {}
 			
@@ -268,7 +268,7 @@ public class PanelItemManager : MonoBehaviour {
 		isInputActive = true;
 	}
 	public void CallbackConfirmBuy(int choice) {
-		if(choice == 1) {
+		if(choice == DlgYesNo.RESPONSE_YES) {
 			// Silver is deducted before the item is added; the assignment panel then opens for the
 			// bought item, and CallbackPanelItemAssignment calls Reshow when it closes.
 			Char.AddSilver(-cursoredItem.price);
@@ -335,7 +335,7 @@ public class PanelItemManager : MonoBehaviour {
 	}
 	
 	public void CallbackConfirmSellAll(int choice) {
-		if(choice == 1) {
+		if(choice == DlgYesNo.RESPONSE_YES) {
 			try {mReg.mgrSound.PlaySound(9);} catch {}
 			Char.AddSilver(mReg.items.SellAllStandardItems(itemList));
 			AdjustSilverDisplay();

@@ -327,7 +327,7 @@ public class PanelLoadSave : MonoBehaviour
 					}
 					else
 					{
-						CallbackSaveGame(1);						
+						CallbackSaveGame(DlgYesNo.RESPONSE_YES);						
 					}
 					break;
 			}
@@ -337,7 +337,7 @@ public class PanelLoadSave : MonoBehaviour
 	// ________________________________________________________________________________________
 	public void CallbackLinkApp(int choice)
 	{
-		if (choice == 1)
+		if (choice == DlgYesNo.RESPONSE_YES)
 		{		    
 			mReg.game.DisplayMessage("Waiting for login screen ...", 3f);
 			mReg.myCloud.Link();
@@ -350,7 +350,7 @@ public class PanelLoadSave : MonoBehaviour
 	// ________________________________________________________________________________________
 	public void CallbackLoadGame(int choice)
 	{
-		if (choice == 1)
+		if (choice == DlgYesNo.RESPONSE_YES)
 		{
 			ReturnResult(GetClickedFileId(), modeLocalCloud);	
 		}
@@ -361,7 +361,7 @@ public class PanelLoadSave : MonoBehaviour
 	// ________________________________________________________________________________________
 	public void CallbackSaveGame(int choice)
 	{
-		if (choice == 1)
+		if (choice == DlgYesNo.RESPONSE_YES)
 		{
 			// Unlike ReturnResult, this keeps the panel open after saving, so the list is reread
 			// to show the new save.
@@ -683,7 +683,7 @@ public class PanelLoadSave : MonoBehaviour
 	// ________________________________________________________________________________________
 	public void CallbackConfirmDelete(int choice)
 	{
-		if (choice == 1)
+		if (choice == DlgYesNo.RESPONSE_YES)
 		{
 			mReg.pm.Delete(modeLocalCloud, GetClickedFileId());
 			// Passing the deleted row's index keeps the highlight near that row instead of jumping

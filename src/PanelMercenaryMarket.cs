@@ -493,7 +493,7 @@ public class PanelMercenaryMarket : MonoBehaviour
 
 	public void CallbackConfirmBuyMerc(int choice)
 	{		
-		if (choice == 1)
+		if (choice == DlgYesNo.RESPONSE_YES)
 		{
 			int mercPrice = GetCharBuyPrice(currIndexMercList);
 			// Silver is taken before the unit is created; a rehire costs 0, so no sound plays for
@@ -531,7 +531,7 @@ public class PanelMercenaryMarket : MonoBehaviour
 
 	public void CallbackConfirmSellMerc(int choice)
 	{
-		if (choice == 1)
+		if (choice == DlgYesNo.RESPONSE_YES)
 		{
 			Char ch = mercList.Get(currIndexMercList);
 			// Equipment is unequipped first so it stays in the inventory before the unit leaves

@@ -516,7 +516,7 @@ public class PanelMissionResult : MonoBehaviour
 				}
 				else {
 					// Without a win there is nothing to lose, so this acts as an immediate "yes".
-					CallbackConfirmReplay(1);
+					CallbackConfirmReplay(DlgYesNo.RESPONSE_YES);
 				}
 			}
 			
@@ -535,7 +535,7 @@ public class PanelMissionResult : MonoBehaviour
 	}
 	
 	public void CallbackConfirmReplay(int yesNo) {
-		if (yesNo == 1) {
+		if (yesNo == DlgYesNo.RESPONSE_YES) {
 			flagReplayChosen = true;
 			mReg.game.flagMainUpdateBlocked = false;
 			mReg.fader.FadeIn();

@@ -312,7 +312,7 @@ public class PanelMissionStatistics : MonoBehaviour
 				else
 				{
 					// There is no progress to lose, so this behaves as a direct "yes".
-					CallbackConfirmReplay(1);
+					CallbackConfirmReplay(DlgYesNo.RESPONSE_YES);
 				}
 			}
 
@@ -331,12 +331,12 @@ public class PanelMissionStatistics : MonoBehaviour
 	}
 
 	/// <summary>
-	/// yesNo == 1 marks a replay and releases the main update. Any other value unblocks this
+	/// yesNo == DlgYesNo.RESPONSE_YES marks a replay and releases the main update. Any other value unblocks this
 	/// panel's input and blocks the main update again.
 	/// </summary>
 	public void CallbackConfirmReplay(int yesNo)
 	{
-		if (yesNo == 1)
+		if (yesNo == DlgYesNo.RESPONSE_YES)
 		{
 			mReg.game.panelMissionResult.flagReplayChosen = true;
 			mReg.game.flagMainUpdateBlocked = false;
