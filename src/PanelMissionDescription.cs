@@ -346,7 +346,7 @@ public class PanelMissionDescription : MonoBehaviour
             // An empty reward list gets one placeholder entry so at least one reward line is
             // drawn; this adds to the caller's list, so the entry stays in it after the panel
             // closes.
-            rewards.Add(0, 0, 0);
+            rewards.Add(Reward.TYPE_NONE, 0, 0);
         }
 
         // All MAX_REWARDS slots are laid out every time; unused slots get empty text so text from

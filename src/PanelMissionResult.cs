@@ -257,7 +257,7 @@ public class PanelMissionResult : MonoBehaviour
 			flagStoryOnlyScenario = true;
 		}
 		
-		if (mReg.sm.GetScenarioState() == -1) {
+		if (mReg.sm.GetScenarioState() == ManagerScenario.STATE_LOST) {
 			if (!mReg.sm.GetCampaignId().Equals("Tut")) {
 				fontDescriptionLoss.SetText("^^You have lost all progress made in this scenario (XP, loot).");
 			}
@@ -271,7 +271,7 @@ public class PanelMissionResult : MonoBehaviour
 		// Any reward list, even an empty one, selects frame 0. Without rewards, state -1 selects
 		// frame 1 and every other state selects frame 2.
 		if (rewards == null) {
-			if (mReg.sm.GetScenarioState() == -1) {
+			if (mReg.sm.GetScenarioState() == ManagerScenario.STATE_LOST) {
 				spriteVictoryDefeatHeader.SetFrameSequence(new int[]{1});
 			}
 			else {
@@ -287,7 +287,7 @@ public class PanelMissionResult : MonoBehaviour
 		// a gap. On a loss, the loss text is the block above.
 		currPosY = fontDescription.GetY() + fontDescription.GetHeightInScreenSpace() + 0.05f;
 		
-		if (mReg.sm.GetScenarioState() == -1) {
+		if (mReg.sm.GetScenarioState() == ManagerScenario.STATE_LOST) {
 			currPosY = fontDescriptionLoss.GetY() + fontDescriptionLoss.GetHeightInScreenSpace() + 0.05f;
 		}
 		
@@ -335,7 +335,7 @@ public class PanelMissionResult : MonoBehaviour
 				}
 			}
 			// With all four stars, the tips are replaced by "Perfect".
-			if (currRating == 4) {
+			if (currRating == ScenarioResult.MAX_STARS) {
 				explanation = "Perfect";
 			}
 
@@ -405,7 +405,7 @@ public class PanelMissionResult : MonoBehaviour
 			if (rewards.Count == 0) {
 				// An empty reward list gets one placeholder entry so that one line still prints.
 				// This changes the list the caller passed in.
-				rewards.Add(0, 0, 0);
+				rewards.Add(Reward.TYPE_NONE, 0, 0);
 			}
 			
 			// Only the first MAX_REWARDS entries are shown; any further entries are ignored.
@@ -417,7 +417,7 @@ public class PanelMissionResult : MonoBehaviour
 				else {
 					// Type 5 rewards hold a character name in info. If no such character exists,
 					// that slot is left untouched and does not move currPosY down.
-					if (rewards[i].type == 5) {
+					if (rewards[i].type == Reward.TYPE_MERCENARY_SURVIVOR) {
 						if (mReg.charList.GetCharByName(rewards[i].info) == null) {
 							continue;
 						}
