@@ -237,7 +237,7 @@ public class PanelItemManager : MonoBehaviour {
 				isInputActive = false; 
 				// Sell price is 20% of the list price, in integer arithmetic: a price of 123 gives
 				// 123 * 20 / 100 = 24 silver, so cheap items can sell for 0.
-				mReg.game.dlgYesNo.Show(mReg, "Query", "Sell " + cursoredItem.name + " for " + (cursoredItem.price * 20 / 100) + " silver?", CallbackConfirmSell);	
+				mReg.game.dlgYesNo.Show(mReg, "Query", "Sell " + cursoredItem.name + " for " + (cursoredItem.price * GameConfiguration.SELL_PER_CENT / 100) + " silver?", CallbackConfirmSell);	
 			}
 		}
 	}
@@ -257,7 +257,7 @@ public class PanelItemManager : MonoBehaviour {
 			
 			// Must use the same 20% formula as the confirmation text so the player receives
 			// exactly what was offered.
-			Char.AddSilver(cursoredItem.price * 20 / 100);
+			Char.AddSilver(cursoredItem.price * GameConfiguration.SELL_PER_CENT / 100);
 			AdjustSilverDisplay();
 			ResetList(clickedIndex);
 		} 
