@@ -253,7 +253,7 @@ public class PanelItemManager : MonoBehaviour {
 	public void CallbackConfirmSell(int choice) {
 		if(choice == DlgYesNo.RESPONSE_YES) {
 			mReg.items.RemoveItemFromInventory(cursoredItem.type, cursoredItem.lvl);
-			try {mReg.mgrSound.PlaySound(9);} catch {}
+			try {mReg.mgrSound.PlaySound(GameConfiguration.SOUND_CASH_REGISTER);} catch {}
 			
 			// Must use the same 20% formula as the confirmation text so the player receives
 			// exactly what was offered.
@@ -273,7 +273,7 @@ public class PanelItemManager : MonoBehaviour {
 			// bought item, and CallbackPanelItemAssignment calls Reshow when it closes.
 			Char.AddSilver(-cursoredItem.price);
 			mReg.items.AddItemToInventory(cursoredItem.type, cursoredItem.lvl, cursoredItem.classAbility);
-			try {mReg.mgrSound.PlaySound(9);} catch {}
+			try {mReg.mgrSound.PlaySound(GameConfiguration.SOUND_CASH_REGISTER);} catch {}
 			AdjustSilverDisplay();
 			InitEntries(topIndex);
 			
@@ -336,7 +336,7 @@ public class PanelItemManager : MonoBehaviour {
 	
 	public void CallbackConfirmSellAll(int choice) {
 		if(choice == DlgYesNo.RESPONSE_YES) {
-			try {mReg.mgrSound.PlaySound(9);} catch {}
+			try {mReg.mgrSound.PlaySound(GameConfiguration.SOUND_CASH_REGISTER);} catch {}
 			Char.AddSilver(mReg.items.SellAllStandardItems(itemList));
 			AdjustSilverDisplay();
 			ResetList(0);	
@@ -553,13 +553,13 @@ public class PanelItemManager : MonoBehaviour {
 			} else if(shopMode == PanelItemManager.MODE_EQUIP && btnOptimizeAll.HitTest(Input.mousePosition)) {
 				// Sound failures are swallowed so a missing sound cannot block the action.
 				try {
-					mReg.mgrSound.PlaySound(12);
+					mReg.mgrSound.PlaySound(GameConfiguration.SOUND_BTN_CLICK);
 				} catch {
 				}
 				OptimizeAll();
 			} else if((shopMode == PanelItemManager.MODE_SELL) && btnSellAll.HitTest(Input.mousePosition)) {
 				try {
-					mReg.mgrSound.PlaySound(12);
+					mReg.mgrSound.PlaySound(GameConfiguration.SOUND_BTN_CLICK);
 				} catch {}
 				SellAll();
 				return;

@@ -227,19 +227,19 @@ public class PanelOptimizeArmy : MonoBehaviour
 			}
 			else if (!btnDistributeSkillPoints.IsDisabled() && btnDistributeSkillPoints.HitTest(Input.mousePosition))
 			{
-				try {mReg.mgrSound.PlaySound(12);} catch {}
+				try {mReg.mgrSound.PlaySound(GameConfiguration.SOUND_BTN_CLICK);} catch {}
 				DistributeSkillPoints();
 				InitEntries();
 			}
 			else if (!btnOptimizeBestStats.IsDisabled() && btnOptimizeBestStats.HitTest(Input.mousePosition))
 			{
-				try {mReg.mgrSound.PlaySound(12);} catch {}
+				try {mReg.mgrSound.PlaySound(GameConfiguration.SOUND_BTN_CLICK);} catch {}
 				OptimizeBestStats();
 				InitEntries();
 			}
 			else if (!btnOptimizeKeepType.IsDisabled() && btnOptimizeKeepType.HitTest(Input.mousePosition))
 			{
-				try {mReg.mgrSound.PlaySound(12);} catch {}
+				try {mReg.mgrSound.PlaySound(GameConfiguration.SOUND_BTN_CLICK);} catch {}
 				OptimizeKeepType();
 				InitEntries();
 			}
