@@ -179,7 +179,7 @@ public class PanelItemManager : MonoBehaviour {
 			// Pool entries past the end of the list are moved to -1, off screen, instead of being
 			// destroyed, so the pool keeps its fixed size.
 			if(startIndex + i >= noOfListItems) {
-				entry.SetPosition(-1, shopMode, true);
+				entry.SetPosition(GUIContext.OUTSIDE_THE_SCREEN, shopMode, true);
 			} else if (i >= noOfListItems) {
 				entry.SetPosition(-10, shopMode, true);
 			} else {
@@ -290,7 +290,7 @@ public class PanelItemManager : MonoBehaviour {
 		byte itemType = itemToEquip.type;
 		// A filled slot is put back into the inventory before the new item is equipped, so
 		// equipping never loses the old item.
-		if(chr.equipment[mReg.items.GetItemSlotForItemType(itemType)].type != 0) {
+		if(chr.equipment[mReg.items.GetItemSlotForItemType(itemType)].type != Item.TYPE_NONE) {
 			mReg.items.AddItemToInventory(chr.equipment[mReg.items.GetItemSlotForItemType(itemType)].type, chr.equipment[mReg.items.GetItemSlotForItemType(itemType)].lvl, chr.equipment[mReg.items.GetItemSlotForItemType(itemType)].classAbility);
 			mReg.items.UnequipItem(chr, chr.equipment[mReg.items.GetItemSlotForItemType(itemType)].type, chr.equipment[mReg.items.GetItemSlotForItemType(itemType)].lvl);
 		}
@@ -348,7 +348,7 @@ public class PanelItemManager : MonoBehaviour {
 	
 	private FlexList GetBuyItems() {
 		// Vendor stock goes one level above the strongest ally, up to a cap of 21.
-		int maxLvl = Mathf.Min(21, mReg.allyPool.GetMaxLvl() + 1);
+		int maxLvl = Mathf.Min(ItemSpec.ITEM_MAX_LEVEL, mReg.allyPool.GetMaxLvl() + 1);
 		return mReg.items.GetVendorItemsSpecial(maxLvl, itemCatalogId, true, true);
 	}
 	
