@@ -116,7 +116,7 @@ public class PanelOptions : MonoBehaviour
 		{
 			ff = "Offense";
 		}
-		else if(GameOptions.flagFriendlyFire == 2)
+		else if(GameOptions.flagFriendlyFire == GameOptions.TSST_2_ENABLE_FF_AND_SUPPORT)
 		{
 			ff = "All skills";
 		}
@@ -360,7 +360,7 @@ public class PanelOptions : MonoBehaviour
 		string desc = string.Empty;
 		if(index == 3)
 		{
-			if(GameOptions.flagFriendlyFire == 0)
+			if(GameOptions.flagFriendlyFire == GameOptions.TSST_0_DISABLE_FF)
 			{
 				desc = "Default setting: AoE attacks never damage own units. Supportive skills like 'Heal' cannot be used on opponents.";
 			}
@@ -368,7 +368,7 @@ public class PanelOptions : MonoBehaviour
 			{
 				desc = "AoE attacks can damage own units. Supportive skills like 'Heal' cannot be used on opponents.";
 			}
-			else if(GameOptions.flagFriendlyFire == 2)
+			else if(GameOptions.flagFriendlyFire == GameOptions.TSST_2_ENABLE_FF_AND_SUPPORT)
 			{
 				desc = "AoE attacks can damage own units. Supportive skills like 'Heal' can be used on opponents.";
 			}
