@@ -126,7 +126,7 @@ public class PanelOptions : MonoBehaviour
 		if(Application.platform == RuntimePlatform.IPhonePlayer)
 		{
 			string cloud = "Dropbox";
-			if(GameOptions.cloudAfterRestart == 1)
+			if(GameOptions.cloudAfterRestart == GameOptions.CLOUD_ICLOUD)
 			{
 				cloud = "iCloud";
 			}
@@ -311,13 +311,13 @@ public class PanelOptions : MonoBehaviour
 			}
 			case 4:
 			{
-				if(GameOptions.cloudAfterRestart == 0)
+				if(GameOptions.cloudAfterRestart == GameOptions.CLOUD_DROPBOX)
 				{
-					GameOptions.cloudAfterRestart = 1;
+					GameOptions.cloudAfterRestart = GameOptions.CLOUD_ICLOUD;
 				}
 				else
 				{
-					GameOptions.cloudAfterRestart = 0;
+					GameOptions.cloudAfterRestart = GameOptions.CLOUD_DROPBOX;
 				}
 				break;
 			}
