@@ -304,7 +304,7 @@ public class PanelTalk : MonoBehaviour
         // deployment list didn't have the name, maybe it's a pooled enemy? deployment pool?
         chrNextSpeaker = this.mReg.allyPool.GetCharByName(this.conversation[this.monologCounter, 0]);
 				// if character is from deployment pool, place it in the hidden area (if possible, also elite characters are busy with challenges usually, they should be placed in the sky like any other hidden character
-				CoordList hiddenCoords = this.mReg.objList.GetCoords(1);
+				CoordList hiddenCoords = this.mReg.objList.GetCoords(ObjType.OUTPOST_ALLY);
 				if(null != chrNextSpeaker &&
 					 null != hiddenCoords &&
 					 false == hiddenCoords.IsEmpty())
