@@ -78,11 +78,11 @@ public abstract class SPM
             return;
             
     	// The high attack animation plays for weapon catalog 5 and for classes 98 and 99.
-    	if (chrActor.GetWpnCatalogId() == 5 || chrActor.GetClassId() == 99 || chrActor.GetClassId() == 98)
+    	if (chrActor.GetWpnCatalogId() == Item.CATALOG_ID_STAFFS || chrActor.GetClassId() == ClassId.CLASS_FIRE_ELEMENTAL || chrActor.GetClassId() == ClassId.CLASS_DARK_ELEMENTAL)
 	    	mReg.cmdQueue.StartFrameSequenceAttackHigh(chrActor, posTarget);
 	    	
 	    // Add some exp for trying a skill in battle
-    	if (id != 4 && id != 77 && id != 85 && id != 42 && id != 43 && id != 33)
+    	if (id != SPMType.ID_STEALTH && id != SPMType.ID_PREPARE && id != SPMType.ID_PAWING && id != SPMType.ID_PRAY && id != SPMType.ID_DEFEND && id != SPMType.ID_RETREAT)
 	    	chrActor.SetExp(chrActor.GetExp() + mReg.ce.GetExpForAction(chrActor));
     	
     	bool playSound = true;
@@ -108,21 +108,21 @@ public abstract class SPM
     				
 				// Hidden units are skipped unless the actor has class ability 10 or the skill is
 				// 55.
-				if (chrAffected.IsHidden() && !chrActor.HasClassAbility(10) && id != 55)
+				if (chrAffected.IsHidden() && !chrActor.HasClassAbility(ClassAbility.STEALTH_HUNTER) && id != SPMType.ID_SPOT_HIDDEN)
 					continue;
     				
 				// Unless friendly fire is 2, friend-target skills skip units at war with the
 				// actor. Skill 40 is exempt.
-				if (GameOptions.flagFriendlyFire != 2 && GetTargetType() == TARGET_TYPE_FRIEND)
+				if (GameOptions.flagFriendlyFire != GameOptions.TSST_2_ENABLE_FF_AND_SUPPORT && GetTargetType() == TARGET_TYPE_FRIEND)
 				{
-					if (Faction.IsWarBetween(chrActor.GetFaction(), chrAffected.GetFaction()) && id != 40)
+					if (Faction.IsWarBetween(chrActor.GetFaction(), chrAffected.GetFaction()) && id != SPMType.ID_CHANGE_POSITIONS)
 					{
 						continue;
 					}
 				}
 
     			// Do not apply spell to neutrals
-				if (GameOptions.flagFriendlyFire == 0 && GetTargetType() == TARGET_TYPE_FOE && !(id == 61 && chrActor == chrAffected))
+				if (GameOptions.flagFriendlyFire == GameOptions.TSST_0_DISABLE_FF && GetTargetType() == TARGET_TYPE_FOE && !(id == SPMType.ID_SAY_GOODBYE && chrActor == chrAffected))
 				{
 					if (!Faction.IsWarBetween(chrActor.GetFaction(), chrAffected.GetFaction()))
 					{
@@ -150,11 +150,11 @@ public abstract class SPM
     	}
     	
     	// in the case of arcane wrath - random sound
-    	if (chrActor.GetSPMUsed().GetId() == 68)
+    	if (chrActor.GetSPMUsed().GetId() == SPMType.ID_BATTLE_CRY)
     	{
     		try
 			{
-				mReg.mgrSound.PlaySound(17);
+				mReg.mgrSound.PlaySound(GameConfiguration.SOUND_WAR_CRY);
 			}
 			catch{}
     	}
