@@ -5,7 +5,7 @@
 public class SPMArrowHail : SPM {
     private SPMArrowHail(SystemRegistry reg, int id) : base(reg) {
         this.id = id;
-        targetType = 1;
+        targetType = TARGET_TYPE_FOE;
         aiUsage = true;
         aoeType = 2;
         mp = 16;

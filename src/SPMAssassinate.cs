@@ -7,7 +7,7 @@ using UnityEngine;
 public class SPMAssassinate : SPM {
     private SPMAssassinate(SystemRegistry reg, int id) : base(reg) {
         this.id = id;
-        targetType = 1;
+        targetType = TARGET_TYPE_FOE;
         aiUsage = true;
         rangeType = 1;
         aoeType = 1;

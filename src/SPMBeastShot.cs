@@ -5,7 +5,7 @@
 public class SPMBeastShot : SPM {
     private SPMBeastShot(SystemRegistry reg, int id) : base(reg) {
         this.id = id;
-        targetType = 1;
+        targetType = TARGET_TYPE_FOE;
         aiUsage = true;
         rangeType = 5;
         aoeType = 1;

@@ -5,7 +5,7 @@
 public class SPMBewitch : SPM {
     private SPMBewitch(SystemRegistry reg, int id) : base(reg) {
         this.id = id;
-        targetType = 1;
+        targetType = TARGET_TYPE_FOE;
         aiUsage = true;
         rangeType = 3;
         aoeType = 1;

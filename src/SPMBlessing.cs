@@ -6,7 +6,7 @@ using UnityEngine;
 public class SPMBlessing : SPM {
     private SPMBlessing(SystemRegistry reg, int id) : base(reg) {
         this.id = id;
-        targetType = 2;
+        targetType = TARGET_TYPE_FRIEND;
         aiUsage = false;
         rangeType = 0;
         aoeType = 3;

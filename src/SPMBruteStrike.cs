@@ -4,7 +4,7 @@
 public class SPMBruteStrike : SPM {
     private SPMBruteStrike(SystemRegistry reg, int id) : base(reg) {
         this.id = id;
-        targetType = 1;
+        targetType = TARGET_TYPE_FOE;
         aiUsage = true;
         rangeType = 1;
         aoeType = 1;

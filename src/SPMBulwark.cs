@@ -7,7 +7,7 @@ using UnityEngine;
 public class SPMBulwark : SPM {
     private SPMBulwark(SystemRegistry reg, int id) : base(reg) {
         this.id = id;
-        targetType = 2;
+        targetType = TARGET_TYPE_FRIEND;
         aiUsage = true;
         rangeType = 0;
         aoeType = 1;

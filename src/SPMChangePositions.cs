@@ -4,7 +4,7 @@
 public class SPMChangePositions : SPM {
     private SPMChangePositions(SystemRegistry reg, int id) : base(reg) {
         this.id = id;
-        targetType = 2;
+        targetType = TARGET_TYPE_FRIEND;
         aiUsage = false;
         aoeType = 1;
         name = "Place Swap";

@@ -4,7 +4,7 @@
 public class SPMChangeSpear : SPM {
     private SPMChangeSpear(SystemRegistry reg, int id) : base(reg) {
         this.id = id;
-        targetType = 2;
+        targetType = TARGET_TYPE_FRIEND;
         aiUsage = false;
         rangeType = 0;
         aoeType = 1;

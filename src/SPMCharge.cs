@@ -5,7 +5,7 @@
 public class SPMCharge : SPM {
     private SPMCharge(SystemRegistry reg, int id) : base(reg) {
         this.id = id;
-        targetType = 1;
+        targetType = TARGET_TYPE_FOE;
         aiUsage = true;
         rangeType = 8;
         aoeType = 1;

@@ -6,7 +6,7 @@ using UnityEngine;
 public class SPMCripplingShot : SPM {
     private SPMCripplingShot(SystemRegistry reg, int id) : base(reg) {
         this.id = id;
-        targetType = 1;
+        targetType = TARGET_TYPE_FOE;
         aiUsage = true;
         rangeType = 5;
         aoeType = 1;

@@ -3,7 +3,7 @@ public class SPMCriticalShot : SPM {
 	private SPMCriticalShot (SystemRegistry reg, int id) : base (reg)
 	{
 		this.id = id;
-		this.targetType = 1;
+		this.targetType = TARGET_TYPE_FOE;
 		this.aiUsage = true;
 		this.rangeType = 7;
 		this.aoeType = 1;

@@ -3,7 +3,7 @@ public class SPMDoubleShot : SPM {
 	private SPMDoubleShot (SystemRegistry reg, int id) : base (reg)
 	{
 		this.id = id;
-		this.targetType = 1;
+		this.targetType = TARGET_TYPE_FOE;
 		this.aiUsage = true;
 		this.rangeType = 5;
 		this.aoeType = 1;
