@@ -93,13 +93,13 @@ public class SPMAssassinate : SPM {
             if (GetSkillLevel(chrActor) >= 3) {
                 if (targetHid) {
                     //played after the attacking frame sequence (which returns to idle & windup) and after "attack" (because of iframes)
-                    mReg.cmdQueue.AddEffect(chrActor, 211, flagPlaySound, chrActor.GetX(), chrActor.GetY(), null, null, null, false);
+                    mReg.cmdQueue.AddEffect(chrActor, EffectFactory.SPM_STEALTH, flagPlaySound, chrActor.GetX(), chrActor.GetY(), null, null, null, false);
                     mReg.cmdQueue.SetHidden(chrActor, true);
                 }
                 else {
                     // A failed hide attempt shows effect 0 with the success percentage that was
                     // rolled against.
-                    mReg.cmdQueue.AddEffect(chrActor, 0, flagPlaySound, chrActor.GetX(), chrActor.GetY(), " (" + hideChance + "% success)", null, null, false);
+                    mReg.cmdQueue.AddEffect(chrActor, EffectFactory.BAS_FAILURE, flagPlaySound, chrActor.GetX(), chrActor.GetY(), " (" + hideChance + "% success)", null, null, false);
                 }
             }
         }

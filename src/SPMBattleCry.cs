@@ -86,7 +86,7 @@ public class SPMBattleCry : SPM {
             else {
                 mReg.buffList.AddBuff(new Buff(chrTarget, chrActor.GetFaction(), 2, amountBuff, 1));
             }
-            mReg.cmdQueue.AddEffect(chrActor, 4, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), "Atk", amountBuff, true, true);
+            mReg.cmdQueue.AddEffect(chrActor, EffectFactory.BAS_ATTRIBUTE_CHANGE, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), "Atk", amountBuff, true, true);
         }
         catch {}
     }

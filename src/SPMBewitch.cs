@@ -69,16 +69,16 @@ public class SPMBewitch : SPM {
             }
             // Targets with class ability 6 always resist, and no roll is made.
             if (chrTarget.HasClassAbility(6)) {
-                mReg.cmdQueue.AddEffect(chrActor, 6, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), null, null, null, false);
+                mReg.cmdQueue.AddEffect(chrActor, EffectFactory.BAS_IMMUNE, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), null, null, null, false);
             } else if (rnd <= mReg.ce.GetBewitchChance(chrActor, SPMFactory.Create(mReg, 1).GetSkillLevel(chrActor))) {
                 // A successful bewitch raises the actor's aggro by 3/5 of the target's max HP. For
                 // example, max HP 50 adds 30.
                 chrActor.IncAgg(chrTarget.GetHPMax() * 3 / 5);
-                mReg.cmdQueue.AddEffect(chrActor, 203, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), null, null, null, true);
-                mReg.cmdQueue.AddEffect(chrActor, 204, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), null, null, null, true);
-                mReg.cmdQueue.AddEffect(chrActor, 7, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), (byte)4, null, true, false);
+                mReg.cmdQueue.AddEffect(chrActor, EffectFactory.SPM_BEWITCH, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), null, null, null, true);
+                mReg.cmdQueue.AddEffect(chrActor, EffectFactory.SPM_BEWITCH_RED, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), null, null, null, true);
+                mReg.cmdQueue.AddEffect(chrActor, EffectFactory.BAS_ADD_STATUS_EFFECT, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), (byte)4, null, true, false);
             } else {
-                mReg.cmdQueue.AddEffect(chrActor, 0, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), null, null, null, false);
+                mReg.cmdQueue.AddEffect(chrActor, EffectFactory.BAS_FAILURE, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), null, null, null, false);
             }
 
             // The level 3 damage is applied whether or not the bewitch succeeded or was resisted.

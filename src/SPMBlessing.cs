@@ -75,16 +75,16 @@ public class SPMBlessing : SPM {
             // Clipped to the MP missing from the target, so MP never goes above the maximum. For
             // example, Pow 30 at 100% gives 30, but with 10 MP missing only 10 is restored.
             int mpRegained = Mathf.Min(amountRegainMP, chrTarget.GetMPMax() - chrTarget.GetMP());
-            mReg.cmdQueue.AddEffect(chrActor, 210, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), null, null, null, true);
+            mReg.cmdQueue.AddEffect(chrActor, EffectFactory.SPM_PRAY, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), null, null, null, true);
             // The low-priority queue shows the MP number after effect 210. The Pow number uses an
             // even lower priority and follows it.
-            mReg.cmdQueue.AddEffectLowPrio(chrActor, 4, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), "MP", mpRegained, false, true);
+            mReg.cmdQueue.AddEffectLowPrio(chrActor, EffectFactory.BAS_ATTRIBUTE_CHANGE, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), "MP", mpRegained, false, true);
             chrTarget.SetMP(chrTarget.GetMP() + mpRegained);
             if (GetSkillLevel(chrActor) >= 3) {
                 // The Pow buff is a quarter of the caster's Pow, rounded down.
                 int amountBuff = chrActor.GetPow() / 4;
                 mReg.buffList.AddBuff(new Buff(chrTarget, chrActor.GetFaction(), 3, amountBuff, 1));
-                mReg.cmdQueue.AddEffectLowerPrio(chrActor, 4, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), "Pow", amountBuff, true, true);
+                mReg.cmdQueue.AddEffectLowerPrio(chrActor, EffectFactory.BAS_ATTRIBUTE_CHANGE, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), "Pow", amountBuff, true, true);
             }
         }
         catch {}

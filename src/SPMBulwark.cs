@@ -130,10 +130,10 @@ public class SPMBulwark : SPM {
             mReg.buffList.AddBuff(new Buff(chrTarget, chrActor.GetFaction(), 5, defBowDif, 1));
             mReg.buffList.AddBuff(new Buff(chrTarget, chrActor.GetFaction(), 6, defMagDif, 1));
 
-            mReg.cmdQueue.AddEffect(chrActor, 200, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), null, null, null, false);
+            mReg.cmdQueue.AddEffect(chrActor, EffectFactory.SPM_SHIELD, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), null, null, null, false);
             // The popup shows the larger of the bow and magic gains. The physical gain is not
             // considered in that number.
-            mReg.cmdQueue.AddEffect(chrActor, 4, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), "Def", Mathf.Max(defMagDif, defBowDif), true, false);
+            mReg.cmdQueue.AddEffect(chrActor, EffectFactory.BAS_ATTRIBUTE_CHANGE, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), "Def", Mathf.Max(defMagDif, defBowDif), true, false);
         }
         catch {}
     }

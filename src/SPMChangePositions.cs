@@ -61,9 +61,9 @@ public class SPMChangePositions : SPM {
             if (chrActor.GetWpnCatalogId() == 5) { //show frame attack before teleporting
                 mReg.cmdQueue.StartFrameSequenceAttack(chrActor, target);
             }
-            mReg.cmdQueue.AddEffect(chrActor, 205, flagPlaySound, chrActor.GetX(), chrActor.GetY(), null, null, null, true);
+            mReg.cmdQueue.AddEffect(chrActor, EffectFactory.SPM_TELEPORT, flagPlaySound, chrActor.GetX(), chrActor.GetY(), null, null, null, true);
             // The second effect passes false for sound, so the teleport sound plays only once.
-            mReg.cmdQueue.AddEffect(chrActor, 205, false, chrTarget.GetX(), chrTarget.GetY(), null, null, null, true);
+            mReg.cmdQueue.AddEffect(chrActor, EffectFactory.SPM_TELEPORT, false, chrTarget.GetX(), chrTarget.GetY(), null, null, null, true);
             mReg.cmdQueue.ChangePositions(chrActor, chrTarget);
         }
         catch {}

@@ -63,7 +63,7 @@ public class SPMCombinedStrike : SPM {
             // effect 108.
             mReg.cmdQueue.Attack(chrActor, chrTarget, (chrActor.GetAtk() * ptg) / 100, chrActor.GetAtkType(), EffectFactory.GetWpnRelatedEffectId(chrActor), false, true, true);
 
-            mReg.cmdQueue.AttackQueued(chrActor, chrTarget, (chrActor.GetPow() * ptg) / 100, chrActor.GetAtkType(), 108, true, true, true);
+            mReg.cmdQueue.AttackQueued(chrActor, chrTarget, (chrActor.GetPow() * ptg) / 100, chrActor.GetAtkType(), EffectFactory.ATK_ANIMAL, true, true, true);
         }
         catch {}
     }

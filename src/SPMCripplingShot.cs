@@ -76,7 +76,7 @@ public class SPMCripplingShot : SPM {
             // becomes -3.
             apparentAtk = -Mathf.Max(3, apparentAtk);
             mReg.buffList.AddBuff(new Buff(chrTarget, chrActor.GetFaction(), 2, apparentAtk, 1));
-            mReg.cmdQueue.AddEffect(chrActor, 4, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), "Atk", apparentAtk, true, false);
+            mReg.cmdQueue.AddEffect(chrActor, EffectFactory.BAS_ATTRIBUTE_CHANGE, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), "Atk", apparentAtk, true, false);
         }
         catch {}
     }

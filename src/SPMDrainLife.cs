@@ -84,11 +84,11 @@ public class SPMDrainLife : SPM {
 			if (chrTarget.IsAlly ()) {
 				chrTarget.statHealingReceived += hpDrained;
 			}
-			mReg.cmdQueue.AddEffect (chrActor, 212, flagPlaySound, chrTarget.GetX (), chrTarget.GetY (), null, null, true, true);
+			mReg.cmdQueue.AddEffect (chrActor, EffectFactory.SPM_DRAIN_LIFE, flagPlaySound, chrTarget.GetX (), chrTarget.GetY (), null, null, true, true);
 			// The attack is queued before the self-heal, which runs at lowest priority so it shows
 			// after the hit.
-			mReg.ce.AttackWithPrecalculatedDmg (chrActor, chrTarget, dmg.amount, dmg.flagCritical, 206, true, true);
-			mReg.cmdQueue.AddEffectLowestPrio (chrActor, 4, flagPlaySound, chrActor.GetX (), chrActor.GetY (), "HP", hpDrained, true, false);
+			mReg.ce.AttackWithPrecalculatedDmg (chrActor, chrTarget, dmg.amount, dmg.flagCritical, EffectFactory.SPM_SKULL, true, true);
+			mReg.cmdQueue.AddEffectLowestPrio (chrActor, EffectFactory.BAS_ATTRIBUTE_CHANGE, flagPlaySound, chrActor.GetX (), chrActor.GetY (), "HP", hpDrained, true, false);
 			mReg.cmdQueue.DoHPChangeLowestPrio (chrActor, chrActor, hpDrained, true); 
 		} catch {
 		}

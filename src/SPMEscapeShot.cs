@@ -86,7 +86,7 @@ public class SPMEscapeShot : SPM {
 			if (flagEscaped) {
 				// The warp effect is queued at low priority, ahead of the lowest-priority HP
 				// change that removes the unit.
-				mReg.cmdQueue.AddEffectLowPrio (chrActor, 205, flagPlaySound, chrActor.GetX (), chrActor.GetY (), null, null, null, false);
+				mReg.cmdQueue.AddEffectLowPrio (chrActor, EffectFactory.SPM_TELEPORT, flagPlaySound, chrActor.GetX (), chrActor.GetY (), null, null, null, false);
 				// Non-pool units leave by losing all their HP at lowest priority; pool units are
 				// deactivated instead.
 				if (!chrActor.IsPoolCharacter ()) { // Deactivate lowest to avoid muzzling of warp effect
@@ -95,7 +95,7 @@ public class SPMEscapeShot : SPM {
 					mReg.cmdQueue.DeactivateCharacter (chrActor);
 				}
 			} else {
-				mReg.cmdQueue.AddEffectLowPrio (chrActor, 0, flagPlaySound, chrActor.GetX (), chrActor.GetY (), null, null, null, false);
+				mReg.cmdQueue.AddEffectLowPrio (chrActor, EffectFactory.BAS_FAILURE, flagPlaySound, chrActor.GetX (), chrActor.GetY (), null, null, null, false);
 			}
 		} catch {
 		}
