@@ -73,7 +73,7 @@ public class SPMAssassinate : SPM {
             // +20.
             int critChance = Mathf.Min(100, chrActor.GetCritChance() + critIncreasePtg * chrActor.GetPow());
             int increasedCritChance = Mathf.Max(0, critChance - chrActor.GetCritChance());
-            mReg.buffList.AddBuff(new Buff(chrActor, chrActor.GetFaction(), 7, increasedCritChance, 1));
+            mReg.buffList.AddBuff(new Buff(chrActor, chrActor.GetFaction(), Attributes.CRIT, increasedCritChance, 1));
         }
 
         // Pow adds 10% integer-divided. Atk 30 and Pow 25 give 30 + 250 / 100 = 32.

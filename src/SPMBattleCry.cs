@@ -81,10 +81,10 @@ public class SPMBattleCry : SPM {
             // The caster, and units that have already acted this turn, get a duration of 2 instead
             // of 1. That lets the buff last through their next turn.
             if (chrActor == chrTarget || chrTarget.HasFinishedTurn()) {
-                mReg.buffList.AddBuff(new Buff(chrTarget, chrActor.GetFaction(), 2, amountBuff, 2));
+                mReg.buffList.AddBuff(new Buff(chrTarget, chrActor.GetFaction(), Attributes.ATK, amountBuff, 2));
             }
             else {
-                mReg.buffList.AddBuff(new Buff(chrTarget, chrActor.GetFaction(), 2, amountBuff, 1));
+                mReg.buffList.AddBuff(new Buff(chrTarget, chrActor.GetFaction(), Attributes.ATK, amountBuff, 1));
             }
             mReg.cmdQueue.AddEffect(chrActor, EffectFactory.BAS_ATTRIBUTE_CHANGE, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), "Atk", amountBuff, true, true);
         }

@@ -83,7 +83,7 @@ public class SPMBlessing : SPM {
             if (GetSkillLevel(chrActor) >= 3) {
                 // The Pow buff is a quarter of the caster's Pow, rounded down.
                 int amountBuff = chrActor.GetPow() / 4;
-                mReg.buffList.AddBuff(new Buff(chrTarget, chrActor.GetFaction(), 3, amountBuff, 1));
+                mReg.buffList.AddBuff(new Buff(chrTarget, chrActor.GetFaction(), Attributes.POW, amountBuff, 1));
                 mReg.cmdQueue.AddEffectLowerPrio(chrActor, EffectFactory.BAS_ATTRIBUTE_CHANGE, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), "Pow", amountBuff, true, true);
             }
         }

@@ -126,9 +126,9 @@ public class SPMBulwark : SPM {
             // 0 it is 0.
             int defMagDif = Mathf.Max(0, (buff - 25) - chrTarget.GetDefMag());
 
-            mReg.buffList.AddBuff(new Buff(chrTarget, chrActor.GetFaction(), 4, defPhyDif, 1));
-            mReg.buffList.AddBuff(new Buff(chrTarget, chrActor.GetFaction(), 5, defBowDif, 1));
-            mReg.buffList.AddBuff(new Buff(chrTarget, chrActor.GetFaction(), 6, defMagDif, 1));
+            mReg.buffList.AddBuff(new Buff(chrTarget, chrActor.GetFaction(), Attributes.DPHY, defPhyDif, 1));
+            mReg.buffList.AddBuff(new Buff(chrTarget, chrActor.GetFaction(), Attributes.DBOW, defBowDif, 1));
+            mReg.buffList.AddBuff(new Buff(chrTarget, chrActor.GetFaction(), Attributes.DMAG, defMagDif, 1));
 
             mReg.cmdQueue.AddEffect(chrActor, EffectFactory.SPM_SHIELD, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), null, null, null, false);
             // The popup shows the larger of the bow and magic gains. The physical gain is not

@@ -75,7 +75,7 @@ public class SPMCripplingShot : SPM {
             // The reduction is at least 3 and is stored as a negative buff value. A computed 1
             // becomes -3.
             apparentAtk = -Mathf.Max(3, apparentAtk);
-            mReg.buffList.AddBuff(new Buff(chrTarget, chrActor.GetFaction(), 2, apparentAtk, 1));
+            mReg.buffList.AddBuff(new Buff(chrTarget, chrActor.GetFaction(), Attributes.ATK, apparentAtk, 1));
             mReg.cmdQueue.AddEffect(chrActor, EffectFactory.BAS_ATTRIBUTE_CHANGE, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), "Atk", apparentAtk, true, false);
         }
         catch {}

@@ -93,7 +93,7 @@ public class SPMCriticalShot : SPM {
 			// base crit 15 give a buff of 25, never negative.
 			int buffVal = UnityEngine.Mathf.Max (0, critChance - chrActor.GetCritChance ());
 			// The buff lasts one turn, so it is meant to cover this attack.
-			mReg.buffList.AddBuff (new Buff (chrActor, chrActor.GetFaction (), 7, buffVal, 1));
+			mReg.buffList.AddBuff (new Buff (chrActor, chrActor.GetFaction (), Attributes.CRIT, buffVal, 1));
 			Char chrTarget = mReg.charList.Get (target);
 			mReg.ce.Attack (chrActor, chrTarget, dmg, chrActor.GetAtkType (), EffectFactory.GetWpnRelatedEffectId (chrActor), true, true, true);
 		} catch {
