@@ -34,7 +34,7 @@ public class SPMAssassinate : SPM {
         if (mReg.ce.GetActionChar() != null && GetSkillLevel(mReg.ce.GetActionChar()) >= 3) {
             // The hide failure chance comes from the level chr has in skill 4, not from its level
             // in this skill.
-            return ((100 - mReg.ce.GetHideFailureChance(chr, chr.GetXY(), SPMFactory.Create(mReg, 4).GetSkillLevel(chr))) * 2 / 3).ToString() + "%";
+            return ((100 - mReg.ce.GetHideFailureChance(chr, chr.GetXY(), SPMFactory.Create(mReg, SPMType.ID_STEALTH).GetSkillLevel(chr))) * 2 / 3).ToString() + "%";
         } else {
             return base.GetCursorText(chr);
         }
@@ -82,7 +82,7 @@ public class SPMAssassinate : SPM {
         // The hide roll happens before the attack is resolved, whatever the skill level. Only
         // level 3 uses the result.
         int rnd = Randomizer.getInt(1, 100);
-        int hideFailureChance = mReg.ce.GetHideFailureChance(chrActor, chrActor.GetXY(), SPMFactory.Create(mReg, 4).GetSkillLevel(chrActor));
+        int hideFailureChance = mReg.ce.GetHideFailureChance(chrActor, chrActor.GetXY(), SPMFactory.Create(mReg, SPMType.ID_STEALTH).GetSkillLevel(chrActor));
         int hideChance = (100 - hideFailureChance) * 2 / 3;
         bool targetHid = (rnd <= hideChance);
         //now inflict damage

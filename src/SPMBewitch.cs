@@ -54,7 +54,7 @@ public class SPMBewitch : SPM {
 
     public override string GetCursorText(Char chr) {
         // The chance shown depends on chr's level in skill 1, not its level in this skill.
-        return mReg.ce.GetBewitchChance(chr, SPMFactory.Create(mReg, 1).GetSkillLevel(chr)) + "%";
+        return mReg.ce.GetBewitchChance(chr, SPMFactory.Create(mReg, SPMType.ID_BEWITCH).GetSkillLevel(chr)) + "%";
     }
 
     protected override void ExecuteSPM(Char chrActor, Coord target, bool flagPlaySound) {
@@ -70,7 +70,7 @@ public class SPMBewitch : SPM {
             // Targets with class ability 6 always resist, and no roll is made.
             if (chrTarget.HasClassAbility(6)) {
                 mReg.cmdQueue.AddEffect(chrActor, EffectFactory.BAS_IMMUNE, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), null, null, null, false);
-            } else if (rnd <= mReg.ce.GetBewitchChance(chrActor, SPMFactory.Create(mReg, 1).GetSkillLevel(chrActor))) {
+            } else if (rnd <= mReg.ce.GetBewitchChance(chrActor, SPMFactory.Create(mReg, SPMType.ID_BEWITCH).GetSkillLevel(chrActor))) {
                 // A successful bewitch raises the actor's aggro by 3/5 of the target's max HP. For
                 // example, max HP 50 adds 30.
                 chrActor.IncAgg(chrTarget.GetHPMax() * 3 / 5);

@@ -57,7 +57,7 @@ public class SPMCriticalShot : SPM {
 	{
 		// The skill level passed comes from the move with factory id 34, not necessarily this
 		// instance's own level.
-		return mReg.ce.GetHeadshotChance (chr, SPMFactory.Create (mReg, 34).GetSkillLevel (chr)) + "%";
+		return mReg.ce.GetHeadshotChance (chr, SPMFactory.Create (mReg, SPMType.ID_CRITICAL_SHOT).GetSkillLevel (chr)) + "%";
 	}
 
 	protected override void ExecuteSPM (Char chrActor, Coord target, bool flagPlaySound)
@@ -80,7 +80,7 @@ public class SPMCriticalShot : SPM {
 			}
 			// The chance is capped at 100 before the low-HP malus, so the malus can push it below
 			// the cap or below zero.
-			int critChance = mReg.ce.GetHeadshotChance (chrActor, SPMFactory.Create (mReg, 34).GetSkillLevel (chrActor));
+			int critChance = mReg.ce.GetHeadshotChance (chrActor, SPMFactory.Create (mReg, SPMType.ID_CRITICAL_SHOT).GetSkillLevel (chrActor));
 			critChance = UnityEngine.Mathf.Min (100, critChance);
 			// malus due to alert status
 			if (chrActor.HasClassAbility (24)) {

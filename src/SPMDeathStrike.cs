@@ -44,7 +44,7 @@ public class SPMDeathStrike : SPM {
 	
 	public override string GetCursorText (Char chr)
 	{
-		return mReg.ce.GetKillChance (chr, SPMFactory.Create (mReg, 50).GetSkillLevel (chr)) + "%";
+		return mReg.ce.GetKillChance (chr, SPMFactory.Create (mReg, SPMType.ID_DEATH_STRIKE).GetSkillLevel (chr)) + "%";
 	}
 
 	protected override void ExecuteSPM (Char chrActor, Coord target, bool flagPlaySound)

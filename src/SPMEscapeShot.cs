@@ -51,7 +51,7 @@ public class SPMEscapeShot : SPM {
 
 	public override string GetCursorText(Char chr) 
     {
-        return mReg.ce.GetEscapeChance(chr, SPMFactory.Create(mReg, 87).GetSkillLevel(chr)) + "%";
+        return mReg.ce.GetEscapeChance(chr, SPMFactory.Create(mReg, SPMType.ID_ESCAPE_SHOT).GetSkillLevel(chr)) + "%";
     }
 
     protected override void ExecuteSPM (Char chrActor, Coord target, bool flagPlaySound)
@@ -75,7 +75,7 @@ public class SPMEscapeShot : SPM {
 			}
 			int dmg = chrActor.GetAtk () * relDmg / 100;
 			// The skill level passed comes from the move with factory id 87.
-			int chanceToEscape = mReg.ce.GetEscapeChance (chrActor, SPMFactory.Create (mReg, 87).GetSkillLevel (chrActor));
+			int chanceToEscape = mReg.ce.GetEscapeChance (chrActor, SPMFactory.Create (mReg, SPMType.ID_ESCAPE_SHOT).GetSkillLevel (chrActor));
 			bool flagEscaped = false;
 			if (Randomizer.getInt (1, 100) <= chanceToEscape) {
 				flagEscaped = true;
