@@ -67,7 +67,7 @@ public class SPMAssassinate : SPM {
 
         // The single & evaluates both sides. The buff only applies when the armor matches and the
         // level is at least 1.
-        if (chrTarget.GetArmorCatalogId() == 7 & GetSkillLevel(chrActor) >= 1) {
+        if (chrTarget.GetArmorCatalogId() == Item.CATALOG_ID_ROBES & GetSkillLevel(chrActor) >= 1) {
             // Crit is capped at 100, and the buff holds only the gain that remains under the cap.
             // For example, crit 80, Pow 15 and factor 2 give min(100, 110) = 100, so the buff is
             // +20.

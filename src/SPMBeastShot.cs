@@ -61,7 +61,7 @@ public class SPMBeastShot : SPM {
             // levels add 25% Atk and keep the actor's attack type.
             if (chrTarget.GetRace() == 4 || chrTarget.GetRace() == 3) {
                 if (GetSkillLevel(chrActor) >= 3) {
-                    atkType = 4;
+                    atkType = Item.ATK_TYPE_PIERCE;
                     dmg += (chrActor.GetAtk() * 40) / 100;
                 } else {
                     dmg += (chrActor.GetAtk() * 25) / 100;

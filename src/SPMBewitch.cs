@@ -64,7 +64,7 @@ public class SPMBewitch : SPM {
 
             // The attack animation for weapon catalog 5 is queued before the effects, so that they
             // appear after it.
-            if (chrActor.GetWpnCatalogId() == 5) { //animate attack in advance, so that following buff is displayed after the frame sequence
+            if (chrActor.GetWpnCatalogId() == Item.CATALOG_ID_STAFFS) { //animate attack in advance, so that following buff is displayed after the frame sequence
                 mReg.cmdQueue.StartFrameSequenceAttack(chrActor, target);
             }
             // Targets with class ability 6 always resist, and no roll is made.

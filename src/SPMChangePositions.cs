@@ -58,7 +58,7 @@ public class SPMChangePositions : SPM {
 
             // The attack animation for weapon catalog 5 plays before the teleport effects and the
             // swap are queued.
-            if (chrActor.GetWpnCatalogId() == 5) { //show frame attack before teleporting
+            if (chrActor.GetWpnCatalogId() == Item.CATALOG_ID_STAFFS) { //show frame attack before teleporting
                 mReg.cmdQueue.StartFrameSequenceAttack(chrActor, target);
             }
             mReg.cmdQueue.AddEffect(chrActor, EffectFactory.SPM_TELEPORT, flagPlaySound, chrActor.GetX(), chrActor.GetY(), null, null, null, true);

@@ -45,7 +45,7 @@ public class SPMChangeSpear : SPM {
         try {
             // Type 1 becomes 2, and any other type becomes 1. This is not a pure swap, because a
             // third type also ends up as 1.
-            int atkType = (chrActor.GetAtkType() == 1) ? 2 : 1;
+            int atkType = (chrActor.GetAtkType() == Item.ATK_TYPE_PHY) ? Item.ATK_TYPE_MAG : Item.ATK_TYPE_PHY;
 
             chrActor.SetAtkType(atkType);
             mReg.mgrSound.PlaySound(34);

@@ -79,7 +79,7 @@ public class SPMCharge : SPM {
             // At level 2 and above, targets with weapon catalog 3 take an extra 20% Atk. For
             // example, Atk 50 at level 2 gives 50 + 10 = 60.
             if (GetSkillLevel(chrActor) >= 2) {
-                if (chrTarget.GetWpnCatalogId() == 3) {
+                if (chrTarget.GetWpnCatalogId() == Item.CATALOG_ID_BOWS) {
                     dmg += (chrActor.GetAtk() * 20) / 100;
                 }
             }

@@ -29,7 +29,7 @@ public class SPMDoubleStrike : SPM {
     public override string GetName(Char chr) {
         if (chr == null) {
             return name;
-        } else if (chr.GetWpnCatalogId() == 4) {
+        } else if (chr.GetWpnCatalogId() == Item.CATALOG_ID_SPEARS) {
 			return "Quick Strikes";
         } else if (chr.GetClassId() == 117) {
             return "Rabid Bite";

@@ -53,7 +53,7 @@ public class SPMDrainLife : SPM {
 			if (GetSkillLevel(chrActor) >= 3) {
 				// Level 3 switches to damage type 4, which the description ties to ignoring
 				// defense.
-				dmgType = 4;
+				dmgType = Item.ATK_TYPE_PIERCE;
 				relDmg = 9;
 				relHPDrained = 65;
 			}

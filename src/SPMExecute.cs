@@ -61,7 +61,7 @@ public class SPMExecute : SPM {
 			return "  ";
 		} else {
 			// Only armor catalog 8 can be executed; other targets just show their armor label.
-			if (chrTarget.GetArmorCatalogId () == 8) {
+			if (chrTarget.GetArmorCatalogId () == Item.CATALOG_ID_LEATHERS) {
 				int relHP;
 				switch (GetSkillLevel (chr)) {
 				case 3:
@@ -100,7 +100,7 @@ public class SPMExecute : SPM {
 			}
 			Damage dmg = mReg.ce.CalculateEffectiveDamage (chrActor, chrTarget, chrActor.GetAtk () * relDmg / 100, dmgType, true);
 			
-			if (chrTarget.GetArmorCatalogId () == 8) {
+			if (chrTarget.GetArmorCatalogId () == Item.CATALOG_ID_LEATHERS) {
 				int relHP;
 				switch (GetSkillLevel (chrActor)) {
 				case 3:
