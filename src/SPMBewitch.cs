@@ -68,7 +68,7 @@ public class SPMBewitch : SPM {
                 mReg.cmdQueue.StartFrameSequenceAttack(chrActor, target);
             }
             // Targets with class ability 6 always resist, and no roll is made.
-            if (chrTarget.HasClassAbility(6)) {
+            if (chrTarget.HasClassAbility(ClassAbility.LOYALTY)) {
                 mReg.cmdQueue.AddEffect(chrActor, EffectFactory.BAS_IMMUNE, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), null, null, null, false);
             } else if (rnd <= mReg.ce.GetBewitchChance(chrActor, SPMFactory.Create(mReg, SPMType.ID_BEWITCH).GetSkillLevel(chrActor))) {
                 // A successful bewitch raises the actor's aggro by 3/5 of the target's max HP. For

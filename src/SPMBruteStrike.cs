@@ -30,7 +30,7 @@ public class SPMBruteStrike : SPM {
             return name;
         }
 
-        if (chr.GetClassId() == 115 || chr.GetClassId() == 112) {
+        if (chr.GetClassId() == ClassId.CLASS_BEAR || chr.GetClassId() == ClassId.CLASS_BEAR_BLACK) {
             return "Bear Claw";
         } else {
             return name;

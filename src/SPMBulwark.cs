@@ -33,7 +33,7 @@ public class SPMBulwark : SPM {
         if (chr == null) {
             return name;
         }
-        if (chr.GetClassId() == 65) {
+        if (chr.GetClassId() == ClassId.CLASS_DRUID) {
             return "Barkskin";
         }
         return name;
@@ -43,7 +43,7 @@ public class SPMBulwark : SPM {
         if (chr == null) {
             return description;
         }
-        if (chr.GetClassId() == 65) {
+        if (chr.GetClassId() == ClassId.CLASS_DRUID) {
             return "Raises defense values of this unit to 25% for one turn";
         }
         return description;
@@ -53,7 +53,7 @@ public class SPMBulwark : SPM {
         if (chr == null) {
             return description2;
         }
-        if (chr.GetClassId() == 65) {
+        if (chr.GetClassId() == ClassId.CLASS_DRUID) {
             return "+1: 30% defense   +2: 40% defense   +3: 60% defense";
         }
         return description2;
@@ -86,7 +86,7 @@ public class SPMBulwark : SPM {
             int buff;
             switch (GetSkillLevel(chrActor)) {
                 case 3:
-                    if (chrActor.GetClassId() == 65) {
+                    if (chrActor.GetClassId() == ClassId.CLASS_DRUID) {
                         buff = 60;
                     }
                     else {
@@ -94,7 +94,7 @@ public class SPMBulwark : SPM {
                     }
                     break;
                 case 2:
-                    if (chrActor.GetClassId() == 65) {
+                    if (chrActor.GetClassId() == ClassId.CLASS_DRUID) {
                         buff = 40;
                     }
                     else {
@@ -102,7 +102,7 @@ public class SPMBulwark : SPM {
                     }
                     break;
                 case 1:
-                    if (chrActor.GetClassId() == 65) {
+                    if (chrActor.GetClassId() == ClassId.CLASS_DRUID) {
                         buff = 30;
                     }
                     else {
@@ -110,7 +110,7 @@ public class SPMBulwark : SPM {
                     }
                     break;
                 default:
-                    if (chrActor.GetClassId() == 65) {
+                    if (chrActor.GetClassId() == ClassId.CLASS_DRUID) {
                         buff = 25;
                     }
                     else {

@@ -83,7 +83,7 @@ public class SPMCriticalShot : SPM {
 			int critChance = mReg.ce.GetHeadshotChance (chrActor, SPMFactory.Create (mReg, SPMType.ID_CRITICAL_SHOT).GetSkillLevel (chrActor));
 			critChance = UnityEngine.Mathf.Min (100, critChance);
 			// malus due to alert status
-			if (chrActor.HasClassAbility (24)) {
+			if (chrActor.HasClassAbility (ClassAbility.WOUNDED_PRIDE)) {
 				if (chrActor.GetHPPercent () < Char.HP_LOW_ALERT_PER_CENT)
 					critChance -= 35;
 				else if (chrActor.GetHPPercent () < Char.HP_WOUNDED_PER_CENT)

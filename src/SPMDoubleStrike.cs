@@ -31,7 +31,7 @@ public class SPMDoubleStrike : SPM {
             return name;
         } else if (chr.GetWpnCatalogId() == Item.CATALOG_ID_SPEARS) {
 			return "Quick Strikes";
-        } else if (chr.GetClassId() == 117) {
+        } else if (chr.GetClassId() == ClassId.CLASS_WOLF) {
             return "Rabid Bite";
 		} else {
 			return name;

@@ -26,7 +26,7 @@ public class SPMExecute : SPM {
     public override string GetName(Char chr) {
         if (chr == null) {
             return name;
-        } else if (chr.GetClassId() == 118) {
+        } else if (chr.GetClassId() == ClassId.CLASS_BOAR) {
             return "Chomp";
         } else {
             return name;
