@@ -59,7 +59,7 @@ public class SPMBeastShot : SPM {
 
             // Against races 3 and 4, level 3 adds 40% Atk and switches to attack type 4. Lower
             // levels add 25% Atk and keep the actor's attack type.
-            if (chrTarget.GetRace() == 4 || chrTarget.GetRace() == 3) {
+            if (chrTarget.GetRace() == 4 || chrTarget.GetRace() == Race.BEAST) {
                 if (GetSkillLevel(chrActor) >= 3) {
                     atkType = Item.ATK_TYPE_PIERCE;
                     dmg += (chrActor.GetAtk() * 40) / 100;

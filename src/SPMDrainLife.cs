@@ -78,7 +78,7 @@ public class SPMDrainLife : SPM {
 			if (chrActor.IsAlly ()) {
 				mReg.sm.GetCurrentScenarioStats ().statHealingAlly += hpDrained;
 			}
-			if (Faction.IsWarBetween (0, chrActor.GetFaction ())) {
+			if (Faction.IsWarBetween (Faction.ALLY, chrActor.GetFaction ())) {
 				mReg.sm.GetCurrentScenarioStats ().statHealingEnemy += hpDrained;
 			}
 			if (chrTarget.IsAlly ()) {
