@@ -48,7 +48,7 @@ public class SPMChangeSpear : SPM {
             int atkType = (chrActor.GetAtkType() == Item.ATK_TYPE_PHY) ? Item.ATK_TYPE_MAG : Item.ATK_TYPE_PHY;
 
             chrActor.SetAtkType(atkType);
-            mReg.mgrSound.PlaySound(34);
+            mReg.mgrSound.PlaySound(GameConfiguration.SOUND_ITEM_DROP);
         }
         catch {} 
     }
