@@ -145,7 +145,7 @@ public class PanelItemManager : MonoBehaviour {
 
 		fontSilver = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, 0.9f);
 		fontSilver.transform.parent = this.gameObject.transform;
-		fontSilver.SetColorMaterial(3);
+		fontSilver.SetColorMaterial(GameConfiguration.COLOR_TEXT);
 
 
 		fontItemComparison = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera);
@@ -382,7 +382,7 @@ public class PanelItemManager : MonoBehaviour {
 			charBetterItemCursored = mReg.items.GetCharNameForItemImprovement(mReg.allyPool.GetChars(), (Item) itemList[clickedIndex]);
 			if(charBetterItemCursored == null) {
 				s = "No improvement";
-				fontItemComparison.SetColorMaterial(0);
+				fontItemComparison.SetColorMaterial(GameConfiguration.COLOR_WHITE);
 			} else {
 				s = charBetterItemCursored.GetDisplayName();
 				s = s + ": " + mReg.items.GetAttributeDeltaInfo(charBetterItemCursored, (Item) itemList[clickedIndex]);

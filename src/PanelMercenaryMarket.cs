@@ -115,15 +115,15 @@ public class PanelMercenaryMarket : MonoBehaviour
 
 		fontHeadline = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, 0.9f);
 		fontHeadline.transform.parent = gameObject.transform;
-		fontHeadline.SetColorMaterial(3);
+		fontHeadline.SetColorMaterial(GameConfiguration.COLOR_TEXT);
 		
 		fontHeader2 = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, 0.9f);
 		fontHeader2.transform.parent = gameObject.transform;
-		fontHeader2.SetColorMaterial(0);
+		fontHeader2.SetColorMaterial(GameConfiguration.COLOR_WHITE);
 		
 		fontPageInfo = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, 0.9f);
 		fontPageInfo.transform.parent = gameObject.transform;
-		fontPageInfo.SetColorMaterial(3);
+		fontPageInfo.SetColorMaterial(GameConfiguration.COLOR_TEXT);
 		fontPageInfo.SetPosition(0.015f, 0.025f, -1);
 		
 		fontNumberUnits = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, 0.8f);

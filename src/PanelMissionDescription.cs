@@ -172,11 +172,11 @@ public class PanelMissionDescription : MonoBehaviour
 		fontTitle = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera);
 		fontTitle.scale = 1.0f;
 		fontTitle.transform.parent = gameObject.transform;
-        fontTitle.SetColorMaterial(3);
+        fontTitle.SetColorMaterial(GameConfiguration.COLOR_TEXT);
 
         fontDescription = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, 0.9f);
         fontDescription.transform.parent = gameObject.transform;
-        fontDescription.SetColorMaterial(0);
+        fontDescription.SetColorMaterial(GameConfiguration.COLOR_WHITE);
 
         float yOffset = 0.007f;
 		spriteFlags = mReg.factory.CreateScreenSprite(
@@ -193,49 +193,49 @@ public class PanelMissionDescription : MonoBehaviour
 		fontAllies = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, 0.85f);
 		fontAllies.SetPosition(0.938f, yOffset + 0.0130f, -1.0f);
 		fontAllies.transform.parent = gameObject.transform;
-        fontAllies.SetColorMaterial(1);
+        fontAllies.SetColorMaterial(GameConfiguration.COLOR_BLUE);
 
 		fontEnemies = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, 0.85f);
 		fontEnemies.SetPosition(0.938f, yOffset + 0.0700f, -1.0f);
 		fontEnemies.transform.parent = gameObject.transform;
-        fontEnemies.SetColorMaterial(2);
+        fontEnemies.SetColorMaterial(GameConfiguration.COLOR_RED);
 
         fontPlayTime = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera);
         fontPlayTime.scale = 0.83f;
         fontPlayTime.transform.parent = gameObject.transform;
-        fontPlayTime.SetColorMaterial(5);
+        fontPlayTime.SetColorMaterial(GameConfiguration.COLOR_GREY);
 
         fontVictoryHeader = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera);    	
 		fontVictoryHeader.transform.parent = gameObject.transform;
         fontVictoryHeader.scale = 1.0f;
-        fontVictoryHeader.SetColorMaterial(3);
+        fontVictoryHeader.SetColorMaterial(GameConfiguration.COLOR_TEXT);
         fontVictoryHeader.SetText("Victory:");
 
         fontVictory = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, 0.9f);
         fontVictory.transform.parent = gameObject.transform;
-        fontVictory.SetColorMaterial(0);
+        fontVictory.SetColorMaterial(GameConfiguration.COLOR_WHITE);
 
         fontDefeatHeader = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera);    	
 		fontDefeatHeader.transform.parent = gameObject.transform;
         fontDefeatHeader.scale = 1.0f;
-        fontDefeatHeader.SetColorMaterial(3);
+        fontDefeatHeader.SetColorMaterial(GameConfiguration.COLOR_TEXT);
         fontDefeatHeader.SetText("Defeat:");
 
         fontDefeat = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, 0.9f);
         fontDefeat.transform.parent = gameObject.transform;
-        fontDefeat.SetColorMaterial(0);
+        fontDefeat.SetColorMaterial(GameConfiguration.COLOR_WHITE);
 
         fontRewardHeader = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera);    	
 		fontRewardHeader.transform.parent = gameObject.transform;
         fontRewardHeader.scale = 1.0f;
-        fontRewardHeader.SetColorMaterial(3);
+        fontRewardHeader.SetColorMaterial(GameConfiguration.COLOR_TEXT);
         fontRewardHeader.SetText("Rewards:");
 
         fontRewards = new FontBasic[MAX_REWARDS];
         for(int i=0; i<MAX_REWARDS; ++i){
             fontRewards[i] = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, 0.9f);
             fontRewards[i].transform.parent = gameObject.transform;
-            fontRewards[i].SetColorMaterial(0);
+            fontRewards[i].SetColorMaterial(GameConfiguration.COLOR_WHITE);
         }
 
     }

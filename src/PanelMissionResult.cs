@@ -130,17 +130,17 @@ public class PanelMissionResult : MonoBehaviour
 		fontTitle = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera);
 		fontTitle.scale = 1.0f;
 		fontTitle.transform.parent = gameObject.transform;
-		fontTitle.SetColorMaterial(3);
+		fontTitle.SetColorMaterial(GameConfiguration.COLOR_TEXT);
 		
 		fontPlaystyle = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera);
 		fontPlaystyle.scale = 0.85f;
 		fontPlaystyle.transform.parent = gameObject.transform;
-		fontPlaystyle.SetColorMaterial(9);
+		fontPlaystyle.SetColorMaterial(GameConfiguration.COLOR_HUD);
 		
 		fontPlaystyleNote = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera);
 		fontPlaystyleNote.scale = 0.65f;
 		fontPlaystyleNote.transform.parent = gameObject.transform;
-		fontPlaystyleNote.SetColorMaterial(8);
+		fontPlaystyleNote.SetColorMaterial(GameConfiguration.COLOR_GREY_DARK);
 		fontPlaystyleNote.SetText("(The play style analysis is still in its infancy. For now it's mainly meant to humor you.)");
 		fontPlaystyleNote.SetPosition(fontPlaystyleNote.GetCenterX(), 0.954f); 
 		
@@ -150,46 +150,46 @@ public class PanelMissionResult : MonoBehaviour
 		
 		fontDescription = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, 0.9f);
 		fontDescription.transform.parent = gameObject.transform;
-		fontDescription.SetColorMaterial(0);
+		fontDescription.SetColorMaterial(GameConfiguration.COLOR_WHITE);
 		
 		fontDescriptionLoss = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, 0.9f);
 		fontDescriptionLoss.transform.parent = gameObject.transform;
-		fontDescriptionLoss.SetColorMaterial(0);
+		fontDescriptionLoss.SetColorMaterial(GameConfiguration.COLOR_WHITE);
 		
 		fontHintsHeader = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera);
 		fontHintsHeader.transform.parent = gameObject.transform;
 		fontHintsHeader.scale = 1.1f;
-		fontHintsHeader.SetColorMaterial(3);
+		fontHintsHeader.SetColorMaterial(GameConfiguration.COLOR_TEXT);
 		fontHintsHeader.SetText("Hints");
 	
 		fontHints = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, 0.9f);
 		fontHints.transform.parent = gameObject.transform;
-		fontHints.SetColorMaterial(0);
+		fontHints.SetColorMaterial(GameConfiguration.COLOR_WHITE);
 		
 		fontRewardHeader = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera);
 		fontRewardHeader.transform.parent = gameObject.transform;
 		fontRewardHeader.scale = 1.0f;
-		fontRewardHeader.SetColorMaterial(3);
+		fontRewardHeader.SetColorMaterial(GameConfiguration.COLOR_TEXT);
 		fontRewardHeader.SetText("Rewards");
 
 		fontChestsHeader = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera);
 		fontChestsHeader.transform.parent = gameObject.transform;
 		fontChestsHeader.scale = 1.0f;
-		fontChestsHeader.SetColorMaterial(3);
+		fontChestsHeader.SetColorMaterial(GameConfiguration.COLOR_TEXT);
 		fontChestsHeader.SetText("Collected Chests");
 		
 		fontRewards = new FontBasic[MAX_REWARDS];
 		for (int i = 0; i < MAX_REWARDS; i++) {
 			fontRewards[i] = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, 0.85f);
 			fontRewards[i].transform.parent = gameObject.transform;
-			fontRewards[i].SetColorMaterial(0);
+			fontRewards[i].SetColorMaterial(GameConfiguration.COLOR_WHITE);
 		}
 	
 		fontChests = new FontBasic[MAX_CHESTS];
 		for (int i = 0; i < MAX_CHESTS; i++) {
 			fontChests[i] = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, 0.85f);
 			fontChests[i].transform.parent = gameObject.transform;
-			fontChests[i].SetColorMaterial(0);
+			fontChests[i].SetColorMaterial(GameConfiguration.COLOR_WHITE);
 		}
 		
 		spriteRating = mReg.factory.CreateScreenSprite(mReg, mReg.game.orthoCamera.camera, 1, 5, "rating.png");
@@ -199,12 +199,12 @@ public class PanelMissionResult : MonoBehaviour
 		fontRatingExplanation = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera);
 		fontRatingExplanation.scale = 0.83f;
 		fontRatingExplanation.transform.parent = gameObject.transform;
-		fontRatingExplanation.SetColorMaterial(0);
+		fontRatingExplanation.SetColorMaterial(GameConfiguration.COLOR_WHITE);
 		
 		fontPlayTime = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera);
 		fontPlayTime.scale = 0.83f;
 		fontPlayTime.transform.parent = gameObject.transform;
-		fontPlayTime.SetColorMaterial(5);
+		fontPlayTime.SetColorMaterial(GameConfiguration.COLOR_GREY);
 	}
 	
 	public void SetActive(bool flag) {
@@ -347,7 +347,7 @@ public class PanelMissionResult : MonoBehaviour
 
 			fontRatingExplanation.SetActive(true);
 			fontRatingExplanation.SetText(explanation, 0.8f, -0.002f);
-			fontRatingExplanation.SetColorMaterial(5);
+			fontRatingExplanation.SetColorMaterial(GameConfiguration.COLOR_GREY);
 			fontRatingExplanation.SetPosition(fontRatingExplanation.GetCenterX() - 0.01f, currPosY + 0.065f);
 
 			// The following sections start below the rating explanation rather than below the
@@ -462,7 +462,7 @@ public class PanelMissionResult : MonoBehaviour
 				// With no chests collected, the first slot shows "None" instead.
 				fontChests[0].SetText("None");
 				fontChests[0].SetPosition(fontChests[0].GetRightCenterX(), currPosY);
-				fontChests[0].SetColorMaterial(0);
+				fontChests[0].SetColorMaterial(GameConfiguration.COLOR_WHITE);
 			}
 			
 		}

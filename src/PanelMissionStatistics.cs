@@ -101,24 +101,24 @@ public class PanelMissionStatistics : MonoBehaviour
 		fontTitle = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera);
 		fontTitle.scale = 1f;
 		fontTitle.transform.parent = gameObject.transform;
-		fontTitle.SetColorMaterial(3);
+		fontTitle.SetColorMaterial(GameConfiguration.COLOR_TEXT);
 
 		fontPlaystyle = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera);
 		fontPlaystyle.scale = SCALE_TEXT;
 		fontPlaystyle.transform.parent = gameObject.transform;
-		fontPlaystyle.SetColorMaterial(9);
+		fontPlaystyle.SetColorMaterial(GameConfiguration.COLOR_HUD);
 		
 		fontPlaystyleNote = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera);
 		fontPlaystyleNote.scale = .65f;
 		fontPlaystyleNote.transform.parent = gameObject.transform;
-		fontPlaystyleNote.SetColorMaterial(8);
+		fontPlaystyleNote.SetColorMaterial(GameConfiguration.COLOR_GREY_DARK);
 		fontPlaystyleNote.SetText("(The play style analysis is still in its infancy. For now it's mainly meant to humor you.)");
 		fontPlaystyleNote.SetPosition(fontPlaystyleNote.GetCenterX(), 0.954f, -1f);
 
 		fontPlayTime = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera);
 		fontPlayTime.scale = .83f;
 		fontPlayTime.transform.parent = gameObject.transform;
-		fontPlayTime.SetColorMaterial(5);
+		fontPlayTime.SetColorMaterial(GameConfiguration.COLOR_GREY);
 
 		// The 26 slots are filled by index in InitEntries, so the array size and those assignments
 		// must change together.
@@ -189,84 +189,84 @@ public class PanelMissionStatistics : MonoBehaviour
 		fontSpawnLvl.SetPosition(0.78f - fontSpawnLvl.GetWidthInScreenSpace() - 0.01f, 0.067f, -1f);
 
 		fontStats[0].SetText("Turns played: " + mReg.sm.GetCurrentScenarioStats().statTurns);
-		fontStats[0].SetColorMaterial(3);
+		fontStats[0].SetColorMaterial(GameConfiguration.COLOR_TEXT);
 
 		// The total counts chests still on the map plus those already collected. If 2 were taken
 		// and 3 remain, this shows "2/5".
 		fontStats[1].SetText("Chests collected: " + mReg.sm.GetCurrentScenarioStats().statChestsCollected + "/" + (mReg.charList.GetNoOfChests() + mReg.sm.GetCurrentScenarioStats().statChestsCollected));
-		fontStats[1].SetColorMaterial(3);
+		fontStats[1].SetColorMaterial(GameConfiguration.COLOR_TEXT);
 
 		fontStats[2].SetText("Silver looted: " + mReg.sm.GetCurrentScenarioStats().statGoldLooted);
-		fontStats[2].SetColorMaterial(3);
+		fontStats[2].SetColorMaterial(GameConfiguration.COLOR_TEXT);
 
 		fontStats[3].SetText("Items looted: " + mReg.sm.GetCurrentScenarioStats().statItemsLooted);
-		fontStats[3].SetColorMaterial(3);
+		fontStats[3].SetColorMaterial(GameConfiguration.COLOR_TEXT);
 
 		fontStats[4].SetText("Employed allies: " + mReg.sm.GetCurrentScenarioStats().statEmployedAllies);
-		fontStats[4].SetColorMaterial(1);
+		fontStats[4].SetColorMaterial(GameConfiguration.COLOR_BLUE);
 
 		fontStats[5].SetText("Employed opponents: " + mReg.sm.GetCurrentScenarioStats().statEmployedEnemies);
-		fontStats[5].SetColorMaterial(2);
+		fontStats[5].SetColorMaterial(GameConfiguration.COLOR_RED);
 
 		fontStats[6].SetText("Defeated opponents: " + mReg.sm.GetCurrentScenarioStats().statNoOfKills);
-		fontStats[6].SetColorMaterial(1);
+		fontStats[6].SetColorMaterial(GameConfiguration.COLOR_BLUE);
 
 		fontStats[7].SetText("Defeated allies: " + mReg.sm.GetCurrentScenarioStats().statNoOfDeaths);
-		fontStats[7].SetColorMaterial(2);
+		fontStats[7].SetColorMaterial(GameConfiguration.COLOR_RED);
 
 		fontStats[8].SetText("Attacked opponents (direct): " + mReg.sm.GetCurrentScenarioStats().statNoOfAttacks);
-		fontStats[8].SetColorMaterial(1);
+		fontStats[8].SetColorMaterial(GameConfiguration.COLOR_BLUE);
 
 		fontStats[9].SetText("Attacked allies (direct): " + mReg.sm.GetCurrentScenarioStats().statNoOfTimesAttacked);
-		fontStats[9].SetColorMaterial(2);
+		fontStats[9].SetColorMaterial(GameConfiguration.COLOR_RED);
 
 		fontStats[10].SetText("Total direct dmg done: " + mReg.sm.GetCurrentScenarioStats().statTotalDamageDirect);
-		fontStats[10].SetColorMaterial(1);
+		fontStats[10].SetColorMaterial(GameConfiguration.COLOR_BLUE);
 
 		fontStats[11].SetText("Total direct dmg taken: " + mReg.sm.GetCurrentScenarioStats().statTotalHPLoss);
-		fontStats[11].SetColorMaterial(2);
+		fontStats[11].SetColorMaterial(GameConfiguration.COLOR_RED);
 
 		fontStats[12].SetText("Total retaliation dmg done: " + mReg.sm.GetCurrentScenarioStats().statTotalDamageRetaliate);
-		fontStats[12].SetColorMaterial(1);
+		fontStats[12].SetColorMaterial(GameConfiguration.COLOR_BLUE);
 
 		fontStats[13].SetText("Total retaliation dmg taken: " + mReg.sm.GetCurrentScenarioStats().statTotalHPLossRetaliate);
-		fontStats[13].SetColorMaterial(2);
+		fontStats[13].SetColorMaterial(GameConfiguration.COLOR_RED);
 
 		fontStats[14].SetText("Max damage done: " + mReg.sm.GetCurrentScenarioStats().statMaxDamage + " (" + mReg.sm.GetCurrentScenarioStats().statMaxDamageDoneBy + ")");
-		fontStats[14].SetColorMaterial(1);
+		fontStats[14].SetColorMaterial(GameConfiguration.COLOR_BLUE);
 
 		fontStats[15].SetText("Max damage done: " + mReg.sm.GetCurrentScenarioStats().statMaxDamageReceived + " (" + mReg.sm.GetCurrentScenarioStats().statMaxDamageReceivedBy + ")");
-		fontStats[15].SetColorMaterial(2);
+		fontStats[15].SetColorMaterial(GameConfiguration.COLOR_RED);
 
 		fontStats[16].SetText("HP healing (allies): " + mReg.sm.GetCurrentScenarioStats().statHealingAlly);
-		fontStats[16].SetColorMaterial(1);
+		fontStats[16].SetColorMaterial(GameConfiguration.COLOR_BLUE);
 
 		fontStats[17].SetText("HP healing (opponents): " + mReg.sm.GetCurrentScenarioStats().statHealingEnemy);
-		fontStats[17].SetColorMaterial(2);		
+		fontStats[17].SetColorMaterial(GameConfiguration.COLOR_RED);		
 
 		fontStats[18].SetText("Units affected by skills: " + mReg.sm.GetCurrentScenarioStats().statAlliesAffectedBySkills);
-		fontStats[18].SetColorMaterial(1);
+		fontStats[18].SetColorMaterial(GameConfiguration.COLOR_BLUE);
 
 		fontStats[19].SetText("Units affected by skills: " + mReg.sm.GetCurrentScenarioStats().statEnemiesAffectedBySkills);
-		fontStats[19].SetColorMaterial(2);
+		fontStats[19].SetColorMaterial(GameConfiguration.COLOR_RED);
 
 		fontStats[20].SetText("Moved distance (allies): " + mReg.sm.GetCurrentScenarioStats().statAlliesMoved);
-		fontStats[20].SetColorMaterial(1);
+		fontStats[20].SetColorMaterial(GameConfiguration.COLOR_BLUE);
 
 		fontStats[21].SetText("Moved distance (opponents): " + mReg.sm.GetCurrentScenarioStats().statEnemiesMoved);
-		fontStats[21].SetColorMaterial(2);
+		fontStats[21].SetColorMaterial(GameConfiguration.COLOR_RED);
 
 		fontStats[22].SetText("Outposts conquered: " + mReg.sm.GetCurrentScenarioStats().statOutpostsConquered);
-		fontStats[22].SetColorMaterial(1);
+		fontStats[22].SetColorMaterial(GameConfiguration.COLOR_BLUE);
 
 		fontStats[23].SetText("Outposts lost: " + mReg.sm.GetCurrentScenarioStats().statOutpostsLost);
-		fontStats[23].SetColorMaterial(2);
+		fontStats[23].SetColorMaterial(GameConfiguration.COLOR_RED);
 
 		fontStats[24].SetText("Pillars conquered: " + mReg.sm.GetCurrentScenarioStats().statPillarsConquered);
-		fontStats[24].SetColorMaterial(1);
+		fontStats[24].SetColorMaterial(GameConfiguration.COLOR_BLUE);
 
 		fontStats[25].SetText("Pillars lost: " + mReg.sm.GetCurrentScenarioStats().statPillarsLost);
-		fontStats[25].SetColorMaterial(2);
+		fontStats[25].SetColorMaterial(GameConfiguration.COLOR_RED);
 	}
 
 	/// <summary>

@@ -65,7 +65,7 @@ public class PanelOptimizeArmy : MonoBehaviour
 		
 		fontHeader = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, 0.9f);
 		fontHeader.transform.parent = gameObject.transform;
-		fontHeader.SetColorMaterial(3);
+		fontHeader.SetColorMaterial(GameConfiguration.COLOR_TEXT);
 		fontHeader.SetText("Optimize Army");
 		fontHeader.SetPosition(fontHeader.GetCenterX(), 0.016f, -1);
 
@@ -178,26 +178,26 @@ public class PanelOptimizeArmy : MonoBehaviour
 		
 		if (canAllDistribute) {
 			btnDistributeSkillPoints.SetStateDisabledWithGrayColor();
-    		fontDistributeSkillPoints.SetColorMaterial(5);
+    		fontDistributeSkillPoints.SetColorMaterial(GameConfiguration.COLOR_GREY);
 		} else {
 			btnDistributeSkillPoints.SetStateBlackAndWhite();
-    		fontDistributeSkillPoints.SetColorMaterial(0);
+    		fontDistributeSkillPoints.SetColorMaterial(GameConfiguration.COLOR_WHITE);
 		}
 
 		if (allOptimizedBestStats) {
 			btnOptimizeBestStats.SetStateDisabledWithGrayColor();
-    		fontOptimizeBestStats.SetColorMaterial(5);
+    		fontOptimizeBestStats.SetColorMaterial(GameConfiguration.COLOR_GREY);
 		} else {
 			btnOptimizeBestStats.SetStateBlackAndWhite();
-			fontOptimizeBestStats.SetColorMaterial(0);
+			fontOptimizeBestStats.SetColorMaterial(GameConfiguration.COLOR_WHITE);
 		}
 		
 		if (allOptimizedKeepType) {
 			btnOptimizeKeepType.SetStateDisabledWithGrayColor();
-			fontOptimizeKeepType.SetColorMaterial(5);
+			fontOptimizeKeepType.SetColorMaterial(GameConfiguration.COLOR_GREY);
 		} else {
 			btnOptimizeKeepType.SetStateBlackAndWhite();
-			fontOptimizeKeepType.SetColorMaterial(0);
+			fontOptimizeKeepType.SetColorMaterial(GameConfiguration.COLOR_WHITE);
 		}
 				
 		// Icon priority: frame 2 for unspent skill points, then frame 1 for equipment not

@@ -339,13 +339,13 @@ public class PanelTalk : MonoBehaviour
         // set color styling to add at least some visual distinction between Ally, Enemy (these guys give tutorials rather than get them), modestly paint support STILL WHITE! No change of colors for story characters
         if(true == chrNextSpeaker.IsAlly())
         {
-          this.fontSpeakerName.SetColorMaterial(1);
+          this.fontSpeakerName.SetColorMaterial(GameConfiguration.COLOR_BLUE);
         } else if(true == chrNextSpeaker.IsEnemy())
         {
-          this.fontSpeakerName.SetColorMaterial(2);
+          this.fontSpeakerName.SetColorMaterial(GameConfiguration.COLOR_RED);
         } else
         {
-          this.fontSpeakerName.SetColorMaterial(3);
+          this.fontSpeakerName.SetColorMaterial(GameConfiguration.COLOR_TEXT);
         }
 
         // Centres the name over the portrait: x = portrait x + (portrait width - name width) / 2.
