@@ -63,7 +63,7 @@ public class SPMHoldPosition : SPM {
 			}
 			// The D-Phy buff never lifts the target above 70; e.g. bonus 20 and D-Phy 60 give only
 			// 10, and D-Phy 70 or more gives 0.
-			int effectiveDefReduction = UnityEngine.Mathf.Min (bonus, UnityEngine.Mathf.Max (0, 70 - chrTarget.GetDefPhy ()));
+			int effectiveDefBonus = UnityEngine.Mathf.Min (bonus, UnityEngine.Mathf.Max (0, 70 - chrTarget.GetDefPhy ()));
 			// Retaliation gets four times the Pow bonus; Pow 40 at level 0 gives bonus 8 and Ret
 			// 32.
 			int retBonus = bonus * 4;
@@ -71,10 +71,10 @@ public class SPMHoldPosition : SPM {
 			// stacking it.
 			mReg.buffList.RemoveBuffs (chrTarget, 9);
 			mReg.buffList.AddBuff (new Buff (chrTarget, chrActor.GetFaction (), 9, retBonus, 2));
-			mReg.buffList.AddBuff (new Buff (chrTarget, chrActor.GetFaction (), 4, effectiveDefReduction, 1));
+			mReg.buffList.AddBuff (new Buff (chrTarget, chrActor.GetFaction (), 4, effectiveDefBonus, 1));
 			mReg.cmdQueue.AddEffect (chrActor, 219, flagPlaySound, chrTarget.GetX (), chrTarget.GetY (), null, null, null, false);
 			mReg.cmdQueue.AddEffect (chrActor, 10, flagPlaySound, chrTarget.GetX (), chrTarget.GetY (), "Ret%", retBonus, false, false);
-			mReg.cmdQueue.AddEffect (chrActor, 10, flagPlaySound, chrTarget.GetX (), chrTarget.GetY (), "D-Phy%", effectiveDefReduction, false, false);
+			mReg.cmdQueue.AddEffect (chrActor, 10, flagPlaySound, chrTarget.GetX (), chrTarget.GetY (), "D-Phy%", effectiveDefBonus, false, false);
 		} catch {
 		}
 	}

@@ -59,24 +59,24 @@ public class SPMPray : SPM
 			// turns.
 			if (sLevel > 0)
 			{
-				// Positive value despite the name. Example: Pow 35 gives 35*2/7 = 10.
-				int	debuffPow = chrActorPow * 2 / 7;
-				mReg.buffList.AddBuff(new Buff(chrTarget, chrActor.GetFaction(), (byte) 3, debuffPow, 2));
-				mReg.cmdQueue.AddEffectLowestPrio(chrActor, 10, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), "Pow", debuffPow, true, false);
+				// Example: Pow 35 gives 35*2/7 = 10.
+				int	buffPow = chrActorPow * 2 / 7;
+				mReg.buffList.AddBuff(new Buff(chrTarget, chrActor.GetFaction(), (byte) 3, buffPow, 2));
+				mReg.cmdQueue.AddEffectLowestPrio(chrActor, 10, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), "Pow", buffPow, true, false);
 			}
 			
 			if (sLevel > 1)
 			{
-				int	debuffRet = chrActorPow / 2;
-				mReg.buffList.AddBuff(new Buff(chrTarget, chrActor.GetFaction(), (byte) 9, debuffRet, 2));
-				mReg.cmdQueue.AddEffectLowestPrio(chrActor, 10, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), "Ret", debuffRet, true, false);
+				int	buffRet = chrActorPow / 2;
+				mReg.buffList.AddBuff(new Buff(chrTarget, chrActor.GetFaction(), (byte) 9, buffRet, 2));
+				mReg.cmdQueue.AddEffectLowestPrio(chrActor, 10, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), "Ret", buffRet, true, false);
 			}
 			
 			if (sLevel > 2)
 			{
-				int	debuffAtk = chrActorPow * 2 / 7;
-				mReg.buffList.AddBuff(new Buff(chrTarget, chrActor.GetFaction(), (byte) 2, debuffAtk, 2));
-				mReg.cmdQueue.AddEffectLowestPrio(chrActor, 10, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), "Atk", debuffAtk, true, false);
+				int	buffAtk = chrActorPow * 2 / 7;
+				mReg.buffList.AddBuff(new Buff(chrTarget, chrActor.GetFaction(), (byte) 2, buffAtk, 2));
+				mReg.cmdQueue.AddEffectLowestPrio(chrActor, 10, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), "Atk", buffAtk, true, false);
 			}
 		}
 		catch {}

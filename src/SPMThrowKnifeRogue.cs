@@ -97,12 +97,12 @@ public class SPMThrowKnifeRogue : SPM
 				break;
 			}
 			int rnd = Randomizer.getInt(1, 100);
-			int hideFailureChance = Mathf.Max(0, 90 - SPM.mReg.ce.GetHideFailureChance(chrActor, chrActor.GetXY(), SPMFactory.Create(SPM.mReg, 4).GetSkillLevel(chrActor)));
-			// Despite its name, this flag being true means the hide succeeded. The attack is then
-			// made without a counter, and the thrower is hidden.
-			bool flagCounterPossible = rnd <= hideFailureChance;
-			SPM.mReg.ce.Attack(chrActor, chr, chrActor.GetAtk() * factor / 100, chrActor.GetAtkType(), 113, !flagCounterPossible, true, true);
-			if (flagCounterPossible)
+			int hideChance = Mathf.Max(0, 90 - SPM.mReg.ce.GetHideFailureChance(chrActor, chrActor.GetXY(), SPMFactory.Create(SPM.mReg, 4).GetSkillLevel(chrActor)));
+			// True when the hide succeeds: the attack is then made without a counter, and the
+			// thrower is hidden.
+			bool effHide = rnd <= hideChance;
+			SPM.mReg.ce.Attack(chrActor, chr, chrActor.GetAtk() * factor / 100, chrActor.GetAtkType(), 113, !effHide, true, true);
+			if (effHide)
 			{
 				SPM.mReg.cmdQueue.AddEffect(chrActor, 211, flagPlaySound, chrActor.GetX(), chrActor.GetY(), null, null, null, false);
 				SPM.mReg.cmdQueue.SetHidden(chrActor, true);
@@ -112,7 +112,7 @@ public class SPMThrowKnifeRogue : SPM
 				SPM.mReg.cmdQueue.AddEffect(chrActor, 0, flagPlaySound, chrActor.GetX(), chrActor.GetY(), string.Concat(new object[]
 				{
 					" (",
-					hideFailureChance,
+					hideChance,
 					"% success)"
 				}), null, null, false);
 			}

@@ -59,24 +59,24 @@ public class SPMUnhorse : SPM
 		try
 		{
 			Char chr = SPM.mReg.charList.Get(target);
-			int powPercent = 0;
+			int atkPercent = 0;
 			if (this.GetSkillLevel(chrActor) >= 3)
 			{
-				powPercent = 135;
+				atkPercent = 135;
 			}
 			else if (this.GetSkillLevel(chrActor) >= 2)
 			{
-				powPercent = 120;
+				atkPercent = 120;
 			}
 			else if (this.GetSkillLevel(chrActor) >= 1)
 			{
-				powPercent = 110;
+				atkPercent = 110;
 			}
 			else if (this.GetSkillLevel(chrActor) == 0)
 			{
-				powPercent = 105;
+				atkPercent = 105;
 			}
-			int Dmg = chrActor.GetAtk() * powPercent / 100;
+			int Dmg = chrActor.GetAtk() * atkPercent / 100;
 			int atkType = chrActor.GetAtkType();
 			// The 130% multiplier applies after the level factor. With Atk 100 at level 3, the
 			// result is 135 and then 175. At level 3 the attack type also becomes 4.

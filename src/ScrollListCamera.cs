@@ -269,8 +269,8 @@ public class ScrollListCamera : MonoBehaviour
 		startDragY = mouseY;
         
         // dragging character list?
-        float x = (y - SLIDER_FROM) / (SLIDER_TO - SLIDER_FROM);
-        float cy = Mathf.Clamp(-lowerYBoundary * x, -lowerYBoundary, 0f);
+        float factor = (y - SLIDER_FROM) / (SLIDER_TO - SLIDER_FROM);
+        float cy = Mathf.Clamp(-lowerYBoundary * factor, -lowerYBoundary, 0f);
         newPos.Set(0f, cy, cameraZ);
         myTransform.position = newPos;
         
