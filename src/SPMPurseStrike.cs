@@ -83,7 +83,7 @@ public class SPMPurseStrike : SPM
 			int dmgSilver = 0;
 			string hudText = string.Empty;
 			// Only races up to Race.TYPE_MAX carry silver; others yield zero.
-			if (chrTarget.GetRace() <= (int) Race.TYPE_MAX)
+			if (chrTarget.GetRace() <= Race.TYPE_MAX)
 				dmgSilver = Randomizer.getInt((2 + (powMod/2)), (powMod + 2));
 				
 			if (Faction.IsWarBetween(chrActor.GetFaction(), chrTarget.GetFaction()))

@@ -36,7 +36,7 @@ public class SPMRetreat : SPM
 		if (chr == null)
 			return this.name;
 		
-		if (chr.GetRace() == (int) Race.BOSS)
+		if (chr.GetRace() == Race.BOSS)
 			return "Flee";
 		else
 			return this.name;

@@ -8,8 +8,8 @@ public class SPMInferno : SPM {
 
     targetType = 1;
     aiUsage = true;
-    rangeType = (byte)(11);
-    aoeType = (byte)3;
+    rangeType = 11;
+    aoeType = 3;
 
     mp = 45;
 
@@ -74,8 +74,8 @@ public class SPMSpotHidden : SPM {
 
     targetType = 2;
     aiUsage = false;
-    rangeType = (byte)(11);
-    aoeType = (byte)3;
+    rangeType = 11;
+    aoeType = 3;
 
     mp = 10;
 
@@ -145,8 +145,8 @@ public class SPMFeastBlood : SPM {
 
     targetType = 1;
     aiUsage = true;
-    rangeType = (byte)(1);
-    aoeType = (byte)1;
+    rangeType = 1;
+    aoeType = 1;
 
     mp = 32;
 
@@ -231,8 +231,8 @@ public class SPMPurseShot : SPM {
 
     targetType = 1;
     aiUsage = false;
-    rangeType = (byte)(5);
-    aoeType = (byte)1;
+    rangeType = 5;
+    aoeType = 1;
 
     name = "Purse Shot";
     description  = "Nicks some silver (Pow) while attacking with 75% Atk damage";
@@ -296,7 +296,7 @@ public class SPMPurseShot : SPM {
       Char.SetSilver(Char.GetSilver() + silver);
       // The label shows a signed amount, so a loss reads as a negative number.
       s = silver + " Silver";
-      mReg.cmdQueue.AddEffectLowerPrio(chrActor, (short)( 5), flagPlaySound, targetChr.GetX(), targetChr.GetY(), s, 3, false, false);
+      mReg.cmdQueue.AddEffectLowerPrio(chrActor, 5, flagPlaySound, targetChr.GetX(), targetChr.GetY(), s, 3, false, false);
     } catch {}
   }
 }
@@ -308,8 +308,8 @@ public class SPMFearShot : SPM {
 
     targetType = 1;
     aiUsage = true;
-    rangeType = (byte)(5);
-    aoeType = (byte)1;
+    rangeType = 5;
+    aoeType = 1;
 
     name = "Fear Shot";
     description  = "A shot (Atk) with a small chance to end the opponent's turn (Pow)";
@@ -369,8 +369,8 @@ public class SPMSayGoodbye : SPM {
 
     targetType = 1;
     aiUsage = true;
-    rangeType = (byte)(0);
-    aoeType = (byte)2;
+    rangeType = 0;
+    aoeType = 2;
 
     mp = 2;
 
@@ -449,8 +449,8 @@ public class SPMHolyFire : SPM {
 
     targetType = 1;
     aiUsage = true;
-    rangeType = (byte)(3);
-    aoeType = (byte)1;
+    rangeType = 3;
+    aoeType = 1;
 
     name = "Holy Fire";
     description  = "80% Atk + 15% Pow damage especially effective vs undead (+20%)";
@@ -519,8 +519,8 @@ public class SPMStealthShot : SPM {
 
     targetType = 1;
     aiUsage = true;
-    rangeType = (byte)(5);
-    aoeType = (byte)1;
+    rangeType = 5;
+    aoeType = 1;
 
     mp = 15;
 
@@ -597,8 +597,8 @@ public class SPMMagicMissile : SPM {
 
     targetType = 1;
     aiUsage = true;
-    rangeType = (byte)(3);
-    aoeType = (byte)1;
+    rangeType = 3;
+    aoeType = 1;
 
     name = "Missiles";
     description  = "Magic Missiles with 25% Pow + 20% Atk damage";
@@ -692,8 +692,8 @@ public class SPMFearStrike : SPM {
 
     targetType = 1;
     aiUsage = true;
-    rangeType = (byte)(1);
-    aoeType = (byte)1;
+    rangeType = 1;
+    aoeType = 1;
 
     name = "Fear Strike";
     description  = "A strike (Atk) with a small chance to end the opponent's turn (Pow)";
@@ -751,8 +751,8 @@ public class SPMSendHome : SPM {
 
     targetType = 2;
     aiUsage = false;
-    rangeType = (byte)(1);
-    aoeType = (byte)1;
+    rangeType = 1;
+    aoeType = 1;
 
     name = "Send Home";
     description  = "Sends an ally unit that hasn't moved yet home to the outpost";
@@ -831,8 +831,8 @@ public class SPMThrowKnife : SPM {
 
     targetType = 1;
     aiUsage = true;
-    rangeType = (byte)(2);
-    aoeType = (byte)1;
+    rangeType = 2;
+    aoeType = 1;
 
     mp = 8;
 
@@ -897,8 +897,8 @@ public class SPMPrepare : SPM {
 
     targetType = 2;
     aiUsage = true;
-    rangeType = (byte)(0);
-    aoeType = (byte)1;
+    rangeType = 0;
+    aoeType = 1;
 
     name = "Prepare";
     description  = "Mov +1 for the next turn (Pow)";
@@ -974,8 +974,8 @@ public class SPMPoisonShot : SPM {
 
     targetType = 1;
     aiUsage = true;
-    rangeType = (byte)(5);
-    aoeType = (byte)1;
+    rangeType = 5;
+    aoeType = 1;
 
     name = "Poison Shot";
     description  = "A shot (Atk) with a chance to poison a unit (opponent D-Phy)";

@@ -582,7 +582,7 @@ public abstract class ScreenFontBaseClass : MonoBehaviour
 	{
 		// The sheet row is the offset divided by the sheet width in pixels, plus the colour, which
 		// moves down by whole rows.
-		int index = (int)( GetCharOffsetWithoutLineBreak( c ) / LINE_BREAK_AT_PIXEL ) + color;
+		int index = ( GetCharOffsetWithoutLineBreak( c ) / LINE_BREAK_AT_PIXEL ) + color;
 		
 		// UV v runs from the bottom, so the row index is flipped.
 		return uvHeightChar * (NUMBER_OR_ROWS - 1 - index);

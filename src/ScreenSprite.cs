@@ -162,14 +162,12 @@ public class ScreenSprite : MonoBehaviour {
 	/// </summary>
 	public float GetCenterX ()
 	{
-		float center = (screenWidthWorld / 2 - frameWidth / 2) / screenWidthWorld;
-		return center;
+		return (screenWidthWorld / 2 - frameWidth / 2) / screenWidthWorld;
 	}
 	
 	public float GetCenterY ()
 	{
-		float center = (screenHeightWorld / 2 - frameHeight / 2) / screenHeightWorld;
-		return center;
+		return (screenHeightWorld / 2 - frameHeight / 2) / screenHeightWorld;
 	}
 	
 	public float GetWidthInScreenSpace ()

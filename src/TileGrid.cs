@@ -47,8 +47,8 @@ public class TileGrid : MonoBehaviour
 		
 		// Rounds up so that a partial edge block still gets its own block; for example 10 rows
 		// with blockSize 4 gives 3 block rows.
-		int blocksRowCount = (int)(mGridRowsCount / blockSize) + (mGridRowsCount % blockSize > 0 ? 1 : 0);
-		int blocksColCount = (int)(mGridColsCount / blockSize) + (mGridColsCount % blockSize > 0 ? 1 : 0);
+		int blocksRowCount = (mGridRowsCount / blockSize) + (mGridRowsCount % blockSize > 0 ? 1 : 0);
+		int blocksColCount = (mGridColsCount / blockSize) + (mGridColsCount % blockSize > 0 ? 1 : 0);
 		
 		for( int tileBlockCol = 1; tileBlockCol <= blocksColCount; ++tileBlockCol )
 		{

@@ -7,20 +7,17 @@ public class XScreen : MonoBehaviour {
 		// The depth is taken from the camera's distance to z = 0, so the point lands on that plane
 		// when the camera looks along the Z axis.
 		screenPos.z = Mathf.Abs(usedCamera.transform.position.z);
-		Vector3 worldPos = usedCamera.ScreenToWorldPoint(screenPos);
-		return worldPos;
+		return usedCamera.ScreenToWorldPoint(screenPos);
 	}
 	
 	public static Vector3 GetTopLeftCornerWorldPoint(Camera usedCamera)
 	{
-		Vector3 worldPos = usedCamera.ViewportToWorldPoint(new Vector3(0f, 1f, Mathf.Abs(usedCamera.transform.position.z)));
-		return worldPos;
+		return usedCamera.ViewportToWorldPoint(new Vector3(0f, 1f, Mathf.Abs(usedCamera.transform.position.z)));
 	}
 
 	public static Vector3 GetBottomRightCornerWorldPoint(Camera usedCamera)
 	{
-		Vector3 worldPos = usedCamera.ViewportToWorldPoint(new Vector3(1f, 0f, Mathf.Abs(usedCamera.transform.position.z)));
-		return worldPos;
+		return usedCamera.ViewportToWorldPoint(new Vector3(1f, 0f, Mathf.Abs(usedCamera.transform.position.z)));
 	}
 
 	public static float GetViewWidthWorldPoint(Camera usedCamera)
