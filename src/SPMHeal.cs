@@ -3,7 +3,7 @@ public class SPMHeal : SPM {
 	private SPMHeal (SystemRegistry reg, int id) : base (reg)
 	{
 		this.id = id;
-		this.targetType = 2;
+		this.targetType = TARGET_TYPE_FRIEND;
 		this.aiUsage = true;
 		this.rangeType = 11;
 		this.aoeType = 1;

@@ -3,7 +3,7 @@ public class SPMHoldPosition : SPM {
 	private SPMHoldPosition (SystemRegistry reg, int id) : base (reg)
 	{
 		this.id = id;
-		this.targetType = 2;
+		this.targetType = TARGET_TYPE_FRIEND;
 		this.aiUsage = true;
 		this.rangeType = 0;
 		this.aoeType = 1;

@@ -9,7 +9,7 @@ public class SPMIntervention : SPM
 	private SPMIntervention(SystemRegistry reg, int id) : base(reg)
 	{
 		this.id = id;
-		this.targetType = 2;
+		this.targetType = TARGET_TYPE_FRIEND;
 		this.aiUsage = true;
 		
 		this.rangeType = 11;

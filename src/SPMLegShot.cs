@@ -10,7 +10,7 @@ public class SPMLegShot : SPM
 	private SPMLegShot(SystemRegistry reg, int id) : base(reg)
 	{
 		this.id = id;
-		this.targetType = 1;
+		this.targetType = TARGET_TYPE_FOE;
 		this.aiUsage = true;
 		
 		this.rangeType = 5;

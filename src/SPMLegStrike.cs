@@ -9,7 +9,7 @@ public class SPMLegStrike : SPM
 	private SPMLegStrike(SystemRegistry reg, int id) : base(reg)
 	{
 		this.id = id;
-		this.targetType = 1;
+		this.targetType = TARGET_TYPE_FOE;
 		this.aiUsage = true;
 		
 		this.rangeType = 1;

@@ -7,7 +7,7 @@ using UnityEngine;
 public class SPMMagicShield : SPM {
 	private SPMMagicShield(SystemRegistry reg, int id):base(reg) {
 		this.id = id;
-		this.targetType = 2;
+		this.targetType = TARGET_TYPE_FRIEND;
 		this.aiUsage = false;
 		this.rangeType = 10;
 		this.mp = 6;

@@ -11,7 +11,7 @@ public class SPMMassMissile : SPM
 	private SPMMassMissile(SystemRegistry reg, int id) : base(reg)
 	{
 		this.id = id;
-		this.targetType = 1;
+		this.targetType = TARGET_TYPE_FOE;
 		this.aiUsage = true;
 		this.rangeType = 11;
 		this.aoeType = 2;

@@ -9,7 +9,7 @@ public class SPMPhysicalShot : SPM
 	private SPMPhysicalShot(SystemRegistry reg, int id) : base(reg)
 	{
 		this.id = id;
-		this.targetType = 1;
+		this.targetType = TARGET_TYPE_FOE;
 		this.aiUsage = true;
 		
 		this.rangeType = 5;

@@ -6,7 +6,7 @@ using UnityEngine;
 public class SPMPowerStrike : SPM {
 	private SPMPowerStrike(SystemRegistry reg, int id):base(reg) {
 		this.id = id;
-		this.targetType = 1;
+		this.targetType = TARGET_TYPE_FOE;
 		this.aiUsage = true;
 		this.rangeType = SPM.RANGE_TYPE_1_ADJACENT;
 		this.aoeType = 1;

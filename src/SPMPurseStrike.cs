@@ -9,7 +9,7 @@ public class SPMPurseStrike : SPM
 	private SPMPurseStrike(SystemRegistry reg, int id) : base(reg)
 	{
 		this.id = id;
-		this.targetType = 1;
+		this.targetType = TARGET_TYPE_FOE;
 		this.aiUsage = false;
 		
 		this.rangeType = 1;

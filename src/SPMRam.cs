@@ -12,7 +12,7 @@ public class SPMRam : SPM
 	private SPMRam(SystemRegistry reg, int id) : base(reg)
 	{
 		this.id = id;
-		this.targetType = 1;
+		this.targetType = TARGET_TYPE_FOE;
 		this.aiUsage = true;
 		this.rangeType = 8;
 		this.aoeType = 1;

@@ -11,7 +11,7 @@ public class SPMRemedy : SPM
 	private SPMRemedy(SystemRegistry reg, int id) : base(reg)
 	{
 		this.id = id;
-		this.targetType = 2;
+		this.targetType = TARGET_TYPE_FRIEND;
 		this.aiUsage = true;
 		this.rangeType = 0;
 		this.name = "Remedy";

@@ -12,7 +12,7 @@ public class SPMReplace : SPM
 	private SPMReplace(SystemRegistry reg, int id) : base(reg)
 	{
 		this.id = id;
-		this.targetType = 2;
+		this.targetType = TARGET_TYPE_FRIEND;
 		this.aiUsage = false;
 		this.rangeType = 0;
 		this.aoeType = 1;

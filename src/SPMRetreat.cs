@@ -9,7 +9,7 @@ public class SPMRetreat : SPM
 	private SPMRetreat(SystemRegistry reg, int id) : base(reg)
 	{
 		this.id = id;
-		this.targetType = 2;
+		this.targetType = TARGET_TYPE_FRIEND;
 		this.aiUsage = false;
 		
 		this.rangeType = 0;

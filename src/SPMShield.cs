@@ -7,7 +7,7 @@ using UnityEngine;
 public class SPMShield : SPM {
 	private SPMShield(SystemRegistry reg, int id):base(reg) {
 		this.id = id;
-		this.targetType = 2;
+		this.targetType = TARGET_TYPE_FRIEND;
 		this.aiUsage = true;
 		this.rangeType = 0;
 		this.name = "Shield Allies";

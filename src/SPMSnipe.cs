@@ -10,7 +10,7 @@ public class SPMSnipe : SPM
 	private SPMSnipe(SystemRegistry reg, int id) : base(reg)
 	{
 		this.id = id;
-		this.targetType = 1;
+		this.targetType = TARGET_TYPE_FOE;
 		this.aiUsage = true;
 		this.rangeType = 5;
 		this.aoeType = 1;

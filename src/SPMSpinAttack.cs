@@ -3,7 +3,7 @@ public class SPMSpinAttack : SPM {
 	private SPMSpinAttack (SystemRegistry reg, int id) : base (reg)
 	{
 		this.id = id;
-		this.targetType = 1;
+		this.targetType = TARGET_TYPE_FOE;
 		this.aiUsage = true;
 		this.rangeType = 0;
 		this.aoeType = 2;
@@ -100,7 +100,7 @@ public class SPMSpinAttack : SPM {
 				// Friendly-fire rules skip targets unless the option allows both friendly fire and
 				// support.
 				if (GameOptions.flagFriendlyFire != GameOptions.TSST_2_ENABLE_FF_AND_SUPPORT) {
-					if (GetTargetType () == 2 && Faction.IsWarBetween (chrActor.GetFaction (), chrCurrTarget.GetFaction ()) && id != SPMType.ID_CHANGE_POSITIONS) {
+					if (GetTargetType () == TARGET_TYPE_FRIEND && Faction.IsWarBetween (chrActor.GetFaction (), chrCurrTarget.GetFaction ()) && id != SPMType.ID_CHANGE_POSITIONS) {
 						continue;
 					}
 					if (GameOptions.flagFriendlyFire == GameOptions.TSST_0_DISABLE_FF && GetTargetType () == SPM.TARGET_TYPE_FOE && !Faction.IsWarBetween (chrActor.GetFaction (), chrCurrTarget.GetFaction ())) {

@@ -6,7 +6,7 @@ using UnityEngine;
 public class SPMSummon : SPM {
 	private SPMSummon(SystemRegistry reg, int id):base(reg) {
 		this.id = id;
-		this.targetType = 3;
+		this.targetType = TARGET_TYPE_UNOCCUPIED_FIELD;
 		this.aiUsage = true;
 		this.rangeType = 3;
 		this.aoeType = 1;

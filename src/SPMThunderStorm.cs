@@ -6,7 +6,7 @@ using UnityEngine;
 public class SPMThunderStorm : SPM {
 	private SPMThunderStorm(SystemRegistry reg, int id):base(reg) {
 		this.id = id;
-		this.targetType = 1;
+		this.targetType = TARGET_TYPE_FOE;
 		this.aiUsage = true;
 		this.rangeType = 11;
 		this.aoeType = 2;

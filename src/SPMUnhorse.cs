@@ -11,7 +11,7 @@ public class SPMUnhorse : SPM
 	private SPMUnhorse(SystemRegistry reg, int id) : base(reg)
 	{
 		this.id = id;
-		this.targetType = 1;
+		this.targetType = TARGET_TYPE_FOE;
 		this.aiUsage = true;
 		this.rangeType = 1;
 		this.aoeType = 1;

@@ -6,7 +6,7 @@ public class SPMInferno : SPM {
   private SPMInferno (SystemRegistry reg, int id) : base (reg) {
     this.id = id;
 
-    targetType = 1;
+    targetType = TARGET_TYPE_FOE;
     aiUsage = true;
     rangeType = 11;
     aoeType = 3;
@@ -72,7 +72,7 @@ public class SPMSpotHidden : SPM {
   private SPMSpotHidden (SystemRegistry reg, int id) : base (reg) {
     this.id = id;
 
-    targetType = 2;
+    targetType = TARGET_TYPE_FRIEND;
     aiUsage = false;
     rangeType = 11;
     aoeType = 3;
@@ -143,7 +143,7 @@ public class SPMFeastBlood : SPM {
   private SPMFeastBlood (SystemRegistry reg, int id) : base (reg) {
     this.id = id;
 
-    targetType = 1;
+    targetType = TARGET_TYPE_FOE;
     aiUsage = true;
     rangeType = 1;
     aoeType = 1;
@@ -229,7 +229,7 @@ public class SPMPurseShot : SPM {
   private SPMPurseShot (SystemRegistry reg, int id) : base (reg) {
     this.id = id;
 
-    targetType = 1;
+    targetType = TARGET_TYPE_FOE;
     aiUsage = false;
     rangeType = 5;
     aoeType = 1;
@@ -306,7 +306,7 @@ public class SPMFearShot : SPM {
   private SPMFearShot (SystemRegistry reg, int id) : base (reg) {
     this.id = id;
 
-    targetType = 1;
+    targetType = TARGET_TYPE_FOE;
     aiUsage = true;
     rangeType = 5;
     aoeType = 1;
@@ -367,7 +367,7 @@ public class SPMSayGoodbye : SPM {
   private SPMSayGoodbye (SystemRegistry reg, int id) : base (reg) {
     this.id = id;
 
-    targetType = 1;
+    targetType = TARGET_TYPE_FOE;
     aiUsage = true;
     rangeType = 0;
     aoeType = 2;
@@ -447,7 +447,7 @@ public class SPMHolyFire : SPM {
   private SPMHolyFire (SystemRegistry reg, int id) : base (reg) {
     this.id = id;
 
-    targetType = 1;
+    targetType = TARGET_TYPE_FOE;
     aiUsage = true;
     rangeType = 3;
     aoeType = 1;
@@ -517,7 +517,7 @@ public class SPMStealthShot : SPM {
   private SPMStealthShot (SystemRegistry reg, int id) : base (reg) {
     this.id = id;
 
-    targetType = 1;
+    targetType = TARGET_TYPE_FOE;
     aiUsage = true;
     rangeType = 5;
     aoeType = 1;
@@ -595,7 +595,7 @@ public class SPMMagicMissile : SPM {
   private SPMMagicMissile (SystemRegistry reg, int id) : base (reg) {
     this.id = id;
 
-    targetType = 1;
+    targetType = TARGET_TYPE_FOE;
     aiUsage = true;
     rangeType = 3;
     aoeType = 1;
@@ -690,7 +690,7 @@ public class SPMFearStrike : SPM {
   private SPMFearStrike (SystemRegistry reg, int id) : base (reg) {
     this.id = id;
 
-    targetType = 1;
+    targetType = TARGET_TYPE_FOE;
     aiUsage = true;
     rangeType = 1;
     aoeType = 1;
@@ -749,7 +749,7 @@ public class SPMSendHome : SPM {
   private SPMSendHome (SystemRegistry reg, int id) : base (reg) {
     this.id = id;
 
-    targetType = 2;
+    targetType = TARGET_TYPE_FRIEND;
     aiUsage = false;
     rangeType = 1;
     aoeType = 1;
@@ -829,7 +829,7 @@ public class SPMThrowKnife : SPM {
   private SPMThrowKnife (SystemRegistry reg, int id) : base (reg) {
     this.id = id;
 
-    targetType = 1;
+    targetType = TARGET_TYPE_FOE;
     aiUsage = true;
     rangeType = 2;
     aoeType = 1;
@@ -895,7 +895,7 @@ public class SPMPrepare : SPM {
   private SPMPrepare (SystemRegistry reg, int id) : base (reg) {
     this.id = id;
 
-    targetType = 2;
+    targetType = TARGET_TYPE_FRIEND;
     aiUsage = true;
     rangeType = 0;
     aoeType = 1;
@@ -972,7 +972,7 @@ public class SPMPoisonShot : SPM {
   private SPMPoisonShot (SystemRegistry reg, int id) : base (reg) {
     this.id = id;
 
-    targetType = 1;
+    targetType = TARGET_TYPE_FOE;
     aiUsage = true;
     rangeType = 5;
     aoeType = 1;
