@@ -108,9 +108,9 @@ public class SPMFirstAid : SPM
 				mReg.cmdQueue.StartFrameSequenceAttack(chrActor, target);
 			}
 			
-			mReg.cmdQueue.AddEffect(chrActor, 201, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), null, null, null, true);
-			mReg.cmdQueue.AddEffect(chrActor, 202, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), null, null, null, true);
-			mReg.cmdQueue.AddEffect(chrActor, 4, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), "HP", heal2, true, false);
+			mReg.cmdQueue.AddEffect(chrActor, EffectFactory.SPM_HEAL, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), null, null, null, true);
+			mReg.cmdQueue.AddEffect(chrActor, EffectFactory.SPM_HEAL_GREEN, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), null, null, null, true);
+			mReg.cmdQueue.AddEffect(chrActor, EffectFactory.BAS_ATTRIBUTE_CHANGE, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), "HP", heal2, true, false);
 			mReg.cmdQueue.DoHPChangeLowPrio(chrActor, chrTarget, heal2, false);
 		}
 		catch {}

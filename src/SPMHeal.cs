@@ -86,9 +86,9 @@ public class SPMHeal : SPM {
 			if (chrActor.GetWpnCatalogId() == 5) {
 				mReg.cmdQueue.StartFrameSequenceAttack (chrActor, target);
 			}
-			mReg.cmdQueue.AddEffect (chrActor, 201, flagPlaySound, chrTarget.GetX (), chrTarget.GetY (), null, null, null, true);
-			mReg.cmdQueue.AddEffect (chrActor, 202, flagPlaySound, chrTarget.GetX (), chrTarget.GetY (), null, null, null, true);
-			mReg.cmdQueue.AddEffectLowPrio (chrActor, 4, flagPlaySound, chrTarget.GetX (), chrTarget.GetY (), "HP", hpChange, true, false);		
+			mReg.cmdQueue.AddEffect (chrActor, EffectFactory.SPM_HEAL, flagPlaySound, chrTarget.GetX (), chrTarget.GetY (), null, null, null, true);
+			mReg.cmdQueue.AddEffect (chrActor, EffectFactory.SPM_HEAL_GREEN, flagPlaySound, chrTarget.GetX (), chrTarget.GetY (), null, null, null, true);
+			mReg.cmdQueue.AddEffectLowPrio (chrActor, EffectFactory.BAS_ATTRIBUTE_CHANGE, flagPlaySound, chrTarget.GetX (), chrTarget.GetY (), "HP", hpChange, true, false);		
 			if (GetSkillLevel (chrActor) >= 3) {
 				chrTarget.RemoveAllNegativeConditions ();
 			}

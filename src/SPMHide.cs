@@ -79,13 +79,13 @@ public class SPMHide : SPM {
 			// Hiding works on the actor's own field; the target coordinate is ignored.
 			int randomVal = Randomizer.getInt (1, 100);
 			int chance = 100 - mReg.ce.GetHideFailureChance (chrActor, chrActor.GetXY(), GetSkillLevel (chrActor));
-			// A roll of 1 to 100 at or below the chance hides the unit; otherwise the shown text
-			// reports the chance.
+			// A roll of 1 to 100 at or below the chance hides the unit; otherwise a "Failed" popup
+			// is shown.
 			if (randomVal <= chance) {
-				mReg.cmdQueue.AddEffect (chrActor, 211, flagPlaySound, chrActor.GetX(), chrActor.GetY(), null, null, null, false);
+				mReg.cmdQueue.AddEffect (chrActor, EffectFactory.SPM_STEALTH, flagPlaySound, chrActor.GetX(), chrActor.GetY(), null, null, null, false);
 				mReg.cmdQueue.SetHidden (chrActor, true);
 			} else {
-				mReg.cmdQueue.AddEffect (chrActor, 0, flagPlaySound, chrActor.GetX(), chrActor.GetY(), " (" + chance + "% success)", null, null, false);
+				mReg.cmdQueue.AddEffect (chrActor, EffectFactory.BAS_FAILURE, flagPlaySound, chrActor.GetX(), chrActor.GetY(), " (" + chance + "% success)", null, null, false);
 			}
 		} catch {
 		}

@@ -72,9 +72,9 @@ public class SPMHoldPosition : SPM {
 			mReg.buffList.RemoveBuffs (chrTarget, 9);
 			mReg.buffList.AddBuff (new Buff (chrTarget, chrActor.GetFaction (), 9, retBonus, 2));
 			mReg.buffList.AddBuff (new Buff (chrTarget, chrActor.GetFaction (), 4, effectiveDefBonus, 1));
-			mReg.cmdQueue.AddEffect (chrActor, 219, flagPlaySound, chrTarget.GetX (), chrTarget.GetY (), null, null, null, false);
-			mReg.cmdQueue.AddEffect (chrActor, 10, flagPlaySound, chrTarget.GetX (), chrTarget.GetY (), "Ret%", retBonus, false, false);
-			mReg.cmdQueue.AddEffect (chrActor, 10, flagPlaySound, chrTarget.GetX (), chrTarget.GetY (), "D-Phy%", effectiveDefBonus, false, false);
+			mReg.cmdQueue.AddEffect (chrActor, EffectFactory.SPM_SPEAR_WALL, flagPlaySound, chrTarget.GetX (), chrTarget.GetY (), null, null, null, false);
+			mReg.cmdQueue.AddEffect (chrActor, EffectFactory.BAS_ATTRIBUTE_CHANGE_QUICK, flagPlaySound, chrTarget.GetX (), chrTarget.GetY (), "Ret%", retBonus, false, false);
+			mReg.cmdQueue.AddEffect (chrActor, EffectFactory.BAS_ATTRIBUTE_CHANGE_QUICK, flagPlaySound, chrTarget.GetX (), chrTarget.GetY (), "D-Phy%", effectiveDefBonus, false, false);
 		} catch {
 		}
 	}

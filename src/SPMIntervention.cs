@@ -68,8 +68,8 @@ public class SPMIntervention : SPM
 			// Aggro grows with the target's max HP even without a heal. Example: HPMax 50 adds 30.
 			chrActor.IncAgg(chrTarget.GetHPMax() * 3/5);
 			
-			mReg.cmdQueue.AddEffectPrioHigh(chrActor, 216, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), null, null, null, true);
-			mReg.cmdQueue.AddEffectLowPrio(chrActor, 7, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), (byte) 16, null, true, false);
+			mReg.cmdQueue.AddEffectPrioHigh(chrActor, EffectFactory.SPM_HOLY_SHIELD, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), null, null, null, true);
+			mReg.cmdQueue.AddEffectLowPrio(chrActor, EffectFactory.BAS_ADD_STATUS_EFFECT, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), (byte) 16, null, true, false);
 
 			int sLevel = GetSkillLevel(chrActor);
 			
@@ -87,8 +87,8 @@ public class SPMIntervention : SPM
 				
 				chrActor.IncAgg(heal * 3/5);
 				
-				mReg.cmdQueue.AddEffect(chrActor, 201, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), null, null, null, true);
-				mReg.cmdQueue.AddEffect(chrActor, 202, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), null, null, null, true);
+				mReg.cmdQueue.AddEffect(chrActor, EffectFactory.SPM_HEAL, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), null, null, null, true);
+				mReg.cmdQueue.AddEffect(chrActor, EffectFactory.SPM_HEAL_GREEN, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), null, null, null, true);
 				mReg.cmdQueue.DoHPChangeLowPrio(chrActor, chrTarget, heal, false);
 			}
 			

@@ -69,7 +69,7 @@ public class SPMLegShot : SPM
 
 			if (chrTarget.HasClassAbility(ClassAbility.UNSTOPPABLE))
 			{
-				mReg.cmdQueue.AddEffectLowPrio(chrActor, 6, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), null, null, null, false);
+				mReg.cmdQueue.AddEffectLowPrio(chrActor, EffectFactory.BAS_IMMUNE, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), null, null, null, false);
 				// Damage is still applied before the immunity check; only the Mov debuff is
 				// skipped.
 				return;
@@ -94,7 +94,7 @@ public class SPMLegShot : SPM
 			
 			mReg.buffList.AddBuff(new Buff(chrTarget, chrActor.GetFaction(), (byte) 8, debuffMov, 1));
 			
-			mReg.cmdQueue.AddEffect(chrActor, 4, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), "Mov", debuffMov, true, false);
+			mReg.cmdQueue.AddEffect(chrActor, EffectFactory.BAS_ATTRIBUTE_CHANGE, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), "Mov", debuffMov, true, false);
 		}
 		catch {}
 	}

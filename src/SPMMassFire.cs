@@ -65,8 +65,8 @@ public class SPMMassFire : SPM {
 			// hit resolves.
 			mReg.cmdQueue.AddEffectPrioHigh(chrActor, EffectFactory.ATK_FIRE_MISSILE, flagPlaySound, target.GetX(), target.GetY(), chrActor.GetXY(),
 				"ef_fireball.png", (byte)31, true);
-			// Magic damage type 2 with effect id 105.
-			mReg.ce.Attack(chrActor, targetChr, dmg, (sbyte)2/*magic*/, 105, false, true, true);
+			// Magic damage type 2 with the ATK_FIRE effect.
+			mReg.ce.Attack(chrActor, targetChr, dmg, (sbyte)2/*magic*/, EffectFactory.ATK_FIRE, false, true, true);
 		}
 		catch {}
 	}

@@ -93,9 +93,9 @@ public class SPMMassWeaken : SPM
 			mReg.buffList.AddBuff(new Buff(chrTarget, chrActor.GetFaction(), (byte) 2, debuffAtk, 1));
 			mReg.buffList.AddBuff(new Buff(chrTarget, chrActor.GetFaction(), (byte) 3, debuffPow, 1));
 
-			mReg.cmdQueue.AddEffect(chrActor, 208, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), null, null, null, true);
-			mReg.cmdQueue.AddEffectLowPrio(chrActor, 4, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), "Atk", debuffAtk, true, true);
-			mReg.cmdQueue.AddEffectLowerPrio(chrActor, 4, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), "Pow", debuffPow, true, true);
+			mReg.cmdQueue.AddEffect(chrActor, EffectFactory.SPM_WEAKEN, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), null, null, null, true);
+			mReg.cmdQueue.AddEffectLowPrio(chrActor, EffectFactory.BAS_ATTRIBUTE_CHANGE, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), "Atk", debuffAtk, true, true);
+			mReg.cmdQueue.AddEffectLowerPrio(chrActor, EffectFactory.BAS_ATTRIBUTE_CHANGE, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), "Pow", debuffPow, true, true);
 		}
 		catch {}
 	}

@@ -54,20 +54,20 @@ public class SPMPawing : SPM
 		try
 		{
 			Char chr = SPM.mReg.charList.Get(target);
-			SPM.mReg.cmdQueue.AddEffect(chrActor, 210, flagPlaySound, chr.GetX(), chr.GetY(), null, null, null, false);
+			SPM.mReg.cmdQueue.AddEffect(chrActor, EffectFactory.SPM_PRAY, flagPlaySound, chr.GetX(), chr.GetY(), null, null, null, false);
 			// With Pow 20 at level 2, the increase is 3 * 10 = 30.
 			int critIncrease = (1 + this.GetSkillLevel(chrActor)) * (chrActor.GetPow() / 2);
 			// Limits the increase so the actor's crit chance cannot pass 100. The limit uses the
 			// actor's crit chance, not the target's.
 			critIncrease = Mathf.Min(critIncrease, 100 - chrActor.GetCritChance());
 			SPM.mReg.buffList.AddBuff(new Buff(chr, chrActor.GetFaction(), 7, critIncrease, 2));
-			SPM.mReg.cmdQueue.AddEffectLowestPrio(chrActor, 4, flagPlaySound, chr.GetX(), chr.GetY(), "Crit%", critIncrease, true, false);
+			SPM.mReg.cmdQueue.AddEffectLowestPrio(chrActor, EffectFactory.BAS_ATTRIBUTE_CHANGE, flagPlaySound, chr.GetX(), chr.GetY(), "Crit%", critIncrease, true, false);
 			if (this.GetSkillLevel(chrActor) >= 1)
 			{
 				// With Pow 20, the Atk buff is 4.
 				int atk = chrActor.GetPow() / 5;
 				SPM.mReg.buffList.AddBuff(new Buff(chr, chrActor.GetFaction(), 2, atk, 2));
-				SPM.mReg.cmdQueue.AddEffectLowestPrio(chrActor, 4, flagPlaySound, chr.GetX(), chr.GetY(), "Atk", atk, true, false);
+				SPM.mReg.cmdQueue.AddEffectLowestPrio(chrActor, EffectFactory.BAS_ATTRIBUTE_CHANGE, flagPlaySound, chr.GetX(), chr.GetY(), "Atk", atk, true, false);
 			}
 		}
 		catch

@@ -74,16 +74,16 @@ public class SPMPoisonStrike : SPM
 			// rnd runs from 1 to 100, so a chance of 30 poisons on rolls 1 to 30, and a chance of
 			// 0 never poisons.
 			int rnd = Randomizer.getInt(1, 100);
-			// A unit with class ability 19 always gets effect 6 instead, and the poison roll is
+			// A unit with class ability 19 always gets BAS_IMMUNE instead, and the poison roll is
 			// skipped.
 			if (chr.HasClassAbility(19))
 			{
-				SPM.mReg.cmdQueue.AddEffect(chrActor, 6, flagPlaySound, chr.GetX(), chr.GetY(), null, null, null, false);
+				SPM.mReg.cmdQueue.AddEffect(chrActor, EffectFactory.BAS_IMMUNE, flagPlaySound, chr.GetX(), chr.GetY(), null, null, null, false);
 			}
 			else if (rnd <= SPM.mReg.ce.GetPoisonChance(chrActor, SPMFactory.Create(SPM.mReg, 79).GetSkillLevel(chrActor)))
 			{
-				SPM.mReg.cmdQueue.AddEffectLowPrio(chrActor, 214, flagPlaySound, chr.GetX(), chr.GetY(), null, null, null, false);
-				SPM.mReg.cmdQueue.AddEffectLowPrio(chrActor, 7, flagPlaySound, chr.GetX(), chr.GetY(), (byte)1, null, true, false);
+				SPM.mReg.cmdQueue.AddEffectLowPrio(chrActor, EffectFactory.SPM_POISON, flagPlaySound, chr.GetX(), chr.GetY(), null, null, null, false);
+				SPM.mReg.cmdQueue.AddEffectLowPrio(chrActor, EffectFactory.BAS_ADD_STATUS_EFFECT, flagPlaySound, chr.GetX(), chr.GetY(), (byte)1, null, true, false);
 			}
 		}
 		catch

@@ -48,10 +48,10 @@ public class SPMPray : SPM
 
 			chrTarget.SetMP(chrTarget.GetMP() + gainMP);
 			
-			mReg.cmdQueue.AddEffect(chrActor, 210, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), null, null, null, false);
+			mReg.cmdQueue.AddEffect(chrActor, EffectFactory.SPM_PRAY, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), null, null, null, false);
 			// Only the show flag depends on the gain, so the popup appears only when MP was
 			// actually gained.
-			mReg.cmdQueue.AddEffect(chrActor, 10, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), "MP", gainMP, (gainMP > 0) ? true : false, false);
+			mReg.cmdQueue.AddEffect(chrActor, EffectFactory.BAS_ATTRIBUTE_CHANGE_QUICK, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), "MP", gainMP, (gainMP > 0) ? true : false, false);
 
 			int sLevel = GetSkillLevel(chrActor);
 
@@ -62,21 +62,21 @@ public class SPMPray : SPM
 				// Example: Pow 35 gives 35*2/7 = 10.
 				int	buffPow = chrActorPow * 2 / 7;
 				mReg.buffList.AddBuff(new Buff(chrTarget, chrActor.GetFaction(), (byte) 3, buffPow, 2));
-				mReg.cmdQueue.AddEffectLowestPrio(chrActor, 10, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), "Pow", buffPow, true, false);
+				mReg.cmdQueue.AddEffectLowestPrio(chrActor, EffectFactory.BAS_ATTRIBUTE_CHANGE_QUICK, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), "Pow", buffPow, true, false);
 			}
 			
 			if (sLevel > 1)
 			{
 				int	buffRet = chrActorPow / 2;
 				mReg.buffList.AddBuff(new Buff(chrTarget, chrActor.GetFaction(), (byte) 9, buffRet, 2));
-				mReg.cmdQueue.AddEffectLowestPrio(chrActor, 10, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), "Ret", buffRet, true, false);
+				mReg.cmdQueue.AddEffectLowestPrio(chrActor, EffectFactory.BAS_ATTRIBUTE_CHANGE_QUICK, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), "Ret", buffRet, true, false);
 			}
 			
 			if (sLevel > 2)
 			{
 				int	buffAtk = chrActorPow * 2 / 7;
 				mReg.buffList.AddBuff(new Buff(chrTarget, chrActor.GetFaction(), (byte) 2, buffAtk, 2));
-				mReg.cmdQueue.AddEffectLowestPrio(chrActor, 10, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), "Atk", buffAtk, true, false);
+				mReg.cmdQueue.AddEffectLowestPrio(chrActor, EffectFactory.BAS_ATTRIBUTE_CHANGE_QUICK, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), "Atk", buffAtk, true, false);
 			}
 		}
 		catch {}

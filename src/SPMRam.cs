@@ -105,7 +105,7 @@ public class SPMRam : SPM
 				// The value is negated to make a debuff, and the size of the cut is at least 3.
 				critReduction = -Mathf.Max(3, critReduction);
 				SPM.mReg.buffList.AddBuff(new Buff(chr, chrActor.GetFaction(), 7, critReduction, 1));
-				SPM.mReg.cmdQueue.AddEffectLowPrio(chrActor, 4, flagPlaySound, chr.GetX(), chr.GetY(), "Crit%", critReduction, true, false);
+				SPM.mReg.cmdQueue.AddEffectLowPrio(chrActor, EffectFactory.BAS_ATTRIBUTE_CHANGE, flagPlaySound, chr.GetX(), chr.GetY(), "Crit%", critReduction, true, false);
 			}
 		}
 		catch

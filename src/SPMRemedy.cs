@@ -127,9 +127,9 @@ public class SPMRemedy : SPM
 			{
 				SPM.mReg.cmdQueue.StartFrameSequenceAttack(chrActor, target);
 			}
-			SPM.mReg.cmdQueue.AddEffect(chrActor, 201, flagPlaySound, chr.GetX(), chr.GetY(), null, null, null, true);
-			SPM.mReg.cmdQueue.AddEffect(chrActor, 202, flagPlaySound, chr.GetX(), chr.GetY(), null, null, null, true);
-			SPM.mReg.cmdQueue.AddEffectLowPrio(chrActor, 4, flagPlaySound, chr.GetX(), chr.GetY(), "HP", actualHPHealed, true, true);
+			SPM.mReg.cmdQueue.AddEffect(chrActor, EffectFactory.SPM_HEAL, flagPlaySound, chr.GetX(), chr.GetY(), null, null, null, true);
+			SPM.mReg.cmdQueue.AddEffect(chrActor, EffectFactory.SPM_HEAL_GREEN, flagPlaySound, chr.GetX(), chr.GetY(), null, null, null, true);
+			SPM.mReg.cmdQueue.AddEffectLowPrio(chrActor, EffectFactory.BAS_ATTRIBUTE_CHANGE, flagPlaySound, chr.GetX(), chr.GetY(), "HP", actualHPHealed, true, true);
 			SPM.mReg.cmdQueue.DoHPChangeLowPrio(chrActor, chr, actualHPHealed, false);
 		}
 		catch

@@ -56,7 +56,7 @@ public class SPMReplace : SPM
 		try
 		{
 			SPM.mReg.cmdQueue.StartFrameSequenceAttack(chrActor, target);
-			SPM.mReg.cmdQueue.AddEffect(chrActor, 205, flagPlaySound, target.GetX(), target.GetY(), null, null, null, true);
+			SPM.mReg.cmdQueue.AddEffect(chrActor, EffectFactory.SPM_TELEPORT, flagPlaySound, target.GetX(), target.GetY(), null, null, null, true);
 			if (chrActor.IsAlly())
 			{
 				// The ally is looked up by the name stored in action.allyCallName, so that name

@@ -68,7 +68,7 @@ public class SPMRetreat : SPM
 			if (chrActor.GetWpnCatalogId() == 5)
 			{ mReg.cmdQueue.StartFrameSequenceAttack(chrActor, target); }
 			
-			mReg.cmdQueue.AddEffect(chrActor, 205, flagPlaySound, chrActor.GetX(), chrActor.GetY(), null, null, null, false);
+			mReg.cmdQueue.AddEffect(chrActor, EffectFactory.SPM_TELEPORT, flagPlaySound, chrActor.GetX(), chrActor.GetY(), null, null, null, false);
 			
 			// Units outside the pool leave by losing all their HP, queued at the lowest priority
 			// so the other effects play first.

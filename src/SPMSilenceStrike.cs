@@ -74,16 +74,16 @@ public class SPMSilenceStrike : SPM
 			}
 			SPM.mReg.ce.Attack(chrActor, chr, Dmg, chrActor.GetAtkType(), EffectFactory.GetWpnRelatedEffectId(chrActor), true, true, true);
 			int rnd = Randomizer.getInt(1, 100);
-			// Class ability 20 blocks the silence roll, and effect 6 is shown in its place.
+			// Class ability 20 blocks the silence roll, and BAS_IMMUNE is shown in its place.
 			if (chr.HasClassAbility(20))
 			{
-				SPM.mReg.cmdQueue.AddEffect(chrActor, 6, flagPlaySound, chr.GetX(), chr.GetY(), null, null, null, false);
+				SPM.mReg.cmdQueue.AddEffect(chrActor, EffectFactory.BAS_IMMUNE, flagPlaySound, chr.GetX(), chr.GetY(), null, null, null, false);
 			}
 			else if (rnd <= SPM.mReg.ce.GetSilenceChance(chrActor, SPMFactory.Create(SPM.mReg, 80).GetSkillLevel(chrActor)))
 			{
-				SPM.mReg.cmdQueue.AddEffectLowPrio(chrActor, 215, flagPlaySound, chr.GetX(), chr.GetY(), null, null, null, false);
+				SPM.mReg.cmdQueue.AddEffectLowPrio(chrActor, EffectFactory.SPM_SILENCE, flagPlaySound, chr.GetX(), chr.GetY(), null, null, null, false);
 				// The byte 2 marks the silence status, where the poison strike passes 1.
-				SPM.mReg.cmdQueue.AddEffectLowPrio(chrActor, 7, flagPlaySound, chr.GetX(), chr.GetY(), (byte)2, null, true, false);
+				SPM.mReg.cmdQueue.AddEffectLowPrio(chrActor, EffectFactory.BAS_ADD_STATUS_EFFECT, flagPlaySound, chr.GetX(), chr.GetY(), (byte)2, null, true, false);
 			}
 		}
 		catch

@@ -92,8 +92,8 @@ public class SPMStealthStrike : SPM {
   			        flagPlaySound, chrActor.GetX(), chrActor.GetY(), null, null, null, false);
 				mReg.cmdQueue.SetHidden(chrActor, true);
 			} else {
-				// Message id 0 carries only the success text.
-				mReg.cmdQueue.AddEffect(chrActor, 0, // empty message
+				// BAS_FAILURE shows only "Failed"; the text passed along is not read.
+				mReg.cmdQueue.AddEffect(chrActor, EffectFactory.BAS_FAILURE,
 			        flagPlaySound, chrActor.GetX(), chrActor.GetY(), " (" + rndHide + "% success)", null, null, false);
 			}
 		}

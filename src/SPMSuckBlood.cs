@@ -91,8 +91,8 @@ public class SPMSuckBlood : SPM
 			
 			// Applies the precalculated damage and crit rather than rolling again, so drain and
 			// damage stay consistent.
-			mReg.ce.AttackWithPrecalculatedDmg(chrActor, chrTarget, dealDmg.amount, dealDmg.flagCritical, 115, true, true);
-			mReg.cmdQueue.AddEffectLowPrio(chrActor, 4, flagPlaySound, chrActor.GetX(), chrActor.GetY(), "HP", hpDrain, true, false);
+			mReg.ce.AttackWithPrecalculatedDmg(chrActor, chrTarget, dealDmg.amount, dealDmg.flagCritical, EffectFactory.ATK_VAMPIRE, true, true);
+			mReg.cmdQueue.AddEffectLowPrio(chrActor, EffectFactory.BAS_ATTRIBUTE_CHANGE, flagPlaySound, chrActor.GetX(), chrActor.GetY(), "HP", hpDrain, true, false);
 			mReg.cmdQueue.DoHPChangeLowestPrio(chrActor, chrActor, hpDrain, true);
 		}
 		catch {}

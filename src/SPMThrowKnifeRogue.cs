@@ -101,15 +101,15 @@ public class SPMThrowKnifeRogue : SPM
 			// True when the hide succeeds: the attack is then made without a counter, and the
 			// thrower is hidden.
 			bool effHide = rnd <= hideChance;
-			SPM.mReg.ce.Attack(chrActor, chr, chrActor.GetAtk() * factor / 100, chrActor.GetAtkType(), 113, !effHide, true, true);
+			SPM.mReg.ce.Attack(chrActor, chr, chrActor.GetAtk() * factor / 100, chrActor.GetAtkType(), EffectFactory.ATK_KNIFE_THROW, !effHide, true, true);
 			if (effHide)
 			{
-				SPM.mReg.cmdQueue.AddEffect(chrActor, 211, flagPlaySound, chrActor.GetX(), chrActor.GetY(), null, null, null, false);
+				SPM.mReg.cmdQueue.AddEffect(chrActor, EffectFactory.SPM_STEALTH, flagPlaySound, chrActor.GetX(), chrActor.GetY(), null, null, null, false);
 				SPM.mReg.cmdQueue.SetHidden(chrActor, true);
 			}
 			else
 			{
-				SPM.mReg.cmdQueue.AddEffect(chrActor, 0, flagPlaySound, chrActor.GetX(), chrActor.GetY(), string.Concat(new object[]
+				SPM.mReg.cmdQueue.AddEffect(chrActor, EffectFactory.BAS_FAILURE, flagPlaySound, chrActor.GetX(), chrActor.GetY(), string.Concat(new object[]
 				{
 					" (",
 					hideChance,

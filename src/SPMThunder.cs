@@ -73,7 +73,7 @@ public class SPMThunder : SPM
 			// Example: Pow 40, Atk 20 at level 3 gives 36 + 7 = 43.
 			dmg = (chrActor.GetPow() * skillMod / 100) + (chrActor.GetAtk() * 35 / 100);
 
-			mReg.ce.Attack(chrActor, chrTarget, dmg, chrActor.GetAtkType(), 104, true, true, true);
+			mReg.ce.Attack(chrActor, chrTarget, dmg, chrActor.GetAtkType(), EffectFactory.ATK_THUNDER, true, true, true);
 		}
 		catch {}
 	}

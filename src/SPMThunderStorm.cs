@@ -65,8 +65,8 @@ public class SPMThunderStorm : SPM {
 			
 			// Integer division truncates the result. Pow 33 at level 0 gives 33*55/100 = 18.
 			int dmg = chrActor.GetPow() * dmgMax / 100;
-			// Damage type 2 marks the attack as magic, and 104 selects its on-screen effect.
-			mReg.ce.Attack(chrActor, targetChr, dmg, (sbyte)2/*magic*/, 104, false, true, true);
+			// Damage type 2 marks the attack as magic, and ATK_THUNDER selects its on-screen effect.
+			mReg.ce.Attack(chrActor, targetChr, dmg, (sbyte)2/*magic*/, EffectFactory.ATK_THUNDER, false, true, true);
 		}
 		catch {}
 	}

@@ -63,7 +63,7 @@ public class SPMWebHaul
       // don't move " OntoPosition" as most web users cannot switch position with allies
 			Coord dragPosition = GetDragOntoPosition(chrActor.GetXY(), target);
 
-      mReg.cmdQueue.AddEffectPrioHigh(chrActor, 110, flagPlaySound, target.GetX(), target.GetY(), chrActor.GetXY(), "ef_web.png", (byte)0, true);
+      mReg.cmdQueue.AddEffectPrioHigh(chrActor, EffectFactory.ATK_FIRE_MISSILE, flagPlaySound, target.GetX(), target.GetY(), chrActor.GetXY(), "ef_web.png", (byte)0, true);
       mReg.cmdQueue.MoveTo(chrTarget, dragPosition.GetX(), dragPosition.GetY(), 0.03f);
 
 			// LOGIC apply damage - 90 100 110
@@ -88,7 +88,7 @@ public class SPMWebHaul
 				// with class ability 14 are exempt.
 				int movDec = -1; if (chrTarget.GetMovRange() >= 5) { movDec = -Randomizer.getInt(1, 2); }
 				mReg.buffList.AddBuff(new Buff(chrTarget, chrActor.GetFaction(), 8, movDec, 1));
-        mReg.cmdQueue.AddEffectLowestPrio(chrActor, 004, flagPlaySound, dragPosition.GetX(), dragPosition.GetY(), "Mov", movDec, true, true);
+        mReg.cmdQueue.AddEffectLowestPrio(chrActor, EffectFactory.BAS_ATTRIBUTE_CHANGE, flagPlaySound, dragPosition.GetX(), dragPosition.GetY(), "Mov", movDec, true, true);
       }
     } catch { }
   }

@@ -59,10 +59,10 @@ public class SPMInferno : SPM {
 
       // Integer division rounds down: Pow 37 at 45% gives 16.
       int atk = chrActor.GetPow() * powPercentage / 100;
-      mReg.cmdQueue.AddEffectPrioHigh(chrActor, 110, flagPlaySound, target.GetX(), target.GetY(), chrActor.GetXY(), "ef_fireball.png", (byte)(31), true);
+      mReg.cmdQueue.AddEffectPrioHigh(chrActor, EffectFactory.ATK_FIRE_MISSILE, flagPlaySound, target.GetX(), target.GetY(), chrActor.GetXY(), "ef_fireball.png", (byte)(31), true);
       // The attack is resolved for the unit on the targeted tile only. The 3x3 spread comes from
       // the aoeType set in the constructor.
-      mReg.ce.Attack(chrActor, targetChr, atk, 2, 105, false, true, true);
+      mReg.ce.Attack(chrActor, targetChr, atk, 2, EffectFactory.ATK_FIRE, false, true, true);
     } catch {}
   }
 }
@@ -129,10 +129,10 @@ public class SPMSpotHidden : SPM {
       // The roll is 1..100 and succeeds when it is at or below the chance, so a chance of 100 or
       // more never fails.
       if (successNumber <= successPercentage) {
-        mReg.cmdQueue.AddEffect(chrActor, 211, flagPlaySound, targetChr.GetX(), targetChr.GetY(), null, null, null, false);
+        mReg.cmdQueue.AddEffect(chrActor, EffectFactory.SPM_STEALTH, flagPlaySound, targetChr.GetX(), targetChr.GetY(), null, null, null, false);
         mReg.cmdQueue.SetHidden(targetChr, false);
       } else {
-        mReg.cmdQueue.AddEffect(chrActor, (short)( 0), flagPlaySound, targetChr.GetX(), targetChr.GetY(), null, null, null, false);
+        mReg.cmdQueue.AddEffect(chrActor, EffectFactory.BAS_FAILURE, flagPlaySound, targetChr.GetX(), targetChr.GetY(), null, null, null, false);
       }
     } catch {}
   }
@@ -216,8 +216,8 @@ public class SPMFeastBlood : SPM {
       chrActor.StartFrameSequenceAttack(targetChr.GetXY());
       // The precalculated amount and critical flag are reused here; recalculating would roll a
       // second, different damage value.
-      mReg.ce.AttackWithPrecalculatedDmg(chrActor, targetChr, dmg.amount, dmg.flagCritical, 115, false, true);
-      mReg.cmdQueue.AddEffectLowPrio(chrActor, 4, flagPlaySound, chrActor.GetX(), chrActor.GetY(), "HP", healing, true, false);
+      mReg.ce.AttackWithPrecalculatedDmg(chrActor, targetChr, dmg.amount, dmg.flagCritical, EffectFactory.ATK_VAMPIRE, false, true);
+      mReg.cmdQueue.AddEffectLowPrio(chrActor, EffectFactory.BAS_ATTRIBUTE_CHANGE, flagPlaySound, chrActor.GetX(), chrActor.GetY(), "HP", healing, true, false);
       // Healing is queued at the lowest priority, so it plays after the attack and its HP popup.
       mReg.cmdQueue.DoHPChangeLowestPrio(chrActor, chrActor, healing, true);
     } catch {}
@@ -355,8 +355,8 @@ public class SPMFearShot : SPM {
       // Fear is rolled only after the attack has been queued, so the shot lands whether or not
       // fear takes hold.
       if (successNumber <= mReg.ce.GetFearChance(chrActor, SPMFactory.Create(mReg, 60).GetSkillLevel(chrActor))) {
-        mReg.cmdQueue.AddEffectLowPrio(chrActor, 208, flagPlaySound, targetChr.GetX(), targetChr.GetY(), null, null, null, false);
-        mReg.cmdQueue.AddEffectLowPrio(chrActor, 7, flagPlaySound, targetChr.GetX(), targetChr.GetY(), (byte)(4), null, true, false);
+        mReg.cmdQueue.AddEffectLowPrio(chrActor, EffectFactory.SPM_WEAKEN, flagPlaySound, targetChr.GetX(), targetChr.GetY(), null, null, null, false);
+        mReg.cmdQueue.AddEffectLowPrio(chrActor, EffectFactory.BAS_ADD_STATUS_EFFECT, flagPlaySound, targetChr.GetX(), targetChr.GetY(), (byte)(4), null, true, false);
       }
     } catch {}
   }
@@ -438,7 +438,7 @@ public class SPMSayGoodbye : SPM {
     if (ReferenceEquals(targetChr, chrActor)) {
       dmg.amount = chrActor.GetHP();
     }
-    mReg.ce.AttackWithPrecalculatedDmg(chrActor, targetChr, dmg.amount, dmg.flagCritical, 107, false, true);
+    mReg.ce.AttackWithPrecalculatedDmg(chrActor, targetChr, dmg.amount, dmg.flagCritical, EffectFactory.ATK_EXPLODE, false, true);
   }
 }
 
@@ -506,8 +506,8 @@ public class SPMHolyFire : SPM {
         }
         dmg = dmg * 120 / 100;
       }
-      mReg.cmdQueue.AddEffect(chrActor, 110, flagPlaySound, target.GetX(), target.GetY(), chrActor.GetXY(), "ef_holy_fire.png", (byte)(31), false);
-      mReg.ce.Attack(chrActor, targetChr, dmg, dmgType, 109, true, true, true);
+      mReg.cmdQueue.AddEffect(chrActor, EffectFactory.ATK_FIRE_MISSILE, flagPlaySound, target.GetX(), target.GetY(), chrActor.GetXY(), "ef_holy_fire.png", (byte)(31), false);
+      mReg.ce.Attack(chrActor, targetChr, dmg, dmgType, EffectFactory.ATK_FIRE_HOLY, true, true, true);
     } catch {}
   }
 }
@@ -580,11 +580,11 @@ public class SPMStealthShot : SPM {
 
     try {
       if (successful) {
-        mReg.cmdQueue.AddEffectLowPrio(chrActor, 211, flagPlaySound, chrActor.GetX(), chrActor.GetY(), null, null, null, false);
+        mReg.cmdQueue.AddEffectLowPrio(chrActor, EffectFactory.SPM_STEALTH, flagPlaySound, chrActor.GetX(), chrActor.GetY(), null, null, null, false);
         mReg.cmdQueue.SetHiddenLow(chrActor, true);
       } else {
-        // On failure the popup shows the chance that was rolled against.
-        mReg.cmdQueue.AddEffectLowPrio(chrActor, (short)( 0), flagPlaySound, chrActor.GetX(), chrActor.GetY(), " (" + sucessPercentage + "% success)", null, null, false);
+        // On failure the popup shows "Failed"; BAS_FAILURE does not read the chance text.
+        mReg.cmdQueue.AddEffectLowPrio(chrActor, EffectFactory.BAS_FAILURE, flagPlaySound, chrActor.GetX(), chrActor.GetY(), " (" + sucessPercentage + "% success)", null, null, false);
       }
     } catch {}
   }
@@ -677,7 +677,7 @@ public class SPMMagicMissile : SPM {
       }
 
       for (int i = 0; i < missileCount; i++) {
-        mReg.cmdQueue.AddEffect(chrActor, 111, flagPlaySound, target.GetX(), target.GetY(), chrActor.GetXY(), "ef_magic_missile.png", (byte)(19), false);
+        mReg.cmdQueue.AddEffect(chrActor, EffectFactory.ATK_MAGIC_MISSILE, flagPlaySound, target.GetX(), target.GetY(), chrActor.GetXY(), "ef_magic_missile.png", (byte)(19), false);
         // Only the last missile passes true for the flag that the other attacks set.
         mReg.cmdQueue.AttackQueued(chrActor, targetChr, atk, chrActor.GetAtkType(), -1, i == missileCount - 1 ? true : false, true, true);
       }
@@ -737,7 +737,7 @@ public class SPMFearStrike : SPM {
       // Like Fear Shot, the chance comes from another skill's level (74), while here the turn is
       // ended directly.
       if (successNumber <= mReg.ce.GetFearChance(chrActor, SPMFactory.Create(mReg, 74).GetSkillLevel(chrActor))) {
-        mReg.cmdQueue.AddEffect(chrActor, 208, flagPlaySound, targetChr.GetX(), targetChr.GetY(), null, null, null, false);
+        mReg.cmdQueue.AddEffect(chrActor, EffectFactory.SPM_WEAKEN, flagPlaySound, targetChr.GetX(), targetChr.GetY(), null, null, null, false);
         mReg.cmdQueue.SetFinishedTurnChar(targetChr, true);
       }
     } catch {}
@@ -804,7 +804,7 @@ public class SPMSendHome : SPM {
       if (chrActor.GetWpnCatalogId() == 5) {
         mReg.cmdQueue.StartFrameSequenceAttack(chrActor, target);
       }
-      mReg.cmdQueue.AddEffect(chrActor, 205, flagPlaySound, chr.GetX(), chr.GetY(), null, null, null, true);
+      mReg.cmdQueue.AddEffect(chrActor, EffectFactory.SPM_TELEPORT, flagPlaySound, chr.GetX(), chr.GetY(), null, null, null, true);
       mReg.cmdQueue.SetFinishedTurnChar(chr, true);
 
       // A unit that is not pooled is removed by losing all its current HP. A pooled unit is
@@ -885,7 +885,7 @@ public class SPMThrowKnife : SPM {
 
       // The attack passes false where other attacks here pass true, which fits the description's
       // claim that the throw cannot be countered.
-      mReg.ce.Attack(chrActor, targetChr, chrActor.GetAtk() * atkPercentage / 100, chrActor.GetAtkType(), 113, false, true, true);
+      mReg.ce.Attack(chrActor, targetChr, chrActor.GetAtk() * atkPercentage / 100, chrActor.GetAtkType(), EffectFactory.ATK_KNIFE_THROW, false, true, true);
     } catch {}
   }
 }
@@ -945,7 +945,7 @@ public class SPMPrepare : SPM {
     try {
       Char targetChr = mReg.charList.Get(target);
 
-      mReg.cmdQueue.AddEffect(chrActor, 210, flagPlaySound, targetChr.GetX(), targetChr.GetY(), null, null, null, false);
+      mReg.cmdQueue.AddEffect(chrActor, EffectFactory.SPM_PRAY, flagPlaySound, targetChr.GetX(), targetChr.GetY(), null, null, null, false);
 
       int movBonus = 1;
       if (GetSkillLevel(chrActor) >= 3) {
@@ -955,13 +955,13 @@ public class SPMPrepare : SPM {
       }
       // The buffs last 2 turns. Mov rises by 1, 2 or 3 across levels 0-1, 2 and 3.
       mReg.buffList.AddBuff(new Buff(targetChr, chrActor.GetFaction(), (byte)(8), movBonus, 2));
-      mReg.cmdQueue.AddEffectLowestPrio(chrActor, 4, flagPlaySound, targetChr.GetX(), targetChr.GetY(), "Mov", movBonus, true, false);
+      mReg.cmdQueue.AddEffectLowestPrio(chrActor, EffectFactory.BAS_ATTRIBUTE_CHANGE, flagPlaySound, targetChr.GetX(), targetChr.GetY(), "Mov", movBonus, true, false);
 
       if (GetSkillLevel(chrActor) >= 1) {
         // Example: Pow 23 gives an Atk bonus of 4.
         int atkBonus = chrActor.GetPow() / 5;
         mReg.buffList.AddBuff(new Buff((targetChr), chrActor.GetFaction(), (byte)(2), atkBonus, 2));
-        mReg.cmdQueue.AddEffectLowestPrio(chrActor, 4, flagPlaySound, targetChr.GetX(), targetChr.GetY(), "Atk", atkBonus, true, false);
+        mReg.cmdQueue.AddEffectLowestPrio(chrActor, EffectFactory.BAS_ATTRIBUTE_CHANGE, flagPlaySound, targetChr.GetX(), targetChr.GetY(), "Atk", atkBonus, true, false);
       }
     } catch {}
   }
@@ -1018,10 +1018,10 @@ public class SPMPoisonShot : SPM {
       int successNumber = Randomizer.getInt(1, 100);
       // Class ability 19 blocks the poison roll and shows its own effect instead.
       if (targetChr.HasClassAbility(19)) {
-        mReg.cmdQueue.AddEffect(chrActor, 6, flagPlaySound, targetChr.GetX(), targetChr.GetY(), null, null, null, false);
+        mReg.cmdQueue.AddEffect(chrActor, EffectFactory.BAS_IMMUNE, flagPlaySound, targetChr.GetX(), targetChr.GetY(), null, null, null, false);
       } else if (successNumber <= mReg.ce.GetPoisonChance(chrActor, SPMFactory.Create(mReg, 78).GetSkillLevel(chrActor))) {
-        mReg.cmdQueue.AddEffectLowPrio(chrActor, 214, flagPlaySound, targetChr.GetX(), targetChr.GetY(), null, null, null, false);
-        mReg.cmdQueue.AddEffectLowPrio(chrActor, 7, flagPlaySound, targetChr.GetX(), targetChr.GetY(), (byte)(1), null, true, false);
+        mReg.cmdQueue.AddEffectLowPrio(chrActor, EffectFactory.SPM_POISON, flagPlaySound, targetChr.GetX(), targetChr.GetY(), null, null, null, false);
+        mReg.cmdQueue.AddEffectLowPrio(chrActor, EffectFactory.BAS_ADD_STATUS_EFFECT, flagPlaySound, targetChr.GetX(), targetChr.GetY(), (byte)(1), null, true, false);
       }
     } catch {}
   }
