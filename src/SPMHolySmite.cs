@@ -68,7 +68,7 @@ public class SPMHolySmite : SPM {
 			if (targetChr.GetRace() == Race.UNDEAD) {
 				if (GetSkillLevel(chrActor) >= 3) {
 					// From level 3, undead targets take damage type 4 instead of the weapon type.
-					dmgType = 4; // pierce attack form ice cannons -> registered as 'no opponent fatigue or weapon dur loss'
+					dmgType = Item.ATK_TYPE_PIERCE; // pierce attack form ice cannons -> registered as 'no opponent fatigue or weapon dur loss'
 				}
 				dmg = dmg * 110 / 100; // additional holy smite dmg
 			}

@@ -69,7 +69,7 @@ public class SPMMagicArrow : SPM {
 			// Pow 40 and Atk 50 at level 0 give 28 + 10 = 38.
 			int dmg = chrActor.GetPow() * powMax / 100 + chrActor.GetAtk() * 20 / 100;
 			// Damage type 2 is magic, and ATK_MAGIC_ARROW selects its effect.
-			mReg.ce.Attack(chrActor, targetChr, dmg, 2, EffectFactory.ATK_MAGIC_ARROW, 
+			mReg.ce.Attack(chrActor, targetChr, dmg, Item.ATK_TYPE_MAG, EffectFactory.ATK_MAGIC_ARROW, 
 				true, true, true);
 		}
 		catch {}

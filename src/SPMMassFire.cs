@@ -66,7 +66,7 @@ public class SPMMassFire : SPM {
 			mReg.cmdQueue.AddEffectPrioHigh(chrActor, EffectFactory.ATK_FIRE_MISSILE, flagPlaySound, target.GetX(), target.GetY(), chrActor.GetXY(),
 				"ef_fireball.png", (byte)31, true);
 			// Magic damage type 2 with the ATK_FIRE effect.
-			mReg.ce.Attack(chrActor, targetChr, dmg, (sbyte)2/*magic*/, EffectFactory.ATK_FIRE, false, true, true);
+			mReg.ce.Attack(chrActor, targetChr, dmg, Item.ATK_TYPE_MAG, EffectFactory.ATK_FIRE, false, true, true);
 		}
 		catch {}
 	}

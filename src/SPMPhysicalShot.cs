@@ -72,7 +72,7 @@ public class SPMPhysicalShot : SPM
 			int powerMod = chrActor.GetPow() * skillMod / 100;
 
 			// Example: Pow 40, Atk 50 at level 1 gives 20 + 30 = 50.
-			mReg.ce.Attack(chrActor, chrTarget, powerMod + (chrActor.GetAtk() * 60 / 100), 1, EffectFactory.GetWpnRelatedEffectId(chrActor), true, true, true);
+			mReg.ce.Attack(chrActor, chrTarget, powerMod + (chrActor.GetAtk() * 60 / 100), Item.ATK_TYPE_PHY, EffectFactory.GetWpnRelatedEffectId(chrActor), true, true, true);
 		}
 		catch {}
 	}

@@ -79,7 +79,7 @@ public class SPMSpiderWeb : SPM {
 			if (GetSkillLevel(chrActor) >= 2) {
 				// Damage is half of Pow plus a random amount between 1 and half the actor's level.
 				// It uses type 4 and the absolute-damage effect.
-				mReg.ce.Attack(chrActor, targetChr, chrActor.GetPow() * 50 / 100 + Randomizer.getInt(1, chrActor.GetLvl() / 2), 4, EffectFactory.SPM_WEB, false, false, true);
+				mReg.ce.Attack(chrActor, targetChr, chrActor.GetPow() * 50 / 100 + Randomizer.getInt(1, chrActor.GetLvl() / 2), Item.ATK_TYPE_PIERCE, EffectFactory.SPM_WEB, false, false, true);
 			} else {
 				// Below level 2 only the visual is queued, with no damage.
 				mReg.cmdQueue.AddEffect(chrActor, EffectFactory.SPM_WEB, flagPlaySound, targetChr.GetX(), targetChr.GetY(), null, null, null, true);

@@ -68,7 +68,7 @@ public class SPMSuckBlood : SPM
 
 			// Damage is computed first so the drain can be based on the same amount the attack
 			// then applies.
-			Damage dealDmg = mReg.ce.CalculateEffectiveDamage(chrActor, chrTarget, (chrActor.GetPow() * skillMod / 100), 2, true);
+			Damage dealDmg = mReg.ce.CalculateEffectiveDamage(chrActor, chrTarget, (chrActor.GetPow() * skillMod / 100), Item.ATK_TYPE_MAG, true);
 				
 			// Drain cannot exceed the target's remaining HP. Example: 30 damage against a target
 			// with 50 HP drains 20.

@@ -66,7 +66,7 @@ public class SPMThunderStorm : SPM {
 			// Integer division truncates the result. Pow 33 at level 0 gives 33*55/100 = 18.
 			int dmg = chrActor.GetPow() * dmgMax / 100;
 			// Damage type 2 marks the attack as magic, and ATK_THUNDER selects its on-screen effect.
-			mReg.ce.Attack(chrActor, targetChr, dmg, (sbyte)2/*magic*/, EffectFactory.ATK_THUNDER, false, true, true);
+			mReg.ce.Attack(chrActor, targetChr, dmg, Item.ATK_TYPE_MAG, EffectFactory.ATK_THUNDER, false, true, true);
 		}
 		catch {}
 	}

@@ -84,7 +84,7 @@ public class SPMUnhorse : SPM
 			{
 				if (this.GetSkillLevel(chrActor) >= 3)
 				{
-					atkType = 4;
+					atkType = Item.ATK_TYPE_PIERCE;
 				}
 				Dmg = Dmg * 130 / 100;
 			}

@@ -62,7 +62,7 @@ public class SPMInferno : SPM {
       mReg.cmdQueue.AddEffectPrioHigh(chrActor, EffectFactory.ATK_FIRE_MISSILE, flagPlaySound, target.GetX(), target.GetY(), chrActor.GetXY(), "ef_fireball.png", (byte)(31), true);
       // The attack is resolved for the unit on the targeted tile only. The 3x3 spread comes from
       // the aoeType set in the constructor.
-      mReg.ce.Attack(chrActor, targetChr, atk, 2, EffectFactory.ATK_FIRE, false, true, true);
+      mReg.ce.Attack(chrActor, targetChr, atk, Item.ATK_TYPE_MAG, EffectFactory.ATK_FIRE, false, true, true);
     } catch {}
   }
 }
@@ -192,7 +192,7 @@ public class SPMFeastBlood : SPM {
 
       // Damage is computed up front, so the same amount drives both the attack and the drain.
       // Example: Pow 60 + Atk 40 at level 3 (70%) gives a base of 70.
-      Damage dmg = mReg.ce.CalculateEffectiveDamage(chrActor, targetChr, (chrActor.GetPow() + chrActor.GetAtk()) * percentage / 100, 4, true);
+      Damage dmg = mReg.ce.CalculateEffectiveDamage(chrActor, targetChr, (chrActor.GetPow() + chrActor.GetAtk()) * percentage / 100, Item.ATK_TYPE_PIERCE, true);
       // Drained HP is two thirds of the dealt damage, capped by the target's current HP. Example:
       // 90 damage against a target with 40 HP heals 40, not 60.
       int healing = Mathf.Min(dmg.amount * 2 / 3, targetChr.GetHP());
@@ -432,7 +432,7 @@ public class SPMSayGoodbye : SPM {
 
     // Damage is rolled between a level-based share of max HP and the full max HP. Example: HPMax
     // 200 at level 1 (15%) rolls 30 to 200.
-    Damage dmg = mReg.ce.CalculateEffectiveDamage(chrActor, targetChr, Randomizer.getInt(chrActor.GetHPMax() * percentage / 100, chrActor.GetHPMax()), 2, false);
+    Damage dmg = mReg.ce.CalculateEffectiveDamage(chrActor, targetChr, Randomizer.getInt(chrActor.GetHPMax() * percentage / 100, chrActor.GetHPMax()), Item.ATK_TYPE_MAG, false);
     // When the unit hits itself, its damage becomes its current HP, so the blast always leaves it
     // at zero whatever the roll.
     if (ReferenceEquals(targetChr, chrActor)) {
@@ -502,7 +502,7 @@ public class SPMHolyFire : SPM {
       // base becomes 120.
       if (targetChr.GetRace() == 2) {
         if (GetSkillLevel(chrActor) >= 3) {
-          dmgType = 4;
+          dmgType = Item.ATK_TYPE_PIERCE;
         }
         dmg = dmg * 120 / 100;
       }
