@@ -76,7 +76,7 @@ public class SPMFirstAid : SPM
 				case 3:		mod = 2f;
 							// Level 3 heals as much as level 2 and additionally clears debuffs
 							// before healing.
-							mReg.buffList.RemoveNegativeBuffs(chrTarget, 8);	break;
+							mReg.buffList.RemoveNegativeBuffs(chrTarget, Attributes.MOV_RG);	break;
 				case 2:		mod = 2f;	break;
 				case 1:		mod = 1.5f; break;
 			

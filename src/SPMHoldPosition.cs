@@ -69,9 +69,9 @@ public class SPMHoldPosition : SPM {
 			int retBonus = bonus * 4;
 			// Existing buffs of type 9 are removed first, so recasting refreshes Ret rather than
 			// stacking it.
-			mReg.buffList.RemoveBuffs (chrTarget, 9);
-			mReg.buffList.AddBuff (new Buff (chrTarget, chrActor.GetFaction (), 9, retBonus, 2));
-			mReg.buffList.AddBuff (new Buff (chrTarget, chrActor.GetFaction (), 4, effectiveDefBonus, 1));
+			mReg.buffList.RemoveBuffs (chrTarget, Attributes.RETALIATE);
+			mReg.buffList.AddBuff (new Buff (chrTarget, chrActor.GetFaction (), Attributes.RETALIATE, retBonus, 2));
+			mReg.buffList.AddBuff (new Buff (chrTarget, chrActor.GetFaction (), Attributes.DPHY, effectiveDefBonus, 1));
 			mReg.cmdQueue.AddEffect (chrActor, EffectFactory.SPM_SPEAR_WALL, flagPlaySound, chrTarget.GetX (), chrTarget.GetY (), null, null, null, false);
 			mReg.cmdQueue.AddEffect (chrActor, EffectFactory.BAS_ATTRIBUTE_CHANGE_QUICK, flagPlaySound, chrTarget.GetX (), chrTarget.GetY (), "Ret%", retBonus, false, false);
 			mReg.cmdQueue.AddEffect (chrActor, EffectFactory.BAS_ATTRIBUTE_CHANGE_QUICK, flagPlaySound, chrTarget.GetX (), chrTarget.GetY (), "D-Phy%", effectiveDefBonus, false, false);

@@ -69,7 +69,7 @@ public class SPMIntervention : SPM
 			chrActor.IncAgg(chrTarget.GetHPMax() * 3/5);
 			
 			mReg.cmdQueue.AddEffectPrioHigh(chrActor, EffectFactory.SPM_HOLY_SHIELD, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), null, null, null, true);
-			mReg.cmdQueue.AddEffectLowPrio(chrActor, EffectFactory.BAS_ADD_STATUS_EFFECT, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), (byte) 16, null, true, false);
+			mReg.cmdQueue.AddEffectLowPrio(chrActor, EffectFactory.BAS_ADD_STATUS_EFFECT, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), CharCondition.STATUS_PROTECTED, null, true, false);
 
 			int sLevel = GetSkillLevel(chrActor);
 			

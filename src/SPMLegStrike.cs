@@ -99,7 +99,7 @@ public class SPMLegStrike : SPM
 			if (debuffMov < -1  & Randomizer.getInt(0, 100) > chrActor.GetPow() * 2)
 					debuffMov++;
 			
-			mReg.buffList.AddBuff(new Buff(chrTarget, chrActor.GetFaction(), (byte) 8, debuffMov, 1));
+			mReg.buffList.AddBuff(new Buff(chrTarget, chrActor.GetFaction(), Attributes.MOV_RG, debuffMov, 1));
 			
 			mReg.cmdQueue.AddEffect(chrActor, EffectFactory.BAS_ATTRIBUTE_CHANGE, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), "Mov", debuffMov, true, false);
 		}

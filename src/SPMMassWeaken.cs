@@ -90,8 +90,8 @@ public class SPMMassWeaken : SPM
 			int debuffAtk = -Mathf.Min(chrTarget.GetAtk() * powMod / 100, chrTarget.GetAtk());
 			int debuffPow = -Mathf.Min(chrTarget.GetPow() * powMod / 100, chrTarget.GetPow());
 
-			mReg.buffList.AddBuff(new Buff(chrTarget, chrActor.GetFaction(), (byte) 2, debuffAtk, 1));
-			mReg.buffList.AddBuff(new Buff(chrTarget, chrActor.GetFaction(), (byte) 3, debuffPow, 1));
+			mReg.buffList.AddBuff(new Buff(chrTarget, chrActor.GetFaction(), Attributes.ATK, debuffAtk, 1));
+			mReg.buffList.AddBuff(new Buff(chrTarget, chrActor.GetFaction(), Attributes.POW, debuffPow, 1));
 
 			mReg.cmdQueue.AddEffect(chrActor, EffectFactory.SPM_WEAKEN, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), null, null, null, true);
 			mReg.cmdQueue.AddEffectLowPrio(chrActor, EffectFactory.BAS_ATTRIBUTE_CHANGE, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), "Atk", debuffAtk, true, true);

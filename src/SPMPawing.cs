@@ -60,13 +60,13 @@ public class SPMPawing : SPM
 			// Limits the increase so the actor's crit chance cannot pass 100. The limit uses the
 			// actor's crit chance, not the target's.
 			critIncrease = Mathf.Min(critIncrease, 100 - chrActor.GetCritChance());
-			SPM.mReg.buffList.AddBuff(new Buff(chr, chrActor.GetFaction(), 7, critIncrease, 2));
+			SPM.mReg.buffList.AddBuff(new Buff(chr, chrActor.GetFaction(), Attributes.CRIT, critIncrease, 2));
 			SPM.mReg.cmdQueue.AddEffectLowestPrio(chrActor, EffectFactory.BAS_ATTRIBUTE_CHANGE, flagPlaySound, chr.GetX(), chr.GetY(), "Crit%", critIncrease, true, false);
 			if (this.GetSkillLevel(chrActor) >= 1)
 			{
 				// With Pow 20, the Atk buff is 4.
 				int atk = chrActor.GetPow() / 5;
-				SPM.mReg.buffList.AddBuff(new Buff(chr, chrActor.GetFaction(), 2, atk, 2));
+				SPM.mReg.buffList.AddBuff(new Buff(chr, chrActor.GetFaction(), Attributes.ATK, atk, 2));
 				SPM.mReg.cmdQueue.AddEffectLowestPrio(chrActor, EffectFactory.BAS_ATTRIBUTE_CHANGE, flagPlaySound, chr.GetX(), chr.GetY(), "Atk", atk, true, false);
 			}
 		}

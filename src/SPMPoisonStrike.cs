@@ -83,7 +83,7 @@ public class SPMPoisonStrike : SPM
 			else if (rnd <= SPM.mReg.ce.GetPoisonChance(chrActor, SPMFactory.Create(SPM.mReg, 79).GetSkillLevel(chrActor)))
 			{
 				SPM.mReg.cmdQueue.AddEffectLowPrio(chrActor, EffectFactory.SPM_POISON, flagPlaySound, chr.GetX(), chr.GetY(), null, null, null, false);
-				SPM.mReg.cmdQueue.AddEffectLowPrio(chrActor, EffectFactory.BAS_ADD_STATUS_EFFECT, flagPlaySound, chr.GetX(), chr.GetY(), (byte)1, null, true, false);
+				SPM.mReg.cmdQueue.AddEffectLowPrio(chrActor, EffectFactory.BAS_ADD_STATUS_EFFECT, flagPlaySound, chr.GetX(), chr.GetY(), CharCondition.STATUS_POISONED, null, true, false);
 			}
 		}
 		catch

@@ -61,21 +61,21 @@ public class SPMPray : SPM
 			{
 				// Example: Pow 35 gives 35*2/7 = 10.
 				int	buffPow = chrActorPow * 2 / 7;
-				mReg.buffList.AddBuff(new Buff(chrTarget, chrActor.GetFaction(), (byte) 3, buffPow, 2));
+				mReg.buffList.AddBuff(new Buff(chrTarget, chrActor.GetFaction(), Attributes.POW, buffPow, 2));
 				mReg.cmdQueue.AddEffectLowestPrio(chrActor, EffectFactory.BAS_ATTRIBUTE_CHANGE_QUICK, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), "Pow", buffPow, true, false);
 			}
 			
 			if (sLevel > 1)
 			{
 				int	buffRet = chrActorPow / 2;
-				mReg.buffList.AddBuff(new Buff(chrTarget, chrActor.GetFaction(), (byte) 9, buffRet, 2));
+				mReg.buffList.AddBuff(new Buff(chrTarget, chrActor.GetFaction(), Attributes.RETALIATE, buffRet, 2));
 				mReg.cmdQueue.AddEffectLowestPrio(chrActor, EffectFactory.BAS_ATTRIBUTE_CHANGE_QUICK, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), "Ret", buffRet, true, false);
 			}
 			
 			if (sLevel > 2)
 			{
 				int	buffAtk = chrActorPow * 2 / 7;
-				mReg.buffList.AddBuff(new Buff(chrTarget, chrActor.GetFaction(), (byte) 2, buffAtk, 2));
+				mReg.buffList.AddBuff(new Buff(chrTarget, chrActor.GetFaction(), Attributes.ATK, buffAtk, 2));
 				mReg.cmdQueue.AddEffectLowestPrio(chrActor, EffectFactory.BAS_ATTRIBUTE_CHANGE_QUICK, flagPlaySound, chrTarget.GetX(), chrTarget.GetY(), "Atk", buffAtk, true, false);
 			}
 		}

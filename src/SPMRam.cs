@@ -104,7 +104,7 @@ public class SPMRam : SPM
 				int critReduction = Mathf.Min(chr.GetCritChance() * AGI / 100, chr.GetCritChance());
 				// The value is negated to make a debuff, and the size of the cut is at least 3.
 				critReduction = -Mathf.Max(3, critReduction);
-				SPM.mReg.buffList.AddBuff(new Buff(chr, chrActor.GetFaction(), 7, critReduction, 1));
+				SPM.mReg.buffList.AddBuff(new Buff(chr, chrActor.GetFaction(), Attributes.CRIT, critReduction, 1));
 				SPM.mReg.cmdQueue.AddEffectLowPrio(chrActor, EffectFactory.BAS_ATTRIBUTE_CHANGE, flagPlaySound, chr.GetX(), chr.GetY(), "Crit%", critReduction, true, false);
 			}
 		}

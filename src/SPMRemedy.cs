@@ -121,7 +121,7 @@ public class SPMRemedy : SPM
 			// The cleanse depends on the First Aid skill level, not on Remedy's own level.
 			if (SPMFactory.Create(SPM.mReg, SPMType.ID_FIRST_AID).GetSkillLevel(chrActor) >= 3)
 			{
-				SPM.mReg.buffList.RemoveNegativeBuffs(chr, 8);
+				SPM.mReg.buffList.RemoveNegativeBuffs(chr, Attributes.MOV_RG);
 			}
 			if (chrActor.GetWpnCatalogId() == 5)
 			{

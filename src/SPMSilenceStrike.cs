@@ -82,8 +82,8 @@ public class SPMSilenceStrike : SPM
 			else if (rnd <= SPM.mReg.ce.GetSilenceChance(chrActor, SPMFactory.Create(SPM.mReg, 80).GetSkillLevel(chrActor)))
 			{
 				SPM.mReg.cmdQueue.AddEffectLowPrio(chrActor, EffectFactory.SPM_SILENCE, flagPlaySound, chr.GetX(), chr.GetY(), null, null, null, false);
-				// The byte 2 marks the silence status, where the poison strike passes 1.
-				SPM.mReg.cmdQueue.AddEffectLowPrio(chrActor, EffectFactory.BAS_ADD_STATUS_EFFECT, flagPlaySound, chr.GetX(), chr.GetY(), (byte)2, null, true, false);
+				// STATUS_SILENCED marks the silence status, where the poison strike passes STATUS_POISONED.
+				SPM.mReg.cmdQueue.AddEffectLowPrio(chrActor, EffectFactory.BAS_ADD_STATUS_EFFECT, flagPlaySound, chr.GetX(), chr.GetY(), CharCondition.STATUS_SILENCED, null, true, false);
 			}
 		}
 		catch

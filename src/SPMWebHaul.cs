@@ -87,7 +87,7 @@ public class SPMWebHaul
 				// Slows by 1, or by a random 1 to 2 when the target's Mov is 5 or more; targets
 				// with class ability 14 are exempt.
 				int movDec = -1; if (chrTarget.GetMovRange() >= 5) { movDec = -Randomizer.getInt(1, 2); }
-				mReg.buffList.AddBuff(new Buff(chrTarget, chrActor.GetFaction(), 8, movDec, 1));
+				mReg.buffList.AddBuff(new Buff(chrTarget, chrActor.GetFaction(), Attributes.MOV_RG, movDec, 1));
         mReg.cmdQueue.AddEffectLowestPrio(chrActor, EffectFactory.BAS_ATTRIBUTE_CHANGE, flagPlaySound, dragPosition.GetX(), dragPosition.GetY(), "Mov", movDec, true, true);
       }
     } catch { }

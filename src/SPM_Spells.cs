@@ -356,7 +356,7 @@ public class SPMFearShot : SPM {
       // fear takes hold.
       if (successNumber <= mReg.ce.GetFearChance(chrActor, SPMFactory.Create(mReg, 60).GetSkillLevel(chrActor))) {
         mReg.cmdQueue.AddEffectLowPrio(chrActor, EffectFactory.SPM_WEAKEN, flagPlaySound, targetChr.GetX(), targetChr.GetY(), null, null, null, false);
-        mReg.cmdQueue.AddEffectLowPrio(chrActor, EffectFactory.BAS_ADD_STATUS_EFFECT, flagPlaySound, targetChr.GetX(), targetChr.GetY(), (byte)(4), null, true, false);
+        mReg.cmdQueue.AddEffectLowPrio(chrActor, EffectFactory.BAS_ADD_STATUS_EFFECT, flagPlaySound, targetChr.GetX(), targetChr.GetY(), CharCondition.STATUS_BEWITCHED, null, true, false);
       }
     } catch {}
   }
@@ -954,13 +954,13 @@ public class SPMPrepare : SPM {
         movBonus = 2;
       }
       // The buffs last 2 turns. Mov rises by 1, 2 or 3 across levels 0-1, 2 and 3.
-      mReg.buffList.AddBuff(new Buff(targetChr, chrActor.GetFaction(), (byte)(8), movBonus, 2));
+      mReg.buffList.AddBuff(new Buff(targetChr, chrActor.GetFaction(), Attributes.MOV_RG, movBonus, 2));
       mReg.cmdQueue.AddEffectLowestPrio(chrActor, EffectFactory.BAS_ATTRIBUTE_CHANGE, flagPlaySound, targetChr.GetX(), targetChr.GetY(), "Mov", movBonus, true, false);
 
       if (GetSkillLevel(chrActor) >= 1) {
         // Example: Pow 23 gives an Atk bonus of 4.
         int atkBonus = chrActor.GetPow() / 5;
-        mReg.buffList.AddBuff(new Buff((targetChr), chrActor.GetFaction(), (byte)(2), atkBonus, 2));
+        mReg.buffList.AddBuff(new Buff((targetChr), chrActor.GetFaction(), Attributes.ATK, atkBonus, 2));
         mReg.cmdQueue.AddEffectLowestPrio(chrActor, EffectFactory.BAS_ATTRIBUTE_CHANGE, flagPlaySound, targetChr.GetX(), targetChr.GetY(), "Atk", atkBonus, true, false);
       }
     } catch {}
@@ -1021,7 +1021,7 @@ public class SPMPoisonShot : SPM {
         mReg.cmdQueue.AddEffect(chrActor, EffectFactory.BAS_IMMUNE, flagPlaySound, targetChr.GetX(), targetChr.GetY(), null, null, null, false);
       } else if (successNumber <= mReg.ce.GetPoisonChance(chrActor, SPMFactory.Create(mReg, 78).GetSkillLevel(chrActor))) {
         mReg.cmdQueue.AddEffectLowPrio(chrActor, EffectFactory.SPM_POISON, flagPlaySound, targetChr.GetX(), targetChr.GetY(), null, null, null, false);
-        mReg.cmdQueue.AddEffectLowPrio(chrActor, EffectFactory.BAS_ADD_STATUS_EFFECT, flagPlaySound, targetChr.GetX(), targetChr.GetY(), (byte)(1), null, true, false);
+        mReg.cmdQueue.AddEffectLowPrio(chrActor, EffectFactory.BAS_ADD_STATUS_EFFECT, flagPlaySound, targetChr.GetX(), targetChr.GetY(), CharCondition.STATUS_POISONED, null, true, false);
       }
     } catch {}
   }
