@@ -74,7 +74,7 @@ public class SPMFire : SPM
 			// Example: Pow 40, Atk 20 at level 2 gives 40*65/100 + 20*35/100 = 26 + 7 = 33.
 			dmg = (chrActor.GetPow() * skillMod / 100) + (chrActor.GetAtk() * 35 / 100);
 
-			mReg.cmdQueue.AddEffect(chrActor, EffectFactory.ATK_FIRE_MISSILE, flagPlaySound, target.GetX(), target.GetY(), chrActor.GetXY(), "ef_fireball.png", (byte) 31, false);
+			mReg.cmdQueue.AddEffect(chrActor, EffectFactory.ATK_FIRE_MISSILE, flagPlaySound, target.GetX(), target.GetY(), chrActor.GetXY(), "ef_fireball.png", GameConfiguration.SOUND_FIRE_MISSILE, false);
 			mReg.ce.Attack(chrActor, chrTarget, dmg, chrActor.GetAtkType(), EffectFactory.ATK_FIRE, true, true, true);
 		}
 		catch {}

@@ -64,7 +64,7 @@ public class SPMMassFire : SPM {
 			// The fireball travel effect is queued at high priority so that it plays before the
 			// hit resolves.
 			mReg.cmdQueue.AddEffectPrioHigh(chrActor, EffectFactory.ATK_FIRE_MISSILE, flagPlaySound, target.GetX(), target.GetY(), chrActor.GetXY(),
-				"ef_fireball.png", (byte)31, true);
+				"ef_fireball.png", GameConfiguration.SOUND_FIRE_MISSILE, true);
 			// Magic damage type 2 with the ATK_FIRE effect.
 			mReg.ce.Attack(chrActor, targetChr, dmg, Item.ATK_TYPE_MAG, EffectFactory.ATK_FIRE, false, true, true);
 		}

@@ -86,7 +86,7 @@ public class SPMMassMissile : SPM
 			}
 			// With Pow 40 at level 1, 40 * 75 / 100 gives 30.
 			int atk = chrActor.GetPow() * powPercent / 100;
-			SPM.mReg.cmdQueue.AddEffectPrioHigh(chrActor, EffectFactory.ATK_MAGIC_MISSILE, flagPlaySound, target.GetX(), target.GetY(), chrActor.GetXY(), "ef_magic_missile2.png", (byte)39, true);
+			SPM.mReg.cmdQueue.AddEffectPrioHigh(chrActor, EffectFactory.ATK_MAGIC_MISSILE, flagPlaySound, target.GetX(), target.GetY(), chrActor.GetXY(), "ef_magic_missile2.png", GameConfiguration.SOUND_STAR_BURST, true);
 			SPM.mReg.cmdQueue.AddEffect(chrActor, EffectFactory.ATK_MAGIC_MISSILE, flagPlaySound, target.GetX(), target.GetY(), chrActor.GetXY(), "ef_magic_missile2.png", (byte)0, true);
 			// Passing false as the counter flag means this attack is never countered.
 			SPM.mReg.ce.Attack(chrActor, chr, atk, chrActor.GetAtkType(), -1, false, true, true);

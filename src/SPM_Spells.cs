@@ -59,7 +59,7 @@ public class SPMInferno : SPM {
 
       // Integer division rounds down: Pow 37 at 45% gives 16.
       int atk = chrActor.GetPow() * powPercentage / 100;
-      mReg.cmdQueue.AddEffectPrioHigh(chrActor, EffectFactory.ATK_FIRE_MISSILE, flagPlaySound, target.GetX(), target.GetY(), chrActor.GetXY(), "ef_fireball.png", (byte)(31), true);
+      mReg.cmdQueue.AddEffectPrioHigh(chrActor, EffectFactory.ATK_FIRE_MISSILE, flagPlaySound, target.GetX(), target.GetY(), chrActor.GetXY(), "ef_fireball.png", GameConfiguration.SOUND_FIRE_MISSILE, true);
       // The attack is resolved for the unit on the targeted tile only. The 3x3 spread comes from
       // the aoeType set in the constructor.
       mReg.ce.Attack(chrActor, targetChr, atk, Item.ATK_TYPE_MAG, EffectFactory.ATK_FIRE, false, true, true);
@@ -506,7 +506,7 @@ public class SPMHolyFire : SPM {
         }
         dmg = dmg * 120 / 100;
       }
-      mReg.cmdQueue.AddEffect(chrActor, EffectFactory.ATK_FIRE_MISSILE, flagPlaySound, target.GetX(), target.GetY(), chrActor.GetXY(), "ef_holy_fire.png", (byte)(31), false);
+      mReg.cmdQueue.AddEffect(chrActor, EffectFactory.ATK_FIRE_MISSILE, flagPlaySound, target.GetX(), target.GetY(), chrActor.GetXY(), "ef_holy_fire.png", GameConfiguration.SOUND_FIRE_MISSILE, false);
       mReg.ce.Attack(chrActor, targetChr, dmg, dmgType, EffectFactory.ATK_FIRE_HOLY, true, true, true);
     } catch {}
   }
@@ -677,7 +677,7 @@ public class SPMMagicMissile : SPM {
       }
 
       for (int i = 0; i < missileCount; i++) {
-        mReg.cmdQueue.AddEffect(chrActor, EffectFactory.ATK_MAGIC_MISSILE, flagPlaySound, target.GetX(), target.GetY(), chrActor.GetXY(), "ef_magic_missile.png", (byte)(19), false);
+        mReg.cmdQueue.AddEffect(chrActor, EffectFactory.ATK_MAGIC_MISSILE, flagPlaySound, target.GetX(), target.GetY(), chrActor.GetXY(), "ef_magic_missile.png", GameConfiguration.SOUND_MAGIC_MISSILE, false);
         // Only the last missile passes true for the flag that the other attacks set.
         mReg.cmdQueue.AttackQueued(chrActor, targetChr, atk, chrActor.GetAtkType(), -1, i == missileCount - 1 ? true : false, true, true);
       }
