@@ -101,7 +101,7 @@ public class SPMMassHeal : SPM {
 				flagPlaySound, targetChr.GetX(), targetChr.GetY(), "HP", 
 				hpReal, true, true);
 			// cure also negative effects
-			if (SPMFactory.Create(mReg, 3).GetSkillLevel(chrActor) >= 3) {
+			if (SPMFactory.Create(mReg, SPMType.ID_HEAL).GetSkillLevel(chrActor) >= 3) {
 				targetChr.RemoveAllNegativeConditions();
 			}
 

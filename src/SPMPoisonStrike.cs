@@ -61,7 +61,7 @@ public class SPMPoisonStrike : SPM
 	{
 		// Uses the skill level of move 79, which matches ID_POISON_STRIKE, so the shown chance is
 		// the one ExecuteSPM rolls against.
-		return SPM.mReg.ce.GetPoisonChance(chr, SPMFactory.Create(SPM.mReg, 79).GetSkillLevel(chr)) + "%";
+		return SPM.mReg.ce.GetPoisonChance(chr, SPMFactory.Create(SPM.mReg, SPMType.ID_POISON_STRIKE).GetSkillLevel(chr)) + "%";
 	}
 
 	protected override void ExecuteSPM(Char chrActor, Coord target, bool flagPlaySound)
@@ -80,7 +80,7 @@ public class SPMPoisonStrike : SPM
 			{
 				SPM.mReg.cmdQueue.AddEffect(chrActor, EffectFactory.BAS_IMMUNE, flagPlaySound, chr.GetX(), chr.GetY(), null, null, null, false);
 			}
-			else if (rnd <= SPM.mReg.ce.GetPoisonChance(chrActor, SPMFactory.Create(SPM.mReg, 79).GetSkillLevel(chrActor)))
+			else if (rnd <= SPM.mReg.ce.GetPoisonChance(chrActor, SPMFactory.Create(SPM.mReg, SPMType.ID_POISON_STRIKE).GetSkillLevel(chrActor)))
 			{
 				SPM.mReg.cmdQueue.AddEffectLowPrio(chrActor, EffectFactory.SPM_POISON, flagPlaySound, chr.GetX(), chr.GetY(), null, null, null, false);
 				SPM.mReg.cmdQueue.AddEffectLowPrio(chrActor, EffectFactory.BAS_ADD_STATUS_EFFECT, flagPlaySound, chr.GetX(), chr.GetY(), CharCondition.STATUS_POISONED, null, true, false);

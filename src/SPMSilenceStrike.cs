@@ -58,7 +58,7 @@ public class SPMSilenceStrike : SPM
 
 	public override string GetCursorText(Char chr)
 	{
-		return SPM.mReg.ce.GetSilenceChance(chr, SPMFactory.Create(SPM.mReg, 80).GetSkillLevel(chr)) + "%";
+		return SPM.mReg.ce.GetSilenceChance(chr, SPMFactory.Create(SPM.mReg, SPMType.ID_SILENCE_STRIKE).GetSkillLevel(chr)) + "%";
 	}
 
 	protected override void ExecuteSPM(Char chrActor, Coord target, bool flagPlaySound)
@@ -79,7 +79,7 @@ public class SPMSilenceStrike : SPM
 			{
 				SPM.mReg.cmdQueue.AddEffect(chrActor, EffectFactory.BAS_IMMUNE, flagPlaySound, chr.GetX(), chr.GetY(), null, null, null, false);
 			}
-			else if (rnd <= SPM.mReg.ce.GetSilenceChance(chrActor, SPMFactory.Create(SPM.mReg, 80).GetSkillLevel(chrActor)))
+			else if (rnd <= SPM.mReg.ce.GetSilenceChance(chrActor, SPMFactory.Create(SPM.mReg, SPMType.ID_SILENCE_STRIKE).GetSkillLevel(chrActor)))
 			{
 				SPM.mReg.cmdQueue.AddEffectLowPrio(chrActor, EffectFactory.SPM_SILENCE, flagPlaySound, chr.GetX(), chr.GetY(), null, null, null, false);
 				// STATUS_SILENCED marks the silence status, where the poison strike passes STATUS_POISONED.

@@ -46,7 +46,7 @@ public class SPMStealthStrike : SPM {
 	/// of this ability.
 	/// </summary>
 	public override string GetCursorText(Char chr) {
-		SPM hide = SPMFactory.Create(mReg, 4);
+		SPM hide = SPMFactory.Create(mReg, SPMType.ID_STEALTH);
 		return Mathf.Min(100, 100 - mReg.ce.GetHideFailureChance(chr, chr.GetXY(), hide.GetSkillLevel(chr))) + "%";
 	}
 	/// <summary>
@@ -79,7 +79,7 @@ public class SPMStealthStrike : SPM {
 		int rnd = Randomizer.getInt(1, 100);
 		// A roll of 1-100 succeeds when it is at or below the success chance. A 30% failure chance
 		// gives success on rolls 1-70.
-		int rndHide = 100 - mReg.ce.GetHideFailureChance(chrActor, chrActor.GetXY(), SPMFactory.Create(mReg, 4).GetSkillLevel(chrActor));
+		int rndHide = 100 - mReg.ce.GetHideFailureChance(chrActor, chrActor.GetXY(), SPMFactory.Create(mReg, SPMType.ID_STEALTH).GetSkillLevel(chrActor));
 		bool effHide = rnd <= rndHide;
 		// The hide outcome is decided before the attack, and that attack flag is passed as false
 		// when hiding will succeed.

@@ -37,7 +37,7 @@ public class SPMThrowKnifeRogue : SPM
 	/// </summary>
 	public override string GetCursorText(Char chr)
 	{
-		return Mathf.Max(0, 90 - SPM.mReg.ce.GetHideFailureChance(chr, chr.GetXY(), SPMFactory.Create(SPM.mReg, 4).GetSkillLevel(chr))) + "%";
+		return Mathf.Max(0, 90 - SPM.mReg.ce.GetHideFailureChance(chr, chr.GetXY(), SPMFactory.Create(SPM.mReg, SPMType.ID_STEALTH).GetSkillLevel(chr))) + "%";
 	}
 
 	/// <summary>
@@ -97,7 +97,7 @@ public class SPMThrowKnifeRogue : SPM
 				break;
 			}
 			int rnd = Randomizer.getInt(1, 100);
-			int hideChance = Mathf.Max(0, 90 - SPM.mReg.ce.GetHideFailureChance(chrActor, chrActor.GetXY(), SPMFactory.Create(SPM.mReg, 4).GetSkillLevel(chrActor)));
+			int hideChance = Mathf.Max(0, 90 - SPM.mReg.ce.GetHideFailureChance(chrActor, chrActor.GetXY(), SPMFactory.Create(SPM.mReg, SPMType.ID_STEALTH).GetSkillLevel(chrActor)));
 			// True when the hide succeeds: the attack is then made without a counter, and the
 			// thrower is hidden.
 			bool effHide = rnd <= hideChance;

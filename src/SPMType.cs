@@ -1,7 +1,6 @@
 /// <summary>
-/// Ids for special moves. These values are passed to SPMFactory.Create and are used in the moves as
-/// plain numbers, such as 4, 79 and 80. Changing one breaks those lookups. Some ids, such as 48 and
-/// 51, are not defined here.
+/// Ids for special moves. These values are passed to SPMFactory.Create, some of them as plain
+/// numbers. Changing one breaks those lookups. Some ids, such as 48 and 51, are not defined here.
 /// </summary>
 public class SPMType
 {

@@ -339,9 +339,9 @@ public class SPMFearShot : SPM {
 
 
   public override String GetCursorText(Char chr) {
-    // The chance uses the level of skill 60, not this skill's own level, so the shown value
+    // The chance uses this skill's own level (ID_FEAR_SHOT), so the shown value
     // matches what ExecuteSPM rolls.
-    return mReg.ce.GetFearChance(chr, SPMFactory.Create(mReg, 60).GetSkillLevel(chr)) + "%";
+    return mReg.ce.GetFearChance(chr, SPMFactory.Create(mReg, SPMType.ID_FEAR_SHOT).GetSkillLevel(chr)) + "%";
   }
 
 
@@ -354,7 +354,7 @@ public class SPMFearShot : SPM {
       int successNumber = Randomizer.getInt(1, 100);
       // Fear is rolled only after the attack has been queued, so the shot lands whether or not
       // fear takes hold.
-      if (successNumber <= mReg.ce.GetFearChance(chrActor, SPMFactory.Create(mReg, 60).GetSkillLevel(chrActor))) {
+      if (successNumber <= mReg.ce.GetFearChance(chrActor, SPMFactory.Create(mReg, SPMType.ID_FEAR_SHOT).GetSkillLevel(chrActor))) {
         mReg.cmdQueue.AddEffectLowPrio(chrActor, EffectFactory.SPM_WEAKEN, flagPlaySound, targetChr.GetX(), targetChr.GetY(), null, null, null, false);
         mReg.cmdQueue.AddEffectLowPrio(chrActor, EffectFactory.BAS_ADD_STATUS_EFFECT, flagPlaySound, targetChr.GetX(), targetChr.GetY(), CharCondition.STATUS_BEWITCHED, null, true, false);
       }
@@ -554,7 +554,7 @@ public class SPMStealthShot : SPM {
   public override String GetCursorText(Char chr) {
     // The chance to stay hidden is 90 minus the failure chance from skill 4, floored at zero, so
     // it never passes 90%.
-    return Mathf.Max(0, 90 - mReg.ce.GetHideFailureChance(chr, chr.GetXY(), SPMFactory.Create(mReg, 4).GetSkillLevel(chr))) + "%";
+    return Mathf.Max(0, 90 - mReg.ce.GetHideFailureChance(chr, chr.GetXY(), SPMFactory.Create(mReg, SPMType.ID_STEALTH).GetSkillLevel(chr))) + "%";
   }
 
 
@@ -571,7 +571,7 @@ public class SPMStealthShot : SPM {
 
     int successNumber = Randomizer.getInt(1, 100);
     // The same formula as GetCursorText, so the shown percentage and the roll agree.
-    int sucessPercentage = Mathf.Max(0, 90 - mReg.ce.GetHideFailureChance(chrActor, chrActor.GetXY(), SPMFactory.Create(mReg, 4).GetSkillLevel(chrActor)));
+    int sucessPercentage = Mathf.Max(0, 90 - mReg.ce.GetHideFailureChance(chrActor, chrActor.GetXY(), SPMFactory.Create(mReg, SPMType.ID_STEALTH).GetSkillLevel(chrActor)));
     bool successful = successNumber <= sucessPercentage;
 
     // The hide roll comes before the attack because its result is passed into the attack call,
@@ -723,7 +723,7 @@ public class SPMFearStrike : SPM {
 
 
   public override String GetCursorText(Char chr) {
-    return mReg.ce.GetFearChance(chr, SPMFactory.Create(mReg, 74).GetSkillLevel(chr)) + "%";
+    return mReg.ce.GetFearChance(chr, SPMFactory.Create(mReg, SPMType.ID_FEAR_STRIKE).GetSkillLevel(chr)) + "%";
   }
 
 
@@ -734,9 +734,9 @@ public class SPMFearStrike : SPM {
       mReg.ce.Attack(chrActor, targetChr, chrActor.GetAtk(), chrActor.GetAtkType(), EffectFactory.GetWpnRelatedEffectId(chrActor), true, true, true);
 
       int successNumber = Randomizer.getInt(1, 100);
-      // Like Fear Shot, the chance comes from another skill's level (74), while here the turn is
-      // ended directly.
-      if (successNumber <= mReg.ce.GetFearChance(chrActor, SPMFactory.Create(mReg, 74).GetSkillLevel(chrActor))) {
+      // Like Fear Shot, the chance comes from this skill's own level (ID_FEAR_STRIKE), while here
+      // the turn is ended directly.
+      if (successNumber <= mReg.ce.GetFearChance(chrActor, SPMFactory.Create(mReg, SPMType.ID_FEAR_STRIKE).GetSkillLevel(chrActor))) {
         mReg.cmdQueue.AddEffect(chrActor, EffectFactory.SPM_WEAKEN, flagPlaySound, targetChr.GetX(), targetChr.GetY(), null, null, null, false);
         mReg.cmdQueue.SetFinishedTurnChar(targetChr, true);
       }
@@ -1005,7 +1005,7 @@ public class SPMPoisonShot : SPM {
 
 
   public override String GetCursorText(Char chr) {
-    return mReg.ce.GetPoisonChance(chr, SPMFactory.Create(mReg, 78).GetSkillLevel(chr)) + "%";
+    return mReg.ce.GetPoisonChance(chr, SPMFactory.Create(mReg, SPMType.ID_POISON_SHOT).GetSkillLevel(chr)) + "%";
   }
 
 
@@ -1019,7 +1019,7 @@ public class SPMPoisonShot : SPM {
       // Class ability 19 blocks the poison roll and shows its own effect instead.
       if (targetChr.HasClassAbility(19)) {
         mReg.cmdQueue.AddEffect(chrActor, EffectFactory.BAS_IMMUNE, flagPlaySound, targetChr.GetX(), targetChr.GetY(), null, null, null, false);
-      } else if (successNumber <= mReg.ce.GetPoisonChance(chrActor, SPMFactory.Create(mReg, 78).GetSkillLevel(chrActor))) {
+      } else if (successNumber <= mReg.ce.GetPoisonChance(chrActor, SPMFactory.Create(mReg, SPMType.ID_POISON_SHOT).GetSkillLevel(chrActor))) {
         mReg.cmdQueue.AddEffectLowPrio(chrActor, EffectFactory.SPM_POISON, flagPlaySound, targetChr.GetX(), targetChr.GetY(), null, null, null, false);
         mReg.cmdQueue.AddEffectLowPrio(chrActor, EffectFactory.BAS_ADD_STATUS_EFFECT, flagPlaySound, targetChr.GetX(), targetChr.GetY(), CharCondition.STATUS_POISONED, null, true, false);
       }
