@@ -103,7 +103,7 @@ public class SPMFirstAid : SPM
 			
 			chrActor.IncAgg(heal2 * 4/5);
 			
-			if (chrActor.GetWpnCatalogId() == 5)
+			if (chrActor.GetWpnCatalogId() == Item.CATALOG_ID_STAFFS)
 			{
 				mReg.cmdQueue.StartFrameSequenceAttack(chrActor, target);
 			}

@@ -74,7 +74,7 @@ public class SPMHeal : SPM {
 			if (chrActor.IsAlly()) {
 				mReg.sm.GetCurrentScenarioStats ().statHealingAlly += hpChange;
 			}
-			if (Faction.IsWarBetween (0, chrActor.GetFaction ())) {
+			if (Faction.IsWarBetween (Faction.ALLY, chrActor.GetFaction ())) {
 				mReg.sm.GetCurrentScenarioStats ().statHealingEnemy += hpChange;
 			}
 			if (chrTarget.IsAlly ()) {
@@ -83,7 +83,7 @@ public class SPMHeal : SPM {
 			// Aggro rises by 80% of the HP healed.
 			chrActor.IncAgg (hpChange*4/5);
 			// Weapon catalog 5 also plays the attack animation toward the target.
-			if (chrActor.GetWpnCatalogId() == 5) {
+			if (chrActor.GetWpnCatalogId() == Item.CATALOG_ID_STAFFS) {
 				mReg.cmdQueue.StartFrameSequenceAttack (chrActor, target);
 			}
 			mReg.cmdQueue.AddEffect (chrActor, EffectFactory.SPM_HEAL, flagPlaySound, chrTarget.GetX (), chrTarget.GetY (), null, null, null, true);

@@ -29,7 +29,7 @@ public class SPMHide : SPM {
 			return name;
 		} else if (chr.GetClassId() == 50) {
 			return "Prowl";
-        } else if (chr.GetClassId() == 116 || chr.GetClassId() == 113) {
+        } else if (chr.GetClassId() == ClassId.CLASS_SPIDER || chr.GetClassId() == ClassId.CLASS_SPIDER_BLACK) {
             return "Lie In Wait";
 		} else {
 			return name;

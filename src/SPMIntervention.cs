@@ -62,7 +62,7 @@ public class SPMIntervention : SPM
 			if (chrTarget.GetHP() > chrTarget.GetHPMax())
 				heal = 0;
 			
-			if (chrActor.GetWpnCatalogId() == 5)
+			if (chrActor.GetWpnCatalogId() == Item.CATALOG_ID_STAFFS)
 			{ mReg.cmdQueue.StartFrameSequenceAttack(chrActor, target); }
 			
 			// Aggro grows with the target's max HP even without a heal. Example: HPMax 50 adds 30.

@@ -39,7 +39,7 @@ public class SPMLegStrike : SPM
 			return this.name;
 		
 		// Class 117 shows a different label for the same effect.
-		if (chr.GetClassId() == 117)
+		if (chr.GetClassId() == ClassId.CLASS_WOLF)
 			return "Leg Bite";
 			
 		else

@@ -74,9 +74,9 @@ public class SPMPoisonStrike : SPM
 			// rnd runs from 1 to 100, so a chance of 30 poisons on rolls 1 to 30, and a chance of
 			// 0 never poisons.
 			int rnd = Randomizer.getInt(1, 100);
-			// A unit with class ability 19 always gets BAS_IMMUNE instead, and the poison roll is
+			// A unit with POISON_IMMUNITY always gets BAS_IMMUNE instead, and the poison roll is
 			// skipped.
-			if (chr.HasClassAbility(19))
+			if (chr.HasClassAbility(ClassAbility.POISON_IMMUNITY))
 			{
 				SPM.mReg.cmdQueue.AddEffect(chrActor, EffectFactory.BAS_IMMUNE, flagPlaySound, chr.GetX(), chr.GetY(), null, null, null, false);
 			}

@@ -109,7 +109,7 @@ public class SPMRemedy : SPM
 			{
 				SPM.mReg.sm.GetCurrentScenarioStats().statHealingAlly += actualHPHealed;
 			}
-			if (Faction.IsWarBetween(0, chrActor.GetFaction()))
+			if (Faction.IsWarBetween(Faction.ALLY, chrActor.GetFaction()))
 			{
 				SPM.mReg.sm.GetCurrentScenarioStats().statHealingEnemy += actualHPHealed;
 			}
@@ -123,7 +123,7 @@ public class SPMRemedy : SPM
 			{
 				SPM.mReg.buffList.RemoveNegativeBuffs(chr, Attributes.MOV_RG);
 			}
-			if (chrActor.GetWpnCatalogId() == 5)
+			if (chrActor.GetWpnCatalogId() == Item.CATALOG_ID_STAFFS)
 			{
 				SPM.mReg.cmdQueue.StartFrameSequenceAttack(chrActor, target);
 			}

@@ -28,7 +28,7 @@ public class SPMRendArmor : SPM {
 	public override string GetName(Char chr) {
 		// A null character falls back to the default name.
 		if (chr == null) return this.name;
-		if (chr.GetClassId() == 117) { // orc loser
+		if (chr.GetClassId() == ClassId.CLASS_WOLF) {
 			return "Crunch Up";
 		}
 		return this.name;

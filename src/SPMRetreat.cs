@@ -65,7 +65,7 @@ public class SPMRetreat : SPM
 		{
 			Char chrTarget = mReg.charList.Get(target);
 			
-			if (chrActor.GetWpnCatalogId() == 5)
+			if (chrActor.GetWpnCatalogId() == Item.CATALOG_ID_STAFFS)
 			{ mReg.cmdQueue.StartFrameSequenceAttack(chrActor, target); }
 			
 			mReg.cmdQueue.AddEffect(chrActor, EffectFactory.SPM_TELEPORT, flagPlaySound, chrActor.GetX(), chrActor.GetY(), null, null, null, false);

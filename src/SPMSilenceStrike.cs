@@ -74,8 +74,8 @@ public class SPMSilenceStrike : SPM
 			}
 			SPM.mReg.ce.Attack(chrActor, chr, Dmg, chrActor.GetAtkType(), EffectFactory.GetWpnRelatedEffectId(chrActor), true, true, true);
 			int rnd = Randomizer.getInt(1, 100);
-			// Class ability 20 blocks the silence roll, and BAS_IMMUNE is shown in its place.
-			if (chr.HasClassAbility(20))
+			// SILENCE_IMMUNITY blocks the silence roll, and BAS_IMMUNE is shown in its place.
+			if (chr.HasClassAbility(ClassAbility.SILENCE_IMMUNITY))
 			{
 				SPM.mReg.cmdQueue.AddEffect(chrActor, EffectFactory.BAS_IMMUNE, flagPlaySound, chr.GetX(), chr.GetY(), null, null, null, false);
 			}

@@ -70,7 +70,7 @@ public class SPMSpiderWeb : SPM {
 			// Units with this class ability or either listed class id are immune to the slow. The
 			// same condition, inverted, picks the popup further down, so both must stay in sync.
 			if (!targetChr.HasClassAbility(ClassAbility.UNSTOPPABLE) && 
-				targetChr.GetClassId() != 116/*nomansland ftr*/ && targetChr.GetClassId() != 113/*raka ftr*/) {
+				targetChr.GetClassId() != ClassId.CLASS_SPIDER && targetChr.GetClassId() != ClassId.CLASS_SPIDER_BLACK) {
 				mReg.buffList.AddBuff(new Buff(targetChr, chrActor.GetFaction(), 
 					Attributes.MOV_RG, movRed, 1));
 			}
@@ -85,7 +85,7 @@ public class SPMSpiderWeb : SPM {
 				mReg.cmdQueue.AddEffect(chrActor, EffectFactory.SPM_WEB, flagPlaySound, targetChr.GetX(), targetChr.GetY(), null, null, null, true);
 			}
 			if (targetChr.HasClassAbility(ClassAbility.UNSTOPPABLE) || 
-				targetChr.GetClassId() == 116/*nomansland ftr*/ || targetChr.GetClassId() == 113/*raka ftr*/) {
+				targetChr.GetClassId() == ClassId.CLASS_SPIDER || targetChr.GetClassId() == ClassId.CLASS_SPIDER_BLACK) {
 				// Lowest priority so the result shows after the hit.
 				mReg.cmdQueue.AddEffectLowestPrio(chrActor, EffectFactory.BAS_IMMUNE,
 					flagPlaySound, targetChr.GetX(), targetChr.GetY(), null, null, null, true);

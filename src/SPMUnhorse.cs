@@ -80,7 +80,7 @@ public class SPMUnhorse : SPM
 			int atkType = chrActor.GetAtkType();
 			// The 130% multiplier applies after the level factor. With Atk 100 at level 3, the
 			// result is 135 and then 175. At level 3 the attack type also becomes 4.
-			if (chr.GetClassId() == 30 || chr.GetClassId() == 80)
+			if (chr.GetClassId() == ClassId.CLASS_RIDER || chr.GetClassId() == ClassId.CLASS_RIDER_UNDEAD)
 			{
 				if (this.GetSkillLevel(chrActor) >= 3)
 				{

@@ -82,10 +82,10 @@ public class SPMWebHaul
 			chrActor.IncAgg(chrActor.GetAtk() / 2);
 
 			// LOGIC apply speed drop on level 3 only
-			if (GetSkillLevel(chrActor) >= 3 && !chrTarget.HasClassAbility(14))
+			if (GetSkillLevel(chrActor) >= 3 && !chrTarget.HasClassAbility(ClassAbility.UNSTOPPABLE))
 			{
 				// Slows by 1, or by a random 1 to 2 when the target's Mov is 5 or more; targets
-				// with class ability 14 are exempt.
+				// with UNSTOPPABLE are exempt.
 				int movDec = -1; if (chrTarget.GetMovRange() >= 5) { movDec = -Randomizer.getInt(1, 2); }
 				mReg.buffList.AddBuff(new Buff(chrTarget, chrActor.GetFaction(), Attributes.MOV_RG, movDec, 1));
         mReg.cmdQueue.AddEffectLowestPrio(chrActor, EffectFactory.BAS_ATTRIBUTE_CHANGE, flagPlaySound, dragPosition.GetX(), dragPosition.GetY(), "Mov", movDec, true, true);

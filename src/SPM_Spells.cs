@@ -206,7 +206,7 @@ public class SPMFeastBlood : SPM {
       if (chrActor.IsAlly()) {
         mReg.sm.GetCurrentScenarioStats().statHealingAlly += healing;
       }
-      if (Faction.IsWarBetween(0, chrActor.GetFaction())) {
+      if (Faction.IsWarBetween(Faction.ALLY, chrActor.GetFaction())) {
         mReg.sm.GetCurrentScenarioStats().statHealingEnemy += healing;
       }
       if (targetChr.IsAlly()) {
@@ -279,7 +279,7 @@ public class SPMPurseShot : SPM {
 
       int silver = 0;
       String s = String.Empty;
-      if (targetChr.GetRace() <= 2) {
+      if (targetChr.GetRace() <= Race.TYPE_MAX) {
         // Only races 0..2 carry silver. Example: cap 12 rolls between 8 and 14.
         silver = Randomizer.getInt(2 + silverMaxAmount / 2, silverMaxAmount + 2);
       }
@@ -498,9 +498,9 @@ public class SPMHolyFire : SPM {
       // 40 + 6 = 46.
       int dmg = chrActor.GetAtk() * atkPercentage / 100 + chrActor.GetPow() * 20 / 100;
       int dmgType = chrActor.GetAtkType();
-      // Race 2 takes 20% more damage, and at level 3 the damage type switches to 4. Example: 100
-      // base becomes 120.
-      if (targetChr.GetRace() == 2) {
+      // Undead targets take 20% more damage, and at level 3 the damage type switches to 4.
+      // Example: 100 base becomes 120.
+      if (targetChr.GetRace() == Race.UNDEAD) {
         if (GetSkillLevel(chrActor) >= 3) {
           dmgType = Item.ATK_TYPE_PIERCE;
         }
@@ -801,7 +801,7 @@ public class SPMSendHome : SPM {
       chrActor.IncAgg(chr.GetHPMax() * 7 / 10);
 
       // The attack animation plays only for weapon catalog id 5.
-      if (chrActor.GetWpnCatalogId() == 5) {
+      if (chrActor.GetWpnCatalogId() == Item.CATALOG_ID_STAFFS) {
         mReg.cmdQueue.StartFrameSequenceAttack(chrActor, target);
       }
       mReg.cmdQueue.AddEffect(chrActor, EffectFactory.SPM_TELEPORT, flagPlaySound, chr.GetX(), chr.GetY(), null, null, null, true);
@@ -1016,8 +1016,8 @@ public class SPMPoisonShot : SPM {
       mReg.ce.Attack(chrActor, targetChr, chrActor.GetAtk(), chrActor.GetAtkType(), EffectFactory.GetWpnRelatedEffectId(chrActor), true, true, true);
 
       int successNumber = Randomizer.getInt(1, 100);
-      // Class ability 19 blocks the poison roll and shows its own effect instead.
-      if (targetChr.HasClassAbility(19)) {
+      // POISON_IMMUNITY blocks the poison roll and shows its own effect instead.
+      if (targetChr.HasClassAbility(ClassAbility.POISON_IMMUNITY)) {
         mReg.cmdQueue.AddEffect(chrActor, EffectFactory.BAS_IMMUNE, flagPlaySound, targetChr.GetX(), targetChr.GetY(), null, null, null, false);
       } else if (successNumber <= mReg.ce.GetPoisonChance(chrActor, SPMFactory.Create(mReg, SPMType.ID_POISON_SHOT).GetSkillLevel(chrActor))) {
         mReg.cmdQueue.AddEffectLowPrio(chrActor, EffectFactory.SPM_POISON, flagPlaySound, targetChr.GetX(), targetChr.GetY(), null, null, null, false);
