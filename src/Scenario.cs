@@ -173,7 +173,7 @@ public class Scenario {
 			// for a new scenario.
 			if (flagNewScen) {
 				mReg.objList.Add(objId, objName, objpx, objpy);
-				if (objId == 9) {
+				if (objId == ObjType.OUTPOST_RANDOM_FACTION) {
 					assignNewManager = true;
 				}
 			}
@@ -181,12 +181,12 @@ public class Scenario {
 		// When an object with id 9 was added and no id-1 objects exist, one random id-2 object is
 		// switched to faction 0. If there are no id-2 objects either, nothing changes.
 		if (assignNewManager) {
-			CoordList coords = mReg.objList.GetCoords(1);
+			CoordList coords = mReg.objList.GetCoords(ObjType.OUTPOST_ALLY);
 			if (coords.GetSize() == 0) {
-				coords = mReg.objList.GetCoords(2);
+				coords = mReg.objList.GetCoords(ObjType.OUTPOST_ENEMY);
 				if (coords.GetSize() > 0) {
 					int r = Randomizer.getInt(0, coords.GetSize() - 1);
-					mReg.objList.SwitchFaction(coords.Get(r).GetX(), coords.Get(r).GetY(), 0);
+					mReg.objList.SwitchFaction(coords.Get(r).GetX(), coords.Get(r).GetY(), Faction.ALLY);
 				}
 			}
 		}
@@ -211,19 +211,19 @@ public class Scenario {
 			if (flagNewScen && GameOptions.difficulty >= difficulty) {
 				// Class id 0 means a random class from the header's spawn list; an empty spawn
 				// list makes len - 1 equal -1.
-				if (classId == 0) {
+				if (classId == ClassId.CLASS_RANDOM_SPAWN) {
 					int len = spawnClassIds.Length;
 					classId = spawnClassIds[Randomizer.GetPseudoInt(0, len - 1)];
 				}
 				AddChar(classId, level, firstName, x, y, faction, pool, aiRole, keyCharFlag, elite, false);
-				if ((!pool) && (faction == 0)) {
+				if ((!pool) && (faction == Faction.ALLY)) {
 					mReg.sm.GetCurrentScenarioStats().statEmployedAllies++;
 				}
-				if ((!pool) && (faction == 1)) {
+				if ((!pool) && (faction == Faction.ENEMY)) {
 					mReg.sm.GetCurrentScenarioStats().statEmployedEnemies++;
 				}
 				// Faction 2 units count as enemies only while factions 0 and 2 are at war.
-				if ((!pool) && (faction == 2) && (Faction.IsWarBetween(0, 2))) {
+				if ((!pool) && (faction == Faction.NEUTRAL) && (Faction.IsWarBetween(Faction.ALLY, Faction.NEUTRAL))) {
 					mReg.sm.GetCurrentScenarioStats().statEmployedEnemies++;
 				}
 			}
@@ -271,7 +271,7 @@ public class Scenario {
 			level = mReg.sm.GetSpawnLvl();
 		}
 		Char cpool = null;
-		if (faction == 0) {
+		if (faction == Faction.ALLY) {
 			cpool = allyPool.GetCharByName(firstName);
 		}
 		// A faction 0 name already in the ally pool reuses that unit. When the record is not for
@@ -279,7 +279,7 @@ public class Scenario {
 		// may also be derived from it.
 		if (cpool != null) {
 			if (!poolFlag) {
-				RegisterEvent(new GameEvent(1, 20, firstName, -1, new Coord(x, y), GameEvent.IGNORE_COORD, null));
+				RegisterEvent(new GameEvent(GameEvent.EVT_NEW_SCENARIO, GameEvent.ACTION_ACTIVATE_ALLY, firstName, GameEvent.IGNORE_NUMBER, new Coord(x, y), GameEvent.IGNORE_COORD, null));
 			}
 			return cpool;
 		}
@@ -292,11 +292,11 @@ public class Scenario {
 		cchars = CharFactory.Create(mReg, false, classId, level, firstName, string.Empty, x, y, faction, keyCharFlag, eliteLvl, flagSummoned, true, level);
 		cchars.SetAIRole(aiRole);
 		// AI role 1 takes its own start position as the courier target.
-		if (aiRole == 1) {
+		if (aiRole == ChrAIRol.COURIER) {
 			cchars.SetAICourierTarget(new Coord(x, y));
 		}
 		if (poolFlag) {
-			if (faction == 0) {
+			if (faction == Faction.ALLY) {
 				allyPool.Add(cchars);
 			}
 			else {
@@ -339,8 +339,8 @@ public class Scenario {
 			}
 		}
 		switch (currEvent.GetActionType()) {
-			case 1:
-			if (currEvent.GetEventType() == 2) {
+			case GameEvent.ACTION_SCEN_WON:
+			if (currEvent.GetEventType() == GameEvent.EVT_KILLED) {
 				if (!currEvent.GetCharName().Equals(string.Empty)) {
 					// charName is null only when the event name is empty, which this check
 					// excludes.
@@ -350,7 +350,7 @@ public class Scenario {
 					victoryDescriptions.Add("Defeat all enemies.");
 				}
 			}
-			if (currEvent.GetEventType() == 3) {
+			if (currEvent.GetEventType() == GameEvent.EVT_TURN_ENDED) {
 				if (currEvent.GetNumber() == 1) {
 					victoryDescriptions.Add("Automatically (story only)");
 					defeatDescriptions.Add("None");
@@ -360,25 +360,25 @@ public class Scenario {
 				}
 			}
 			break;
-			case 2:
+			case GameEvent.ACTION_SCEN_WON_AFTER_POSITION_REACHED:
 			if (currEvent.GetEventType() == 7) {
 				victoryDescriptions.Add(charName + " must reach position (" + currEvent.GetCoord().GetX() + "," + currEvent.GetCoord().GetY() + ").");
 			}
 			break;
-			case 6:
-			if (currEvent.GetEventType() == 3) {
+			case GameEvent.ACTION_SCEN_LOSS_AFTER_POSITION_REACHED:
+			if (currEvent.GetEventType() == GameEvent.EVT_TURN_ENDED) {
 				defeatDescriptions.Add(charName + " reaches position (" + currEvent.GetCoord().GetX() + "," + currEvent.GetCoord().GetY() + ").");
 			}
 			break;
-			case 7:
-			if (currEvent.GetEventType() == 2) {
+			case GameEvent.ACTION_SCEN_LOSS_ALL_DEFEATED:
+			if (currEvent.GetEventType() == GameEvent.EVT_KILLED) {
 				if (currEvent.GetNumber() != -1) {
 					defeatDescriptions.Add("All " + Faction.GetName(currEvent.GetNumber()) + " are defeated.");
 				}
 			}
 			break;
-			case 3:
-			if (currEvent.GetEventType() == 2) {
+			case GameEvent.ACTION_SCEN_LOSS:
+			if (currEvent.GetEventType() == GameEvent.EVT_KILLED) {
 				if (!currEvent.GetCharName().Equals(string.Empty)) {
 					defeatDescriptions.Add(charName + " is defeated.");
 				}
@@ -392,7 +392,7 @@ public class Scenario {
 					defeatDescriptions.Add("Your entire army is defeated.");
 				}
 			}
-			if (currEvent.GetEventType() == 3) {
+			if (currEvent.GetEventType() == GameEvent.EVT_TURN_ENDED) {
 				defeatDescriptions.Add("You didn't defeat " + charName + " within " + currEvent.GetNumber() + " turn(s).");
 			}
 			break;
@@ -410,32 +410,32 @@ public class Scenario {
 
 	private void DerivateRewards(GameEvent currEvent) {
 		switch (currEvent.GetActionType()) {
-			case 52:
-			rewards.Add(1, 0, currEvent.GetNumber());
+			case GameEvent.ACTION_ADD_SILVER:
+			rewards.Add(Reward.TYPE_SILVER, 0, currEvent.GetNumber());
 			break;
-			case 12:
-			rewards.Add(6, "Promotion");
+			case GameEvent.ACTION_SET_ELITE_LVL_AFTER_POSITION_REACHED:
+			rewards.Add(Reward.TYPE_INFO, "Promotion");
 			break;
-			case 50:
-			rewards.Add(2, currEvent.GetCoord().GetX(), currEvent.GetCoord().GetY());
+			case GameEvent.ACTION_ADD_ITEM_TO_INVENTORY:
+			rewards.Add(Reward.TYPE_ITEM, currEvent.GetCoord().GetX(), currEvent.GetCoord().GetY());
 			break;
-			case 10:
+			case GameEvent.ACTION_SET_POOL_FLAG:
 			// The mission 1 and "Tut" checks compare campaignId case-sensitively, while the file
 			// name uses its lowercased form.
 			if (scenId != 1 && currEvent.GetNumber() != 0 && (!campaignId.Equals("Tut"))) {
-				rewards.Add(3, currEvent.GetCharName());
+				rewards.Add(Reward.TYPE_COMPANION, currEvent.GetCharName());
 			}
 			break;
-			case 54:
+			case GameEvent.ACTION_ADD_HIRABLE_MERC:
 			if (currEvent.GetNumber() != 0) {
 				if (!campaignId.Equals("Tut")) {
 					// ignoring exception
 					try {
 						if (currEvent.GetCoord2().GetX() == 0) {
-							rewards.Add(4, currEvent.GetNumber(), currEvent.GetCoord().GetX(), currEvent.GetCharName());
+							rewards.Add(Reward.TYPE_MERCENARY_ALWAYS, currEvent.GetNumber(), currEvent.GetCoord().GetX(), currEvent.GetCharName());
 						}
 						else {
-							rewards.Add(5, currEvent.GetNumber(), currEvent.GetCoord().GetX(), currEvent.GetCharName());
+							rewards.Add(Reward.TYPE_MERCENARY_SURVIVOR, currEvent.GetNumber(), currEvent.GetCoord().GetX(), currEvent.GetCharName());
 						}
 					}
 					catch {
@@ -443,7 +443,7 @@ public class Scenario {
 				}
 			}
 			break;
-			case 11:
+			case GameEvent.ACTION_SET_POOL_FLAG_AFTER_POSITION_REACHED:
 			break;
 		}
 	}
