@@ -84,25 +84,25 @@ public class CharFactory
 				// A missing resource makes textFile null and throws here; the catch below only
 				// logs it.
 				System.IO.Stream stream = new MemoryStream(textFile.bytes);
-				using(BinaryReader tür = new BinaryReader(stream)) {
-					tür.BaseStream.Seek(0,SeekOrigin.Begin);
+				using(BinaryReader br = new BinaryReader(stream)) {
+					br.BaseStream.Seek(0,SeekOrigin.Begin);
 					// Field order must match the resource layout byte for byte; Java-style ints
 					// and strings are read through Platform.
-					spec.classId = tür.ReadByte();
-					spec.templateId = tür.ReadByte();
-					spec.className = Platform.ReadJavaString(tür);
-					spec.race = tür.ReadByte();
-					spec.gender = tür.ReadByte();
-					spec.classImageName = Platform.ReadJavaString(tür);      
-					spec.rangeType = Platform.ReadJavaInt(tür);
-					spec.hireFee = Platform.ReadJavaInt(tür);
-					spec.frameSequenceSpeed = Platform.ReadJavaInt(tür);
-					spec.portraitIndex = tür.ReadByte();
-					spec.classAbility = tür.ReadByte();
+					spec.classId = br.ReadByte();
+					spec.templateId = br.ReadByte();
+					spec.className = Platform.ReadJavaString(br);
+					spec.race = br.ReadByte();
+					spec.gender = br.ReadByte();
+					spec.classImageName = Platform.ReadJavaString(br);      
+					spec.rangeType = Platform.ReadJavaInt(br);
+					spec.hireFee = Platform.ReadJavaInt(br);
+					spec.frameSequenceSpeed = Platform.ReadJavaInt(br);
+					spec.portraitIndex = br.ReadByte();
+					spec.classAbility = br.ReadByte();
 					// Cached before the asset is unloaded; the specification holds copies, not the
 					// asset bytes.
 					classSpecCache.Add(classId,spec);
-					tür.Close();
+					br.Close();
 					Resources.UnloadAsset(textFile);
 				}
 			}
@@ -217,59 +217,59 @@ public class CharFactory
 			string rid = "ct" + templateId;		
 			TextAsset textFile = Resources.Load("scenarios/" + rid) as TextAsset;
 			System.IO.Stream stream = new MemoryStream(textFile.bytes);
-			using(BinaryReader tür = new BinaryReader(stream)) {			
-				templ.templateId = tür.ReadByte();
-				templ.wpnCatalogId = tür.ReadByte();
-				templ.armorCatalogId = tür.ReadByte();
-				templ.atkType = tür.ReadByte();
+			using(BinaryReader br = new BinaryReader(stream)) {			
+				templ.templateId = br.ReadByte();
+				templ.wpnCatalogId = br.ReadByte();
+				templ.armorCatalogId = br.ReadByte();
+				templ.atkType = br.ReadByte();
 				// Each skill entry is two ints, read in argument order, which C# evaluates left to
 				// right.
-				int spmNr = Platform.ReadJavaInt(tür);
+				int spmNr = Platform.ReadJavaInt(br);
 				for(int i=0;i<spmNr;i++) {
-					templ.spmMiniList.Add(new SPMMini(Platform.ReadJavaInt(tür),Platform.ReadJavaInt(tür)));
+					templ.spmMiniList.Add(new SPMMini(Platform.ReadJavaInt(br),Platform.ReadJavaInt(br)));
 				}
 				// start attributes
-				templ.startAttributes.SetHPMax(Platform.ReadJavaInt(tür));
-				templ.startAttributes.SetHPRegen(Platform.ReadJavaInt(tür));
-				templ.startAttributes.SetMPMax(Platform.ReadJavaInt(tür));
-				templ.startAttributes.SetMPRegen(Platform.ReadJavaInt(tür));
-				templ.startAttributes.SetAtk(Platform.ReadJavaInt(tür));
-				templ.startAttributes.SetPow(Platform.ReadJavaInt(tür));
-				templ.startAttributes.SetDefPhy(Platform.ReadJavaInt(tür));
-				templ.startAttributes.SetDefMag(Platform.ReadJavaInt(tür));
-				templ.startAttributes.SetDefBow(Platform.ReadJavaInt(tür));
-				templ.startAttributes.SetAgg(Platform.ReadJavaInt(tür));
-				templ.startAttributes.SetCritChance(Platform.ReadJavaInt(tür));
-				templ.startAttributes.SetMovRange(Platform.ReadJavaInt(tür));
-				templ.startAttributes.SetRetaliate(Platform.ReadJavaInt(tür));
-				templ.startAttributes.SetLuck(Platform.ReadJavaInt(tür));
-				templ.startAttributes.SetXPBonus(Platform.ReadJavaInt(tür));
+				templ.startAttributes.SetHPMax(Platform.ReadJavaInt(br));
+				templ.startAttributes.SetHPRegen(Platform.ReadJavaInt(br));
+				templ.startAttributes.SetMPMax(Platform.ReadJavaInt(br));
+				templ.startAttributes.SetMPRegen(Platform.ReadJavaInt(br));
+				templ.startAttributes.SetAtk(Platform.ReadJavaInt(br));
+				templ.startAttributes.SetPow(Platform.ReadJavaInt(br));
+				templ.startAttributes.SetDefPhy(Platform.ReadJavaInt(br));
+				templ.startAttributes.SetDefMag(Platform.ReadJavaInt(br));
+				templ.startAttributes.SetDefBow(Platform.ReadJavaInt(br));
+				templ.startAttributes.SetAgg(Platform.ReadJavaInt(br));
+				templ.startAttributes.SetCritChance(Platform.ReadJavaInt(br));
+				templ.startAttributes.SetMovRange(Platform.ReadJavaInt(br));
+				templ.startAttributes.SetRetaliate(Platform.ReadJavaInt(br));
+				templ.startAttributes.SetLuck(Platform.ReadJavaInt(br));
+				templ.startAttributes.SetXPBonus(Platform.ReadJavaInt(br));
 				// standard equipment
-				templ.equippedItemTypeWpn = tür.ReadByte();
-				templ.equippedItemTypeArmor = tür.ReadByte();
+				templ.equippedItemTypeWpn = br.ReadByte();
+				templ.equippedItemTypeArmor = br.ReadByte();
 				// lvl up attributes
-				templ.lvlUpAttributes.SetHPMax(Platform.ReadJavaInt(tür));
-				templ.lvlUpAttributes.SetHPRegen(Platform.ReadJavaInt(tür));
-				templ.lvlUpAttributes.SetMPMax(Platform.ReadJavaInt(tür));
-				templ.lvlUpAttributes.SetMPRegen(Platform.ReadJavaInt(tür));
-				templ.lvlUpAttributes.SetAtk(Platform.ReadJavaInt(tür));
-				templ.lvlUpAttributes.SetPow(Platform.ReadJavaInt(tür));
-				templ.lvlUpAttributes.SetDefPhy(Platform.ReadJavaInt(tür));
-				templ.lvlUpAttributes.SetDefMag(Platform.ReadJavaInt(tür));
-				templ.lvlUpAttributes.SetDefBow(Platform.ReadJavaInt(tür));
-				templ.lvlUpAttributes.SetAgg(Platform.ReadJavaInt(tür));
-				templ.lvlUpAttributes.SetCritChance(Platform.ReadJavaInt(tür));
-				templ.lvlUpAttributes.SetMovRange(Platform.ReadJavaInt(tür));
-				templ.lvlUpAttributes.SetRetaliate(Platform.ReadJavaInt(tür));
-				templ.lvlUpAttributes.SetLuck(Platform.ReadJavaInt(tür));
-				templ.lvlUpAttributes.SetXPBonus(Platform.ReadJavaInt(tür));
+				templ.lvlUpAttributes.SetHPMax(Platform.ReadJavaInt(br));
+				templ.lvlUpAttributes.SetHPRegen(Platform.ReadJavaInt(br));
+				templ.lvlUpAttributes.SetMPMax(Platform.ReadJavaInt(br));
+				templ.lvlUpAttributes.SetMPRegen(Platform.ReadJavaInt(br));
+				templ.lvlUpAttributes.SetAtk(Platform.ReadJavaInt(br));
+				templ.lvlUpAttributes.SetPow(Platform.ReadJavaInt(br));
+				templ.lvlUpAttributes.SetDefPhy(Platform.ReadJavaInt(br));
+				templ.lvlUpAttributes.SetDefMag(Platform.ReadJavaInt(br));
+				templ.lvlUpAttributes.SetDefBow(Platform.ReadJavaInt(br));
+				templ.lvlUpAttributes.SetAgg(Platform.ReadJavaInt(br));
+				templ.lvlUpAttributes.SetCritChance(Platform.ReadJavaInt(br));
+				templ.lvlUpAttributes.SetMovRange(Platform.ReadJavaInt(br));
+				templ.lvlUpAttributes.SetRetaliate(Platform.ReadJavaInt(br));
+				templ.lvlUpAttributes.SetLuck(Platform.ReadJavaInt(br));
+				templ.lvlUpAttributes.SetXPBonus(Platform.ReadJavaInt(br));
 				// focus point priority loc
-				int focusPntNr = Platform.ReadJavaInt(tür);
+				int focusPntNr = Platform.ReadJavaInt(br);
 				templ.focusPointPriority = new int[focusPntNr];
 				for(int i=0;i<focusPntNr;i++) {
-					templ.focusPointPriority[i] = Platform.ReadJavaInt(tür);
+					templ.focusPointPriority[i] = Platform.ReadJavaInt(br);
 				}
-				tür.Close();
+				br.Close();
 				Resources.UnloadAsset(textFile);
 			}
 		}
