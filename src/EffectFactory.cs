@@ -272,15 +272,15 @@ public abstract class EffectFactory {
         
        
 
-        // For missiles, param1 is the launch tile as a Coord, param2 the sound id string and
-        // param3 a byte passed as the sound volume. Arrow, magic arrow and knife throw share one
+        // For missiles, param1 is the launch tile as a Coord, param2 the texture file name and
+        // param3 the sound id. Arrow, magic arrow and knife throw share one
         // sprite sheet and differ only in the frame shown.
         if (effectId == ATK_ARROW) {
             Coord origin = (Coord) param1;
-            string soundId = (string) param2;
-            byte soundVolume = (byte) param3;
+            string textureFileName = (string) param2;
+            byte soundId = (byte) param3;
             float speed = 0.08F;
-            EffectMissile effect = reg.factory.CreateEffectMissile(reg, originator, EFFECT_MISSILE_ARROW, origin, new Coord(posX, posY), speed, soundId, flagSound ? soundVolume : (byte)0, false);
+            EffectMissile effect = reg.factory.CreateEffectMissile(reg, originator, EFFECT_MISSILE_ARROW, origin, new Coord(posX, posY), speed, textureFileName, flagSound ? soundId : (byte)0, false);
             effect.SetFrameSequence(new int[] {0});
             return effect;
         }
@@ -288,20 +288,20 @@ public abstract class EffectFactory {
         
         if (effectId == ATK_MAGIC_ARROW) {
             Coord origin = (Coord) param1;
-            string soundId = (string) param2;
-            byte soundVolume = (byte) param3;
+            string textureFileName = (string) param2;
+            byte soundId = (byte) param3;
             float speed = 0.08F;
-            EffectMissile effect = reg.factory.CreateEffectMissile(reg, originator, EFFECT_MISSILE_ARROW, origin, new Coord(posX, posY), speed, soundId, flagSound ? soundVolume : (byte)0, false);
+            EffectMissile effect = reg.factory.CreateEffectMissile(reg, originator, EFFECT_MISSILE_ARROW, origin, new Coord(posX, posY), speed, textureFileName, flagSound ? soundId : (byte)0, false);
             effect.SetFrameSequence(new int[] {1});
             return effect;
         } 
         
         if (effectId == ATK_KNIFE_THROW) {
             Coord origin = (Coord) param1;
-            string soundId = (string) param2;
-            byte soundVolume = (byte) param3;
+            string textureFileName = (string) param2;
+            byte soundId = (byte) param3;
             float speed = 0.08F;
-            EffectMissile effect = reg.factory.CreateEffectMissile(reg, originator, EFFECT_MISSILE_ARROW, origin, new Coord(posX, posY), speed, soundId, flagSound ? soundVolume : (byte)0, false);
+            EffectMissile effect = reg.factory.CreateEffectMissile(reg, originator, EFFECT_MISSILE_ARROW, origin, new Coord(posX, posY), speed, textureFileName, flagSound ? soundId : (byte)0, false);
             effect.SetFrameSequence(new int[] {2});
             return effect;
         }
@@ -326,24 +326,24 @@ public abstract class EffectFactory {
         // which defaults to 8. No creature on the origin tile keeps that default.
         if (effectId == ATK_ANIMAL) {
             Coord origin = (Coord) param1;
-            byte soundVolume = 8;
+            byte soundId = 8;
             Char origChr = reg.charList.Get(origin.GetX(), origin.GetY());
             if (origChr != null) {
                 if (origChr.GetClassId() == ClassId.CLASS_GIANT || 
                     origChr.GetClassId() == ClassId.CLASS_WOLF || 
                     origChr.GetClassId() == ClassId.CLASS_GORGON) {
-                    soundVolume = 26;
+                    soundId = 26;
                 } else if (origChr.GetClassId() == ClassId.CLASS_BEAR || origChr.GetClassId() == 112) {
-                    soundVolume = 15;
+                    soundId = 15;
                 } else if (origChr.GetClassId() == ClassId.CLASS_BOAR) {
-                    soundVolume = 6;
+                    soundId = 6;
                 } else if (origChr.GetClassId() == ClassId.CLASS_SPIDER || origChr.GetClassId() == 113) {
-                    soundVolume = 30;
+                    soundId = 30;
                 } else if (origChr.GetClassId() == ClassId.CLASS_FIRE_ELEMENTAL) {
-                    soundVolume = 38;
+                    soundId = 38;
                 }
             }
-            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_blood_splash.png", 4, 1, flagSound ? soundVolume : (byte)0);
+            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_blood_splash.png", 4, 1, flagSound ? soundId : (byte)0);
             effect.SetXY(posX, posY);
             effect.SetFrameSequence(new int[] {0, 1, 2, 3, 2, 1});
             effect.SetFrameSequenceSpeed(STANDARD_ATTACK_SPPED);
@@ -351,16 +351,16 @@ public abstract class EffectFactory {
         }
         
         if (effectId == ATK_SPEAR) {
-            byte soundVolume = 8;
+            byte soundId = 8;
             // A random pick from 1 to 3 varies the spear sound; the value 1 keeps the default of
             // 8.
             int rand = Randomizer.getInt(1, 3);
             if (rand == 2) {
-                soundVolume = 20;
+                soundId = 20;
             } else if (rand == 3) {
-                soundVolume = 21;
+                soundId = 21;
             }
-            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_blood_splash.png", 4, 1, flagSound  ? soundVolume : (byte)0);
+            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_blood_splash.png", 4, 1, flagSound  ? soundId : (byte)0);
             effect.SetXY(posX, posY);
             effect.SetFrameSequence(new int[] {0, 1, 2, 3, 2, 1});
             effect.SetFrameSequenceSpeed(STANDARD_ATTACK_SPPED);
@@ -368,14 +368,14 @@ public abstract class EffectFactory {
         }
         
         if (effectId == ATK_SLASH) {
-            byte soundVolume = 1;
+            byte soundId = 1;
             // A pick of 3 gives sound 18. Any other value leaves 1, but whether 4 can occur
             // depends on the bounds rule of Randomizer.getInt.
             int rand = Randomizer.getInt(3, 4);
             if (rand == 3) {
-                soundVolume = 18;
+                soundId = 18;
             }
-            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_blood_splash.png", 4, 1, flagSound  ? soundVolume : (byte)0);
+            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_blood_splash.png", 4, 1, flagSound  ? soundId : (byte)0);
             effect.SetXY(posX, posY);
             effect.SetFrameSequence(new int[] {0, 1, 2, 3, 2, 1});
             effect.SetFrameSequenceSpeed(STANDARD_ATTACK_SPPED);
@@ -385,13 +385,13 @@ public abstract class EffectFactory {
         
         if (effectId == ATK_KNIFE_SLASH) {
             int rand = Randomizer.getInt(1, 2);
-            byte soundVolume = 28;
+            byte soundId = 28;
             if (rand == 1) {
-                soundVolume = 28;
+                soundId = 28;
             } else {
-                soundVolume = 29;
+                soundId = 29;
             }
-            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_blood_splash.png", 4, 1, flagSound  ? soundVolume : (byte)0);
+            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_blood_splash.png", 4, 1, flagSound  ? soundId : (byte)0);
             effect.SetXY(posX, posY);
             effect.SetFrameSequence(new int[] {0, 1, 2, 3, 2, 1});
             effect.SetFrameSequenceSpeed(STANDARD_ATTACK_SPPED);
@@ -402,8 +402,8 @@ public abstract class EffectFactory {
         // both use the mage frame.
         if (effectId == ATK_STAFF) {
             Coord origin = (Coord) param1;
-            string soundId = (string) param2;
-            byte soundVolume = (byte) param3;
+            string textureFileName = (string) param2;
+            byte soundId = (byte) param3;
             float speed = 0.095F;
             int wpnSubType = 0; // default
             Char origChr = reg.charList.Get(origin);
@@ -429,7 +429,7 @@ public abstract class EffectFactory {
                     break;
                 }
             }
-            EffectMissile effect = reg.factory.CreateEffectMissile(reg, originator, EFFECT_MISSILE_STAFF, origin, new Coord(posX, posY), speed, soundId, flagSound ? soundVolume : (byte)0, false);
+            EffectMissile effect = reg.factory.CreateEffectMissile(reg, originator, EFFECT_MISSILE_STAFF, origin, new Coord(posX, posY), speed, textureFileName, flagSound ? soundId : (byte)0, false);
             effect.SetFrameSequence(new int[] {wpnSubType});
             effect.SetFrameSequenceSpeed(0.4F);
             return effect;
@@ -461,10 +461,10 @@ public abstract class EffectFactory {
         
         if (effectId == ATK_FIRE_MISSILE) {
             Coord origin = (Coord) param1;
-            string soundId = (string) param2;
-            byte soundVolume = (byte) param3;
+            string textureFileName = (string) param2;
+            byte soundId = (byte) param3;
             float speed = 0.08F;
-            EffectMissile effect = reg.factory.CreateEffectMissile(reg, originator, EFFECT_MISSILE_FIRE, origin, new Coord(posX, posY), speed, soundId, flagSound ? soundVolume : (byte)0, false);
+            EffectMissile effect = reg.factory.CreateEffectMissile(reg, originator, EFFECT_MISSILE_FIRE, origin, new Coord(posX, posY), speed, textureFileName, flagSound ? soundId : (byte)0, false);
             effect.SetFrameSequence(new int[] {0});
             effect.SetFrameSequenceSpeed(0.01F);
             return effect;
@@ -472,14 +472,14 @@ public abstract class EffectFactory {
         
         if (effectId == ATK_MAGIC_MISSILE) {
             Coord origin = (Coord) param1;
-            string soundId = (string) param2;
-            byte soundVolume = (byte) param3;
+            string textureFileName = (string) param2;
+            byte soundId = (byte) param3;
             Coord dest = new Coord(posX, posY);
             // Speed is 0.4 divided by the distance, so travel time stays fixed whatever the range.
             // Example: 0.4 / 4 = 0.1. Equal origin and target give a distance of 0 and an infinite
             // or NaN speed.
             float speed = 0.4F / origin.GetDistance(dest);
-            EffectMissile effect = reg.factory.CreateEffectMissile(reg, originator, EFFECT_MISSILE_STAFF, origin, dest, speed, soundId, flagSound ? soundVolume : (byte)0, true);
+            EffectMissile effect = reg.factory.CreateEffectMissile(reg, originator, EFFECT_MISSILE_STAFF, origin, dest, speed, textureFileName, flagSound ? soundId : (byte)0, true);
             effect.SetFrameSequence(new int[] {0,1,2,3});
             effect.SetFrameSequenceSpeed(0.02F);
             return effect;
@@ -536,13 +536,13 @@ public abstract class EffectFactory {
         }
         
         if (effectId == SPM_PRAY) {
-            byte soundVolume = 25;
+            byte soundId = 25;
             if (originator.GetClassId() == ClassId.CLASS_BOAR) {
-                soundVolume = 6;
+                soundId = 6;
             }
             // This uses a transparent tile, so the effect only plays the sound and holds for
             // timing. Tigers get sound 6 instead of 25.
-            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "bg_tile_transparent.png", 1, 1, flagSound ? soundVolume : (byte)0);
+            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "bg_tile_transparent.png", 1, 1, flagSound ? soundId : (byte)0);
             effect.SetXY(posX, posY);
             effect.SetFrameSequence(new int[] {0});
             effect.SetFrameSequenceSpeed(0.06F);
