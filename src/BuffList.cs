@@ -48,7 +48,7 @@ public class BuffList
 
   public void RemoveBuffs(Char chr)
   {
-    FlexList ubi = new FlexList(); //unused buff index
+    FlexList toRemove = new FlexList();
 
     // Matches go into a second list and are removed afterwards, because removing from the list
     // being walked by foreach would throw.
@@ -57,11 +57,11 @@ public class BuffList
       if (buff.name.Equals(chr.GetFirstName()))
       {
         buff.Remove(chr);
-        ubi.Add(buff);
+        toRemove.Add(buff);
       }
     }
 
-    foreach (object o in ubi)
+    foreach (object o in toRemove)
     {
       v.Remove(o);
     }
@@ -69,7 +69,7 @@ public class BuffList
 
   public void RemoveNegativeBuffs(Char chr, byte attrib)
   {
-    FlexList ubi = new FlexList(); //unused buff index
+    FlexList toRemove = new FlexList();
 
     foreach (Buff buff in v)
     {
@@ -77,11 +77,11 @@ public class BuffList
         && buff.amount < 0)
       {
         buff.Remove(chr);
-        ubi.Add(buff);
+        toRemove.Add(buff);
       }
     }
 
-    foreach (object o in ubi)
+    foreach (object o in toRemove)
     {
       v.Remove(o);
     }
@@ -89,18 +89,18 @@ public class BuffList
 
   public void RemoveBuffs(Char chr, byte attrib)
   {
-    FlexList ubi = new FlexList(); //unused buff index
+    FlexList toRemove = new FlexList();
 
     foreach (Buff buff in v)
     {
       if (buff.name.Equals(chr.GetFirstName()) && buff.attrib == attrib)
       {
         buff.Remove(chr);
-        ubi.Add(buff);
+        toRemove.Add(buff);
       }
     }
 
-    foreach (object o in ubi)
+    foreach (object o in toRemove)
     {
       v.Remove(o);
     }
@@ -108,7 +108,7 @@ public class BuffList
 
   public void RemoveAllNegativeBuffs(Char chr)
   {
-    FlexList ubi = new FlexList(); //unused buff index
+    FlexList toRemove = new FlexList();
 
     foreach (Buff buff in v)
     {
@@ -116,11 +116,11 @@ public class BuffList
         && buff.amount < 0)
       {
         buff.Remove(chr);
-        ubi.Add(buff);
+        toRemove.Add(buff);
       }
     }
 
-    foreach (object o in ubi)
+    foreach (object o in toRemove)
     {
       v.Remove(o);
     }
@@ -128,18 +128,18 @@ public class BuffList
 
   public void RemoveBuffs(Char chr, int type)
   {
-    FlexList ubi = new FlexList(); //unused buff index
+    FlexList toRemove = new FlexList();
 
     foreach (Buff buff in v)
     {
       if (buff.name.Equals(chr.GetFirstName()) && buff.attrib == type)
       {
         buff.Remove(chr);
-        ubi.Add(buff);
+        toRemove.Add(buff);
       }
     }
 
-    foreach (object o in ubi)
+    foreach (object o in toRemove)
     {
       v.Remove(o);
     }
@@ -151,7 +151,7 @@ public class BuffList
   /// </summary>
   public void ApplyStartOfTurnChanges(int faction)
   {
-    FlexList ubi = new FlexList();
+    FlexList toRemove = new FlexList();
 
     foreach (Buff buff in v)
     {
@@ -177,17 +177,17 @@ public class BuffList
           }
 
           buff.Remove(chr);
-          ubi.Add(buff);
+          toRemove.Add(buff);
         }
       }
     }
 
-    foreach (object o in ubi)
+    foreach (object o in toRemove)
     {
       v.Remove(o);
     }
 
-    ubi.Clear();
+    toRemove.Clear();
   }
 
   /// <summary>

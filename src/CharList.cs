@@ -592,7 +592,7 @@ public class CharList
 
   public int GetNoOfFactionMembers(int faction)
   {
-    int noOfOpponents = 0;
+    int noOfMembers = 0;
 
     for (int i = 0, size = charList.Count; i < size; i++)
     {
@@ -600,11 +600,11 @@ public class CharList
 
       if (chr1.GetFaction() == faction)
       {
-        noOfOpponents++;
+        noOfMembers++;
       }
     }
 
-    return noOfOpponents;
+    return noOfMembers;
   }
 
   /// <summary>

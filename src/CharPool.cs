@@ -155,16 +155,16 @@ public class CharPool {
 			return false;
 		if(mReg.charList.GetNoOfFactionMembers(faction) >= maxActiveFactionMembers)
 			return false;
-		bool archControlCharFree = true;
+		bool allOutpostsOccupied = true;
 		IEnumerator iter = mReg.objList.GetCoords(notActiveChannel).GetEnumerator();
 		while(iter.MoveNext()) {
 			Coord coord = (Coord) iter.Current;
 			if(mReg.charList.Get(coord) == null) {
-				archControlCharFree = false;
+				allOutpostsOccupied = false;
 				break;
 			}
 		}
-		if(archControlCharFree)
+		if(allOutpostsOccupied)
 			return false;
 
 		// Faction 1 skips the knocked-out check and may deploy from an empty reserve.
