@@ -216,15 +216,14 @@ public class BoxitWrapper : IMyCloud
 			return 0;
 		}
 		
-		long requestID = boxitClient.UploadFile(Boxit.ROOT.AppFolder, filename, filename
-		                                        , new Boxit.SuccessDelegate<Boxit.MetaData>(this.DelegateUploadFileSuccess)
-		                                        , new Boxit.FailureDelegate(this.DelegateUploadFileFailure)
-		                                        , null	// progressCallback
-		                                        , true	// sync
-		                                        , null	// parentRevision
-		                                        , null	// fileSource
-		                                        );
-		return requestID;
+		return boxitClient.UploadFile(Boxit.ROOT.AppFolder, filename, filename
+		                              , new Boxit.SuccessDelegate<Boxit.MetaData>(this.DelegateUploadFileSuccess)
+		                              , new Boxit.FailureDelegate(this.DelegateUploadFileFailure)
+		                              , null	// progressCallback
+		                              , true	// sync
+		                              , null	// parentRevision
+		                              , null	// fileSource
+		                              );
 	}
 	
 	

@@ -122,7 +122,7 @@ public class CharList
 
   public int GetSize()
   {
-    return (int) charList.Count;
+    return charList.Count;
   }
 
   public IEnumerator GetEnumerator()

@@ -246,8 +246,7 @@ using UnityEngine;
 		{
 			fontName.SetColorMaterial(GameConfiguration.COLOR_GREY);
 			fontHP.SetText(string.Empty);
-			string	status = "Finished Turn";
-			fontHP.SetText(status);
+			fontHP.SetText("Finished Turn");
 			fontHP.SetColorMaterial(GameConfiguration.COLOR_RED);
 			fontAtk.SetText(string.Empty);
 			fontLvl.SetText(string.Empty);

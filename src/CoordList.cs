@@ -68,8 +68,7 @@ public class CoordList{
         // Returns null on an empty list instead of throwing.
         try
         {
-            Coord coord = (Coord)this.list[0];
-            return coord;
+            return (Coord)this.list[0];
         }
         catch
         {
@@ -81,8 +80,7 @@ public class CoordList{
     {
         try
         {
-            Coord coord = (Coord)this.list[this.list.Count - 1];
-            return coord;
+            return (Coord)this.list[this.list.Count - 1];
         }
         catch
         {
@@ -92,24 +90,20 @@ public class CoordList{
 
     public Coord Get(int index)
     {
-        Coord coord = (Coord)this.list[index];
-        return coord;
+        return (Coord)this.list[index];
     }
 
 	public bool IsEmpty(){
-        bool result = (this.list.Count == 0);
-        return result;
+        return this.list.Count == 0;
 	}
 
 	public int GetSize(){
-        int result = this.list.Count;
-        return result;
+        return this.list.Count;
 	}
 	
 	
 	public bool Contains(Coord coord){
-        bool result = this.list.Contains(coord);
-		return result;
+        return this.list.Contains(coord);
 	}
 	
 	/// <summary>
