@@ -47,7 +47,7 @@ public class CommandQueue {
   public void StartFrameSequenceAttack(Char chr, Coord dest) {
     CommandRecord cr = new CommandRecord();
     cr.originator = chr;
-    cr.type = 293;
+    cr.type = CommandRecord.CT_START_FRAME_SEQUENCE_ATTACK;
     cr.object1 = chr;
     cr.object2 = dest;
     QueueCommand(cr);
@@ -56,7 +56,7 @@ public class CommandQueue {
   public void StartFrameSequenceAttackFlurry(Char chr, Coord dest) {
     CommandRecord cr = new CommandRecord();
     cr.originator = chr;
-    cr.type = 294;
+    cr.type = CommandRecord.CT_START_FRAME_SEQUENCE_ATTACK_FLURRY;
     cr.object1 = chr;
     cr.object2 = dest;
     QueueCommand(cr);
@@ -65,7 +65,7 @@ public class CommandQueue {
   public void ActionTalk(string[,] dialog) {
     CommandRecord cr = new CommandRecord();
     cr.originator = null;
-    cr.type = 101;
+    cr.type = CommandRecord.CT_ACTION_TALK;
     cr.object1 = dialog;
     QueueCommand(cr);
   }
@@ -73,7 +73,7 @@ public class CommandQueue {
   public void StartFrameSequenceAttackHigh(Char chr, Coord dest) {
     CommandRecord cr = new CommandRecord();
     cr.originator = chr;
-    cr.type = 100;
+    cr.type = CommandRecord.CT_START_FRAME_SEQUENCE_ATTACK_HIGH;
     cr.object1 = chr;
     cr.object2 = dest;
     QueueCommand(cr);
@@ -82,7 +82,7 @@ public class CommandQueue {
   public void SetFrameSequenceDeath(Char chr) {
     CommandRecord cr = new CommandRecord();
     cr.originator = chr;
-    cr.type = 600;
+    cr.type = CommandRecord.CT_SET_FRAME_SEQUENCE_DEATH;
     cr.object1 = chr;
     QueueCommand(cr);
   }
@@ -90,14 +90,14 @@ public class CommandQueue {
   public void RemoveFromBattlefield(Char chr) {
     CommandRecord cr = new CommandRecord();
     cr.originator = chr;
-    cr.type = 902;
+    cr.type = CommandRecord.CT_REMOVE_CHAR_FROM_BATTLEFIELD;
     cr.object1 = chr;
     QueueCommand(cr);
   }
   
   public void DelayNextCommand(Int64 milliseconds) {
     CommandRecord cr = new CommandRecord();
-    cr.type = 200;
+    cr.type = CommandRecord.CT_DELAY_NEXT_COMMAND;
     cr.longValue = milliseconds;
     QueueCommand(cr);
   }
@@ -105,7 +105,7 @@ public class CommandQueue {
   public void CalculateAICharAction(int faction, bool flagFirstCallAfterAITurn) {
     CommandRecord cr = new CommandRecord();
     cr.originator = null;
-    cr.type = 1201;
+    cr.type = CommandRecord.CT_CALCULATE_AI_CHAR_ACTION;
     cr.value = faction;
     cr.flag = flagFirstCallAfterAITurn;
     QueueCommand(cr);
@@ -114,7 +114,7 @@ public class CommandQueue {
   public void SetCursorPosition(Char chr, int x, int y) {
     CommandRecord cr = new CommandRecord();
     cr.originator = chr;
-    cr.type = 202;
+    cr.type = CommandRecord.CT_SET_CURSOR_POSITION;
     cr.x = x;
     cr.y = y;
     QueueCommand(cr);
@@ -123,7 +123,7 @@ public class CommandQueue {
   public void CallbackMoved(Char chr) {
     CommandRecord cr = new CommandRecord();
     cr.originator = chr;
-    cr.type = 297;
+    cr.type = CommandRecord.CT_CB_MOVED;
     cr.object1 = chr;
     QueueCommand(cr);
   }
@@ -131,7 +131,7 @@ public class CommandQueue {
   public void SetCursorPositionLowPrio(Char chr, int x, int y) {
     CommandRecord cr = new CommandRecord();
     cr.originator = chr;
-    cr.type = 700;
+    cr.type = CommandRecord.CT_SET_CURSOR_POSITION_LOW;
     cr.x = x;
     cr.y = y;
     QueueCommand(cr);
@@ -140,7 +140,7 @@ public class CommandQueue {
   public void SetCursorPositionLowestPrio(Char chr, int x, int y) {
     CommandRecord cr = new CommandRecord();
     cr.originator = chr;
-    cr.type = 901;
+    cr.type = CommandRecord.CT_SET_CURSOR_POSITION_LOWEST;
     cr.x = x;
     cr.y = y;
     QueueCommand(cr);
@@ -149,7 +149,7 @@ public class CommandQueue {
   public void MoveCursorTo(Char chr, Coord dest) {
     CommandRecord cr = new CommandRecord();
     cr.originator = chr;
-    cr.type = 203;
+    cr.type = CommandRecord.CT_MOVE_CURSOR_TO;
     cr.coord = dest;
     QueueCommand(cr);
   }
@@ -164,7 +164,7 @@ public class CommandQueue {
   public void ScrollCursorTo(Char chr, Coord dest) {
     CommandRecord cr = new CommandRecord();
     cr.originator = chr;
-    cr.type = 204;
+    cr.type = CommandRecord.CT_SCROLL_CURSOR_TO;
     cr.coord = dest;
     QueueCommand(cr);
   }
@@ -172,7 +172,7 @@ public class CommandQueue {
   public void MoveTo(Char chr, int x, int y, float speed) {
     CommandRecord cr = new CommandRecord();
     cr.originator = chr;
-    cr.type = 210;
+    cr.type = CommandRecord.CT_MOVE_TO;
     cr.object1 = chr;
     cr.x = x;
     cr.y = y;
@@ -183,7 +183,7 @@ public class CommandQueue {
   public void MoveToXY(Char chr, Coord dest, float speed, CoordList walkableTiles) {
     CommandRecord cr = new CommandRecord();
     cr.originator = chr;
-    cr.type = 211;
+    cr.type = CommandRecord.CT_MOVE_TO_XY;
     cr.object1 = chr;
     cr.object2 = dest;
     cr.floatValue = speed;
@@ -194,7 +194,7 @@ public class CommandQueue {
   public void HalfStep(Char chr, int x, int y) {
     CommandRecord cr = new CommandRecord();
     cr.originator = chr;
-    cr.type = 213;
+    cr.type = CommandRecord.CT_HALF_STEP_TO;
     cr.object1 = chr;
     cr.x = x;
     cr.y = y;
@@ -224,7 +224,7 @@ public class CommandQueue {
   public void Attack(Char chrAttacker, Char chrDefender, int baseDamage, int atkType, int effectId, bool flagCounterPossible, bool flagCriticalPossible, bool flagSPMAttack) {
     CommandRecord cr = new CommandRecord();
     cr.originator = chrAttacker;
-    cr.type = 212;
+    cr.type = CommandRecord.CT_ATTACK;
     cr.object1 = chrAttacker;
     cr.object2 = chrDefender;
     cr.value = baseDamage;
@@ -239,7 +239,7 @@ public class CommandQueue {
   public void AttackQueued(Char chrAttacker, Char chrDefender, int baseDamage, int atkType, int effectId, bool flagCounterPossible, bool flagCriticalPossible, bool flagSPMAttack) {
     CommandRecord cr = new CommandRecord();
     cr.originator = chrAttacker;
-    cr.type = 800;
+    cr.type = CommandRecord.CT_ATTACK_QUEUED;
     cr.object1 = chrAttacker;
     cr.object2 = chrDefender;
     cr.value = baseDamage;
@@ -254,7 +254,7 @@ public class CommandQueue {
   public void ExecuteRangedCounterAttack(Char chrAttacker, Char chrDefender, int hpLoss, int effectId) {
     CommandRecord cr = new CommandRecord();
     cr.originator = chrAttacker;
-    cr.type = 805;
+    cr.type = CommandRecord.CT_EXECUTE_ATTACK;
     cr.object1 = chrAttacker;
     cr.object2 = chrDefender;
     cr.value = hpLoss;
@@ -265,7 +265,7 @@ public class CommandQueue {
   public void ExecuteSPM(SPM spm, Char actor, Coord posTarget) {
     CommandRecord cr = new CommandRecord();
     cr.originator = actor;
-    cr.type = 214;
+    cr.type = CommandRecord.CT_SPM_EXECUTE;
     cr.spm = spm;
     cr.object1 = actor;
     cr.coord = posTarget;
@@ -275,7 +275,7 @@ public class CommandQueue {
   public void SetEnumeratorAlly(Char chr) {
     CommandRecord cr = new CommandRecord();
     cr.originator = chr;
-    cr.type = 215;
+    cr.type = CommandRecord.CT_SET_ENUMERATOR_ALLY;
     cr.object1 = chr;
     QueueCommand(cr);
   }
@@ -284,7 +284,7 @@ public class CommandQueue {
     CommandRecord cr = new CommandRecord();
     cr.originator = chr;
     cr.flagParallel = flagParallel;
-    cr.type = 105;
+    cr.type = CommandRecord.CT_ADD_EFFECT_PRIO_HIGH;
     cr.value = effectId;
     cr.flagSound = flagPlaySound;
     cr.x = x;
@@ -301,7 +301,7 @@ public class CommandQueue {
     CommandRecord cr = new CommandRecord();
     cr.originator = chrOriginator;
     cr.flagParallel = flagParallel;
-    cr.type = 250;
+    cr.type = CommandRecord.CT_ADD_EFFECT;
     cr.value = effectId;
     cr.flagSound = flagPlaySound;
     cr.x = x;
@@ -316,7 +316,7 @@ public class CommandQueue {
     CommandRecord cr = new CommandRecord();
     cr.originator = chrOriginator;
     cr.flagParallel = flagParallel;
-    cr.type = 401;
+    cr.type = CommandRecord.CT_ADD_EFFECT_LOW_PRIO;
     cr.value = effectId;
     cr.flagSound = flagPlaySound;
     cr.x = x;
@@ -331,7 +331,7 @@ public class CommandQueue {
     CommandRecord cr = new CommandRecord();
     cr.originator = chrOriginator;
     cr.flagParallel = flagParallel;
-    cr.type = 500;
+    cr.type = CommandRecord.CT_ADD_EFFECT_LOWER_PRIO;
     cr.value = effectId;
     cr.flagSound = flagPlaySound;
     cr.x = x;
@@ -346,7 +346,7 @@ public class CommandQueue {
     CommandRecord cr = new CommandRecord();
     cr.originator = chrOriginator;
     cr.flagParallel = flagParallel;
-    cr.type = 701;
+    cr.type = CommandRecord.CT_ADD_EFFECT_LOWEST_PRIO;
     cr.value = effectId;
     cr.flagSound = flagPlaySound;
     cr.x = x;
@@ -360,7 +360,7 @@ public class CommandQueue {
   public void DoHPChange(Char chr, int amount) {
     CommandRecord cr = new CommandRecord();
     cr.originator = chr;
-    cr.type = 295;
+    cr.type = CommandRecord.CT_DO_HP_CHANGE;
     cr.object1 = chr;
     cr.value = amount;
     QueueCommand(cr);
@@ -369,7 +369,7 @@ public class CommandQueue {
   public void DoHPChangeLowPrio(Char originator, Char chr, int amount, bool flagOverhealPossible) {
     CommandRecord cr = new CommandRecord();
     cr.originator = originator;
-    cr.type = 501;
+    cr.type = CommandRecord.CT_DO_HP_CHANGE_LOW_PRIO;
     cr.object1 = chr;
     cr.value = amount;
     cr.flag = flagOverhealPossible;
@@ -379,7 +379,7 @@ public class CommandQueue {
   public void DoHPChangeLowestPrio(Char originator, Char chr, int amount, bool flagOverhealPossible) {
     CommandRecord cr = new CommandRecord();
     cr.originator = originator;
-    cr.type = 702;
+    cr.type = CommandRecord.CT_DO_HP_CHANGE_LOWEST_PRIO;
     cr.object1 = chr;
     cr.value = amount;
     cr.flag = flagOverhealPossible;
@@ -389,7 +389,7 @@ public class CommandQueue {
   public void DeactivateCharacter(Char chr) {
     CommandRecord cr = new CommandRecord();
     cr.originator = chr;
-    cr.type = 703;
+    cr.type = CommandRecord.CT_DEACTIVATE_CHAR;
     cr.object1 = chr;
     QueueCommand(cr);
   }
@@ -397,7 +397,7 @@ public class CommandQueue {
   public void AddEffectLvlUp(Char chr, int x, int y) {
     CommandRecord cr = new CommandRecord();
     cr.originator = chr;
-    cr.type = 1002;
+    cr.type = CommandRecord.CT_ADD_EFFECT_LEVEL_UP;
     // Effect id 1 is passed to the effect factory once the level-up check passes at execution
     // time.
     cr.value = 1;
@@ -410,7 +410,7 @@ public class CommandQueue {
   
   public void ActivateAlly(string name, int x, int y) {
     CommandRecord cr = new CommandRecord();
-    cr.type = 290;
+    cr.type = CommandRecord.CT_ACTIVATE_ALLY;
     cr.object1 = name;
     cr.x = x;
     cr.y = y;
@@ -420,7 +420,7 @@ public class CommandQueue {
   public void SummonAlly(Char chr, Coord coord, bool flagFinishTurn) {
     CommandRecord cr = new CommandRecord();
     cr.originator = chr;
-    cr.type = 292;
+    cr.type = CommandRecord.CT_SUMMON_ALLY;
     cr.object1 = chr;
     cr.flag = flagFinishTurn;
     cr.coord = coord;
@@ -429,7 +429,7 @@ public class CommandQueue {
   
   public void AddCharToBattlefield(int classId, int level, int faction, int x, int y, bool flagKeyChar, bool flagSummoned) {
     CommandRecord cr = new CommandRecord();
-    cr.type = 291;
+    cr.type = CommandRecord.CT_ADD_CHAR_TO_BATTLE;
     cr.value = classId;
     cr.object1 = level;
     cr.object2 = faction;
@@ -443,7 +443,7 @@ public class CommandQueue {
   public void ChangeFaction(Char chrRecipient, int faction) {
     CommandRecord cr = new CommandRecord();
     cr.originator = chrRecipient;
-    cr.type = 217;
+    cr.type = CommandRecord.CT_CHANGE_FACTION;
     cr.object1 = chrRecipient;
     cr.value = faction;
     QueueCommand(cr);
@@ -452,7 +452,7 @@ public class CommandQueue {
   public void VisualizeSelectedMode(Char chr) {
     CommandRecord cr = new CommandRecord();
     cr.originator = chr;
-    cr.type = 282;
+    cr.type = CommandRecord.CT_VISUALIZE_SELECTED_MODE;
     cr.object1 = chr;
     QueueCommand(cr);
   }
@@ -460,7 +460,7 @@ public class CommandQueue {
   public void VisualizeMovedMode(Char chr) {
     CommandRecord cr = new CommandRecord();
     cr.originator = chr;
-    cr.type = 283;
+    cr.type = CommandRecord.CT_VISUALIZE_MOVED_MODE;
     cr.object1 = chr;
     QueueCommand(cr);
   }
@@ -468,7 +468,7 @@ public class CommandQueue {
   public void VisualizeNormalMode(Char chr) {
     CommandRecord cr = new CommandRecord();
     cr.originator = chr;
-    cr.type = 284;
+    cr.type = CommandRecord.CT_VISUALIZE_NORMAL_MODE;
     // No object1 is set, because the normal-mode handler takes no character.
     QueueCommand(cr);
   }
@@ -476,7 +476,7 @@ public class CommandQueue {
   public void VisualizeAttackMode(Char chr) {
     CommandRecord cr = new CommandRecord();
     cr.originator = chr;
-    cr.type = 285;
+    cr.type = CommandRecord.CT_VISUALIZE_ATTACK_MODE;
     cr.object1 = chr;
     QueueCommand(cr);
   }
@@ -484,7 +484,7 @@ public class CommandQueue {
   public void VisualizeSpecialMoveMode(Char chr) {
     CommandRecord cr = new CommandRecord();
     cr.originator = chr;
-    cr.type = 286;
+    cr.type = CommandRecord.CT_VISUALIZE_SPECIAL_MOVE_MODE;
     cr.object1 = chr;
     QueueCommand(cr);
   }
@@ -492,7 +492,7 @@ public class CommandQueue {
   public void DecSP(Char chr, int deltaSP) {
     CommandRecord cr = new CommandRecord();
     cr.originator = chr;
-    cr.type = 1003;
+    cr.type = CommandRecord.CT_DECREASE_SP;
     cr.object1 = chr;
     cr.value = deltaSP;
     QueueCommand(cr);
@@ -501,7 +501,7 @@ public class CommandQueue {
   public void ResetSPMUsed(Char chr) {
     CommandRecord cr = new CommandRecord();
     cr.originator = chr;
-    cr.type = 1004;
+    cr.type = CommandRecord.CT_RESET_SPM_USED;
     cr.object1 = chr;
     QueueCommand(cr);
   }
@@ -509,7 +509,7 @@ public class CommandQueue {
   public void LvlUp(Char chr) {
     CommandRecord cr = new CommandRecord();
     cr.originator = chr;
-    cr.type = 1005;
+    cr.type = CommandRecord.CT_LEVEL_UP;
     cr.object1 = chr;
     QueueCommand(cr);
   }
@@ -517,7 +517,7 @@ public class CommandQueue {
   public void ChangePositions(Char chr1, Char chr2) {
     CommandRecord cr = new CommandRecord();
     cr.originator = chr1;
-    cr.type = 296;
+    cr.type = CommandRecord.CT_CHANGE_POSITIONS;
     cr.object1 = chr1;
     cr.object2 = chr2;
     QueueCommand(cr);
@@ -526,7 +526,7 @@ public class CommandQueue {
   public void SetFinishedTurnChar(Char chr, bool flag) {
     CommandRecord cr = new CommandRecord();
     cr.originator = chr;
-    cr.type = 1102;
+    cr.type = CommandRecord.CT_FINISHED_TURN_CHAR;
     cr.object1 = chr;
     cr.flag = flag;
     QueueCommand(cr);
@@ -535,7 +535,7 @@ public class CommandQueue {
   public void SetHidden(Char chr, bool flag) {
     CommandRecord cr = new CommandRecord();
     cr.originator = chr;
-    cr.type = 216;
+    cr.type = CommandRecord.CT_HIDDEN_FLAG;
     cr.object1 = chr;
     cr.flag = flag;
     QueueCommand(cr);
@@ -544,7 +544,7 @@ public class CommandQueue {
   public void SetHiddenLow(Char chr, bool flag) {
     CommandRecord cr = new CommandRecord();
     cr.originator = chr;
-    cr.type = 402;
+    cr.type = CommandRecord.CT_HIDDEN_FLAG_LOW;
     cr.object1 = chr;
     cr.flag = flag;
     QueueCommand(cr);
@@ -553,7 +553,7 @@ public class CommandQueue {
   public void SetFSMState(Char chr, int state) {
     CommandRecord cr = new CommandRecord();
     cr.originator = chr;
-    cr.type = 280;
+    cr.type = CommandRecord.CT_SET_FSM_STATE;
     cr.x = state;
     QueueCommand(cr);
   }
@@ -561,67 +561,67 @@ public class CommandQueue {
   public void CallActionPanel(Char chr) {
     CommandRecord cr = new CommandRecord();
     cr.originator = chr;
-    cr.type = 281;
+    cr.type = CommandRecord.CT_CALL_ACTION_PANEL;
     QueueCommand(cr);
   }
   
   public void EndAITurnsCleanup() {
     CommandRecord cr = new CommandRecord();
-    cr.type = 1302;
+    cr.type = CommandRecord.CT_END_AI_TURNS_CLEANUP;
     QueueCommand(cr);
   }
 
   public void CheckEvent(GameEvent currEvent) {
     CommandRecord cr = new CommandRecord();
-    cr.type = 1401;
+    cr.type = CommandRecord.CT_GAME_EVENT;
     cr.currEvent = currEvent;
     QueueCommand(cr);
   }
   
   public void ExecuteEndOfUserTurn() {
     CommandRecord cr = new CommandRecord();
-    cr.type = 1300;
+    cr.type = CommandRecord.CT_EXECUTE_END_OF_USER_TURN;
     QueueCommand(cr);
   }
   
   public void ExecuteAITurn(int factionId) {
     CommandRecord cr = new CommandRecord();
-    cr.type = 1301;
+    cr.type = CommandRecord.CT_EXECUTE_AI_TURN;
     cr.value = factionId;
     QueueCommand(cr);
   }
 
   public void HandleEventScenarioWon(GameEvent theEvent) {
     CommandRecord cr = new CommandRecord();
-    cr.type = 201;
+    cr.type = CommandRecord.CT_HANDLE_SCENARIO_WON;
     cr.currEvent = theEvent;
     QueueCommand(cr);
   }
   
   public void DisplayMissionFailureScreen(string missionResultText) {
     CommandRecord cr = new CommandRecord();
-    cr.type = 1501;
+    cr.type = CommandRecord.CT_DISPLAY_MISSION_FAILURE;
     cr.object1 = missionResultText;
     QueueCommand(cr);
   }
   
   public void SetCanBeFinished(bool flag) {
     CommandRecord cr = new CommandRecord();
-    cr.type = 1600;
+    cr.type = CommandRecord.CT_SET_SCENARIO_FINISH_FLAG;
     cr.flag = flag;
     QueueCommand(cr);
   }
   
   public void DisplayMissionSuccessScreen(string missionResultText) {
     CommandRecord cr = new CommandRecord();
-    cr.type = 1500;
+    cr.type = CommandRecord.CT_DISPLAY_MISSION_SUCCESS;
     cr.object1 = missionResultText;
     QueueCommand(cr);
   }
   
   public void SuspendSave() {
     CommandRecord cr = new CommandRecord();
-    cr.type = 2000;
+    cr.type = CommandRecord.CT_SUSPEND_SAVE;
     QueueCommand(cr);
   }
 
@@ -755,7 +755,7 @@ public class CommandQueue {
       /****************
       * CMD_TIMER
       ****************/
-    case 200:
+    case CommandRecord.CT_DELAY_NEXT_COMMAND:
       if (!hurryUp) {
         // With hurryUp the delay is never stored, so delays queued during a hurried pass do not
         // slow later passes.
@@ -765,78 +765,78 @@ public class CommandQueue {
       /*********************
       * AI
       *********************/
-    case 1201:
+    case CommandRecord.CT_CALCULATE_AI_CHAR_ACTION:
       mReg.ee.CalculateAICharAction(cr.value, cr.flag);
       break;
       
       /****************
       * CMD_OTHER
       ****************/
-    case 101:
+    case CommandRecord.CT_ACTION_TALK:
       game.panelTalk.StartDialog(mReg, (string[,])cr.object1);
       break;
       
       /*********************
       * CURSOR AND CHAR
       *********************/
-    case 202:
-    case 700:
-    case 901:
+    case CommandRecord.CT_SET_CURSOR_POSITION:
+    case CommandRecord.CT_SET_CURSOR_POSITION_LOW:
+    case CommandRecord.CT_SET_CURSOR_POSITION_LOWEST:
       this.game.SetCursorPosition(cr.x, cr.y);
       break;
       
-    case 297:
+    case CommandRecord.CT_CB_MOVED:
       mReg.action.CallbackMoved((Char)cr.object1);
       break;
 
-    case 203:
+    case CommandRecord.CT_MOVE_CURSOR_TO:
       this.game.MoveCursorTo(cr.coord);
       break;
 
-    case 204:
+    case CommandRecord.CT_SCROLL_CURSOR_TO:
       this.game.ScrollCursorTo(cr.coord);
       break;
 
-    case 211:
+    case CommandRecord.CT_MOVE_TO_XY:
       Char c = (Char)cr.object1;
       c.MoveTo((Coord)cr.object2, cr.floatValue, (CoordList)cr.object3);
       break;
 
-    case 210:
+    case CommandRecord.CT_MOVE_TO:
       c = (Char)cr.object1;
       c.MoveTo(cr.x, cr.y, cr.floatValue);
       break;
 
-    case 213:
+    case CommandRecord.CT_HALF_STEP_TO:
       c = (Char)cr.object1;
       c.HalfStepTo(cr.x, cr.y);
       break;
       
-    case 212:
-    case 800:
+    case CommandRecord.CT_ATTACK:
+    case CommandRecord.CT_ATTACK_QUEUED:
       this.mReg.ce.Attack( (Char) cr.object1, (Char) cr.object2, cr.value,  cr.x, cr.y,  cr.flag, cr.flag2, cr.flag3);
       break;
       
-    case 805:
+    case CommandRecord.CT_EXECUTE_ATTACK:
       this.mReg.ce.ExecuteAttack( (Char) cr.object1, (Char) cr.object2, cr.value, cr.x, false, false, false, true);
       break;
       
-    case 214:
+    case CommandRecord.CT_SPM_EXECUTE:
       cr.spm.Execute((Char)cr.object1, cr.coord);
       break;
     
-    case 215:
+    case CommandRecord.CT_SET_ENUMERATOR_ALLY:
       mReg.game.SetNextAllyListResetRequired();
       break;
       
       /************
       * EFFECTS
       ************/
-    case 105:
-    case 701:
-    case 500:
-    case 401:
-    case 250:
+    case CommandRecord.CT_ADD_EFFECT_PRIO_HIGH:
+    case CommandRecord.CT_ADD_EFFECT_LOWEST_PRIO:
+    case CommandRecord.CT_ADD_EFFECT_LOWER_PRIO:
+    case CommandRecord.CT_ADD_EFFECT_LOW_PRIO:
+    case CommandRecord.CT_ADD_EFFECT:
       if (cr.value == -1) {
         // An effect id of -1 is a deliberate no-op, so callers can queue an effect without
         // checking for one.
@@ -859,13 +859,13 @@ public class CommandQueue {
       }
       break;
       
-    case 295:
-    case 501:
-    case 702:
+    case CommandRecord.CT_DO_HP_CHANGE:
+    case CommandRecord.CT_DO_HP_CHANGE_LOW_PRIO:
+    case CommandRecord.CT_DO_HP_CHANGE_LOWEST_PRIO:
       mReg.ce.DoHPChangeAndRemovalOnDeath( (Char) cr.object1, cr.value,  cr.flag);
       break;
 
-    case 703:
+    case CommandRecord.CT_DEACTIVATE_CHAR:
       c = (Char)cr.object1;
       if (c.IsAlly()) {
         mReg.allyPool.Deactivate(c);
@@ -874,7 +874,7 @@ public class CommandQueue {
       }
       break;
       
-    case 902:
+    case CommandRecord.CT_REMOVE_CHAR_FROM_BATTLEFIELD:
       c = (Char)cr.object1;
       c.DeactivateHitpoints(false);
       mReg.buffList.RemoveBuffs(c);
@@ -911,7 +911,7 @@ public class CommandQueue {
       break;
       
 
-    case 1002:
+    case CommandRecord.CT_ADD_EFFECT_LEVEL_UP:
       c = (Char)cr.object1;
       // The level-up effect is added only when CheckLvlUp passes at execution time, not when the
       // command is queued.
@@ -924,31 +924,31 @@ public class CommandQueue {
     /*************
     * CMD_VISUALIZE
     *************/
-    case 282:
+    case CommandRecord.CT_VISUALIZE_SELECTED_MODE:
       mReg.action.VisualizeSelectedMode((Char)cr.object1);
       break;
 
-    case 283:
+    case CommandRecord.CT_VISUALIZE_MOVED_MODE:
       mReg.action.VisualizeMovedMode((Char)cr.object1);
       break;
 
-    case 284:
+    case CommandRecord.CT_VISUALIZE_NORMAL_MODE:
       mReg.action.VisualizeStartMode();
       break;
 
-    case 285:
+    case CommandRecord.CT_VISUALIZE_ATTACK_MODE:
       mReg.action.VisualizeAttackMode((Char)cr.object1);
       break;
 
-    case 286:
+    case CommandRecord.CT_VISUALIZE_SPECIAL_MOVE_MODE:
       mReg.action.VisualizeSpecialMoveMode((Char)cr.object1);
       break;
 
-    case 1003:
+    case CommandRecord.CT_DECREASE_SP:
       ((Char)cr.object1).SetMP(((Char)cr.object1).GetMP() - cr.value);
       break;
 
-    case 1004:
+    case CommandRecord.CT_RESET_SPM_USED:
       c = (Char)cr.object1;
       if (c != null) {
         c.SetSPMUsed(null);
@@ -958,11 +958,11 @@ public class CommandQueue {
     /*************
     * CMD_ALLY
     *************/
-    case 290:
+    case CommandRecord.CT_ACTIVATE_ALLY:
       mReg.allyPool.Activate((string)cr.object1, mReg.tileGrid, new Coord(cr.x, cr.y));
       break;
 
-    case 292:
+    case CommandRecord.CT_SUMMON_ALLY:
       mReg.allyPool.ForceActivate((Char)cr.object1, cr.coord);
       if (cr.flag) { // finish turn
         ((Char)cr.object1).SetFinishedTurn(true);
@@ -977,32 +977,32 @@ public class CommandQueue {
     /*************
     * CMD_OTHER_CHAR
     *************/
-    case 291:
+    case CommandRecord.CT_ADD_CHAR_TO_BATTLE:
       // The class id is narrowed to a byte here; values above 255 wrap around.
       mReg.ee.AddCharToBattlefield((byte)cr.value, (int)cr.object1, (int)cr.object2, cr.x, cr.y, cr.flag, cr.flag2);
       break;
       
-    case 293:
-    case 100:
+    case CommandRecord.CT_START_FRAME_SEQUENCE_ATTACK:
+    case CommandRecord.CT_START_FRAME_SEQUENCE_ATTACK_HIGH:
       c = (Char)cr.object1;
       c.StartFrameSequenceAttack((Coord)cr.object2);
       break;
       
-    case 294:
+    case CommandRecord.CT_START_FRAME_SEQUENCE_ATTACK_FLURRY:
       c = (Char)cr.object1;
       c.StartFrameSequenceAttackFlurry((Coord)cr.object2);
       break;
       
-    case 600:
+    case CommandRecord.CT_SET_FRAME_SEQUENCE_DEATH:
       c = (Char)cr.object1;
       c.SetFrameSequenceDeath();
       break;
 
-    case 1005:
+    case CommandRecord.CT_LEVEL_UP:
       ((Char)cr.object1).DoLvlUp(true);
       break;
       
-    case 296:
+    case CommandRecord.CT_CHANGE_POSITIONS:
       c = (Char)cr.object1;
       Char chr2 = (Char)cr.object2;
 
@@ -1014,7 +1014,7 @@ public class CommandQueue {
       chr2.SetXY(tmpX, tmpY);
       break;
 
-    case 1102:
+    case CommandRecord.CT_FINISHED_TURN_CHAR:
       mReg.game.panelHud.EnforceUpdate();
       mReg.cursor.SetInvisible(false);
       ((Char)cr.object1).SetFinishedTurn(cr.flag);
@@ -1026,63 +1026,63 @@ public class CommandQueue {
         if (GameOptions.flagAutoEndTurn &&
             !mReg.charList.ExistsActiveAlly() &&
             !mReg.allyPool.IsAnyCharActivailable() &&
-            !mReg.cmdQueue.ExistsPendingCommand(1102)) {
+            !mReg.cmdQueue.ExistsPendingCommand(CommandRecord.CT_FINISHED_TURN_CHAR)) {
           mReg.game.MenuActionEndTurn();
         }
       }
       break;
 
-    case 216:
-    case 402:
+    case CommandRecord.CT_HIDDEN_FLAG:
+    case CommandRecord.CT_HIDDEN_FLAG_LOW:
       ((Char)cr.object1).SetHidden(cr.flag);
       break;
 
-    case 217:
+    case CommandRecord.CT_CHANGE_FACTION:
       ((Char)cr.object1).SetFaction(cr.value);
       break;
 
-    case 280:
+    case CommandRecord.CT_SET_FSM_STATE:
       mReg.action.SetState(cr.x);
       break;
 
     /*************
     * CMD_ENGINE
     *************/
-    case 1302:
+    case CommandRecord.CT_END_AI_TURNS_CLEANUP:
       game.EndAITurnsCleanup();
       break;
 
-    case 1401:
+    case CommandRecord.CT_GAME_EVENT:
       mReg.sm.CheckEvent( cr.currEvent);
       break;
 
-    case 1300:
+    case CommandRecord.CT_EXECUTE_END_OF_USER_TURN:
       game.ExecuteEndOfUserTurn();
       break;
 
-    case 1301:
+    case CommandRecord.CT_EXECUTE_AI_TURN:
       game.ExecuteAITurn(cr.value);
       break;
 
-    case 201:
+    case CommandRecord.CT_HANDLE_SCENARIO_WON:
       mReg.sm.HandleEventScenarioWon( cr.currEvent);
       break;
 
-    case 1500:
+    case CommandRecord.CT_DISPLAY_MISSION_SUCCESS:
       mReg.fader.FadeIn();
       mReg.sm.DisplayMissionSuccessScreen( (String)cr.object1);
       break;
 
-    case 1501:
+    case CommandRecord.CT_DISPLAY_MISSION_FAILURE:
       mReg.fader.FadeIn();
       mReg.sm.DisplayMissionFailureScreen( (String)cr.object1);
       break;
 
-    case 1600:
+    case CommandRecord.CT_SET_SCENARIO_FINISH_FLAG:
       mReg.sm.SetCanBeFinished( cr.flag);
       break;
       
-    case 2000:
+    case CommandRecord.CT_SUSPEND_SAVE:
       game.SuspendSave();
       break;      
     }
