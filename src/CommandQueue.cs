@@ -207,7 +207,7 @@ public class CommandQueue {
     if (coords == null || coords.GetLast().Equals(chr.GetXY())) {
       return;
     }
-    if (Faction.IsWarBetween(0, chr.GetFaction())) {
+    if (Faction.IsWarBetween(Faction.ALLY, chr.GetFaction())) {
       // Distance is counted from the start tile to the path's end, not summed over steps, so a
       // detour adds no more than a straight walk.
       mReg.sm.GetCurrentScenarioStats().statEnemiesMoved += chr.GetXY().GetDistance(coords.GetLast());
@@ -400,7 +400,7 @@ public class CommandQueue {
     cr.type = CommandRecord.CT_ADD_EFFECT_LEVEL_UP;
     // Effect id 1 is passed to the effect factory once the level-up check passes at execution
     // time.
-    cr.value = 1;
+    cr.value = EffectFactory.BAS_LEVEL_UP;
     cr.flagSound = true;
     cr.x = x;
     cr.y = y;
@@ -837,7 +837,7 @@ public class CommandQueue {
     case CommandRecord.CT_ADD_EFFECT_LOWER_PRIO:
     case CommandRecord.CT_ADD_EFFECT_LOW_PRIO:
     case CommandRecord.CT_ADD_EFFECT:
-      if (cr.value == -1) {
+      if (cr.value == EffectFactory.NONE) {
         // An effect id of -1 is a deliberate no-op, so callers can queue an effect without
         // checking for one.
         return; // no fx to add
@@ -846,14 +846,14 @@ public class CommandQueue {
       mReg.effects.Add(fx);
       // For effect id 3, object1 holds the signed HP change. Example: HP 5 with -7 gives -2, so
       // the death animation and sound start before the HP is actually changed.
-      if (cr.value == 3) {
+      if (cr.value == EffectFactory.BAS_HP_LOSS) {
         // deathblow
         c = mReg.charList.Get(cr.x, cr.y);
         if (c.GetHP() + (int)cr.object1 <= 0) { // adding that negative number
           c.SetFrameSequenceDeath();
           try {
             // A sound failure is ignored so that it cannot cancel the death handling.
-            mReg.mgrSound.PlaySound(14);
+            mReg.mgrSound.PlaySound(GameConfiguration.SOUND_DEATH);
           } catch {}
         }
       }
@@ -970,7 +970,7 @@ public class CommandQueue {
         Char ch = (Char)cr.object1;
         // A summon that does not finish the turn gets a buff of minus its movement range with
         // value 1, so it cannot move after arriving.
-        mReg.buffList.AddBuff(new Buff(ch, ch.GetFaction(), 8, -ch.GetMovRange(), 1));
+        mReg.buffList.AddBuff(new Buff(ch, ch.GetFaction(), Attributes.MOV_RG, -ch.GetMovRange(), 1));
       }
       break;
       
