@@ -105,7 +105,7 @@ public class Char : Attributes
 	protected CharCondition condition;
 
 	// AI
-	private int ai_role = 2;
+	private int ai_role = ChrAIRol.RANGEDUPMOVE;
 	private int ai_actionType;
 	private CoordList ai_walkingPath;
 	private Coord ai_posTarget;
@@ -273,9 +273,9 @@ public class Char : Attributes
 		switch (classId)
 		{
 			case 1:   frmId = 0; break;
-			case 40:  frmId = 1; break;
+			case ClassId.CLASS_ASSASSIN:  frmId = 1; break;
 			case 50:  frmId = 2; break;
-			case 113: case 116: frmId = 3; break;
+			case ClassId.CLASS_SPIDER_BLACK: case ClassId.CLASS_SPIDER: frmId = 3; break;
 		}
 		if (frmId != -1)
 		{
@@ -568,7 +568,7 @@ public class Char : Attributes
 
 		float speed = 0.05f;
 		// Weapon catalog 5 plays the attack noticeably slower.
-		if (GetWpnCatalogId() == 5)
+		if (GetWpnCatalogId() == Item.CATALOG_ID_STAFFS)
 			speed = 0.16f;
 
 		goCharacter.SetFrameSequenceTemporary(sequence, speed, flip);
@@ -600,7 +600,7 @@ public class Char : Attributes
 			sequence = GridSpriteChar.ATTACK_SOUTH_FLURRY;
 
 		float speed = 0.065f;
-		if (GetWpnCatalogId() == 5)
+		if (GetWpnCatalogId() == Item.CATALOG_ID_STAFFS)
 			speed = 0.16f;
 
 		goCharacter.SetFrameSequenceTemporary(sequence, speed, flip);
@@ -632,7 +632,7 @@ public class Char : Attributes
 			{
 				fontHP.SetColorMaterial(2);
 				fontHP.SetText(GetHP() + string.Empty);
-				if (HasClassAbility(5))
+				if (HasClassAbility(ClassAbility.BERSERKER))
 					AddCondition(CharCondition.STATUS_BERSERKER);
 			}
 			else
@@ -640,14 +640,14 @@ public class Char : Attributes
 			{
 				fontHP.SetColorMaterial(3);
 				fontHP.SetText(GetHP() + string.Empty);
-				if (HasClassAbility(5))
+				if (HasClassAbility(ClassAbility.BERSERKER))
 					RemoveCondition(CharCondition.STATUS_BERSERKER);
 			}
 			else
 			{
 				fontHP.SetColorMaterial(0);
 				fontHP.SetText(GetHP() + string.Empty);
-				if (HasClassAbility(5))
+				if (HasClassAbility(ClassAbility.BERSERKER))
 					RemoveCondition(CharCondition.STATUS_BERSERKER);
 			}
 			
@@ -753,16 +753,16 @@ public class Char : Attributes
 	{
 		// Returns an attribute id, 2 or 3. Classes 60 and 90 always use 2. Weapon catalog 5 always
 		// uses 3. With no weapon catalog (0), the character uses 3 when Pow exceeds Atk.
-		if (60 == classId || 90 == classId)
-			return 2;
+		if (ClassId.CLASS_PRIEST == classId || ClassId.CLASS_SHADOW_PRIEST == classId)
+			return Attributes.ATK;
 
-		if (GetWpnCatalogId() == 5)
-			return 3;
+		if (GetWpnCatalogId() == Item.CATALOG_ID_STAFFS)
+			return Attributes.POW;
 
-		if ((GetWpnCatalogId() == 0) && (GetPow() > GetAtk()))
-			return 3;
+		if ((GetWpnCatalogId() == Item.CATALOG_ID_NONE) && (GetPow() > GetAtk()))
+			return Attributes.POW;
 		
-		return 2; 
+		return Attributes.ATK; 
 	}
 	
 
@@ -889,7 +889,7 @@ public class Char : Attributes
 	{
 		// Class ability 9 scales movement with damage taken. Example: base 4 gives 6 below 33% HP,
 		// 5 below 70%, and otherwise 4.
-		if (HasClassAbility(9))
+		if (HasClassAbility(ClassAbility.RABBIT_RUN))
 		{
 			if (GetHPPercent() < HP_LOW_ALERT_PER_CENT) 
 				return (movRange + 2);
@@ -1140,11 +1140,11 @@ public class Char : Attributes
 	public bool IsStealthClass()
 	{
 		// Keep this list in step with the switch in CreateFactionFlagAndEliteMark.
-		if (classId == 40 ||
+		if (classId == ClassId.CLASS_ASSASSIN ||
 			classId == 1 ||
 			classId == 50 ||
-			classId == 116 ||
-			classId == 113)
+			classId == ClassId.CLASS_SPIDER ||
+			classId == ClassId.CLASS_SPIDER_BLACK)
 				return true;
 
 		return false;
@@ -1445,13 +1445,13 @@ public class Char : Attributes
 	public bool CanWearAmulet()
 	{
 		// Race 3 can wear an amulet only in the listed classes.
-		if (GetRace() == 3 && 
-			116 != GetClassId() && 
-			113 != GetClassId() && 
-			115 != GetClassId() && 
-			112 != GetClassId() && 
-			117 != GetClassId() && 
-			118 != GetClassId())
+		if (GetRace() == Race.BEAST && 
+			ClassId.CLASS_SPIDER != GetClassId() && 
+			ClassId.CLASS_SPIDER_BLACK != GetClassId() && 
+			ClassId.CLASS_BEAR != GetClassId() && 
+			ClassId.CLASS_BEAR_BLACK != GetClassId() && 
+			ClassId.CLASS_WOLF != GetClassId() && 
+			ClassId.CLASS_BOAR != GetClassId())
 			return false;
 		return true;
 	}
@@ -1459,7 +1459,7 @@ public class Char : Attributes
 	public bool CanWearBoots()
 	{
 		// Race 3 can never wear boots.
-		if (GetRace() == 3)
+		if (GetRace() == Race.BEAST)
 			return false;
 		return true;
 	}
@@ -1800,7 +1800,7 @@ public class Char : Attributes
 			return null;
 		
 		// Type 0 marks an empty slot.
-		if (equipment[slot].type == 0)
+		if (equipment[slot].type == Item.TYPE_NONE)
 			return null;
 		
 		return mReg.items.GetItem(equipment[slot].type, equipment[slot].lvl);
@@ -1811,7 +1811,7 @@ public class Char : Attributes
 		// Negative ids return null. Ids above the last slot index throw.
 		if (slotId < 0)
 			return null;
-		if (equipment[slotId].type == 0)
+		if (equipment[slotId].type == Item.TYPE_NONE)
 			return null;
 		
 		return mReg.items.GetItem(equipment[slotId].type, equipment[slotId].lvl);
@@ -1822,13 +1822,13 @@ public class Char : Attributes
 		int missingEquip = 0;
 		// Weapon and body armour weigh 2, amulet and boots 1, so the result ranges from 0 to 6. A
 		// catalog id of 0 means the slot is not counted.
-		if (wpnCatalogId != 0 && equipment[ItemInventory.SLOT_WEAPON].type == 0)
+		if (wpnCatalogId != Item.CATALOG_ID_NONE && equipment[ItemInventory.SLOT_WEAPON].type == Item.TYPE_NONE)
 			missingEquip += 2;
-		if (armorCatalogId != 0 && equipment[ItemInventory.SLOT_ARMOR].type == 0)
+		if (armorCatalogId != Item.CATALOG_ID_NONE && equipment[ItemInventory.SLOT_ARMOR].type == Item.TYPE_NONE)
 			missingEquip += 2;
-		if (CanWearAmulet() && equipment[ItemInventory.SLOT_AMULET].type == 0)
+		if (CanWearAmulet() && equipment[ItemInventory.SLOT_AMULET].type == Item.TYPE_NONE)
 			missingEquip += 1;
-		if (CanWearBoots() && equipment[ItemInventory.SLOT_BOOTS].type == 0)
+		if (CanWearBoots() && equipment[ItemInventory.SLOT_BOOTS].type == Item.TYPE_NONE)
 			missingEquip += 1;
 
 		return missingEquip;

@@ -181,11 +181,11 @@ public class CharFactory
 	public static void ApplyStandardEquipment(SystemRegistry reg, Char chr, ClassTemplate templ, int lvlEquipment)
 	{
 		// try find equipment mode if config is set via scenario file	
-		if(templ.equippedItemTypeWpn != 255) {
+		if(templ.equippedItemTypeWpn != Item.TYPE_WPN_NONE) {
 			reg.items.EquipItem(chr,reg.items.GetRandomWpnType(chr,templ.equippedItemTypeWpn), 
 		                   (byte)Randomizer.getInt(Mathf.Max(1,lvlEquipment-2), Mathf.Min(reg.game.Cmp().maxLvlUnits,lvlEquipment)));
 		}
-		if(templ.equippedItemTypeArmor != 254) {
+		if(templ.equippedItemTypeArmor != Item.TYPE_ARMOR_NONE) {
 			reg.items.EquipItem(chr,reg.items.GetRandomArmorType(chr,templ.equippedItemTypeArmor), 
 		                   (byte)Randomizer.getInt(Mathf.Max(1,lvlEquipment-3), Mathf.Min(reg.game.Cmp().maxLvlUnits,lvlEquipment)));
 		}

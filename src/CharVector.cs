@@ -178,7 +178,7 @@ public class CharVector : FlexList
         Char b = (Char)_b;
         int atkA = 0;
         int atkB = 0;
-        if (a.GetDamageAttrib() == 3)
+        if (a.GetDamageAttrib() == Attributes.POW)
         {
             atkA = a.GetPow();
         }
@@ -186,7 +186,7 @@ public class CharVector : FlexList
         {
             atkA = a.GetAtk();
         }
-        if (b.GetDamageAttrib() == 3)
+        if (b.GetDamageAttrib() == Attributes.POW)
         {
             atkB = b.GetPow();
         }
