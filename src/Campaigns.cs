@@ -112,7 +112,7 @@ public class Campaigns {
 	/// </summary>
 	public Boolean IsCampScenario(int scenId)
 	{
-		return (scenId == 0);
+		return (scenId == GameConfiguration.DEF_SCENARIO_CAMP);
 	}				
 	#endregion DATA STRUCTURES
 }

@@ -31,7 +31,7 @@ public class CharCondition
 
     public bool IsNormal()
     {
-        return condition == 0;
+        return condition == STATUS_NORMAL;
     }
 
     public bool HasCondition(byte ailment)
