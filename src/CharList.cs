@@ -136,7 +136,7 @@ public class CharList
   /// </summary>
   public void SetIteratorAlly(Char chr)
   {
-    CharVector v = GetFactionVector(Faction.ALLY, 0);
+    CharVector v = GetFactionVector(Faction.ALLY, SELECTOR_ALL_MEMBERS);
     v.SortDistTo0Asc();
     enumerAlly = v.GetEnumerator();
 
@@ -156,7 +156,7 @@ public class CharList
     }
 
     // chr not found in the vector: go for the 1st char in the vector
-    v = GetFactionVector(Faction.ALLY, 0);
+    v = GetFactionVector(Faction.ALLY, SELECTOR_ALL_MEMBERS);
     v.SortDistTo0Asc();
     enumerAlly = v.GetEnumerator();
   }
@@ -323,7 +323,7 @@ public class CharList
                   GameEvent.EVT_POOL_CONQUERED,
                   Faction.ALLY,
                   string.Empty,
-                  -1,
+                  GameEvent.IGNORE_NUMBER,
                   GameEvent.IGNORE_COORD, GameEvent.IGNORE_COORD, null));
               }
             }
@@ -351,7 +351,7 @@ public class CharList
                   GameEvent.EVT_POOL_CONQUERED,
                   Faction.ALLY,
                   string.Empty,
-                  -1,
+                  GameEvent.IGNORE_NUMBER,
                   GameEvent.IGNORE_COORD, GameEvent.IGNORE_COORD, null));
               }
             }

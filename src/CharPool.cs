@@ -54,9 +54,9 @@ public class CharPool {
 	/// </summary>
 	public int GetMaxSize() {
 		switch(GameOptions.difficulty) {
-			case 0: return 36;
-			case 1: return 24;
-			case 2: return 24;
+			case GameOptions.DIFFICULTY_3: return 36;
+			case GameOptions.DIFFICULTY_4: return 24;
+			case GameOptions.DIFFICULTY_5: return 24;
 			default: return GameConfiguration.DEF_MAX_CHAR_POOL_SIZE;
 		}
 	}
@@ -119,7 +119,7 @@ public class CharPool {
 	/// the reserve, including those already there.
 	/// </summary>
 	public void TransferCharListToPoolAndRest() {
-		CharVector vec = mReg.charList.GetFactionVector(faction, 0);
+		CharVector vec = mReg.charList.GetFactionVector(faction, CharList.SELECTOR_ALL_MEMBERS);
 		IEnumerator iter = vec.GetEnumerator();
 		while(iter.MoveNext()) {
 			Char chr = (Char) iter.Current;
@@ -147,9 +147,9 @@ public class CharPool {
 	public bool IsAnyCharActivailable() {
 		int notActiveChannel = 0;
 		switch(faction) {
-			case 0: notActiveChannel = 1; break;
-			case 1: notActiveChannel = 2; break;
-			case 2: return false;
+			case Faction.ALLY: notActiveChannel = ObjType.OUTPOST_ALLY; break;
+			case Faction.ENEMY: notActiveChannel = ObjType.OUTPOST_ENEMY; break;
+			case Faction.NEUTRAL: return false;
 		}
 		if(mReg.objList.GetCoords(notActiveChannel).IsEmpty())
 			return false;
@@ -168,7 +168,7 @@ public class CharPool {
 			return false;
 
 		// Faction 1 skips the knocked-out check and may deploy from an empty reserve.
-		if(faction == 1) 
+		if(faction == Faction.ENEMY) 
 			return true;
 		iter = vector.GetEnumerator();
 		while(iter.MoveNext()) {
@@ -205,7 +205,7 @@ public class CharPool {
 	/// </summary>
 	public int Activate(Char chr, TileGrid tileGrid, Coord spawnPoint) {
 		int er = CanBeActivated(chr);
-		if(er != 0) {
+		if(er != ACT_OK) {
 			return er;
 		}
 		
@@ -233,7 +233,7 @@ public class CharPool {
 		if(mReg.charList.GetNoOfFactionMembers(faction) >= maxActiveFactionMembers) {
 			return ACT_MAX_ACTIVE_FACTION_LIMIT_REACHED;
 		}
-		return 0;
+		return ACT_OK;
 	}
 	
 	/// <summary>
@@ -365,13 +365,13 @@ public class CharPool {
 	/// </summary>
 	public void ApplyCurrenSortAlgorithm(int sortAlgorithm) {
 		switch(sortAlgorithm) {
-			case 1: vector.SortClassName(); break;
-			case 2: vector.SortLvlDesc(); break;
-			case 3: vector.SortHPMaxDesc(); break;
-			case 4: vector.SortDamageDesc(); break;
-			case 5: vector.SortMovDesc(); break;
-			case 6: vector.SortUnusedSkillsDesc(); break;
-			case 7: vector.SortUnoptimizedDesc(); break;
+			case Char.SORT_BY_CLASS: vector.SortClassName(); break;
+			case Char.SORT_BY_LEVEL: vector.SortLvlDesc(); break;
+			case Char.SORT_BY_HP: vector.SortHPMaxDesc(); break;
+			case Char.SORT_BY_DAMAGE: vector.SortDamageDesc(); break;
+			case Char.SORT_BY_MOV: vector.SortMovDesc(); break;
+			case Char.SORT_BY_UNOPTIMIZED: vector.SortUnusedSkillsDesc(); break;
+			case Char.SORT_BY_UNOPTIMIZEDSTATS: vector.SortUnoptimizedDesc(); break;
 		}
 	}
 	
@@ -398,11 +398,11 @@ public class CharPool {
 	public void AdjustSpawnRateAfterEndOfTurn() {
 		int difficultyFactor = 0;
 		switch(GameOptions.difficulty) {
-			case -2: difficultyFactor = 20; break;
-			case -1: difficultyFactor = 25; break;
-			case 0:
-			case 1: difficultyFactor = 30; break;
-			case 2: difficultyFactor = 35; break;
+			case GameOptions.DIFFICULTY_1: difficultyFactor = 20; break;
+			case GameOptions.DIFFICULTY_2: difficultyFactor = 25; break;
+			case GameOptions.DIFFICULTY_3:
+			case GameOptions.DIFFICULTY_4: difficultyFactor = 30; break;
+			case GameOptions.DIFFICULTY_5: difficultyFactor = 35; break;
 		}
 		int spDeg = mReg.sm.GetSpawnProbabilityDegeneration() * difficultyFactor / 100;
 		if(mReg.sm.GetSpawnProbabilityDegeneration() >= 12) {
@@ -425,11 +425,11 @@ public class CharPool {
 	public void AdjustSpawnRateAfterEnemyDeath() {
 		int redFactor = mReg.sm.GetSpawnProbabilityDegeneration();
 		switch(GameOptions.difficulty) {
-			case -2: redFactor += 2; break;
-			case -1: redFactor += 1; break;
-			case 0: break;
-			case 1: redFactor -= 1; break;
-			case 2: redFactor -= 1; break;
+			case GameOptions.DIFFICULTY_1: redFactor += 2; break;
+			case GameOptions.DIFFICULTY_2: redFactor += 1; break;
+			case GameOptions.DIFFICULTY_3: break;
+			case GameOptions.DIFFICULTY_4: redFactor -= 1; break;
+			case GameOptions.DIFFICULTY_5: redFactor -= 1; break;
 		}
 		redFactor = Mathf.Max(2, redFactor);
 		if(mReg.sm.GetSpawnProbabilityDegeneration() > 2) {

@@ -189,7 +189,7 @@ using UnityEngine;
 		spriteProgressBar.SetFillRateHorizontally(chr.GetExp()/100.0f);
 		
 		// Page 2, list index 0 gives (2-1)*12 + 1 = 13.
-		int	entryNumber = (pageNo-1)*3*4 + (listIndex + 1);
+		int	entryNumber = (pageNo-1)*ENTRIES_PER_PAGE + (listIndex + 1);
 		fontNumber.SetText(entryNumber + string.Empty);
 		
 		Material	mat = mReg.factory.GetMaterial(CharFactory.GetCharClassSpecification(mReg, chr.GetClassId()).classImageName);
@@ -288,7 +288,7 @@ using UnityEngine;
 					fontHP.SetColorMaterial(GameConfiguration.COLOR_BLACK);
 				}
 				// Sort value 6 also highlights the name, alongside alphabetical sorting.
-				if (GameOptions.currentSortAlgorithm == Char.SORT_BY_CLASS || GameOptions.currentSortAlgorithm == 6)
+				if (GameOptions.currentSortAlgorithm == Char.SORT_BY_CLASS || GameOptions.currentSortAlgorithm == Char.SORT_BY_UNOPTIMIZED)
 				{
 					fontName.SetColorMaterial(GameConfiguration.COLOR_TEXT);
 				}
