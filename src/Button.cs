@@ -36,7 +36,7 @@ using UnityEngine;
 			font1 = mReg.factory.CreateScreenFont(mReg, mReg.game.orthoCamera.camera, FONT_SIZE);
 			// Only the one-line path sets a colour on creation; fonts created by the two-line
 			// overload keep the factory default.
-			font1.SetColorMaterial(3);
+			font1.SetColorMaterial(GameConfiguration.COLOR_TEXT);
 			font1.transform.parent = myTransform;
 		}
 		flagTwoLines = false;

@@ -33,7 +33,7 @@ public class DlgMessage : MonoBehaviour {
 		Show(reg, header, message, color, null);
 	}
 	public void Show(SystemRegistry reg, string header, string message) {
-		Show(reg, header, message, 4, null);
+		Show(reg, header, message, GameConfiguration.COLOR_BLACK, null);
 	}
 	public void Show(SystemRegistry reg, string header, string message, int color, GUICallbackDelegate callbackFunction) {
 		mReg = reg;
@@ -91,7 +91,7 @@ public class DlgMessage : MonoBehaviour {
 		bgBottomBar.SetPosition(bgBottomBar.GetCenterX(), bgTitleBar.GetY() + bgTitleBar.GetHeightInScreenSpace() * fillRate, ZInfo.MESSAGE_BOX - 0.5f);
 
 		fontHeader.Init(mReg, mReg.game.orthoCamera);
-		fontHeader.SetColorMaterial(4);
+		fontHeader.SetColorMaterial(GameConfiguration.COLOR_BLACK);
 		fontHeader.SetText(header);
 		fontHeader.SetPosition(fontHeader.GetCenterX(), bgTitleBar.GetY() + 0.014f, ZInfo.MESSAGE_BOX);
 	}

@@ -71,7 +71,7 @@ public class DlgYesNo : MonoBehaviour {
 		float buttonRowHeight = btnYes.GetHeightInScreenSpace() + TEXT_DISTANCE_TO_BORDER;
 
 		font.Init(mReg, mReg.game.orthoCamera);
-		font.SetColorMaterial(4);
+		font.SetColorMaterial(GameConfiguration.COLOR_BLACK);
 		font.SetText(text, 0.4f, -0.004f);
 		font.SetPosition(font.GetCenterX(), font.GetCenterY() - buttonRowHeight/2.0f - mReg.camera.camera.rect.y/2.0f, ZInfo.MESSAGE_BOX);
 
@@ -86,7 +86,7 @@ public class DlgYesNo : MonoBehaviour {
 		bgBottomBar.SetPosition(bgBottomBar.GetCenterX(), bgTitleBar.GetY() + bgTitleBar.GetHeightInScreenSpace() * fillRate, ZInfo.MESSAGE_BOX - 0.5f);
 
 		fontHeader.Init(mReg, mReg.game.orthoCamera);
-		fontHeader.SetColorMaterial(4);
+		fontHeader.SetColorMaterial(GameConfiguration.COLOR_BLACK);
 		fontHeader.SetText(header);
 		fontHeader.SetPosition(fontHeader.GetCenterX(), bgTitleBar.GetY() + 0.014f, ZInfo.MESSAGE_BOX);
 
