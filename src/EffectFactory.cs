@@ -90,7 +90,7 @@ public abstract class EffectFactory {
         }
         
         if (effectId == BAS_FAILURE) {
-            EffectScrollingText effect = reg.factory.CreateEffectScrollingText(reg, originator, "Failed", 2, flagSound ? (byte)37 : (byte)0);
+            EffectScrollingText effect = reg.factory.CreateEffectScrollingText(reg, originator, "Failed", 2, flagSound ? GameConfiguration.SOUND_FAILURE : (byte)0);
             effect.Init(reg);
             effect.SetXYAndSpeed(posX, posY, 1F);
             return effect;
@@ -105,7 +105,7 @@ public abstract class EffectFactory {
         }
         
         if (effectId == BAS_IMMUNE) {
-            EffectScrollingText effect = reg.factory.CreateEffectScrollingText(reg, originator, "Immune", 2, flagSound ? (byte)37 : (byte)0);
+            EffectScrollingText effect = reg.factory.CreateEffectScrollingText(reg, originator, "Immune", 2, flagSound ? GameConfiguration.SOUND_FAILURE : (byte)0);
             effect.Init(reg);
             effect.SetXYAndSpeed(posX, posY, 1F);
             return effect;
@@ -141,7 +141,7 @@ public abstract class EffectFactory {
             byte soundId = 0;
             // param1 must be the Char that levelled up; it can differ from originator.
             if (((Char) param1).IsAlly()) {
-                soundId = 35;
+                soundId = GameConfiguration.SOUND_LEVEL_UP;
             }
             EffectScrollingImage effect = reg.factory.CreateEffectScrollingImage(reg, originator, "ef_level_up.png", 1, 1, flagSound ? soundId : (byte)0);
             effect.SetFrameSequence(new int[] {0});
@@ -171,7 +171,7 @@ public abstract class EffectFactory {
                 // While the acting character's special move has id 73, damage numbers scroll
                 // faster, 0.5 s instead of 0.7 s. Each check is null-guarded because there may be
                 // no acting character or no move in use.
-                if (reg.ce.GetActionChar() != null && reg.ce.GetActionChar().GetSPMUsed() != null && reg.ce.GetActionChar().GetSPMUsed().GetId() == 73) {
+                if (reg.ce.GetActionChar() != null && reg.ce.GetActionChar().GetSPMUsed() != null && reg.ce.GetActionChar().GetSPMUsed().GetId() == SPMType.ID_MAGIC_MISSILE) {
                     hpLossEffect.SetXYAndSpeed(posX, posY, 0.5F);
                 } else {
                     hpLossEffect.SetXYAndSpeed(posX, posY, 0.7F);
@@ -231,7 +231,7 @@ public abstract class EffectFactory {
             // The reward value goes in the colour argument and never appears in the text, so
             // param1 alone is shown. The sound picks 34 for the ally team and 9 otherwise, and it
             // ignores flagSound.
-            EffectScrollingText effect = reg.factory.CreateEffectScrollingText(reg, originator, txt, reward, isAlly ? (byte)34 : (byte)9);
+            EffectScrollingText effect = reg.factory.CreateEffectScrollingText(reg, originator, txt, reward, isAlly ? GameConfiguration.SOUND_ITEM_DROP : GameConfiguration.SOUND_CASH_REGISTER);
             effect.Init(reg);
             effect.SetXYAndSpeed(posX, posY, 1F);
             return effect;
@@ -307,7 +307,7 @@ public abstract class EffectFactory {
         }
         
         if (effectId == ATK_VAMPIRE) {
-            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_blood_splash.png", 4, 1, flagSound  ? (byte)36 : (byte)0);
+            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_blood_splash.png", 4, 1, flagSound  ? GameConfiguration.SOUND_VAMPIRE : (byte)0);
             effect.SetXY(posX, posY);
             effect.SetFrameSequence(new int[] {0, 1, 2, 3, 2, 1});
             effect.SetFrameSequenceSpeed(STANDARD_ATTACK_SPPED);
@@ -333,11 +333,11 @@ public abstract class EffectFactory {
                     origChr.GetClassId() == ClassId.CLASS_WOLF || 
                     origChr.GetClassId() == ClassId.CLASS_GORGON) {
                     soundId = 26;
-                } else if (origChr.GetClassId() == ClassId.CLASS_BEAR || origChr.GetClassId() == 112) {
+                } else if (origChr.GetClassId() == ClassId.CLASS_BEAR || origChr.GetClassId() == ClassId.CLASS_BEAR_BLACK) {
                     soundId = 15;
                 } else if (origChr.GetClassId() == ClassId.CLASS_BOAR) {
                     soundId = 6;
-                } else if (origChr.GetClassId() == ClassId.CLASS_SPIDER || origChr.GetClassId() == 113) {
+                } else if (origChr.GetClassId() == ClassId.CLASS_SPIDER || origChr.GetClassId() == ClassId.CLASS_SPIDER_BLACK) {
                     soundId = 30;
                 } else if (origChr.GetClassId() == ClassId.CLASS_FIRE_ELEMENTAL) {
                     soundId = 38;
@@ -351,14 +351,14 @@ public abstract class EffectFactory {
         }
         
         if (effectId == ATK_SPEAR) {
-            byte soundId = 8;
+            byte soundId = GameConfiguration.SOUND_SPEAR;
             // A random pick from 1 to 3 varies the spear sound; the value 1 keeps the default of
             // 8.
             int rand = Randomizer.getInt(1, 3);
             if (rand == 2) {
-                soundId = 20;
+                soundId = GameConfiguration.SOUND_SPEAR2;
             } else if (rand == 3) {
-                soundId = 21;
+                soundId = GameConfiguration.SOUND_SPEAR3;
             }
             EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_blood_splash.png", 4, 1, flagSound  ? soundId : (byte)0);
             effect.SetXY(posX, posY);
@@ -368,12 +368,12 @@ public abstract class EffectFactory {
         }
         
         if (effectId == ATK_SLASH) {
-            byte soundId = 1;
+            byte soundId = GameConfiguration.SOUND_SLASH;
             // A pick of 3 gives sound 18. Any other value leaves 1, but whether 4 can occur
             // depends on the bounds rule of Randomizer.getInt.
             int rand = Randomizer.getInt(3, 4);
             if (rand == 3) {
-                soundId = 18;
+                soundId = GameConfiguration.SOUND_SLASH2;
             }
             EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_blood_splash.png", 4, 1, flagSound  ? soundId : (byte)0);
             effect.SetXY(posX, posY);
@@ -385,11 +385,11 @@ public abstract class EffectFactory {
         
         if (effectId == ATK_KNIFE_SLASH) {
             int rand = Randomizer.getInt(1, 2);
-            byte soundId = 28;
+            byte soundId = GameConfiguration.SOUND_KNIFE_SLASH1;
             if (rand == 1) {
-                soundId = 28;
+                soundId = GameConfiguration.SOUND_KNIFE_SLASH1;
             } else {
-                soundId = 29;
+                soundId = GameConfiguration.SOUND_KNIFE_SLASH2;
             }
             EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_blood_splash.png", 4, 1, flagSound  ? soundId : (byte)0);
             effect.SetXY(posX, posY);
@@ -436,7 +436,7 @@ public abstract class EffectFactory {
         }
         
         if (effectId == ATK_EXPLODE) {
-            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_fireball.png", 6, 1, flagSound ? (byte)13 : (byte)0);
+            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_fireball.png", 6, 1, flagSound ? GameConfiguration.SOUND_EXPLODE : (byte)0);
             effect.SetXY(posX, posY);
             effect.SetFrameSequence(new int[] {0, 1, 2, 3, 4, 5});
             effect.SetFrameSequenceSpeed(0.08F);
@@ -444,7 +444,7 @@ public abstract class EffectFactory {
         } 
         
         if (effectId == ATK_THUNDER) {
-            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_lightning.png", 6, 1, flagSound ? (byte)3 : (byte)0);
+            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_lightning.png", 6, 1, flagSound ? GameConfiguration.SOUND_THUNDER : (byte)0);
             effect.SetXY(posX, posY);
             effect.SetFrameSequence(new int[] {0, 1, 2, 3, 4, 5, 0, 1, 2, 3, 4, 5, 1, 2});
             effect.SetFrameSequenceSpeed(0.05F);
@@ -452,7 +452,7 @@ public abstract class EffectFactory {
         }
         
         if (effectId == ATK_FIRE) {
-            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_fireball.png", 6, 1, flagSound ? (byte)13 : (byte)0);
+            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_fireball.png", 6, 1, flagSound ? GameConfiguration.SOUND_EXPLODE : (byte)0);
             effect.SetXY(posX, posY);
             effect.SetFrameSequence(new int[] {0, 1, 2, 3, 4, 5, 4, 3, 2});
             effect.SetFrameSequenceSpeed(0.07F);
@@ -486,7 +486,7 @@ public abstract class EffectFactory {
         } 
         
         if (effectId == ATK_FIRE_HOLY) {
-            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_holy_fire.png", 6, 1, flagSound ? (byte)13 : (byte)0);
+            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_holy_fire.png", 6, 1, flagSound ? GameConfiguration.SOUND_EXPLODE : (byte)0);
             effect.SetXY(posX, posY);
             effect.SetFrameSequence(new int[] {0, 1, 2, 3, 4, 5, 4, 3, 2});
             effect.SetFrameSequenceSpeed(0.07F);
@@ -494,7 +494,7 @@ public abstract class EffectFactory {
         }
         
         if (effectId == SPM_SHIELD) {
-            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_shield.png", 6, 1, flagSound ? (byte)24 : (byte)0);
+            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_shield.png", 6, 1, flagSound ? GameConfiguration.SOUND_SHIELD : (byte)0);
             effect.SetXY(posX, posY);
             // The trailing run of frame 5 holds the finished shield on screen after the six-frame
             // build-up.
@@ -504,7 +504,7 @@ public abstract class EffectFactory {
         }
         
         if (effectId == SPM_SPEAR_WALL) {
-            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_spear_wall.png", 6, 1, flagSound ? (byte)24 : (byte)0);
+            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_spear_wall.png", 6, 1, flagSound ? GameConfiguration.SOUND_SHIELD : (byte)0);
             effect.SetXY(posX, posY);
             effect.SetFrameSequence(new int[] {0, 1, 2, 3, 4, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5});
             effect.SetFrameSequenceSpeed(0.027F);
@@ -512,7 +512,7 @@ public abstract class EffectFactory {
         }
         
         if (effectId == SPM_HOLY_SHIELD) {
-            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_holy_shield.png", 6, 1, flagSound ? (byte)40 : (byte)0);
+            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_holy_shield.png", 6, 1, flagSound ? GameConfiguration.SOUND_SHIELD2 : (byte)0);
             effect.SetXY(posX, posY);
             effect.SetFrameSequence(new int[] {0, 1, 2, 3, 4, 5, 5, 5, 5, 5, 4, 3});
             effect.SetFrameSequenceSpeed(0.115F);
@@ -520,7 +520,7 @@ public abstract class EffectFactory {
         }
         
         if (effectId == SPM_MAGIC_SHIELD) {
-            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_magic_shield.png", 6, 1, flagSound ? (byte)40 : (byte)0);
+            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_magic_shield.png", 6, 1, flagSound ? GameConfiguration.SOUND_SHIELD2 : (byte)0);
             effect.SetXY(posX, posY);
             effect.SetFrameSequence(new int[] {0, 1, 2, 3, 4, 5, 5, 5, 5, 5, 4, 3});
             effect.SetFrameSequenceSpeed(0.115F);
@@ -528,7 +528,7 @@ public abstract class EffectFactory {
         }
         
         if (effectId == SPM_WEB) {
-            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_web.png", 6, 1, flagSound ? (byte)30 : (byte)0);
+            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_web.png", 6, 1, flagSound ? GameConfiguration.SOUND_SPIDER : (byte)0);
             effect.SetXY(posX, posY);
             effect.SetFrameSequence(new int[] {0, 1, 1, 2, 2, 3, 3, 4, 4, 5, 5, 5, 5, 5, 5, 5, 5, 5, 4, 4, 3, 3, 2, 2, 1});
             effect.SetFrameSequenceSpeed(0.02F);
@@ -536,9 +536,9 @@ public abstract class EffectFactory {
         }
         
         if (effectId == SPM_PRAY) {
-            byte soundId = 25;
+            byte soundId = GameConfiguration.SOUND_MEDITATE;
             if (originator.GetClassId() == ClassId.CLASS_BOAR) {
-                soundId = 6;
+                soundId = GameConfiguration.SOUND_BOAR;
             }
             // This uses a transparent tile, so the effect only plays the sound and holds for
             // timing. Tigers get sound 6 instead of 25.
@@ -550,7 +550,7 @@ public abstract class EffectFactory {
         }
         
         if (effectId == SPM_STEALTH) {
-            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_stealth.png", 4, 1, flagSound ? (byte)32 : (byte)0);
+            EffectFrameSequence effect = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_stealth.png", 4, 1, flagSound ? GameConfiguration.SOUND_VANISH : (byte)0);
             effect.SetXY(posX, posY);
             effect.SetFrameSequence(new int[] {0, 1, 2, 3});
             effect.SetFrameSequenceSpeed(0.07F);
@@ -558,21 +558,21 @@ public abstract class EffectFactory {
         }
         
         if (effectId == SPM_HEAL) {
-            EffectScrollingImage heal = reg.factory.CreateEffectScrollingImage(reg, originator, "ef_heal.png", 6, 1, flagSound ? (byte)5 : (byte)0);
+            EffectScrollingImage heal = reg.factory.CreateEffectScrollingImage(reg, originator, "ef_heal.png", 6, 1, flagSound ? GameConfiguration.SOUND_HEAL : (byte)0);
             heal.SetFrameSequence(new int[] {5});
             heal.SetXYAndSpeed(posX, posY, 1.2F);
             return heal;
         }
         
         if (effectId == SPM_POISON) {
-            EffectScrollingImage heal = reg.factory.CreateEffectScrollingImage(reg, originator, "ef_poison.png", 1, 1, flagSound ? (byte)33 : (byte)0);
+            EffectScrollingImage heal = reg.factory.CreateEffectScrollingImage(reg, originator, "ef_poison.png", 1, 1, flagSound ? GameConfiguration.SOUND_POISON : (byte)0);
             heal.SetFrameSequence(new int[] {0});
             heal.SetXYAndSpeed(posX, posY, 1.2F);
             return heal;
         } 
         
         if (effectId == SPM_SILENCE) {
-            EffectScrollingImage heal = reg.factory.CreateEffectScrollingImage(reg, originator, "cursors.png", 4, 6, flagSound ? (byte)7 : (byte)0);
+            EffectScrollingImage heal = reg.factory.CreateEffectScrollingImage(reg, originator, "cursors.png", 4, 6, flagSound ? GameConfiguration.SOUND_SKULL : (byte)0);
             heal.SetFrameSequence(new int[] {20});
             heal.SetXYAndSpeed(posX, posY, 1.2F);
             return heal;
@@ -588,7 +588,7 @@ public abstract class EffectFactory {
         } 
         
         if (effectId == SPM_WEAKEN) {
-            EffectFrameSequence anim = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_curse.png", 4, 1, flagSound ? (byte)11 : (byte)0);
+            EffectFrameSequence anim = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_curse.png", 4, 1, flagSound ? GameConfiguration.SOUND_BEWITCH : (byte)0);
             anim.SetXY(posX, posY);
             anim.SetFrameSequence(new int[] {0, 1, 2, 3, 2, 1, 0, 1, 2, 3, 2, 1, 0, 1, 2, 3, 2, 1, 0});
             anim.SetFrameSequenceSpeed(0.08F);
@@ -598,13 +598,13 @@ public abstract class EffectFactory {
         if (effectId == SPM_CURE) {
             // This uses the Init overload without a column and row count, and no frame sequence is
             // set.
-            EffectScrollingImage heal = reg.factory.CreateEffectScrollingImage(reg, originator, "ef_heal.png", flagSound ? (byte)5 : (byte)0);
+            EffectScrollingImage heal = reg.factory.CreateEffectScrollingImage(reg, originator, "ef_heal.png", flagSound ? GameConfiguration.SOUND_HEAL : (byte)0);
             heal.SetXYAndSpeed(posX, posY, 1.1F);
             return heal;
         } 
         
         if (effectId == SPM_TELEPORT) {
-            EffectFrameSequence anim = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_teleport.png", 6, 1, flagSound ? (byte)16 : (byte)0);
+            EffectFrameSequence anim = reg.factory.CreateEffectFrameSequence(reg, originator, "ef_teleport.png", 6, 1, flagSound ? GameConfiguration.SOUND_TELEPORT : (byte)0);
             anim.SetXY(posX, posY);
             anim.SetFrameSequence(new int[] {0, 1, 2, 3, 4, 5});
             anim.SetFrameSequenceSpeed(0.05F);
@@ -612,7 +612,7 @@ public abstract class EffectFactory {
         }
         
         if (effectId == SPM_BEWITCH) {
-            EffectScrollingImage bewitch = reg.factory.CreateEffectScrollingImage(reg, originator, "ef_bewitch.png", 6, 1, flagSound ? (byte)11 : (byte)0);
+            EffectScrollingImage bewitch = reg.factory.CreateEffectScrollingImage(reg, originator, "ef_bewitch.png", 6, 1, flagSound ? GameConfiguration.SOUND_BEWITCH : (byte)0);
             bewitch.SetFrameSequence(new int[] {5});
             bewitch.SetXYAndSpeed(posX, posY, 1.2F);
             return bewitch;
@@ -627,7 +627,7 @@ public abstract class EffectFactory {
         }
         
         if (effectId == SPM_SKULL) {
-            EffectScrollingImage skull = reg.factory.CreateEffectScrollingImage(reg, originator, "ef_drain_life_skull.png", 6, 1, flagSound ? (byte)7 : (byte)0);
+            EffectScrollingImage skull = reg.factory.CreateEffectScrollingImage(reg, originator, "ef_drain_life_skull.png", 6, 1, flagSound ? GameConfiguration.SOUND_SKULL : (byte)0);
             skull.SetFrameSequence(new int[] {0, 1, 2, 3, 4, 5, 4, 3, 2, 1, 0, 1, 2, 3, 4, 5, 4, 3, 2, 1, 0, 1, 2, 3, 4, 5, 4, 3, 2, 1});
             skull.SetXYAndSpeed(posX, posY, 1.4F);
             skull.SetFrameSequenceSpeed(0.03F);
