@@ -22,8 +22,8 @@ public class BoxitWrapper : IMyCloud
 
 	/// <summary>
 	/// -1 means no pull is being counted. A pull sets it to the number of matching cloud saves plus
-	/// one, and each successful download counts it down. At 0 the pull-complete callback fires and
-	/// the counter goes back to -1.
+	/// one, and each download, successful or failed, counts it down. At 0 the pull-complete
+	/// callback fires and the counter goes back to -1.
 	/// </summary>
 	private int pendingDownloads = -1;
 
