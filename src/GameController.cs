@@ -103,55 +103,49 @@ public class GameController : MonoBehaviour
 		Run();
 		// Set only after both steps, so Update does nothing until mReg and all services exist; an
 		// exception inside InitOnce is swallowed and the flag is still set, while one inside Run
-		// is logged and propagates, leaving the flag unset.
+		// propagates to the engine, which logs it, and leaves the flag unset.
 		flagInitFinished = true;
 	}
 
 	private void Run() {
-		try {
-			// first check whether the game options are already present
-			GameOptions.Load(mReg);
-			// first ever game start -> determine most nice option (cloud is benefitial for iOS only)
-			if (GameOptions.flagFirstGameStart) {
-				if (Application.platform == RuntimePlatform.IPhonePlayer)
-					GameOptions.cloud = GameOptions.CLOUD_ICLOUD;
-				else 
-					GameOptions.cloud = GameOptions.CLOUD_DROPBOX;
-				// The backend is chosen from cloudAfterRestart, so a change in options takes
-				// effect only on the next launch.
-				GameOptions.cloudAfterRestart = GameOptions.cloud;
-			}
-			if (GameOptions.cloudAfterRestart == GameOptions.CLOUD_ICLOUD) {
-				mReg.myCloud = new ICloudWrapper();
-				mReg.myCloud.SynchronizePull(true);
-			}
-			else {
-				mReg.myCloud = new BoxitWrapper(mReg, boxitClient);
-				mReg.myCloud.SynchronizePull(true);
-			}
-			// Keeps the live option equal to the backend actually in use this session.
-			GameOptions.cloud = GameOptions.cloudAfterRestart;
-
-			// some game configuration
-			mReg.iap = IAPUnibill.GetInstance(mReg);
-			mReg.game.SetFullVersionTag(mReg.iap.IsFullVersion());
-
-			mReg.game.CreateStarTwinkles();
-
-			mReg.gameSavesList = new GameSavesList();
-			mReg.gameSavesList.Load();
-			if (GameOptions.musicVol > 0) {
-				mReg.mgrSound.SetActiveDialogMusic();
-				mReg.mgrSound.PlayGameMusic();	
-			}
-
-			// show up the main menu
-			mReg.game.DisplayMainMenu();
+		// first check whether the game options are already present
+		GameOptions.Load(mReg);
+		// first ever game start -> determine most nice option (cloud is benefitial for iOS only)
+		if (GameOptions.flagFirstGameStart) {
+			if (Application.platform == RuntimePlatform.IPhonePlayer)
+				GameOptions.cloud = GameOptions.CLOUD_ICLOUD;
+			else 
+				GameOptions.cloud = GameOptions.CLOUD_DROPBOX;
+			// The backend is chosen from cloudAfterRestart, so a change in options takes
+			// effect only on the next launch.
+			GameOptions.cloudAfterRestart = GameOptions.cloud;
 		}
-		catch (Exception e) {
-			Debug.LogException(e);
-			throw;
+		if (GameOptions.cloudAfterRestart == GameOptions.CLOUD_ICLOUD) {
+			mReg.myCloud = new ICloudWrapper();
+			mReg.myCloud.SynchronizePull(true);
 		}
+		else {
+			mReg.myCloud = new BoxitWrapper(mReg, boxitClient);
+			mReg.myCloud.SynchronizePull(true);
+		}
+		// Keeps the live option equal to the backend actually in use this session.
+		GameOptions.cloud = GameOptions.cloudAfterRestart;
+
+		// some game configuration
+		mReg.iap = IAPUnibill.GetInstance(mReg);
+		mReg.game.SetFullVersionTag(mReg.iap.IsFullVersion());
+
+		mReg.game.CreateStarTwinkles();
+
+		mReg.gameSavesList = new GameSavesList();
+		mReg.gameSavesList.Load();
+		if (GameOptions.musicVol > 0) {
+			mReg.mgrSound.SetActiveDialogMusic();
+			mReg.mgrSound.PlayGameMusic();	
+		}
+
+		// show up the main menu
+		mReg.game.DisplayMainMenu();
 	}
 
 	private void Update () 

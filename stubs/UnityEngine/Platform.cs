@@ -77,7 +77,6 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { Console.Error.WriteLine(message); }
-		public static void LogException(Exception exception) { Console.Error.WriteLine(exception); }
 	}
 
 	public class TextAsset : Object
