@@ -64,8 +64,7 @@ public class SPMArmageddon : SPM {
     protected override void ExecuteSPM(Char chrActor, Coord target, bool flagPlaySound) {
         try {
             int attribDamage, effId;
-            // Random roll between 1 and 3; cases 1 and 2 both deal magic damage and differ only
-            // in effect, so physical damage never comes up despite the description.
+            // Random roll between 1 and 3: magic, physical or pierce damage, as the description says.
             switch (Randomizer.getInt(1, 3)) {
                 case 1:
                 default:
@@ -73,7 +72,7 @@ public class SPMArmageddon : SPM {
                     effId = EffectFactory.ATK_FIRE;
                     break;
                 case 2:
-                    attribDamage = Item.ATK_TYPE_MAG;
+                    attribDamage = Item.ATK_TYPE_PHY;
                     effId = EffectFactory.ATK_THUNDER;
                     break;
                 case 3:
