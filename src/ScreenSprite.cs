@@ -220,6 +220,11 @@ public class ScreenSprite : MonoBehaviour {
 	/// </summary>
 	public bool HitTest (Vector3 screenPosition, float accecptOutsideOfBoundariesPercent)
 	{
+		if(!gameObject.activeInHierarchy) {
+			// not active, no hit
+			return false;
+		}
+		
 		screenPosition.z = usedCameraTransform.position.z;
 		Vector3 touchPos = usedCamera.ScreenToWorldPoint (screenPosition);
 		if (touchPos.x >= myTransform.position.x - accecptOutsideOfBoundariesPercent * this.frameWidth && 
@@ -237,6 +242,11 @@ public class ScreenSprite : MonoBehaviour {
 	
 	public bool HitTest (Vector3 screenPosition, float accecptOutsideOfBoundariesPercentX, float accecptOutsideOfBoundariesPercentY)
 	{
+		if(!gameObject.activeInHierarchy) {
+			// not active, no hit
+			return false;
+		}
+		
 		screenPosition.z = usedCameraTransform.position.z;
 		Vector3 touchPos = usedCamera.ScreenToWorldPoint (screenPosition);
 
@@ -258,6 +268,11 @@ public class ScreenSprite : MonoBehaviour {
 	/// </summary>
 	public bool HitTestRightAll (Vector3 screenPosition, float accecptOutsideOfBoundariesPercentX, float accecptOutsideOfBoundariesPercentY)
 	{
+		if(!gameObject.activeInHierarchy) {
+			// not active, no hit
+			return false;
+		}
+		
 		screenPosition.z = usedCameraTransform.position.z;
 		Vector3 touchPos = usedCamera.ScreenToWorldPoint (screenPosition);
 
