@@ -11,6 +11,7 @@ public class MouseController
 	private bool flagIsDrag;
 	
 	private bool flagIsLongClick;
+	private bool flagLongClickUsed;
 	private bool flagIsVeryLongClick;
 	private float timestampClickStarted;
 
@@ -56,9 +57,9 @@ public class MouseController
 			return false;
 		}
 			
-		if (flagIsLongClick)
+		if (flagIsLongClick && !flagLongClickUsed)
 		{
-			flagIsLongClick = false;	// So that it can be used only once per click
+			flagLongClickUsed = true;	// So that it can be used only once per click
 			return true;
 		}
 		else
@@ -89,6 +90,7 @@ public class MouseController
 			// start of long/short (and drag) click
 			flagMouseClickActive = true;
 			flagIsDrag = false;
+			flagLongClickUsed = false;
 			
 			initialClickPosition = Input.mousePosition;
 
@@ -177,6 +179,7 @@ public class MouseController
 		flagMouseClickActive = false;
 		flagIsDrag = false;
 		flagIsLongClick = false;
+		flagLongClickUsed = false;
 		
 		flagIsVeryLongClick = false;
 		
